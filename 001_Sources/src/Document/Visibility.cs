@@ -1,0 +1,8 @@
+namespace PhoneGapSharpCore.Document
+{
+    public enum Visibility
+    {
+        Visible,
+        Collapse
+    }
+}

@@ -1,0 +1,7 @@
+namespace PhoneGapSharpCore.Enum
+{
+    public interface IDisplayAttribute
+    {
+        string GetName();
+    }
+}

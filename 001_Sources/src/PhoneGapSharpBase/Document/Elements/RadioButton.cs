@@ -1,0 +1,10 @@
+namespace PhoneGapSharpCore.Document.Elements
+{
+    public class RadioButton : ToggleButtonBase
+    {
+        protected override string ScriptName
+        {
+            get { return "checkboxradio"; }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace PhoneGapSharpCore.Document.Elements
+{
+    public class Slider : HtmlElement
+    {
+        protected override string ScriptName
+        {
+            get { return "slider"; }
+        }
+    }
+}

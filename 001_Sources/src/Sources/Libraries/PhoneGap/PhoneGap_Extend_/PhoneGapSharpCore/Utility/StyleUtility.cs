@@ -1,0 +1,19 @@
+using PhoneGapSharpCore.Extend;
+
+namespace PhoneGapSharpCore.Utility
+{
+    public static class StyleUtility
+    {
+
+        public static string ToPixelText(double value)
+        {
+            return value.ToString() + "px";
+        }
+
+        public static string ToPercentText(double value)
+        {
+            return ((value * 100)).ToString() + "%";
+        }
+
+    }
+}

@@ -1,0 +1,3 @@
+namespace QuestNotesClientHtml.View.Main.Window
+{
+}

@@ -1,0 +1,12 @@
+namespace QuestNotesClientHtml.View
+{
+    /// <summary>
+    /// パネルのインターフェイス
+    /// </summary>
+    public interface IPanel
+    {
+        void OnShowed();
+
+        void OnClosed();
+    }
+}

@@ -1,0 +1,16 @@
+using PhoneGapSharpCore.Document;
+
+namespace QuestNotesClientHtml.Utility
+{
+	public static class VisibilityUtility
+	{
+		public static Visibility ToVisible(bool isVisible)
+		{
+			if (isVisible)
+			{
+				return Visibility.Visible;
+			}
+			return Visibility.Hidden;
+		}
+	}
+}

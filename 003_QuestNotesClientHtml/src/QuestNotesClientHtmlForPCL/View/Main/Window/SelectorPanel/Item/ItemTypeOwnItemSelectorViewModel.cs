@@ -1,0 +1,25 @@
+using System;
+using QuestNotesCommon;
+using QuestNotesCommon.Enums;
+using QuestNotesCommon.Model.Entity;
+using QuestNotesCommon.Manager;
+using QuestNotesCommon.Util;
+
+namespace QuestNotesClientHtml.View.Main.Panel.SelectorPanel.Item
+{
+	public class ItemTypeOwnItemSelectorViewModel : OwnItemSelectorViewModel
+	{
+		public ItemType ItemType { get; set;}
+
+		protected override Predicate<CharacterItem> Filter
+		{
+			get
+			{
+				return p =>
+				{
+					return base.Filter(p) ? p.Item.ItemType == this.ItemType : false;
+				};
+			}
+		}
+	}
+}

@@ -1,0 +1,27 @@
+using PhoneGapSharpCore.Document;
+using PhoneGapSharpCore.Document.Elements;
+using QuestNotesClientHtml.View.Main.DataSource;
+using QuestNotesCommon.Manager;
+using QuestNotesCommon.Extend;
+using QuestNotesCommon.ViewModel.Editor;
+using QuestNotesCommon.DataSource;
+using QuestNotesCommon.Dependency;
+
+namespace QuestNotesClientHtml.View.Main.Editor
+{
+    public class DataSelectorView :HtmlControlBase
+    {
+        private DataSelectorViewModel _viewModel;
+        private HtmlElement container;
+
+        public DataSelectorView()
+        {
+            this.InitializeComponent();
+            this._viewModel = new DataSelectorViewModel();
+        }
+        private void InitializeComponent()
+        {
+            this.container = this.FindElement("container");
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using PhoneGapSharpCore.Document;
+using PhoneGapSharpCore.Json.Extend;
+using QuestNotesCommon.Attribute;
+using QuestNotesCommon.Enums;
+using QuestNotesCommon.Extend;
+using QuestNotesCommon.Interface;
+using QuestNotesCommon.Resource;
+using QuestNotesCommon.Trigger;
+using QuestNotesCommon.Utility;
+
+namespace QuestNotesClientHtml.View.Main.Editor.Trigger
+{
+	public abstract class TriggerEditorViewBase<T> : EditorViewBase<T> where T:TriggerBase, ISerializedCloneable
+	{
+	}
+}

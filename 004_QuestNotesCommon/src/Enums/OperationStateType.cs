@@ -1,0 +1,9 @@
+namespace QuestNotesCommon.Enums
+{
+	public enum OperationStateType
+	{
+		DefaultManual = 0,
+		DefaultAuto,
+		MustAuto
+	}
+}

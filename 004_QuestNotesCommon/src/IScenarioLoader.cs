@@ -1,0 +1,7 @@
+namespace QuestNotesCommon.Model.Service.ScenarioLoader
+{
+    public interface IScenarioLoader
+    {
+        void Load(string url);
+    }
+}

@@ -1,0 +1,7 @@
+namespace QuestNotesCommon.Model.Service.ScenarioLoader
+{
+    public interface IScenarioLoaderInvoker
+    {
+        void Load(string value);
+    }
+}

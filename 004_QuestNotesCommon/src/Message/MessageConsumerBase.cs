@@ -1,0 +1,11 @@
+namespace QuestNotesCommon.Message
+{
+	using QuestNotesCommon.Dependency;
+
+	public abstract class MessageConsumerBase : IConsumer
+	{
+		public abstract void Invoke();
+
+		public abstract void SetData(object data);
+	}
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace QuestNotesCommon.Model.Action
+{
+    [DataContract]
+    public class SupportActionData
+    {
+        public String CharacterSkillId
+        {
+            get;
+            set;
+        }
+    }
+}

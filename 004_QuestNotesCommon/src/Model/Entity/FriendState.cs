@@ -1,0 +1,16 @@
+using QuestNotesCommon.Attribute;
+
+namespace QuestNotesCommon.Model.Entity
+{
+    public enum FriendState
+    {
+        [Label("フレンド")]
+        None,
+
+        [Label("申請中")]
+        Inviting,
+
+        [Label("保留")]
+        Invited,
+    }
+}

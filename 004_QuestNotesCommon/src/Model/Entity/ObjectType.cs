@@ -1,0 +1,23 @@
+using QuestNotesCommon.Attribute;
+using System;
+
+namespace QuestNotesCommon.Model.Entity
+{
+    public enum ObjectType
+    {
+        [Label("NPC")]
+        NonPlayer,
+        
+        [Label("PC")]
+        Player,
+
+        [Label("オブジェクト")]
+        Object,
+
+        [Label("アイテムオブジェクト")]
+        Item,
+
+        [Label("チップオブジェクト")]
+        TipObject
+    }
+}

@@ -1,0 +1,12 @@
+using QuestNotesCommon.Event.Process;
+
+namespace QuestNotesCommon.Model.Event
+{
+    public enum EventProcessMode
+    {
+        Default,
+        Skip,
+        Auto,
+        Suspend
+    }
+}

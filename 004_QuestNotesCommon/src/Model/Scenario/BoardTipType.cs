@@ -1,0 +1,13 @@
+using QuestNotesCommon.Attribute;
+
+namespace QuestNotesCommon.Model.Scenario
+{
+    public enum BoardTipType
+    {
+        None,
+
+        Normal,
+
+        Water,
+    }
+}

@@ -1,0 +1,10 @@
+using QuestNotesCommon.Attribute;
+
+namespace QuestNotesCommon.Model.Service
+{
+    public enum ReportType
+    {
+        Bug,
+        Feedback
+    }
+}

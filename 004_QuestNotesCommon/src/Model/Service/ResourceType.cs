@@ -1,0 +1,10 @@
+namespace QuestNotesCommon.Model.Service
+{
+    public enum ResourceType
+    {
+        Picture,
+        Sound,
+        Other,
+        Board
+    }
+}

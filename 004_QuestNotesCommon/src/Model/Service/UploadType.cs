@@ -1,0 +1,19 @@
+namespace QuestNotesCommon.Model.Service
+{
+    public enum UploadType
+    {
+        Character,
+        CharacterThumb,
+        Item,
+        ItemThumb,
+        Skill,
+        SkillThumb,
+        Scenario,
+        ScenarioThumb,
+        Stamp,
+        Board,
+        Resource,
+        ResourceFolder,
+        ResourceUpdate
+    }
+}

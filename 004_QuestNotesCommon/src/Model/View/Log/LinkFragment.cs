@@ -1,0 +1,7 @@
+namespace QuestNotesCommon.Model.View.Log
+{
+  public class LinkFragment : TextFragment
+  {
+    public string Url { get; set; }
+  }
+}

@@ -1,0 +1,58 @@
+namespace QuestNotesCommon.ViewModel.Quest
+{
+	using QuestNotesCommon.Attribute;
+
+	/// <summary>
+	/// シナリオの種類です。
+	/// </summary>
+	public enum ScenarioType
+	{
+		/// <summary>
+		/// なしです。
+		/// </summary>
+		[Label("-")]
+		None,
+
+		/// <summary>
+		/// シングルシナリオです。
+		/// </summary>
+		[Label("シングル")]
+		Single,
+
+		/// <summary>
+		/// マルチシナリオです。
+		/// </summary>
+		[Label("マルチ")]
+		Multi,
+
+		/// <summary>
+		/// パブリックシナリオです。
+		/// </summary>
+		[Label("パブリック")]
+		Public
+	}
+
+	/// <summary>
+	/// 検索種類です。
+	/// </summary>
+	public enum SearchQueryType
+	{
+		/// <summary>
+		/// 検索語句です。
+		/// </summary>
+		[Label("キーワード")]
+		Search,
+
+		/// <summary>
+		/// マスターです。
+		/// </summary>
+		[Label("マスター")]
+		Owner,
+
+		/// <summary>
+		/// ハッシュタグです。
+		/// </summary>
+		[Label("タグ")]
+		Tag
+	}
+}

@@ -1,0 +1,6 @@
+namespace QuestNotesCommon.Message
+{
+    public class AcceptMessage : InviteMessageBase
+    {
+    }
+}

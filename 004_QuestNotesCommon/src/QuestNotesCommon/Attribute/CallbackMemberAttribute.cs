@@ -1,0 +1,8 @@
+using System;
+
+namespace QuestNotesCommon.Attribute
+{
+	public class CallbackMemberAttribute : System.Attribute
+	{
+	}
+}

@@ -1,0 +1,48 @@
+namespace QuestNotesCommon.Message
+{
+    /// <summary>
+    /// チャットメッセージタイプ
+    /// </summary>
+    public enum ChatMessageType
+    {
+        /// <summary>
+        /// パーティー
+        /// </summary>
+        Party,
+
+        /// <summary>
+        /// ルーム
+        /// </summary>
+        Room,
+
+        /// <summary>
+        /// 盤面
+        /// </summary>
+        Board,
+
+        /// <summary>
+        /// プライベート
+        /// </summary>
+        Private,
+
+        /// <summary>
+        /// 通知
+        /// </summary>
+        Notice,
+
+        /// <summary>
+        /// 不正操作通知
+        /// </summary>
+        System,
+
+        /// <summary>
+        /// ダイス
+        /// </summary>
+        Dice,
+
+        /// <summary>
+        /// ログ
+        /// </summary>
+        Log,
+    }
+}

@@ -1,0 +1,28 @@
+namespace QuestNotesCommon.Message
+{
+    /// <summary>
+    /// イベント起動メッセージ種別
+    /// </summary>
+    public enum EventInvokeMessageType
+    {
+        /// <summary>
+        /// 起動
+        /// </summary>
+        Invoke,
+
+        /// <summary>
+        /// 起動によるデータ
+        /// </summary>
+        InvokeData,
+
+        /// <summary>
+        /// イベント終了
+        /// </summary>
+        End,
+
+        /// <summary>
+        /// キャンセル
+        /// </summary>
+        Cancel,
+    }
+}

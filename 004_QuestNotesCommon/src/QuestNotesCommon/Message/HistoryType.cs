@@ -1,0 +1,13 @@
+namespace QuestNotesCommon.Message
+{
+    /// <summary>
+    /// 履歴種別
+    /// </summary>
+    public enum HistoryType
+    {
+        /// <summary>
+        /// シナリオ
+        /// </summary>
+        Scenario,
+    }
+}

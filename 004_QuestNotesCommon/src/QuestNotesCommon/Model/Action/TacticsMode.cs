@@ -1,0 +1,30 @@
+using System;
+
+namespace QuestNotesCommon.Model.Action
+{
+    /// <summary>
+    /// 戦術モード
+    /// </summary>
+    public enum TacticsMode
+    {
+        /// <summary>
+        /// なし
+        /// </summary>
+        None,
+
+        /// <summary>
+        /// アクション宣言
+        /// </summary>
+        Action,
+
+        /// <summary>
+        /// リアクション宣言
+        /// </summary>
+        Reaction,
+
+        /// <summary>
+        /// 結果
+        /// </summary>
+        Result,
+    }
+}

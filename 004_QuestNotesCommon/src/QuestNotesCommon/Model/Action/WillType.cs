@@ -1,0 +1,45 @@
+using QuestNotesCommon.Attribute;
+namespace QuestNotesCommon.Model.Action
+{
+    /// <summary>
+    /// Willタイプ
+    /// </summary>
+    public enum WillType
+    {
+        /// <summary>
+        /// なし
+        /// </summary>
+        [Description("")]
+        None,
+
+        /// <summary>
+        /// 命中
+        /// </summary>
+        [Description("命中判定に +6の修正を与えます。")]
+        Hit,
+
+        /// <summary>
+        /// 効果値
+        /// </summary>
+        [Description("効果に +6の修正を与えます。")]
+        Value,
+
+        /// <summary>
+        /// 速度
+        /// </summary>
+        [Description("Speedに +1の修正を与えます。")]
+        Speed,
+
+        /// <summary>
+        /// AP
+        /// </summary>
+        [Description("消費APに -3の修正を与えます。")]
+        AP,
+
+        /// <summary>
+        /// SP
+        /// </summary>
+        [Description("消費SPをなくします。")]
+        SP,
+    }
+}

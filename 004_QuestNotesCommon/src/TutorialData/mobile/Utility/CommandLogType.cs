@@ -1,0 +1,9 @@
+namespace QuestNotesCommon.Utility
+{
+    public enum CommandLogType
+    {
+        Error,
+        Warn,
+        Info,
+    }
+}

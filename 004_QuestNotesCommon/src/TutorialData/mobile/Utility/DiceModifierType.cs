@@ -1,0 +1,11 @@
+using QuestNotesCommon.Attribute;
+
+namespace QuestNotesCommon.Utility
+{
+    public enum DiceModifierType
+    {
+        None,
+        HalfRoundUp,
+        HalfRoundDown,
+    }
+}

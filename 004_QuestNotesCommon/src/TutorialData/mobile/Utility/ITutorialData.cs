@@ -1,0 +1,9 @@
+using QuestNotesCommon.Enums;
+
+namespace QuestNotesCommon.Utility
+{
+    public interface ITutorialData
+    {
+        TutorialType? GetTutorial();
+    }
+}

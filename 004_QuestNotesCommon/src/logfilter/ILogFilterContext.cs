@@ -1,0 +1,22 @@
+using QuestNotesCommon.Interface;
+using QuestNotesCommon.Message;
+using QuestNotesCommon.Message.Type;
+using QuestNotesCommon.Model.Entity;
+using QuestNotesCommon.Model.View.Log;
+using System;
+
+namespace QuestNotesCommon.Model.Log.LogFilter
+{
+    public interface ILogFilterContext
+    {
+        FragmentCollection Fragments { get; }
+
+        Character Character { get; }
+
+        string Content { get; }
+
+        ChatMessageType Type { get; }
+
+        IDetailData DetailData { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace QuestNotesCommon.Trigger
+{
+    public interface IEffectableTrigger
+    {
+        EffectTrigger EffectTrigger { get; set; }
+    }
+
+}
