@@ -3,6 +3,14 @@ namespace PhoneGapSharpCore.Document
     public enum Visibility
     {
         Visible,
-        Collapse
+        Collapse,
+        Collapsed = Collapse,
+        Hidden = Collapse,
+        Invisible = Collapse,
+        Hide = Collapse,
+        none = Collapse,
+        Shown = Visible,
+        Show = Visible,
+        visible = Visible
     }
 }

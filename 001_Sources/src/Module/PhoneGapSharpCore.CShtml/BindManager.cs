@@ -59,6 +59,7 @@ namespace PhoneGapSharpCore
                 if (value == "null")
                 {
                     yield return null;
+                    continue;
                 }
                 yield return value;
             }

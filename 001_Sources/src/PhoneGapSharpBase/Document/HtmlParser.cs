@@ -167,7 +167,7 @@ namespace PhoneGapSharpCore.Document
                 }
                 else
                 {
-                    parent = parent.Remove(index);
+                    parent = parent.Remove(index + 1);
                 }
                 return RemoveParentKeywordDeclare(parent, value);
             }
@@ -297,7 +297,7 @@ namespace PhoneGapSharpCore.Document
                                 html = string.Format("<div>{0}</div>", html);
                             }
                             var parsedElement = XElement.Parse(html);
-                            tag.RemoveAll();
+                            tag.RemoveNodes();
                             tag.Add(parsedElement);
                         }
                         catch (Exception)

@@ -215,8 +215,8 @@ namespace PhoneGapSharpCore.Document
             }
 
             var list = new List<object>();
-            list.Add(value);
             list.AddRange(args);
+            list.Add(value);
 
             InvokeSelectorScript(invokeScript, list.ToArray());
             Refresh();

@@ -49,7 +49,7 @@ namespace PhoneGapSharpCore
             }
             else if (type.IsEnum)
             {
-                return Enum.Parse(type, value);
+                return System.Enum.Parse(type, value);
             }
             else if (type == typeof(string))
             {

@@ -7,6 +7,10 @@ namespace PhoneGapSharpCore
     {
         public Type CallerType { get; set; }
 
+        public ScriptCallableAttribute()
+        {
+        }
+
         public ScriptCallableAttribute(Type type)
         {
             this.CallerType = type;

@@ -34,7 +34,7 @@ namespace PhoneGapSharpCore.Document.Elements
             result.AddRange(baseScripts);
             if (SelectedValueChanged != null)
             {
-                result.Add(GetEventScript(this.Parent.Id, "change", "OnChecked"));
+                result.Add(GetEventScript(this.Parent.Id, "change", "OnSelectedValueChanged"));
             }
             return result;
         }

@@ -10,7 +10,7 @@ namespace PhoneGapSharpCore
 
     public static class Capitalize
     {
-        public static string With(string s)
+        public static string With(this string s)
         {
             if (string.IsNullOrEmpty(s))
             {

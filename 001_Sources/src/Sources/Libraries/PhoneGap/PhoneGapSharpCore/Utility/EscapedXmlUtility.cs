@@ -23,9 +23,9 @@ namespace PhoneGapSharpCore.Utility
         {
             string result = text;
             string open = string.Format("<{0}>", tagName);
-            result = new Regex(open + ".*?" + _commentTag, RegexOptions.Singleline).Replace(result, open);
+            result = new Regex(open + @"\s*" + _commentTag, RegexOptions.Singleline).Replace(result, open);
             string close = string.Format("</{0}>", tagName);
-            result = new Regex(_commentTagClose + ".*?" + close, RegexOptions.Singleline).Replace(result, close);
+            result = new Regex(_commentTagClose + @"\s*" + close, RegexOptions.Singleline).Replace(result, close);
             return result;
         }
 

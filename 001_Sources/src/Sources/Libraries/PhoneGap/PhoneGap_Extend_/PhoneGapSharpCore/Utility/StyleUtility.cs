@@ -5,7 +5,7 @@ namespace PhoneGapSharpCore.Utility
     public static class StyleUtility
     {
 
-        public static string ToPixelText(double value)
+        public static string ToPixelText(this double value)
         {
             return value.ToString() + "px";
         }

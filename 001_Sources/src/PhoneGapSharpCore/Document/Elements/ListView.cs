@@ -1,0 +1,64 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace PhoneGapSharpCore.Document.Elements
+{
+    /// <summary>
+    /// 一覧。Web側で選択された行番号を受け取り、ItemSource の項目を選択項目とする。
+    /// </summary>
+    public class ListView : HtmlElement
+    {
+        private int _selectedIndex = -1;
+
+        public IList ItemSource { get; set; }
+
+        public int SelectedIndex
+        {
+            get { return _selectedIndex; }
+        }
+
+        public object SelectedItem
+        {
+            get
+            {
+                if (ItemSource == null || _selectedIndex < 0 || _selectedIndex >= ItemSource.Count)
+                {
+                    return null;
+                }
+                return ItemSource[_selectedIndex];
+            }
+        }
+
+        public event EventHandler<HtmlElementEventArgs> SelectionChanged;
+
+        public void Select(int index)
+        {
+            _selectedIndex = index;
+            if (Parent.IsLoaded)
+            {
+                Parent.Invoke("select", Id, index);
+            }
+        }
+
+        [ScriptCallable(typeof(ScriptCaller<ListView, int>))]
+        public void OnSelectionChanged(int index)
+        {
+            _selectedIndex = index;
+            if (IsEnabled && SelectionChanged != null)
+            {
+                TaskContext.RunOnContext(() => SelectionChanged(this, new HtmlElementEventArgs()));
+            }
+        }
+
+        public override IEnumerable<EventStript> GetEventHandlerScript()
+        {
+            var result = new List<EventStript>(base.GetEventHandlerScript());
+            if (SelectionChanged != null)
+            {
+                result.Add(GetEventScript(this.Parent.Id, "selectionchanged", "OnSelectionChanged"));
+            }
+            return result;
+        }
+    }
+}
