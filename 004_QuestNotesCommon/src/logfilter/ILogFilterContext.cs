@@ -7,6 +7,7 @@ using System;
 
 namespace QuestNotesCommon.Model.Log.LogFilter
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
     public interface ILogFilterContext
     {
         FragmentCollection Fragments { get; }

@@ -69,7 +69,7 @@ namespace QuestNotesCommon.Dependency
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public class ConsumerTypeAttribute : Attribute
+    public class ConsumerTypeAttribute : System.Attribute
     {
         public Type ConsumerType { get; set; }
 

@@ -65,7 +65,7 @@ namespace QuestNotesCommon.Model.Service
 
         void SendMessage(MessageBase message, bool isIgnore = false);
 
-        void SendReplyMessage(MessageBase message, Action callback = null, bool isIgnore = false);
+        void SendReplyMessage(MessageBase message, System.Action callback = null, bool isIgnore = false);
 
         void SendReplyMessage<T>(MessageBase message, Action<T> callback = null, bool isIgnore = false);
 

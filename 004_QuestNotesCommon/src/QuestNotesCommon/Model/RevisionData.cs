@@ -927,7 +927,7 @@ namespace QuestNotesCommon.Model
 
         [JsonIgnore]
         [XmlIgnore]
-        public Character Character { get; set; }
+        public Entity.Character Character { get; set; }
 
         [JsonIgnore]
         [XmlIgnore]
@@ -955,7 +955,7 @@ namespace QuestNotesCommon.Model
             TolerantText = String.Join("、", TolerantDatas.Select(p => p.ToString()));
         }
 
-        public void ApplyRevisionEffect(IEnumerable<EffectData> effects, Character ownerCharacter)
+        public void ApplyRevisionEffect(IEnumerable<EffectData> effects, Entity.Character ownerCharacter)
         {
             System.Action<EffectData, IRevisionEffect> action = (effectData, effect) =>
                 {
@@ -967,7 +967,7 @@ namespace QuestNotesCommon.Model
             EffectUtility.RecurrenceTriggeredAction(effects, action, context);
         }
 
-        public void ApplyBasicStatusBonus(Character character)
+        public void ApplyBasicStatusBonus(Entity.Character character)
         {
             if (BasicStatusRevision == null)
             {
@@ -985,7 +985,7 @@ namespace QuestNotesCommon.Model
 
         }
 
-        private int GetWeaponAtkBonus(Character character)
+        private int GetWeaponAtkBonus(Entity.Character character)
         {
             int result = 0;
 

@@ -10,7 +10,7 @@ namespace QuestNotesCommon.Model
 {
     public class Session : StructuralObjectBase
     {
-        private Scenario ScenarioField;
+        private Entity.Scenario ScenarioField;
         private Room RoomField;
 
         [DataMember]
@@ -26,7 +26,7 @@ namespace QuestNotesCommon.Model
         }
 
         [DataMember]
-        public Scenario Scenario
+        public Entity.Scenario Scenario
         {
             get { return ScenarioField; }
             set

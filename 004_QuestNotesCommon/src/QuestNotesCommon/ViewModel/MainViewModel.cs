@@ -29,7 +29,7 @@ namespace QuestNotesCommon.ViewModel
         /// パーティーボードの初期化
         /// </summary>
         /// <returns>初期化に成功したらTrueを返す</returns>
-        public bool InitializeJoinedView(Board board)
+        public bool InitializeJoinedView(Model.Entity.Board board)
         {
             _mainView.AdView.Close();
             if (board == null || UserDataManager.BoardData == null)
@@ -119,7 +119,7 @@ namespace QuestNotesCommon.ViewModel
             return true;
         }
 
-        private static void LoadCharacters(Board board)
+        private static void LoadCharacters(Model.Entity.Board board)
         {
             TaskUtility.Sequence(board.CharacterIds.Where(p => p != UserDataManager.Character.Id).Select(characterId =>
                     new Func<Task<bool>>(() =>

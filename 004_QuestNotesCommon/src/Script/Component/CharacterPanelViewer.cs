@@ -180,7 +180,7 @@ namespace QuestNotesCommon.Model
     /// キャラクターの追加
     /// </summary>
     /// <param name="character"></param>
-    public void AddOrUpdate(Character character)
+    public void AddOrUpdate(Entity.Character character)
     {
       character.RefreshRevision();
 
@@ -198,7 +198,7 @@ namespace QuestNotesCommon.Model
     /// キャラクターの削除
     /// </summary>
     /// <param name="character"></param>
-    public void RemoveCharacter(Character character)
+    public void RemoveCharacter(Entity.Character character)
     {
       lock (_characterLocker)
       {
@@ -215,7 +215,7 @@ namespace QuestNotesCommon.Model
     /// キャラクター情報を取得する
     /// </summary>
     /// <returns></returns>
-    public IEnumerable<Character> GetCharacters()
+    public IEnumerable<Entity.Character> GetCharacters()
     {
       lock (_characterLocker)
       {
@@ -238,7 +238,7 @@ namespace QuestNotesCommon.Model
     /// 現在行動できるキャラクター情報を取得する
     /// </summary>
     /// <returns></returns>
-    public IEnumerable<Character> GetAttendCharacters(bool allowObject = false, bool allowKnockout = false)
+    public IEnumerable<Entity.Character> GetAttendCharacters(bool allowObject = false, bool allowKnockout = false)
     {
       var result = GetCharacters();
 
@@ -254,7 +254,7 @@ namespace QuestNotesCommon.Model
       return result.Where(p => p.IsAttendScene());
     }
 
-    public IEnumerable<Character> GetAttendCharactersByLocation(Location location)
+    public IEnumerable<Entity.Character> GetAttendCharactersByLocation(Location location)
     {
       return GetAttendCharacters(true, true).Where(p => p.Location == location);
     }
@@ -266,7 +266,7 @@ namespace QuestNotesCommon.Model
     /// パーティーがおかしくならないように除外処理する
     /// </summary>
     /// <param name="charcter"></param>
-    public void RemovePartyMemberIfPlayerNotExist(Character charcter)
+    public void RemovePartyMemberIfPlayerNotExist(Entity.Character charcter)
     {
       var participants = GetCharacters().Where(p => p.IsSamePartyWith(charcter.Id));
       if (!participants.Where(p => !p.IsPartyMember).Any())

@@ -4,6 +4,7 @@ using QuestNotesCommon.Model.Action;
 
 namespace QuestNotesCommon.Model.AI
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
     /// <summary>
     /// AIワーカーのインターフェース
     /// </summary>

@@ -25,6 +25,7 @@ using QuestNotesCommon.Utility.DefaultFactory;
 
 namespace QuestNotesCommon.Model.Action
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
     /// <summary>
     /// ActionData・ReactionDataのための共通基底クラス
     /// </summary>

@@ -21,6 +21,7 @@ using QuestNotesCommon.View.Parts;
 
 namespace QuestNotesCommon.Model.Action
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
     public abstract class ActionManagerBase
     {
         private TacticsMode _tackticsMode;

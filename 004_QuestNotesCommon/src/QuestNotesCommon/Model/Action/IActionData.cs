@@ -8,6 +8,7 @@ using QuestNotesCommon.Model.Target;
 
 namespace QuestNotesCommon.Model.Action
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
     /// <summary>
     /// アクションデータのインターフェース
     /// </summary>

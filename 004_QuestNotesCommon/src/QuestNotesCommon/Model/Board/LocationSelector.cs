@@ -11,6 +11,7 @@ using QuestNotesCommon.DataContainer;
 
 namespace QuestNotesCommon.Model.Board
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
     /// <summary>
     /// マップ上で場所を指定するクラス
     /// </summary>

@@ -26,6 +26,7 @@ using QuestNotesCommon.Utility;
 
 namespace QuestNotesCommon.Model.Effect
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
     [DataContract]
     public class EffectData : StructuralObjectBase, IDicesData, ISerializedCloneable, ITargetHolder, ICopyable<EffectData>
     {

@@ -454,7 +454,7 @@ namespace QuestNotesCommon.Model.Entity
                 return taskSource.Task;
             }
             
-            void UpdateScenarioId(Action action)
+            void UpdateScenarioId(System.Action action)
             {
                 var message = new BoardMessage();
                 message.Value = UserDataManager.ScenarioData.BaseScenairoId;

@@ -203,7 +203,7 @@ namespace QuestNotesCommon.Model.Service
             }, isIgnore);
         }
 
-        public virtual void SendReplyMessage(MessageBase message, Action callback = null, bool isIgnore = false)
+        public virtual void SendReplyMessage(MessageBase message, System.Action callback = null, bool isIgnore = false)
         {
             UserDataManager.AsyncContext.RequestAsync(() =>
             {

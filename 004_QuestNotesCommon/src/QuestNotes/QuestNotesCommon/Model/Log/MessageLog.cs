@@ -8,6 +8,7 @@ using QuestNotesCommon.Interface;
 
 namespace QuestNotesCommon.Model.Log
 {
+	using Character = QuestNotesCommon.Model.Entity.Character;
 	public class MessageLog : ILogFilterContext
 	{
 		public MessageLog() { }

@@ -25,6 +25,7 @@ using QuestNotesCommon.Interface;
 
 namespace QuestNotesCommon.Model.Scenario
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
     [Reflectable(Inherits = true)]
     public class ScenarioData : StructuralObjectBase, ISerializedCloneable
     {

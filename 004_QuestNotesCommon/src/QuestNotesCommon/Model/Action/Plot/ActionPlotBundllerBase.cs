@@ -11,6 +11,7 @@ using QuestNotesCommon.Utility;
 
 namespace QuestNotesCommon.Model.Action.Plot
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
     /// <summary>
     /// アクション計画ライダーのベースクラスです。
     /// アクション開始フェーズ、アクション作成フェーズでフェーズ開始時リセットする計画ライダーです。

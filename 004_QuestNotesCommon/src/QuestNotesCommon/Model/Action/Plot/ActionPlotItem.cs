@@ -6,6 +6,7 @@ using QuestNotesCommon.Model.Entity;
 
 namespace QuestNotesCommon.Model.Action.Plot
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
     /// <summary>
     /// アクションの計画をするプロクです。
     /// アクションリストからアクションを走らせます。

@@ -5,6 +5,7 @@ using QuestNotesCommon.Model.Entity;
 
 namespace QuestNotesCommon.Model.Action.Plot
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
     /// <summary>
     /// アクションの計画をするプロクです。
     /// アクションリスト、反応リストからアクション、反応を走らせます。

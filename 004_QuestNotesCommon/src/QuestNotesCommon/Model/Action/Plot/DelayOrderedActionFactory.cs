@@ -5,6 +5,7 @@ using QuestNotesCommon.Model.Entity;
 
 namespace QuestNotesCommon.Model.Action.Plot
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
     /// <summary>
     /// 評価値とアクションの優先順に行動順を作成するファクトリクラスです。
     /// </summary>

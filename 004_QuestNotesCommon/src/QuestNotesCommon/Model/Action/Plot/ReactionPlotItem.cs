@@ -5,6 +5,7 @@ using QuestNotesCommon.Model.Entity;
 
 namespace QuestNotesCommon.Model.Action.Plot
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
     public class ReactionPlotItem:ActionPlotItemBase<ReactionData>
     {
         /// <summary>

@@ -9,6 +9,7 @@ using QuestNotesCommon.Utility;
 
 namespace QuestNotesCommon.Model.Action.Retriever
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
     /// <summary>
     /// 反作用を付与する効果を取得するクラスです。
     /// </summary>

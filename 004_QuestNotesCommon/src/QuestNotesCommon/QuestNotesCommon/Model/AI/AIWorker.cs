@@ -15,6 +15,7 @@ using QuestNotesCommon.Utility.DefaultFactory;
 
 namespace QuestNotesCommon.Model.AI
 {
+	using Character = QuestNotesCommon.Model.Entity.Character;
 	public class AIWorker : IAIWorker
 	{
 		CancellationTokenSource _token;

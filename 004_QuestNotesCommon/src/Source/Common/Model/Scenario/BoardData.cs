@@ -1,5 +1,6 @@
 namespace QuestNotesCommon.Model.Scenario
 {
+  using Character = QuestNotesCommon.Model.Entity.Character;
   using System;
   using System.Collections.ObjectModel;
   using System.Collections.Generic;

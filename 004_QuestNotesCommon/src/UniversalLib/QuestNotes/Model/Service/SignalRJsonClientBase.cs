@@ -52,7 +52,7 @@ namespace QuestNotesCommon.Model.Service
         /// <param name="message">送信メッセージ</param>
         /// <param name="callback">返答時に行うメソッド</param>
         /// <param name="isIgnore">ネットワーク状態によって送信処理を行わないときにtrue</param>
-        public override void SendReplyMessage(MessageBase message, Action callback = null, bool isIgnore = false)
+        public override void SendReplyMessage(MessageBase message, System.Action callback = null, bool isIgnore = false)
         {
             UserDataManager.AsyncContext.RequestAsync(() =>
                 {

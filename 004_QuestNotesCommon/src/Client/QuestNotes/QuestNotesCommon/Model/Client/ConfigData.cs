@@ -1,5 +1,6 @@
 namespace QuestNotesCommon.Model.Client
 {
+  using Character = QuestNotesCommon.Model.Entity.Character;
   using Dependency;
   using Extend;
   using Log.LogFilter;

@@ -9,6 +9,7 @@ using QuestNotesCommon.Utility.DefaultFactory;
 
 namespace QuestNotesCommon.Model.Action
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
     public class ActionHand
     {
         Character _character;

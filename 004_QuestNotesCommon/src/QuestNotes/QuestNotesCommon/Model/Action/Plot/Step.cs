@@ -9,6 +9,7 @@ using System.Linq;
 
 namespace QuestNotesCommon.Model.Action.Plot
 {
+	using Character = QuestNotesCommon.Model.Entity.Character;
 	/// <summary>
 	/// リアクションを集計して判定する機能を持ちます。
 	/// </summary>

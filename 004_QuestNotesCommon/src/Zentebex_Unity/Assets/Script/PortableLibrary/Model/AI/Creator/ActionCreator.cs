@@ -15,6 +15,7 @@ using QuestNotesCommon.Utility.DefaultFactory;
 
 namespace QuestNotesCommon.Model.AI.Creator
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
     /// <summary>
     /// 次回行動を決定するクラス。
     /// </summary>

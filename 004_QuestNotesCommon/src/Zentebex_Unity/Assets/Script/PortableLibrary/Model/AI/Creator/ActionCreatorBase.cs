@@ -19,6 +19,7 @@ using QuestNotesCommon.Model.AI;
 
 namespace QuestNotesCommon.Model.AI.Creator
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
     /// <summary>
     /// 抽象行動クリエイター。
     /// </summary>

@@ -20,6 +20,7 @@ using Newtonsoft.Json;
 
 namespace QuestNotesCommon.Model.AI.Creator
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
     /// <summary>
     /// 行動データをシミュレートするためのキャラクター位置情報管理クラス。
     /// </summary>
