@@ -494,7 +494,7 @@ namespace QuestNotesCommon.Model.Entity
 		}
 
 		// ロケーション
-		Location _location = null;
+		Location _location = Location.NoLocation;
 
 		[DataMember]
 		public Location Location
