@@ -80,20 +80,20 @@ namespace QuestNotesCommon.Utility
 
         public static ISerializer Serializer { get; set; }
 
-        public static string Serialize<T>(T targetObject)
+        public static string Serialize<T>(this T targetObject)
         {
             return Serializer.Serialize(targetObject);
         }
-        public static T Deserialize<T>(string elem)
+        public static T Deserialize<T>(this string elem)
         {
             return Serializer.Deserialize<T>(elem);
         }
 
-        public static string SerializeList<T>(IEnumerable<T>enumerable)
+        public static string SerializeList<T>(this IEnumerable<T>enumerable)
         {
             return Serializer.SerializeList(enumerable);
         }
-        public static List<T> DeserializeList<T>(string elem)
+        public static List<T> DeserializeList<T>(this string elem)
         {
             return Serializer.DeserializeList<T>(elem);
         }

@@ -171,7 +171,7 @@ namespace QuestNotesCommon.Utility
             }
             return defaultValue;
         }
-        public static  int? ReplaceAllSpecialTextAsInt(string baseText, EventInvoker invoker = null)
+        public static  int? ReplaceAllSpecialTextAsInt(this string baseText, EventInvoker invoker = null)
         {
             var result = ReplaceAllSpecialTextAsDouble(baseText, invoker);
             if (result.HasValue)

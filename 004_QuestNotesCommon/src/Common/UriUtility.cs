@@ -37,11 +37,11 @@ namespace QuestNotesCommon.Utility
         {
             if (url != null && url.StartsWith("http://") && !UserDataManager.EditorManager.IsReadOnlyScneario)
             {
-                MasterUtility.AddLog("http経由の素材参照は非推奨です。", Enums.CommandLogType.Warn);
+                MasterUtility.AddLog("http経由の素材参照は非推奨です。", CommandLogType.Warn);
             }
         }
 
-        public static string ToSecureUrl(string url)
+        public static string ToSecureUrl(this string url)
         {
             if (string.IsNullOrEmpty(url))
             {
@@ -72,7 +72,7 @@ namespace QuestNotesCommon.Utility
         {
             return Uri.UnescapeDataString(url);
         }
-        public static Uri CreateOrDefault(string value)
+        public static Uri CreateOrDefault(this string value)
         {
             if (!string.IsNullOrEmpty(value))
             {
@@ -85,7 +85,7 @@ namespace QuestNotesCommon.Utility
             }
             return null;
         }
-        public static Uri GetFingerPrintedUri(string uri)
+        public static Uri GetFingerPrintedUri(this string uri)
         {
             if (uri == null)
             {
@@ -94,7 +94,7 @@ namespace QuestNotesCommon.Utility
             var fingerPrint = System.Guid.NewGuid().ToString().Remove(8);
             return CreateOrDefault( GetNoCacheUrl(uri, fingerPrint , "fp"));
         }
-        public static Uri GetNoCachUriFromLastLogin(Uri uri)
+        public static Uri GetNoCachUriFromLastLogin(this Uri uri)
         {
             if (uri == null)
             {
@@ -107,7 +107,7 @@ namespace QuestNotesCommon.Utility
             }
             return CreateOrDefault(GetNoCacheUrl(UriUtility.ToUrlString(uri), dateTime, "since"));
         }
-        public static string GetNoCacheUrl(string url)
+        public static string GetNoCacheUrl(this string url)
         {
             DateTime dateTime = DateTime.Now;
             return GetNoCacheUrl(url, dateTime, "uncache");

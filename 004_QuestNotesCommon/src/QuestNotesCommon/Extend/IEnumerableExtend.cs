@@ -31,6 +31,44 @@ namespace QuestNotesCommon.Extend
             return new ObservableCollection<T>(enumrable);
         }
         /// <summary>
+        /// 指定した要素の次の位置に挿入する（指定した要素が無い場合は末尾に追加）
+        /// </summary>
+        /// <typeparam name="T"></typeparam>
+        /// <param name="items"></param>
+        /// <param name="target">基準の要素</param>
+        /// <param name="item">挿入する要素</param>
+        public static void InsertNext<T>(this IList<T> items, T target, T item)
+        {
+            var index = items.IndexOf(target);
+            if (index < 0)
+            {
+                items.Add(item);
+            }
+            else
+            {
+                items.Insert(index + 1, item);
+            }
+        }
+        /// <summary>
+        /// 指定した要素の前の位置に挿入する（指定した要素が無い場合は末尾に追加）
+        /// </summary>
+        /// <typeparam name="T"></typeparam>
+        /// <param name="items"></param>
+        /// <param name="target">基準の要素</param>
+        /// <param name="item">挿入する要素</param>
+        public static void InsertBefore<T>(this IList<T> items, T target, T item)
+        {
+            var index = items.IndexOf(target);
+            if (index < 0)
+            {
+                items.Add(item);
+            }
+            else
+            {
+                items.Insert(index, item);
+            }
+        }
+        /// <summary>
         /// IDで検索
         /// </summary>
         /// <typeparam name="T"></typeparam>

@@ -160,7 +160,7 @@ namespace QuestNotesCommon.Utility
         /// <param name="effects"></param>
         /// <param name="predicate"></param>
         /// <returns></returns>
-        public static bool RecurrenceCheck(IEnumerable<EffectData> effects, Predicate<EffectData> predicate)
+        public static bool RecurrenceCheck(this IEnumerable<EffectData> effects, Predicate<EffectData> predicate)
         {
             foreach (EffectData effect in effects)
             {
@@ -217,7 +217,7 @@ namespace QuestNotesCommon.Utility
         /// </summary>
         /// <param name="effects"></param>
         /// <param name="action"></param>
-        public static void RecurrenceChange(IEnumerable<EffectData> effects, System.Action<EffectData> action)
+        public static void RecurrenceChange(this IEnumerable<EffectData> effects, System.Action<EffectData> action)
         {
             foreach (EffectData effect in effects)
             {
@@ -247,7 +247,7 @@ namespace QuestNotesCommon.Utility
         /// </summary>
         /// <param name="effectableData"></param>
         /// <returns></returns>
-        public static bool IsOnlyMoveEffet(IEffectableData effectableData)
+        public static bool IsOnlyMoveEffet(this IEffectableData effectableData)
         {
             return !effectableData.EffectList.Flaten(p => p.ChainedEffect).Any(p => ((p.ClientEffectType.IsProcessEffect()) ? false : p.ClientEffectType != EffectType.Move));
         }

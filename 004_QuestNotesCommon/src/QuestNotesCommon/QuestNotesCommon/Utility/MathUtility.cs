@@ -15,7 +15,7 @@ namespace QuestNotesCommon.Utility
         /// <typeparam name="T"></typeparam>
         /// <param name="valueString"></param>
         /// <returns></returns>
-        public static T? ParseOrDefault<T>(string valueString) where T : struct
+        public static T? ParseOrDefault<T>(this string valueString) where T : struct
         {
             if (typeof(T) == typeof(int))
             {

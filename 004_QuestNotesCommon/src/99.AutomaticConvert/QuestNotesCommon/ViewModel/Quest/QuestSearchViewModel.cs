@@ -12,6 +12,7 @@ using QuestNotesCommon.Manager;
 using QuestNotesCommon.Utility;
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Utility;
+using TaskUtility = PhoneGapSharpCore.Utility.TaskUtility;
 using QuestNotesCommon.Dependency;
 
 namespace QuestNotesCommon.ViewModel.Quest

@@ -28,7 +28,7 @@ namespace QuestNotesCommon.Message
             return Utility.EnumUtility.ToEnum<ReportReason>(rate);
         }
 
-        public static int ToRate(ReportReason reason)
+        public static int ToRate(this ReportReason reason)
         {
             int rate = (int)reason;
             rate++; // indexを調整

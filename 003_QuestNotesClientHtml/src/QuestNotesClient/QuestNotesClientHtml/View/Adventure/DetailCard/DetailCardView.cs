@@ -9,6 +9,7 @@ using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.View.Log;
 using QuestNotesCommon.Utility;
+using TaskUtility = QuestNotesCommon.Utility.TaskUtility;
 using QuestNotesClientHtml.View.Common.Card;
 using System;
 using System.Threading.Tasks;

@@ -12,6 +12,7 @@ using QuestNotesCommon.Enums;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.View;
+using QuestNotesCommon.Utility;
 
 namespace QuestNotesCommon.Model.Action
 {

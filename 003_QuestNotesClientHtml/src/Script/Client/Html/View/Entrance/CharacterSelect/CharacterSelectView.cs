@@ -203,7 +203,7 @@ namespace QuestNotesClientHtml.View.Entrance.CharacterSelect
 
             var loadingId           = DependencyUtility.Current.ShowLoading("Loading Characters...");
 
-            var openTask            = TaskUtility.True;
+            System.Threading.Tasks.Task openTask = TaskUtility.True;
             if (UserDataManager.QuestNotesClient == null)
             {
                 UserDataManager.QuestNotesClient = DependencyUtility.Current.CreateService();
