@@ -4,6 +4,7 @@ using QuestNotesCommon.View.Control;
 
 namespace QuestNotesCommon.Command
 {
+    using Validation = QuestNotesCommon.Attribute.Validation;
     /// <summary>
     /// ゲームの要素をアニメーションさせるコマンドクラス。
     /// </summary>

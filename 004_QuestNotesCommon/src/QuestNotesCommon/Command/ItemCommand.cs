@@ -13,6 +13,7 @@ using QuestNotesCommon.Dependency;
 
 namespace QuestNotesCommon.Command
 {
+    using Validation = QuestNotesCommon.Attribute.Validation;
     [Shared]
     [Category("キャラクター")]
     [Header("アイテムの操作")]

@@ -8,6 +8,7 @@ using QuestNotesCommon.Model.Effect;
 
 namespace QuestNotesCommon.Model
 {
+	using Json = PhoneGapSharpCore.Json;
 	public class SkillLevelUpData:StructuralObjectBase
 	{
 		public EffectData EffectData { get; set; }

@@ -19,6 +19,7 @@ using System.Runtime.Serialization;
 
 namespace QuestNotesCommon.ViewModel
 {
+    using BindableAttribute = PhoneGapSharpCore.Json.BindableAttribute;
     public class TradeViewModel : StructuralObjectBase
     {
         public event EventHandler Readied;

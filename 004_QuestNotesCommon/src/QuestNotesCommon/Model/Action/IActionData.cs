@@ -8,6 +8,7 @@ using QuestNotesCommon.Model.Target;
 
 namespace QuestNotesCommon.Model.Action
 {
+    using Range = QuestNotesCommon.Model.Target.Range;
     /// <summary>
     /// アクションデータのインターフェース
     /// </summary>

@@ -20,6 +20,7 @@ using QuestNotesCommon.Model.Target;
 using QuestNotesCommon.Utility;
 
 namespace QuestNotesCommon.Model.Entity {
+    using Range = QuestNotesCommon.Model.Target.Range;
     /// <summary>
     /// [DB]キャラクター（複合キー） AI AIReaction
     /// </summary>

@@ -12,6 +12,7 @@ using QuestNotesCommon.Utility;
 
 namespace QuestNotesCommon.ViewModel.Board
 {
+    using Range = QuestNotesCommon.Model.Target.Range;
     public class BoardViewModel
     {
         ObservableCollection<TipColorRange> _tipColors;

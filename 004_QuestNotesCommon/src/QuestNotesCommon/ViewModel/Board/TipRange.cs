@@ -5,6 +5,7 @@ using QuestNotesCommon.Model.Target;
 
 namespace QuestNotesCommon.ViewModel.Board
 {
+    using Range = QuestNotesCommon.Model.Target.Range;
     public class TipColorRange
     {
         public Location Location { get;  }

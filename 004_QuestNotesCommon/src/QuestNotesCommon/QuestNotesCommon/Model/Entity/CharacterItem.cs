@@ -19,6 +19,7 @@ using System.Linq.Expressions;
 
 namespace QuestNotesCommon.Model.Entity
 {
+    using BindableAttribute = PhoneGapSharpCore.Json.BindableAttribute;
     [DataContract(IsReference = true)]
     public class CharacterItem : StructuralObjectBase, IEntity, ISerializedCloneable, IEffectableData, IDetailData, ILocalable, ICustomizable
     {

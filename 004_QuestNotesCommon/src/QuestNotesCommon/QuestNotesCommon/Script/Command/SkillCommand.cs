@@ -16,6 +16,7 @@ using QuestNotesCommon.Message;
 
 namespace QuestNotesCommon.Command
 {
+	using Validation = QuestNotesCommon.Attribute.Validation;
 	/// <summary>
 	/// スキルの操作を行います。
 	/// </summary>

@@ -14,6 +14,8 @@ using QuestNotesCommon.Message;
 
 namespace QuestNotesCommon.Command
 {
+	using CategoryAttribute = QuestNotesCommon.Attribute.CategoryAttribute;
+	using DescriptionAttribute = QuestNotesCommon.Attribute.DescriptionAttribute;
 	/// <summary>
 	/// サウンドを操作するコマンド
 	/// </summary>

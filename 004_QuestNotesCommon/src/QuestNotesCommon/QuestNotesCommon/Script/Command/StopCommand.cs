@@ -11,6 +11,8 @@ using QuestNotesCommon.Utility;
 
 namespace QuestNotesCommon.Command
 {
+	using CategoryAttribute = QuestNotesCommon.Attribute.CategoryAttribute;
+	using DescriptionAttribute = QuestNotesCommon.Attribute.DescriptionAttribute;
 	[Header("オブジェクトの移動キャンセル")]
 	[Description("移動をキャンセルします。")]
 	[Category("オブジェクト")]

@@ -3,6 +3,8 @@ using System.ComponentModel;
 
 namespace QuestNotesCommon.Command
 {
+	using CategoryAttribute = QuestNotesCommon.Attribute.CategoryAttribute;
+	using DescriptionAttribute = QuestNotesCommon.Attribute.DescriptionAttribute;
 	/// <summary>
 	/// システムコントロール(ラベル、グループ等)についてのコントロール
 	/// </summary>

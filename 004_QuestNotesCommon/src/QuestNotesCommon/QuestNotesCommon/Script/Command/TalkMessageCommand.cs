@@ -19,6 +19,8 @@ using QuestNotesCommon.Serialize;
 
 namespace QuestNotesCommon.Command
 {
+	using CategoryAttribute = QuestNotesCommon.Attribute.CategoryAttribute;
+	using DescriptionAttribute = QuestNotesCommon.Attribute.DescriptionAttribute;
 	/// <summary>
 	/// セリフ表示命令。
 	/// </summary>

@@ -4,6 +4,8 @@ using QuestNotesCommon.Model.Variable;
 
 namespace QuestNotesCommon.Command
 {
+	using CategoryAttribute = QuestNotesCommon.Attribute.CategoryAttribute;
+	using DescriptionAttribute = QuestNotesCommon.Attribute.DescriptionAttribute;
 	[Header("テキストコントロールの操作")]
 	[Description("テキストコントロールを操作します。")]
 	[Category("コントロール")]

@@ -9,6 +9,7 @@ using QuestNotesCommon.Model.Variable;
 
 namespace QuestNotesCommon.Command
 {
+	using Validation = QuestNotesCommon.Attribute.Validation;
 	/// <summary>
 	/// チップの配置や削除を行います。
 	/// </summary>

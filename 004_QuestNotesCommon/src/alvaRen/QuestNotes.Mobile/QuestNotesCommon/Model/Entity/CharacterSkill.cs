@@ -16,6 +16,7 @@ using QuestNotesCommon.Utility;
 
 namespace QuestNotesCommon.Model.Entity
 {
+    using Json = PhoneGapSharpCore.Json;
     [DataContract(IsReference=true)]
     public class CharacterSkill : PhoneGapSharpCore.StructuralObjectBase, QuestNotesCommon.Interface.IEntity, QuestNotesCommon.Interface.ISerializedCloneable, QuestNotesCommon.Interface.IEffectableData, QuestNotesCommon.Interface.IDetailData, QuestNotesCommon.Interface.ILocalable, QuestNotesCommon.Interface.ICustomizable
     {
