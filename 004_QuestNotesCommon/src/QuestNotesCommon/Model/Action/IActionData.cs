@@ -9,6 +9,7 @@ using QuestNotesCommon.Model.Target;
 namespace QuestNotesCommon.Model.Action
 {
     using Character = QuestNotesCommon.Model.Entity.Character;
+    using Range = QuestNotesCommon.Model.Target.Range;
     /// <summary>
     /// アクションデータのインターフェース
     /// </summary>
