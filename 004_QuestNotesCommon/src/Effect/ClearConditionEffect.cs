@@ -1,12 +1,10 @@
 using QuestNotesCommon.Attribute;
-using QuestNotesCommon.Command.Refresh;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model.Effect;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Model.Local;
 using QuestNotesCommon.Utility;
 using System;
 using System.Linq;

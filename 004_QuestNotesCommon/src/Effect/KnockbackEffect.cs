@@ -1,5 +1,4 @@
 using QuestNotesCommon.Attribute;
-using QuestNotesCommon.Command.Refresh;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Action;

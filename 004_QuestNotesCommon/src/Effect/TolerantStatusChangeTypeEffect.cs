@@ -4,8 +4,6 @@ using QuestNotesCommon.Enums;
 using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model.Effect;
-using QuestNotesCommon.Model.Effect.Calculator;
-using QuestNotesCommon.Model.Effect.Consumer;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Utility;
 using System;

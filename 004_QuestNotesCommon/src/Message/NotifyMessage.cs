@@ -1,6 +1,5 @@
 namespace QuestNotesCommon.Message
 {
-	using System.Ext;
 	using System.Runtime.Serialization;
 	using QuestNotesCommon.Attribute.Validation;
 

@@ -1,4 +1,3 @@
-using QuestNotesCommon.Event.Invoker;
 using QuestNotesCommon.Interface;
 using QuestNotesCommon.Message;
 using System;

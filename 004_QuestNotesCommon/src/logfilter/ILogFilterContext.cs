@@ -1,6 +1,5 @@
 using QuestNotesCommon.Interface;
 using QuestNotesCommon.Message;
-using QuestNotesCommon.Message.Type;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.View.Log;
 using System;

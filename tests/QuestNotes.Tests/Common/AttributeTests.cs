@@ -20,7 +20,10 @@ namespace QuestNotes.Tests.Common
         [Description("タップします。", "touch")]
         Operate,
 
-        Plain
+        Plain,
+
+        // another spelling of Operate: its attributes are still found
+        Tap = Operate
     }
 
     public enum VariableKind

@@ -2,7 +2,6 @@ using QuestNotesCommon.Extend;
 using QuestNotesCommon.Interface;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Model.EntityClientUpdated;
 using QuestNotesCommon.Utility;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using QuestNotesCommon.Message;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Event;
 using QuestNotesCommon.Model.Target;
-using QuestNotesCommon.Msg;
 using QuestNotesCommon.Target;
 using QuestNotesCommon.Trigger;
 using QuestNotesCommon.Utility;

@@ -7,7 +7,6 @@ using QuestNotesCommon.Extend;
 using QuestNotesCommon.Model.Event;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Utility;
-using QuestNotesCommon.Model.Battle;
 using QuestNotesCommon.DataContainer;
 
 namespace QuestNotesCommon.Command

@@ -5,7 +5,6 @@ using QuestNotesCommon.Message;
 using QuestNotesCommon.Model.Board;
 using QuestNotesCommon.Model.Event;
 using QuestNotesCommon.Model.Scenario;
-using QuestNotesCommon.Model.Story;
 using QuestNotesCommon.Utility;
 using QuestNotesCommon.Manager;
 using System.Threading.Tasks;

@@ -5,8 +5,6 @@ using QuestNotesCommon.Message;
 using QuestNotesCommon.Model.Event;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Scenario;
-using QuestNotesCommon.Repository;
-using QuestNotesCommon.Model.Story;
 using System.Linq;
 using System;
 using QuestNotesCommon.Utility;
@@ -14,7 +12,6 @@ using QuestNotesCommon.View;
 using QuestNotesCommon.Model.Variable;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Model.Board;
-using QuestNotesCommon.Model.Application;
 
 namespace QuestNotesCommon.Command
 {

@@ -1,14 +1,10 @@
 using QuestNotesCommon.Attribute;
-using QuestNotesCommon.Command.Refresh;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Enums;
-using QuestNotesCommon.Local.Data;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model.Effect;
-using QuestNotesCommon.Model.Effect.Calculator;
-using QuestNotesCommon.Model.Effect.Consumer;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Utility;
 using System;

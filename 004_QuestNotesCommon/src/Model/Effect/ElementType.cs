@@ -34,6 +34,10 @@ namespace QuestNotesCommon.Model.Effect
 
         [Description("闇属性を持ちます。")]
         [Label("闇")]
-        Dark
+        Dark,
+
+        なし = None,
+
+        Non = None
     }
 }

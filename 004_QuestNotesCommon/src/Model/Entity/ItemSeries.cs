@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using QuestNotesCommon.Data.Spot;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Interface;
 using QuestNotesCommon.Manager;

@@ -1,4 +1,3 @@
-using QuestNotesCommon.Event.Process;
 
 namespace QuestNotesCommon.Model.Event
 {

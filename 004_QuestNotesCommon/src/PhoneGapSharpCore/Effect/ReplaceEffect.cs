@@ -5,7 +5,6 @@ using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model.Board;
 using QuestNotesCommon.Model.Effect;
-using QuestNotesCommon.Model.EntityData;
 using QuestNotesCommon.Utility;
 
 namespace QuestNotesCommon.Effect

@@ -2,13 +2,10 @@ using QuestNotesCommon.Dependency;
 using System.Threading.Tasks;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Action;
-using QuestNotesCommon.DisplayModel.Map;
 using QuestNotesCommon.Utility;
 using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Board;
 using QuestNotesCommon.Manager;
-using QuestNotesCommon.Help;
-using QuestNotesCommon.Piece.Map;
 using QuestNotesCommon.Model.Effect;
 
 namespace QuestNotesCommon.Effect

@@ -1,9 +1,7 @@
 using QuestNotesCommon.Attribute;
 using QuestNotesCommon.Enums;
-using QuestNotesCommon.Help;
 using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model.Effect;
-using QuestNotesCommon.Model.EntityData;
 using QuestNotesCommon.Utility;
 using System;
 using System.Linq;

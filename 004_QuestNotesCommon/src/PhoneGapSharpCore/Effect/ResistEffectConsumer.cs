@@ -6,12 +6,8 @@ using QuestNotesCommon.Model.Effect;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Utility;
 using QuestNotesCommon.Model.Board;
-using QuestNotesCommon.Piece.Map;
 using QuestNotesCommon.Model;
-using QuestNotesCommon.DisplayModel.Map;
 using QuestNotesCommon.Enums;
-using QuestNotesCommon.Model.EntityData.Board;
-using QuestNotesCommon.Help;
 namespace QuestNotesCommon.Effect
 {
     [ConsumerType(typeof(ResistEffect))]

@@ -4,8 +4,6 @@ using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model.Effect;
 using QuestNotesCommon.Utility;
 using System;
-using QuestNotesCommon.Model.EntityData;
-using QuestNotesCommon.Help;
 
 
 namespace QuestNotesCommon.Effect

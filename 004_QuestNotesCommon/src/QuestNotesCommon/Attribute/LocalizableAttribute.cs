@@ -34,12 +34,12 @@ namespace QuestNotesCommon.Attribute
 			Type type = value.GetType();
 			if (value is Enum)
 			{
-				string name = Enum.GetName(type, value);
-				if (name == null)
-				{
-					return null;
-				}
-				return LocalizableAttribute.FindText<TAttr>(type.GetField(name).GetCustomAttributes(typeof(TAttr), false), typeIdOrProperty);
+				// 別名のメンバー(同じ値)があるため、同じ値のフィールドすべての属性から探す
+				object[] attributes = type.GetFields(BindingFlags.Public | BindingFlags.Static)
+					.Where((FieldInfo p) => object.Equals(p.GetValue(null), value))
+					.SelectMany((FieldInfo p) => p.GetCustomAttributes(typeof(TAttr), false))
+					.ToArray();
+				return LocalizableAttribute.FindText<TAttr>(attributes, typeIdOrProperty);
 			}
 			if (!string.IsNullOrEmpty(typeIdOrProperty))
 			{

@@ -8,7 +8,6 @@ using QuestNotesCommon.DataContainer;
 using QuestNotesCommon.Message;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.View;
-using QuestNotesCommon.Server;
 
 namespace QuestNotesCommon.Command
 {

@@ -8,7 +8,6 @@ using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model.Effect;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Removal;
 using QuestNotesCommon.Utility;
 using System.Collections.Generic;
 

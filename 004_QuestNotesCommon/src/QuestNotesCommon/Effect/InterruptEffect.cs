@@ -6,7 +6,6 @@ using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model.Effect;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Removal;
 using QuestNotesCommon.Utility;
 namespace QuestNotesCommon.Effect
 {/// <summary>

@@ -9,7 +9,6 @@ using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model.Craft;
 using QuestNotesCommon.Model.Effect;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Removal;
 using QuestNotesCommon.Utility;
 using System;
 

@@ -6,7 +6,6 @@ using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Board;
 using QuestNotesCommon.Model.Effect;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Removal;
 using QuestNotesCommon.Utility;
 
 namespace QuestNotesCommon.Effect

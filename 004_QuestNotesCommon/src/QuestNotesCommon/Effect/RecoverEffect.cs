@@ -4,7 +4,6 @@ using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model.Effect;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Removal;
 using System;
 
 namespace QuestNotesCommon.Effect

@@ -6,7 +6,6 @@ using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Effect;
 using System.Threading.Tasks;
-using QuestNotesCommon.Help;
 
 namespace QuestNotesCommon.Effect
 {

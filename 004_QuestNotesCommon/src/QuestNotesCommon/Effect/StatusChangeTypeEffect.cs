@@ -4,7 +4,6 @@ using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model.Effect;
-using QuestNotesCommon.Model.EntityData;
 using QuestNotesCommon.Utility;
 using System;
 using QuestNotesCommon.Model.Entity;

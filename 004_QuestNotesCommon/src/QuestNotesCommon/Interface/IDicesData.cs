@@ -1,9 +1,7 @@
 using System.Linq;
 using QuestNotesCommon.Utility;
 using QuestNotesCommon.Model.Action;
-using QuestNotesCommon.Editor.TextExpressionProcesser;
 using QuestNotesCommon.Model.Effect;
-using QuestNotesCommon.Model.Dialog;
 
 namespace QuestNotesCommon.Interface
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using QuestNotesCommon.Model.Effect;
 using QuestNotesCommon.Model.Action;
-using QuestNotesCommon.Model.Skill;
-using QuestNotesCommon.Model.Item;
 using QuestNotesCommon.Model;
 
 namespace QuestNotesCommon.Interface

@@ -1,5 +1,3 @@
-using QuestNotesCommon.Document.Item;
-using QuestNotesCommon.Editor.TextExpressionProcesser;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Utility;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Model.Item;
 using QuestNotesCommon.Model.Board;
 
 namespace QuestNotesCommon.Interface

@@ -5,7 +5,6 @@ using System;
 using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Effect;
-using QuestNotesCommon.Model.State;
 
 namespace QuestNotesCommon.Interface
 {

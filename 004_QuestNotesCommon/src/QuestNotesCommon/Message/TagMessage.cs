@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using QuestNotesCommon.Extend;
-using QuestNotesCommon.Module;
 using QuestNotesCommon.Attribute.Validation;
 
 namespace QuestNotesCommon.Message

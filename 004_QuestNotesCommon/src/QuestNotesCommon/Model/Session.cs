@@ -3,7 +3,6 @@ using PhoneGapSharpCore;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Message;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Model.Result;
 using System.Runtime.Serialization;
 
 namespace QuestNotesCommon.Model

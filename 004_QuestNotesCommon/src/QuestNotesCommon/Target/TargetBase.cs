@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using QuestNotesCommon.Attribute;
 using QuestNotesCommon.Dependency;
-using QuestNotesCommon.Manager.Event;
 using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Event;
 using System.Xml.Serialization;

@@ -55,7 +55,7 @@ namespace QuestNotesCommon.Utility
         /// <typeparam name="T">列挙型</typeparam>
         public static IEnumerable<T> GetValues<T>()
         {
-            return Enum.GetValues(typeof(T)).OfType<T>();
+            return Enum.GetValues(typeof(T)).OfType<T>().Distinct();
         }
     }
 }

@@ -5,7 +5,6 @@ namespace QuestNotesCommon.Variable
     using System.Collections.Generic;
     using System.Text.RegularExpressions;
     using Utility;
-    using Model.Command;
     using Model.Event;
 
     /// <summary>

@@ -6,10 +6,8 @@ namespace QuestNotesCommon.Variable
     using System.Linq;
     using Utility;
     using Model.Event;
-    using QuestNotesCommon.Model.Command;
     using QuestNotesCommon.Model.Variable;
     using QuestNotesCommon.Manager;
-    using QuestNotesCommon.Module;
     using System.Threading.Tasks;
 
     /// <summary>

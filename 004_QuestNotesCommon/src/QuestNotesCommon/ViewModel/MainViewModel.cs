@@ -1,7 +1,6 @@
 using PhoneGapSharpCore;
 using QuestNotesCommon.DataContainer;
 using QuestNotesCommon.Dependency;
-using QuestNotesCommon.Encrypt;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Manager;

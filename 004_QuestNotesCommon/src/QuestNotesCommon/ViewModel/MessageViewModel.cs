@@ -10,7 +10,6 @@ using QuestNotesCommon.View;
 using System.Linq;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Event;
 
 namespace QuestNotesCommon.ViewModel
 {

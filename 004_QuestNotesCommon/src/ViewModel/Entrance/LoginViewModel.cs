@@ -8,7 +8,6 @@ using QuestNotesCommon.Extend;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Service;
-using QuestNotesCommon.Resources;
 using QuestNotesCommon.Utility;
 using QuestNotesCommon.View;
 using QuestNotesCommon.Message;

@@ -3,7 +3,6 @@ using PhoneGapSharpCore;
 using QuestNotesCommon.Attribute.Validation;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Message;
-using QuestNotesCommon.Resources;
 using QuestNotesCommon.View;
 using System.Runtime.Serialization;
 

@@ -6,7 +6,6 @@ using QuestNotesCommon.Manager;
 using QuestNotesCommon.Message;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Event;
-using QuestNotesCommon.Resource;
 using QuestNotesCommon.View;
 using System;
 using System.Threading.Tasks;

@@ -5,7 +5,6 @@ using QuestNotesCommon.Extend;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Event;
-using QuestNotesCommon.Resource;
 
 namespace QuestNotesCommon.Command
 {

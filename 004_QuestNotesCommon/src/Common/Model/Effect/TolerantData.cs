@@ -1,5 +1,4 @@
 using QuestNotesCommon.Attribute;
-using QuestNotesCommon.Component.Controller;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Interface;
 using QuestNotesCommon.Model.Entity;

@@ -7,7 +7,6 @@ namespace QuestNotesCommon.Model.Entity {
     using System.Xml.Serialization;
     using PhoneGapSharpCore;
     using PhoneGapSharpCore.Json;
-	using PhoneGapSharpCore.Serializer;
     using QuestNotesCommon.Interface;
     using QuestNotesCommon.Manager;
     using QuestNotesCommon.Message;

@@ -8,7 +8,6 @@ using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Utility;
 using QuestNotesCommon.View;
 using QuestNotesCommon.ViewModel;
-using QuestNotesCommon.XmlData;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -16,8 +15,6 @@ using System.Threading.Tasks;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Message;
 using QuestNotesCommon.Utility.DefaultFactory;
-using PhoneGapSharp;
-using QuestNotesCommon.View.Parts;
 
 namespace QuestNotesCommon.Model.Action
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using PhoneGapSharp;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Extend;

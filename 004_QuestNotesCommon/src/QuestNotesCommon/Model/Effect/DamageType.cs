@@ -41,5 +41,9 @@ namespace QuestNotesCommon.Model.Effect
         [Description("刺してダメージを与えます。")]
         [Label("刺")]
         Sting,
+
+        なし = None,
+
+        Non = None,
     }
 }

@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using QuestNotesCommon.Attribute;
 using QuestNotesCommon.Interface;
 using QuestNotesCommon.Model;
-using QuestNotesCommon.Serialize;
 
 namespace QuestNotesCommon.Target
 {

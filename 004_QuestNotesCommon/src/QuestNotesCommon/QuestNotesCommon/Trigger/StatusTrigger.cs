@@ -6,7 +6,6 @@ using QuestNotesCommon.Enums;
 using QuestNotesCommon.Interface;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Variable;
-using QuestNotesCommon.Serialize;
 
 namespace QuestNotesCommon.Trigger
 {

@@ -7,7 +7,6 @@ using QuestNotesCommon.Model.Effect;
 using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model;
 using QuestNotesCommon.Trigger;
-using QuestNotesCommon.Model.Element;
 using QuestNotesCommon.Enums;
 
 namespace QuestNotesCommon.Utility.DefaultFactory

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using QuestNotesCommon.Extend;
-using QuestNotesCommon.Messenger;
 using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model.Scene;
 using QuestNotesCommon.Model.Target;

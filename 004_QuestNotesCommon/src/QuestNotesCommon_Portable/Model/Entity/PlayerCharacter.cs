@@ -21,7 +21,6 @@ using QuestNotesCommon.Utility;
 using QuestNotesCommon.View;
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Json;
-using PhoneGapSharpCore.Logging;
 
 namespace QuestNotesCommon.Model.Entity
 {

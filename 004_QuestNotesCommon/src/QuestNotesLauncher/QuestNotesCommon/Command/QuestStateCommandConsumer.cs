@@ -1,7 +1,6 @@
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Message;
-using QuestNotesCommon.Model.Enum;
 using QuestNotesCommon.Model.Event;
 using QuestNotesCommon.Utility;
 using System.Threading.Tasks;

@@ -9,7 +9,6 @@ using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model.Scenario;
 using QuestNotesCommon.Trigger;
 using QuestNotesCommon.Utility;
-using QuestNotesCommon.UI;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Effect;
 

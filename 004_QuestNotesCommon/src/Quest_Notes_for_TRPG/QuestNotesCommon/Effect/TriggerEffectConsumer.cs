@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using QuestNotesCommon.Effect;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Manager;
-using QuestNotesCommon.UI.Model;
 using QuestNotesCommon.Model;
 using QuestNotesCommon.Trigger;
 using QuestNotesCommon.Enums;

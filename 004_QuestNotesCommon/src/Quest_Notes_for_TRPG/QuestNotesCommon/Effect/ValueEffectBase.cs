@@ -9,9 +9,6 @@ using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Effect;
-using QuestNotesCommon.Extension;
-using QuestNotesCommon.UI.Model;
-using QuestNotesCommon.UI;
 using QuestNotesCommon.Variable;
 using QuestNotesCommon.Utility;
 

@@ -1,5 +1,4 @@
 using QuestNotesCommon.Extend;
-using QuestNotesCommon.Helper;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Message;
 using QuestNotesCommon.Model.Action;

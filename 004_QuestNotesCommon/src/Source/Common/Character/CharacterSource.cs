@@ -6,7 +6,6 @@ namespace QuestNotesCommon.Model.Character
 using QuestNotesCommon.DataContainer;
 using QuestNotesCommon.Message;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Extensions;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Utility;

@@ -10,7 +10,6 @@ using QuestNotesCommon.Extend;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Utility;
-using QuestNotesCommon.Value;
 
 namespace QuestNotesCommon.Media
 {

@@ -8,7 +8,6 @@ using QuestNotesCommon.Model.Action.Plot;
 using QuestNotesCommon.Interface;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.DataContainer;
-using QuestNotesCommon.Resources;
 using QuestNotesCommon.Model.AI.Creator;
 using QuestNotesCommon.Utility.DefaultFactory;
 using QuestNotesCommon.Utility;

@@ -8,23 +8,17 @@ using System.Threading.Tasks;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
 using QuestNotesCommon.Attribute;
-using QuestNotesCommon.Component.Controller;
-using QuestNotesCommon.Component.Test;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Interface;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Message;
-using QuestNotesCommon.Model.Entity.Event;
 using QuestNotesCommon.Model.Service;
 using QuestNotesCommon.View;
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Json;
 using QuestNotesCommon.Utility;
-using PhoneGapSharpCore.BasicElement;
-using PhoneGapSharpCore.View;
-using PhoneGapSharpCore.Element;
 
 namespace QuestNotesCommon.Model.Entity
 {

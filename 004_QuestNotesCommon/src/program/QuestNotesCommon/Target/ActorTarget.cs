@@ -4,7 +4,6 @@ using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Event;
 using System.Linq;
 using System.Xml.Serialization;
-using QuestNotesCommon.Node;
 using QuestNotesCommon.Model.Board;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Interface;

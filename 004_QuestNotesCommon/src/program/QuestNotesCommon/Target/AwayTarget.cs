@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using QuestNotesCommon.Attribute;
 using QuestNotesCommon.Manager;
-using QuestNotesCommon.Manager.Event;
 using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Event;
@@ -10,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
-using QuestNotesCommon.Node;
 using QuestNotesCommon.DataContainer;
 using QuestNotesCommon.Model.Board;
 using QuestNotesCommon.Enums;

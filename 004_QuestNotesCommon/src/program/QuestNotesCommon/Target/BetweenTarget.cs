@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using QuestNotesCommon.Attribute;
-using QuestNotesCommon.Controller;
 using QuestNotesCommon.Manager;
-using QuestNotesCommon.Manager.Event;
 using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Event;

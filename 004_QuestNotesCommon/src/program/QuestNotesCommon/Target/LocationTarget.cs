@@ -1,15 +1,12 @@
 using Newtonsoft.Json;
 using QuestNotesCommon.Attribute;
 using QuestNotesCommon.Manager;
-using QuestNotesCommon.Manager.Event;
 using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Board;
 using QuestNotesCommon.Model.Event;
 using QuestNotesCommon.Model.Variable;
 using System.Xml.Serialization;
-using QuestNotesCommon.Controller;
 using QuestNotesCommon.Utility;
-using QuestNotesCommon.Node;
 using QuestNotesCommon.Model.Target;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Enums;

@@ -1,14 +1,12 @@
 using Newtonsoft.Json;
 using QuestNotesCommon.Attribute;
 using QuestNotesCommon.Manager;
-using QuestNotesCommon.Manager.Event;
 using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Event;
 using System;
 using System.Linq;
 using System.Xml.Serialization;
-using QuestNotesCommon.Node;
 using QuestNotesCommon.Utility;
 using QuestNotesCommon.Model.Board;
 using QuestNotesCommon.Enums;

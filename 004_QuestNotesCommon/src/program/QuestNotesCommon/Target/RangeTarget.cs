@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using QuestNotesCommon.Attribute;
-using QuestNotesCommon.Manager.Event;
 using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Event;
 using QuestNotesCommon.Model.Variable;
@@ -9,7 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using QuestNotesCommon.DataContainer;
-using QuestNotesCommon.LuaExtend;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Board;
 using QuestNotesCommon.Enums;

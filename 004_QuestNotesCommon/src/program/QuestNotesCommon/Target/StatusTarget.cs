@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using QuestNotesCommon.Attribute;
-using QuestNotesCommon.Manager.Event;
 using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Event;
 using System.Linq;

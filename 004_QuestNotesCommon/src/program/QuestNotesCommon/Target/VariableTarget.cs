@@ -1,16 +1,12 @@
 using Newtonsoft.Json;
 using QuestNotesCommon.Attribute;
 using QuestNotesCommon.Attribute.Validation;
-using QuestNotesCommon.Manager.Variable;
 using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Event;
 using QuestNotesCommon.Model.Variable;
 using System;
 using System.Linq;
 using System.Xml.Serialization;
-using QuestNotesCommon.Manager.Event;
-using QuestNotesCommon.Node;
-using QuestNotesCommon.Controller;
 using QuestNotesCommon.DataContainer;
 using QuestNotesCommon.Model.Board;
 using QuestNotesCommon.Enums;

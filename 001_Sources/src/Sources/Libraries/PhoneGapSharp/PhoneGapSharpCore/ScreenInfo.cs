@@ -19,6 +19,14 @@ namespace PhoneGapSharpCore
             return s[0].ToString().ToUpper() + s.Remove(0, 1);
 
         }
+
+        /// <summary>
+        /// () => this.Property のプロパティ名
+        /// </summary>
+        public static string With<T>(System.Linq.Expressions.Expression<Func<T>> propertyExpression)
+        {
+            return With(((System.Linq.Expressions.MemberExpression)propertyExpression.Body).Member.Name);
+        }
     }
 
     public class ResizeEnvetArgs : EventArgs

@@ -1,4 +1,3 @@
-using QuestNotesCommon.Community;
 using QuestNotesCommon.DataContainer;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Extend;
@@ -9,7 +8,6 @@ using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model.Effect;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Event;
-using QuestNotesCommon.Serializer;
 using QuestNotesCommon.Utility;
 using QuestNotesCommon.View;
 using System;

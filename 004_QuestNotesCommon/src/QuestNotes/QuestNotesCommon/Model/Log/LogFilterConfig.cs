@@ -1,7 +1,6 @@
 using QuestNotesCommon.Interface;
 using QuestNotesCommon.Model.Log.LogFilter;
 using QuestNotesCommon.Utility;
-using QuestNotesCommon.ViewModel.Base;
 using System;
 using System.Linq;
 using System.Collections.ObjectModel;

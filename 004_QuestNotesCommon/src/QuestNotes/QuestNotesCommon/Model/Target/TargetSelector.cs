@@ -1,5 +1,4 @@
 using QuestNotesCommon.Attribute;
-using QuestNotesCommon.Declare;
 using QuestNotesCommon.DataContainer;
 using QuestNotesCommon.Interface;
 using QuestNotesCommon.Model.Entity;

@@ -12,7 +12,6 @@ using System.Xml.Serialization;
 using QuestNotesCommon.Model.Board;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.View.Log;
-using QuestNotesCommon.Operatter;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Utility;
 using QuestNotesCommon.Dependency;

@@ -8,7 +8,6 @@ using QuestNotesCommon.Interface;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Event;
-using QuestNotesCommon.Model.Network;
 using QuestNotesCommon.Model.Variable;
 using QuestNotesCommon.Utility;
 using QuestNotesCommon.Model.Character;

@@ -14,7 +14,6 @@ using QuestNotesCommon.Utility;
 using QuestNotesCommon.Model;
 using System.Collections.Generic;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Serialize;
 
 
 namespace QuestNotesCommon.Command

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using PhoneGapSharpCore;
-using QuestNotesCommon.DataController;
 using QuestNotesCommon.Interface;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Message;

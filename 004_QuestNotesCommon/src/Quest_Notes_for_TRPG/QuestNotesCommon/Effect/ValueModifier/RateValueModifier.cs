@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Xml.Serialization;
 using QuestNotesCommon.Attribute;
-using QuestNotesCommon.Extension;
 using QuestNotesCommon.Interface;
 using QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Action;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using QuestNotesCommon.Attribute;
 using QuestNotesCommon.DataContainer;
-using QuestNotesCommon.DataContainer.VariableContainer;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;

@@ -3,7 +3,6 @@ using QuestNotesCommon.Attribute.Validation;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Properties;
 
 namespace QuestNotesCommon.Message
 {

@@ -3,7 +3,6 @@ using QuestNotesCommon.DataContainer;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Properties;
 
 namespace QuestNotesCommon.Message
 {

@@ -11,7 +11,6 @@ using QuestNotesCommon.Utility;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.View;
 using QuestNotesCommon.Dependency;
-using QuestNotesCommon.Web;
 using QuestNotesCommon.Model.Service;
 using QuestNotesCommon.Model.Entity;
 
