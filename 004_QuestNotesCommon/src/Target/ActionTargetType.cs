@@ -10,6 +10,8 @@ namespace QuestNotesCommon.Target
 
         [Description("アクションの対象者を指定します。")]
         [Label("対象者")]
-        Target
+        Target,
+
+        Invoker = Actor
     }
 }

@@ -15,6 +15,8 @@ namespace QuestNotesCommon.Target
 
         [Label("最も近い")]
         [Description("最も近いキャラクターを指定します。")]
-        Nearest
+        Nearest,
+
+        Range = None
     }
 }

@@ -23,5 +23,7 @@ namespace QuestNotesCommon.Trigger
         [Label("判定結果")]
         [Description("アクションの命中判定結果を指定します。")]
         HitResult,
+
+        ActionPoint = AP,
     }
 }

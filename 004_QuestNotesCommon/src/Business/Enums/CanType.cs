@@ -12,6 +12,8 @@ namespace QuestNotesCommon.Enums
 		Can,
 		[QuestNotesCommon.Attribute.Label("☓")]
 		[QuestNotesCommon.Attribute.Description("不可能な場合")]
-		Cant
+		Cant,
+
+		None = Either
 	}
 }

@@ -12,6 +12,8 @@ namespace QuestNotesCommon.Enums
         [Attribute.Label("アクション")]
         Action,          //アクション
         [Attribute.Label("リアクション")]
-        Reaction        //リアクション
+        Reaction,        //リアクション
+
+        None = Passive
     }
 }

@@ -48,5 +48,7 @@ namespace QuestNotesCommon.Variable
 		[QuestNotesCommon.Attribute.Description("状態の付与者を指定します。")]
 		[QuestNotesCommon.Attribute.Label("付与者")]
 		AttachedBy,
+
+		Self = ActionOwner,
 	}
 }

@@ -44,7 +44,7 @@ namespace QuestNotesCommon.Effect
             {
                 return;
             }
-            if (action.EffectableData.TargetSpecialType != TargetSpecialType.None)
+            if (action.EffectableData.TargetSpecialType != TargetType.None)
             {
                 return;
             }

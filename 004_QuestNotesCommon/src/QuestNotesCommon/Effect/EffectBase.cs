@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
 using QuestNotesCommon.Dependency;
+using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Interface;

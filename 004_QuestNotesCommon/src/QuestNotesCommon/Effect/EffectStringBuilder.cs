@@ -43,7 +43,7 @@ namespace QuestNotesCommon.Effect
             if (isRoot)
             {
                 effectList = ((IEnumerable<EffectData>)effectList).CloneList();
-                EffectUtility.ApplySupportEffect(effectList);
+                EffectUtility.ApplySupportEffect(effectList, null);
             }
 
             var effects = effectList.Select(p => p.GetEffect()).ToList();

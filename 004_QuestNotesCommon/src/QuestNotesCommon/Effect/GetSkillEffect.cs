@@ -90,7 +90,7 @@ namespace QuestNotesCommon.Effect
                                 var skill = skillTask.Result;
                                 skill.IsTempByEffect = true;
                                 character.SkillList.List.Add(skill);
-                                if (skill.Skill.SkillTimingType == SkillTiming.Passive)
+                                if (skill.Skill.SkillTimingType == SkillTimingType.Passive)
                                 {
                                     ApplyEffect(skill, character);
                                 }

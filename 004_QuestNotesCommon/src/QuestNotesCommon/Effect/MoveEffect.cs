@@ -3,6 +3,7 @@ using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Manager;
+using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model.Board;
 using QuestNotesCommon.Model.Effect;
 using QuestNotesCommon.Model.Entity;
@@ -27,7 +28,7 @@ namespace QuestNotesCommon.Effect
         public override string ToString(bool isContinue)
         {
             var statusText = GetStatusText();
-            var prm = GetValueString(this.EffectData.DependencyStatus != TargetStatus.None);
+            var prm = GetValueString(this.EffectData.DependencyStatus != Statuses.None);
             var connector = "する。";
             if (isContinue) connector = "し、";
 

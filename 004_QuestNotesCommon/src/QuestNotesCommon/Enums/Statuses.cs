@@ -374,6 +374,10 @@ namespace QuestNotesCommon.Enums
         Move,
         [Label("複数")]
         [Description("複数のステータスを指定します。")]
-        Multi
+        Multi,
+
+        Non = None,
+
+        Empty = None
     }
 }

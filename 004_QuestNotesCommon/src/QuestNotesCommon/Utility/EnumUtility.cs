@@ -40,6 +40,22 @@ namespace QuestNotesCommon.Utility
         }
 
         /// <summary>
+        /// 文字列を指定した列挙型の列挙値に変換します。
+        /// 列挙値の名前（大文字小文字は区別しない）か数値の文字列を受け付け、変換できない場合は既定値(0の値)を返します。
+        /// </summary>
+        /// <param name="value">変換する文字列</param>
+        /// <param name="enumType">列挙型</param>
+        public static Enum ToEnum(this string value, Type enumType)
+        {
+            object result;
+            if (!string.IsNullOrEmpty(value) && Enum.TryParse(enumType, value.Trim(), true, out result))
+            {
+                return (Enum)result;
+            }
+            return (Enum)Enum.ToObject(enumType, 0);
+        }
+
+        /// <summary>
         /// 数値を列挙値に変換します。
         /// </summary>
         /// <typeparam name="T">列挙型</typeparam>

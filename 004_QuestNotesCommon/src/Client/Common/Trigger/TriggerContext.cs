@@ -15,6 +15,9 @@ namespace QuestNotesCommon.Trigger
 		public EventInvoker Invoker { get; set; }
 		public EffectData EffectData { get; set; }
 
+		public TriggerContext()
+		{
+		}
 		public TriggerContext(Character character)
 		{
 			Actor = character;

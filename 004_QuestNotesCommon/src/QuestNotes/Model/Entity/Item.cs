@@ -4,6 +4,7 @@ using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Interface;
 using QuestNotesCommon.Model.Effect;
+using QuestNotesCommon.Effect;
 using QuestNotesCommon.Model.Service;
 using QuestNotesCommon.Utility;
 using Simple.OData.Client;

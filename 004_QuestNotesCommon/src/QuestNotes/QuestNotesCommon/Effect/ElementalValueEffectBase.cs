@@ -102,8 +102,8 @@ namespace QuestNotesCommon.Effect
 
             if (includeOppositeValue)
             {
-                var target = GetTolerants(elementType, damageType, targetData);
-                effectValue = EffectUtility.ApplyTolerant(effectValue, target);
+                var tolerants = GetTolerants(elementType, damageType, targetData);
+                effectValue = EffectUtility.ApplyTolerant(effectValue, tolerants);
             }
 
             if (effectValue < 0)

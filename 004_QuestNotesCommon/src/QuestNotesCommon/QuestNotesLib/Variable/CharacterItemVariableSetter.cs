@@ -66,7 +66,7 @@ namespace QuestNotesCommon.Variable
 
 		public override string ToScript()
 		{
-			return CreateString(Type.ToString(), CharacterItemId);
+			return CreateString(Type.ToString(), CharacterItemId, null);
 		}
 
 		public override string ToString()

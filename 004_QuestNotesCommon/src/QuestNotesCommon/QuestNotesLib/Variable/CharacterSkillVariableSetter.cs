@@ -64,7 +64,7 @@ namespace QuestNotesCommon.Variable
 		#region 文字列への変換
 		public override string ToScript()
 		{
-			return CreateString(Type.ToString(), CharacterSkillId);
+			return CreateString(Type.ToString(), CharacterSkillId, null);
 		}
 
 		public override string ToString()

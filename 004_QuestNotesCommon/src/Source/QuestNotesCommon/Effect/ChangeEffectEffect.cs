@@ -80,7 +80,7 @@ namespace QuestNotesCommon.Effect
 
         public override bool IsEffectable(Character own, Character target, IActionData actionData, IActionData targetAction = null)
         {
-            return EffectUtility.RecurrenceCheck(targetAction.EffectList, (p) => ChangeEffectData.Trigger.IsMatch(p)); 
+            return EffectUtility.RecurrenceCheck(targetAction.EffectList, (p) => ChangeEffectData.Trigger.IsMatch(p, EffectData.Invoker)); 
         }
 
         public bool Apply(IActionData currentData, IActionData action)
@@ -90,7 +90,7 @@ namespace QuestNotesCommon.Effect
             {
                 EffectUtility.RecurrenceChange(action.EffectList, (effect) =>
                 {
-                    if(ChangeEffectData.Trigger.IsMatch(effect))
+                    if(ChangeEffectData.Trigger.IsMatch(effect, EffectData.Invoker))
                     {
                         effect.ActualType = ChangeEffectData.EffectType;
                         effect.ClientEffectType = ChangeEffectData.EffectType;

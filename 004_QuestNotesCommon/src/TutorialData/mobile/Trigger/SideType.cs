@@ -22,5 +22,9 @@ namespace QuestNotesCommon.Trigger
         [Label("リーダー")]
         [Description("パーティーのリーダーを指定します。")]
         Leader,
+
+        Self = Own,
+
+        PlayerLeader = Leader,
     }
 }

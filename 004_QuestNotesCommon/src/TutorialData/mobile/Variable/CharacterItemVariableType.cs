@@ -62,5 +62,7 @@ namespace QuestNotesCommon.Variable
         [Description("ローカルデータかを指定します。")]
         [Variable(VariableValueType.Boolean)]
         IsLocal,
+
+        Especial = BaseId,
     }
 }

@@ -53,7 +53,7 @@ namespace QuestNotesCommon.Target
             {
                 rangeInt = 1;
             }
-            var targetLocation = GetTargetLocation(context.Actor, rangeInt, location.Value);
+            var targetLocation = GetTargetLocation(context.Actor, context.Location, rangeInt, location.Value);
             targetResult.TargetCharacterIds = new List<string>();
             targetResult.TargetLocation = targetLocation;
         }
@@ -97,16 +97,16 @@ namespace QuestNotesCommon.Target
             return GetRandomLocation(actor, location, new List<int>() { diff / Math.Abs(diff) }, isX);
         }
 
-        private Location GetTargetLocation(Character actor, int rangeInt, Location location)
+        private Location GetTargetLocation(Character actor, Location start, int rangeInt, Location location)
         {
-            var result = actor.Location;
+            var result = start;
             for (int i = 0; i < rangeInt; i++)
             {
                 var diffX = result.X - location.X;
                 var diffY = result.Y - location.Y;
                 var locationX = GetLocation(diffX, true, result, actor);
                 var locationXY = GetLocation(diffY, false, locationX, actor);
-                if (locationX == actor.Location)
+                if (locationX == start)
                 {
                     result = GetLocation(diffX, true, locationXY, actor);
                 }

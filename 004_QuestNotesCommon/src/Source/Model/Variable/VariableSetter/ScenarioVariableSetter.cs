@@ -88,7 +88,7 @@ namespace QuestNotesCommon.Variable
 			}
 			//存在していない場合はサーバへアクセスして取得する
 			var task = UserDataManager.QuestNotesClient.GetCharacterScenarioTaskAsync(UserDataManager.UserToken,
-				actualId);
+				actualId, false);
 			task.Wait();
 			return GetScenarioValue(task.Result);
 		}
@@ -104,7 +104,7 @@ namespace QuestNotesCommon.Variable
 			}
 			//存在していない場合はサーバへアクセスして取得する
 			return UserDataManager.QuestNotesClient.GetCharacterScenarioTaskAsync(UserDataManager.UserToken,
-				actualId).ContinueWithHandled(p => GetScenarioValue(p.Result));
+				actualId, false).ContinueWithHandled(p => GetScenarioValue(p.Result));
 		}
 
 		/// <summary>

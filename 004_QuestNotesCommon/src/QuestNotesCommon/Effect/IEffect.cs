@@ -1,0 +1,9 @@
+namespace QuestNotesCommon.Effect
+{
+    /// <summary>
+    /// エフェクトを表します。
+    /// </summary>
+    public interface IEffect
+    {
+    }
+}
