@@ -45,6 +45,8 @@ namespace QuestNotesCommon.Enums
         Foot,
         [Attribute.Description("アクセサリーを指定します。")]
         [Attribute.Label("アクセサリー")]
-        Accessory
+        Accessory,
+
+        Other = None
     }
 }

@@ -16,6 +16,8 @@ namespace QuestNotesCommon.Enums
         [Attribute.Label("退席中")]
         AutoAway,
         [Attribute.Label("オフライン")]
-        Offline
+        Offline,
+
+        None = Online
     }
 }

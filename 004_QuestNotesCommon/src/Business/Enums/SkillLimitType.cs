@@ -10,6 +10,8 @@ namespace QuestNotesCommon.Enums
 		[QuestNotesCommon.Attribute.Label("1クエスト1回")]
 		Quest,
 		[QuestNotesCommon.Attribute.Label("1シーン1回")]
-		Scene
+		Scene,
+
+		NoLimit = None
 	}
 }

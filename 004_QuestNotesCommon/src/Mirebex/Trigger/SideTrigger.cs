@@ -39,7 +39,7 @@ namespace QuestNotesCommon.Trigger
 					return true;
 						}
 				} else if (Type == SideType.Leader) {
-						if (context.Actor.IsBoss && context.RootCharacter.GetActualSide() != SideType.Enemy) {
+						if (context.Actor.IsBoss && context.RootCharacter.GetActualSide() != Model.AI.AISideType.Enemy) {
 							return true;
 						}
 						if (context.RootCharacter.Party != null && context.RootCharacter.Party.OwnerId == context.Actor.Id) {

@@ -26,5 +26,7 @@ namespace QuestNotesCommon.Model.Entity
         [Label("31以上")]
         [Browsable(false)]
         Over,
+
+        Unspecified = None,
     }
 }

@@ -24,7 +24,7 @@ namespace QuestNotesCommon.Interface
 		/// <summary>
 		/// 発動すべきデータを取得します
 		/// </summary>
-		public static ActionDataBase CreateActionData(this IEffectableData effectableData, string characterId, bool isSkill, bool isReaction)
+		public static ActionDataBase CreateActionData(this IEffectableData effectableData, string characterId, bool isSkill = false, bool isReaction = false)
 		{
 			if (isReaction)
 			{

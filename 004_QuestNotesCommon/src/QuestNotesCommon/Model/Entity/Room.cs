@@ -20,6 +20,7 @@ using System.Threading.Tasks;
 
 namespace QuestNotesCommon.Model.Entity
 {
+    using View = QuestNotesCommon.View;
 	[DataContract(IsReference = true)]
     public class Room : StructuralObjectBase, IEntity, ISerializedCloneable
     {
@@ -336,7 +337,7 @@ namespace QuestNotesCommon.Model.Entity
             {
                 TaskCompletionSource<IEnumerable<Character>> taskSource = new TaskCompletionSource<IEnumerable<Character>>();
 
-                UserDataManager.QuestNotesClient.GetRoomCharacterAsync(Id, (p) =>
+                UserDataManager.QuestNotesClient.GetRoomCharacterAsync(Id, new Action<IEnumerable<string>>((p) =>
                 {
                     if (p == null)
                     {
@@ -353,7 +354,7 @@ namespace QuestNotesCommon.Model.Entity
                         taskSource.SetResult(Characters);
                     });
 
-                });
+                }));
 
                 return taskSource.Task;
             }

@@ -652,7 +652,7 @@ namespace QuestNotesCommon.Model.Entity
 			{
 				return 30+extend;
 			}
-			else if(UserType==UserType.Patron3)
+			else if(UserType==UserType.Patron4)
 			{
 				return 50+extend;
 			}
@@ -675,7 +675,7 @@ namespace QuestNotesCommon.Model.Entity
 				{
 					const string end="紐付を解除しました。タイトルに戻ります。";
 					DependencyUtility.Current.ShowModalNotifyTaskAsync(end,NotifyWindowButton.OK,NotifyWindowType.Info);
-					UserDataManager.QuestNotesClient.LogoutAsync(UserDataManager.UserToken);
+					UserDataManager.QuestNotesClient.LogoutAsync(UserDataManager.UserToken, null);
 				},true);
 			}));
 		}

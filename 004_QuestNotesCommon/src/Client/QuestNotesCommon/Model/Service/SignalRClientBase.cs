@@ -13,6 +13,8 @@ using System.Threading.Tasks;
 
 namespace QuestNotesCommon.Model.Service
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
+
     public abstract class SignalRClientBase : IServiceClient
     {
 

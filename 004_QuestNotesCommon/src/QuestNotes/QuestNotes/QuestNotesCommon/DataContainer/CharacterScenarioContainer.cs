@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using QuestNotesCommon.Extend;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Utility;

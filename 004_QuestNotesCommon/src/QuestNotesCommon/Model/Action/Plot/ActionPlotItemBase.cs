@@ -50,7 +50,7 @@ namespace QuestNotesCommon.Model.Action.Plot
                 ActionDatas = new List<T>();
             }
 
-            if (character.GetOperationStateType() != OperationState.PlayerCharacter)
+            if (character.GetOperationStateType() != OperationStateType.DefaultManual)
             {
                 ////契約モンスターはアクションを取らないようにする。一度取って契約魔法をキャンセルすると同盟軍契約が見てない時に実行されてしまう。
                 ////反応にアクションを作らないようにする。

@@ -51,7 +51,7 @@ namespace QuestNotesCommon.Model.AI.Creator
         {
             if (_character.IsKnockedOut()) { return false; }
             if (_character.IsRequireActionItem() == false) { return false; }
-            if (_character.GetOperationStateType() == CharacterOperationState.Stop) { return false; }
+            if (_character.GetOperationStateType() == Enums.OperationStateType.DefaultManual) { return false; }
             return _character.IsOriginal == false || _character.IsPartyMember == true;
         }
 
