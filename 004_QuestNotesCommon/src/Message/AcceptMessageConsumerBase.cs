@@ -62,7 +62,7 @@ namespace QuestNotesCommon.Message
 				UserDataManager.ActionManager.CharacterLoadMonitor.CreateEmptyTask(this.Message.FromCharacterId).ContinueWithOnDispatcher(p =>
 				{
 					UserDataManager.Character.Party.InvitingCharacterId = null;
-					UserDataManager.QuestNotesClient.GetCharacterWithFlagAsync(this.Message.FromCharacterId, GetCharacterDataFlag.Status, (characterLoaded) =>
+					UserDataManager.QuestNotesClient.GetCharacterWithFlagAsync(this.Message.FromCharacterId, GetCharacterDataFlag.Status, (Character characterLoaded) =>
 					{
 						if (characterLoaded.IsPartyMember)
 						{

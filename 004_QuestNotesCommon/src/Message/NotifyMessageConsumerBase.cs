@@ -92,7 +92,7 @@ namespace QuestNotesCommon.Message
 			}
 			else if (this.Message.NotifyType == NotifyType.Navigate)
 			{
-				UserDataManager.ActionManager.RemoveActionItemListByCharacterId(this.Message.FromCharacterId);
+				UserDataManager.ActionManager.RemoveActionItemListByCharacterId(this.Message.FromCharacterId, true);
 				if (character.Id != UserDataManager.Character.Id)
 				{
 					this.NotifyNavigate(character);

@@ -29,6 +29,11 @@ namespace QuestNotesCommon.ViewModel.Quest
 		/// 日間です
 		/// </summary>
 		[Label("24時間")]
-		DailyPlayCount
+		DailyPlayCount,
+
+		/// <summary>
+		/// すべての期間です(PlayCount の別名)
+		/// </summary>
+		All = PlayCount
 	}
 }

@@ -29,7 +29,12 @@ namespace QuestNotesCommon.ViewModel.Quest
 		/// パブリックシナリオです。
 		/// </summary>
 		[Label("パブリック")]
-		Public
+		Public,
+
+		/// <summary>
+		/// すべてです(絞り込みなし、None の別名)。
+		/// </summary>
+		All = None
 	}
 
 	/// <summary>

@@ -20,7 +20,27 @@ namespace QuestNotesCommon.View
 		/// <summary>
 		/// 〇と×とキャンセルのボタンです。
 		/// </summary>
-		YesNoCancel
+		YesNoCancel,
+
+		/// <summary>
+		/// 〇と×のボタンです。
+		/// </summary>
+		YesNo,
+
+		/// <summary>
+		/// 閉じるボタンです。
+		/// </summary>
+		CloseButton,
+
+		/// <summary>
+		/// OKボタンです(OK の別名)。
+		/// </summary>
+		Ok = OK,
+
+		/// <summary>
+		/// OKとキャンセルのボタンです(OKCancel の別名)。
+		/// </summary>
+		OkCancel = OKCancel
 	}
 
 	/// <summary>
@@ -62,6 +82,40 @@ namespace QuestNotesCommon.View
 		/// なしです。
 		/// </summary>
 		[Label("なし")]
-		None
+		None,
+
+		/// <summary>
+		/// 質問です。
+		/// </summary>
+		[Label("質問")]
+		Question,
+
+		/// <summary>
+		/// 成功です。
+		/// </summary>
+		[Label("成功")]
+		Success,
+
+		/// <summary>
+		/// ユーザー(キャラクターの画像を表示)です。
+		/// </summary>
+		[Label("ユーザー")]
+		User,
+
+		/// <summary>
+		/// 長文用の大きなウィンドウです。
+		/// </summary>
+		[Label("情報")]
+		XLarge,
+
+		/// <summary>
+		/// 情報です(Info の別名)。
+		/// </summary>
+		Information = Info,
+
+		/// <summary>
+		/// 警告です(Caution の別名)。
+		/// </summary>
+		Warning = Caution
 	}
 }

@@ -19,5 +19,10 @@ namespace QuestNotesCommon.View
 		/// 会話バルーン通知です。
 		/// </summary>
 		Room,
+
+		/// <summary>
+		/// メッセージ通知です。
+		/// </summary>
+		Message,
 	}
 }

@@ -5,6 +5,8 @@ namespace QuestNotesCommon.Model.Service
         Picture,
         Sound,
         Other,
-        Board
+        Board,
+        Face,
+        Image = Picture
     }
 }

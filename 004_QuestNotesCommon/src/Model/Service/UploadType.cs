@@ -14,6 +14,9 @@ namespace QuestNotesCommon.Model.Service
         Board,
         Resource,
         ResourceFolder,
-        ResourceUpdate
+        ResourceUpdate,
+        Icon,
+        Image,
+        CustomizeImage
     }
 }

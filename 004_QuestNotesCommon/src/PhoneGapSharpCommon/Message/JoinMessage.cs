@@ -3,6 +3,7 @@ using QuestNotesCommon.Model.Board;
 using System.Runtime.Serialization;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Dependency;
+using QuestNotesCommon.Extend;
 using QuestNotesCommon.View;
 
 namespace QuestNotesCommon.Message

@@ -103,7 +103,7 @@ namespace QuestNotesCommon.Message
                         UserDataManager.TalkHistory.Add(GetViewCharacterId(), messageLog);
                     }
 
-                    logView.AddMessageLog(messageLog);
+                    logView.AddMessageLog(messageLog, true);
                 }
 
                 // ボード・パーティエリアはキャラクターの発言として飛ばす(ターゲット・マップマークは除く)

@@ -82,7 +82,7 @@ namespace QuestNotesCommon.Message
                 }
 
                 // ログを追加
-                logView.AddMessageLog(messageLog);
+                logView.AddMessageLog(messageLog, true);
 
             });
 

@@ -48,5 +48,10 @@ namespace QuestNotesCommon.Enums
         /// </summary>
         [Label("栄誉のパトロン")]
         Patron4,
+
+        /// <summary>
+        /// 会員種別なし(Free の別名)
+        /// </summary>
+        None = Free,
     }
 }

@@ -44,5 +44,15 @@ namespace QuestNotesCommon.Message
         /// ログ
         /// </summary>
         Log,
+
+        /// <summary>
+        /// 全体チャット
+        /// </summary>
+        PublicChat,
+
+        /// <summary>
+        /// 通常のチャット(PublicChat の別名)
+        /// </summary>
+        Normal = PublicChat,
     }
 }

@@ -1,4 +1,5 @@
 using QuestNotesCommon.DataContainer;
+using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Message;
 using QuestNotesCommon.Model.Entity;

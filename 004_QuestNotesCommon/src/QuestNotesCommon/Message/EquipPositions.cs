@@ -62,5 +62,8 @@ namespace QuestNotesCommon.Message
         [Label("足部")]
         [Description("足部に装備しているアイテムを指定します。")]
         ProtectiveFoot,
+        [Label("なし")]
+        [Description("装備する位置を指定しません。")]
+        None,
     }
 }

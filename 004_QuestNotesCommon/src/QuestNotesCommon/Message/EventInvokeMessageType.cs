@@ -24,5 +24,10 @@ namespace QuestNotesCommon.Message
         /// キャンセル
         /// </summary>
         Cancel,
+
+        /// <summary>
+        /// 起動(受信側の呼び方)
+        /// </summary>
+        Invoked = Invoke,
     }
 }

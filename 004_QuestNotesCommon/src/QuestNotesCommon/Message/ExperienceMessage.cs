@@ -1,4 +1,5 @@
 using QuestNotesCommon.Manager;
+using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.DataContainer;
 using QuestNotesCommon.Utility;

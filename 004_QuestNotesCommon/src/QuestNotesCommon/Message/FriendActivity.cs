@@ -15,6 +15,11 @@ namespace QuestNotesCommon.Message
         /// <summary>
         /// 一般盤面の起動
         /// </summary>
-        OpenBoard
+        OpenBoard,
+
+        /// <summary>
+        /// クエストを開始した(Quest の別名)
+        /// </summary>
+        OpenQuest = Quest,
     }
 }

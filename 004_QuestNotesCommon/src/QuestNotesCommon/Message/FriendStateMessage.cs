@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Runtime.Serialization;
 using QuestNotesCommon.Manager;
+using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.DataContainer;
 using QuestNotesCommon.Utility;

@@ -54,5 +54,10 @@ namespace QuestNotesCommon.Message
         /// ルーム
         /// </summary>
         Room,
+
+        /// <summary>
+        /// クエスト(シナリオへの招待)
+        /// </summary>
+        Quest = Scenario,
     }
 }

@@ -1,6 +1,7 @@
 using QuestNotesCommon.Attribute.Validation;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Dependency;
+using QuestNotesCommon.Extend;
 using QuestNotesCommon.View;
 using System;
 using System.Runtime.Serialization;

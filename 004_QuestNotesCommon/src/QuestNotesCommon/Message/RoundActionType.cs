@@ -20,6 +20,11 @@ namespace QuestNotesCommon.Message
         /// <summary>
         /// リアクション(キャンセル許可）
         /// </summary>
-        ReactionWithCancel
+        ReactionWithCancel,
+
+        /// <summary>
+        /// アクションの宣言(Action の別名)
+        /// </summary>
+        Plot = Action,
     }
 }

@@ -29,5 +29,10 @@ namespace QuestNotesCommon.Message
         /// ローカル
         /// </summary>
         Local,
+
+        /// <summary>
+        /// 自分のキャラクターだけの変数(Character の別名)
+        /// </summary>
+        Private = Character,
     }
 }

@@ -219,7 +219,7 @@ namespace QuestNotesCommon.Model
           || UserDataManager.Character.Board == null
           || UserDataManager.Character.Board.Character == null)
         {
-          return new List<Character>();
+          return new List<QuestNotesCommon.Model.Entity.Character>();
         }
         return UserDataManager.Character.Board.Character.Select(p =>
           DataContainerManager.CharacterContainer.Get(p.Id))

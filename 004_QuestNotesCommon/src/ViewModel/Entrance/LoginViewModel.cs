@@ -218,7 +218,7 @@ namespace QuestNotesCommon.ViewModel.Entrance
 					Client.GetUserAsync(
 						UserDataManager.UserId,
 						UserDataManager.UserToken,
-						user=> GetUserCompleted(user, taskSource));
+						(User user)=> GetUserCompleted(user, taskSource));
 				});
 			return taskSource.Task;
 		}

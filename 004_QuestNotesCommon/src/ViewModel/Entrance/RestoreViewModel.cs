@@ -3,6 +3,7 @@ using PhoneGapSharpCore;
 using QuestNotesCommon.Attribute.Validation;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Message;
+using QuestNotesCommon.Model.Service;
 using QuestNotesCommon.View;
 using System.Runtime.Serialization;
 

@@ -118,6 +118,15 @@ namespace QuestNotesCommon.Extend
         }
 
         /// <summary>
+        /// ボードに楔を打つメソッド。
+        /// 処理の間にボードの読み込み(UserDataManager.DateLoadScenario)が変わらなかった場合にtrueを返します。
+        /// </summary>
+        public static Task<bool> WithBoardPin(this Task task)
+        {
+            return task.WithPin(() => UserDataManager.DateLoadScenario);
+        }
+
+        /// <summary>
         /// タスクの結果が満たされたら何かする拡張メソッド。
         /// 処理を行った場合はtrue、行わなかった場合はfalseを返す。
         /// </summary>

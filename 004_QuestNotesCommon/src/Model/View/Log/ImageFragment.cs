@@ -55,12 +55,12 @@ namespace QuestNotesCommon.Model.View.Log
 
       if(Type == TypeAction) {
         var actionType = EnumUtility.ToEnum<ActionType> (Id);
-        if(actionType != ActionType.Empty) {
+        if(actionType != ActionType.None) {
           var data = DefaultFactory.DefaultActionFactory.GetDefaultAction (actionType);
           Url = data.ThumbnailImageUri.ToUrlString ().ToSecureUrl ();
         } else {
           var reactionType = EnumUtility.ToEnum<ReactionType> (Id);
-          if (reactionType != ReactionType.Empty) {
+          if (reactionType != ReactionType.None) {
             var data = DefaultFactory.DefaultActionFactory.GetDefaultReaction (reactionType);
             Url = data.ThumbnailImageUri.ToUrlString().ToSecureUrl();
           }

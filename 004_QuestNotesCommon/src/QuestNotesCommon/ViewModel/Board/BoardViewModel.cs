@@ -5,7 +5,6 @@ using System.Collections.Specialized;
 using System.Linq;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Model.Action;
-using QuestNotesCommon.Model.Scene;
 using QuestNotesCommon.Model.Target;
 using QuestNotesCommon.Utility;
 

@@ -294,7 +294,7 @@ namespace QuestNotesCommon.Media
         /// サウンドを再生する
         /// </summary>
         /// <param name="fileName">サウンド</param>
-        public Task<bool> Play(string fileName, bool repeat, string mediaId, double volume, bool isRelative = false)
+        public Task<bool> Play(string fileName, bool repeat, string mediaId, double volume = 1, bool isRelative = false)
         {
             // BUSY状態ならBGM以外音を流さない
             if (!IsBgm(mediaId) && IsBusy())

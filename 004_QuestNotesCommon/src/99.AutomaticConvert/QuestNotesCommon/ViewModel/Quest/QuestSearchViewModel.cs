@@ -41,7 +41,7 @@ namespace QuestNotesCommon.ViewModel.Quest
             UserDataManager.QuestNotesClient.GetScenarioFromUserIdAsync(
                 UserDataManager.UserToken,
                 UserDataManager.User.Id,
-                (p) =>
+                (IEnumerable<Scenario> p) =>
                 {
                     var result = Filter(option, p).ToList();
                     OwnScenarios = result.ToObservableCollection();

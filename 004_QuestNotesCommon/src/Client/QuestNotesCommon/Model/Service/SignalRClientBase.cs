@@ -13,6 +13,8 @@ using System.Threading.Tasks;
 
 namespace QuestNotesCommon.Model.Service
 {
+    using Character = QuestNotesCommon.Model.Entity.Character;
+
     public abstract class SignalRClientBase : IServiceClient
     {
 
@@ -247,7 +249,7 @@ namespace QuestNotesCommon.Model.Service
 
         public void LoginAsync(IdentifyToken token, String characterId, object userState)
         {
-            Proxy.Invoke("LoginBy", token, characterId, DependencyUtility.Current.GetDeviceType().GetDeviceId()).ContinueWithHandled((task) => { UserDataManager.AsyncContext.DispatcherBeginInvoke(() => { if (userState is Action) { (userState as Action)(); } }); });
+            Proxy.Invoke("LoginBy", token, characterId, DependencyUtility.Current.GetDeviceType().GetDeviceId()).ContinueWithHandled((task) => { UserDataManager.AsyncContext.DispatcherBeginInvoke(() => { if (userState is System.Action) { (userState as System.Action)(); } }); });
         }
     }
 }

@@ -16,7 +16,7 @@ namespace QuestNotesCommon.Model.Log
 		public MessageLog(string text, ChatMessageType type, Character character = null)
 			: this(
 				character,
-				new TextParser(isReceive: true).Parse(text),
+				new TextParser(true).Parse(text),
 				type
 				)
 		{

@@ -11,7 +11,7 @@ namespace QuestNotesCommon.Message
     {
         public override void Invoke()
         {
-            if(Message.AttendType == AttendType.None)
+            if(Message.AttendType == AttendType.Board)
             {
                 LeaveBoard();
             }

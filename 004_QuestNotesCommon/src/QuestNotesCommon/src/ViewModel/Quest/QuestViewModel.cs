@@ -109,7 +109,7 @@ namespace QuestNotesCommon.ViewModel.Quest
                 UserDataManager.AsyncContext.RequestAsync(() =>
                 {
                     UserDataManager.QuestNotesClient.GetRoomCharacterAsync(SessionRoom.Id,
-                        characterIds =>
+                        (IEnumerable<string> characterIds) =>
                         {
                             //セッションPCを読み込む
                             var tasks = characterIds.Select(p => DataContainerManager.CharacterContainer.GetOrLoadAsync(p));
