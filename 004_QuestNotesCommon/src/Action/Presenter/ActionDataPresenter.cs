@@ -183,12 +183,12 @@ namespace QuestNotesCommon.Model.Action.Presenter
 
         private Task ShowEffectBy()
         {
-            var parent = TaskUtility.True;
+            Task parent = TaskUtility.True;
             // CharacterControlが見つからなかったらエフェクト無視
             var objectControl = UserDataManager.Scene.GetBoardObject( ActionData.Character.Id );
             if ( objectControl == null ) { return parent; }
 
-            parent = parent.AsSequence().ContinueWithOnDispatcher( p => ShowMessage( objectControl ) ).AsSequence().ContinueWithOnDispatcher( p =>
+            parent = parent.ContinueWithOnDispatcher( p => ShowMessage( objectControl ) ).AsSequence().ContinueWithOnDispatcher( p =>
             {
                 IDetailData effectableData = ActionData.EffectableData;
 

@@ -66,6 +66,7 @@ namespace QuestNotesCommon.Command
     [XmlInclude(typeof(VariableCommand))]
     [XmlInclude(typeof(NavigateCommand))]
     [XmlInclude(typeof(QuestStateCommand))]
+    [XmlInclude(typeof(ExperienceCommand))]
     public abstract class CommandBase : ICommandData, ICommandSupportObject,IEntity,ISerializedCloneable
     {
         [XmlIgnore]

@@ -83,10 +83,10 @@ namespace QuestNotesCommon.Command
                 {
                     if (Command.WaitsCompletion)
                     {
-                        UserDataManager.QuestNotesClient.GetCharacterAsync(replaceId, c =>
+                        UserDataManager.QuestNotesClient.GetCharacterAsync(replaceId, new System.Action<Model.Entity.Character>(c =>
                         {
                             TaskSource.TrySetResult(true);
-                        });
+                        }));
                     }
                     else
                     {
@@ -97,10 +97,10 @@ namespace QuestNotesCommon.Command
                 {
                     if (Command.WaitsCompletion)
                     {
-                        UserDataManager.QuestNotesClient.GetCharacterItemAsync(replaceId, c =>
+                        UserDataManager.QuestNotesClient.GetCharacterItemAsync(replaceId, new System.Action<Model.Entity.CharacterItem>(c =>
                         {
                             TaskSource.TrySetResult(true);
-                        });
+                        }));
                     }
                     else
                     {
@@ -111,10 +111,10 @@ namespace QuestNotesCommon.Command
                 {
                     if (Command.WaitsCompletion)
                     {
-                        UserDataManager.QuestNotesClient.GetCharacterSkillAsync(replaceId, c =>
+                        UserDataManager.QuestNotesClient.GetCharacterSkillAsync(replaceId, new System.Action<Model.Entity.CharacterSkill>(c =>
                         {
                             TaskSource.TrySetResult(true);
-                        });
+                        }));
                     }
                     else
                     {

@@ -118,6 +118,20 @@ namespace QuestNotesCommon.Extend
         }
 
         /// <summary>
+        /// ボードの移動に対する区間楔を打つメソッド。
+        /// 処理の前後で参加しているボードが同じ（移動を始めていない）場合にtrueを返します。
+        /// </summary>
+        public static Task<bool> WithBoardPin(this Task task)
+        {
+            return task.WithPin(() =>
+                {
+                    var character = UserDataManager.Character;
+                    var board = character != null ? character.Board : null;
+                    return Tuple.Create(board, board != null ? board.Id : null);
+                });
+        }
+
+        /// <summary>
         /// タスクの結果が満たされたら何かする拡張メソッド。
         /// 処理を行った場合はtrue、行わなかった場合はfalseを返す。
         /// </summary>

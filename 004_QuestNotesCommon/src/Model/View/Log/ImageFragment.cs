@@ -56,12 +56,12 @@ namespace QuestNotesCommon.Model.View.Log
       if(Type == TypeAction) {
         var actionType = EnumUtility.ToEnum<ActionType> (Id);
         if(actionType != ActionType.Empty) {
-          var data = DefaultFactory.DefaultActionFactory.GetDefaultAction (actionType);
+          var data = Utility.DefaultFactory.DefaultActionFactory.GetDefaultAction (actionType);
           Url = data.ThumbnailImageUri.ToUrlString ().ToSecureUrl ();
         } else {
           var reactionType = EnumUtility.ToEnum<ReactionType> (Id);
           if (reactionType != ReactionType.Empty) {
-            var data = DefaultFactory.DefaultActionFactory.GetDefaultReaction (reactionType);
+            var data = Utility.DefaultFactory.DefaultActionFactory.GetDefaultReaction (reactionType);
             Url = data.ThumbnailImageUri.ToUrlString().ToSecureUrl();
           }
         }

@@ -415,7 +415,7 @@ namespace QuestNotesCommon.Model.Event
 
 			if (scenario == null)
 			{
-				return UserDataManager.QuestNotesClient.GetCharacterScenarioTaskAsync(UserDataManager.UserToken, ScenarioId);
+				return UserDataManager.QuestNotesClient.GetCharacterScenarioTaskAsync(UserDataManager.UserToken, ScenarioId, false);
 			}
 			else
 			{

@@ -2,6 +2,7 @@ using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Manager;
+using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model.Effect;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Utility;

@@ -438,12 +438,12 @@ namespace QuestNotesCommon.Model.Action
                         Round = round,
                         ByCommand = byCommand
                     };
-                    UserDataManager.QuestNotesClient.SendReplyMessage(message, SetInitiative);
+                    UserDataManager.QuestNotesClient.SendReplyMessage<List<RoundData>>(message, SetInitiative);
                     UserDataManager.ActionManager.OnRoundChange(round, byCommand: byCommand);
                 }
                 else
                 {
-                    UserDataManager.QuestNotesClient.SendReplyMessage(message, SetInitiative);
+                    UserDataManager.QuestNotesClient.SendReplyMessage<List<RoundData>>(message, SetInitiative);
                     UserDataManager.ActionManager.OnRoundChange(0, message.CharacterId, message.ActionDatas);
                 }
             });

@@ -68,6 +68,12 @@ namespace QuestNotesCommon.Model.Action
         [Description("応急手当を指定します。")]
         [Label("応急手当")]
         FirstAid,
+
+        /// <summary>
+        /// 指定なし（<see cref="None"/>の別名）
+        /// </summary>
+        [Browsable(false)]
+        Empty = None,
     }
 
 }

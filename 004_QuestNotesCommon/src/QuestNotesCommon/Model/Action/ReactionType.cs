@@ -53,5 +53,11 @@ namespace QuestNotesCommon.Model.Action
         [Description("アイテムを指定します。")]
         [Label("アイテム")]
         Item,
+
+        /// <summary>
+        /// 指定なし（<see cref="None"/>の別名）
+        /// </summary>
+        [Browsable(false)]
+        Empty = None,
     }
 }

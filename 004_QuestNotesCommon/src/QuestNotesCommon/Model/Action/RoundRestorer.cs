@@ -78,7 +78,7 @@ namespace QuestNotesCommon.Model.Action
 					actionData.CharacterId = roundData.CharacterId;
 				}
 
-				var actionDatas = roundData.ActionDataList;
+				IEnumerable<ActionData> actionDatas = roundData.ActionDataList;
 				if (roundData.ActionCancelStep != 0) {
 					actionDatas = actionDatas.Take(roundData.ActionCancelStep);
 				}

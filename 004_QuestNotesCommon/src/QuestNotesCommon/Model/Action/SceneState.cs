@@ -87,7 +87,7 @@ namespace QuestNotesCommon.Model.Action
 
 					TutorialUtility.ShowTutorial(Enums.TutorialType.GameOver);
 					UserDataManager.SoundManager.StopBgm();
-					UserDataManager.SoundManager.Play("https://storage.example/assets/4c242878-6426-4c8c-9585-72d54c128eaf", true, "__system");
+					UserDataManager.SoundManager.Play("https://storage.example/assets/4c242878-6426-4c8c-9585-72d54c128eaf", true, "__system", 1);
 
 					if (UserDataManager.IsInQuest())
 					{

@@ -26,5 +26,10 @@ namespace QuestNotesCommon.Model.Action
         /// 結果
         /// </summary>
         Result,
+
+        /// <summary>
+        /// なし（アクティブシーン外の既定の行動）（<see cref="None"/>の別名）
+        /// </summary>
+        Default = None,
     }
 }

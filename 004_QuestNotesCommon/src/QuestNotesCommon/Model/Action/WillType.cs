@@ -41,5 +41,11 @@ namespace QuestNotesCommon.Model.Action
         /// </summary>
         [Description("消費SPをなくします。")]
         SP,
+
+        /// <summary>
+        /// 既定（<see cref="None"/>の別名）
+        /// </summary>
+        [Description("")]
+        Default = None,
     }
 }

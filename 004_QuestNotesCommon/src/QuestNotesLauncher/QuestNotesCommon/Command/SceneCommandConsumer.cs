@@ -75,7 +75,7 @@ namespace QuestNotesCommon.Command
                 {
                     if (eventInvoker.IsRequireProgressNotify())
                     {
-                        this.SendGoNextMessage();
+                        this.SendGoNextMessage(null);
                     }
 
                     this.TaskSource.TrySetResult(true);

@@ -426,11 +426,11 @@ namespace QuestNotesCommon.Model.Scenario
 
             if (itemIds.Where(p => !p.StartsWith("local:")).Count() != 0)
             {
-                UserDataManager.QuestNotesClient.GetCharacterItemsAsync(itemIds.ToObservableCollection(), p =>
+                UserDataManager.QuestNotesClient.GetCharacterItemsAsync(itemIds.ToObservableCollection(), new System.Action<IEnumerable<CharacterItem>>(p =>
                 {
                     result.AddRange(p);
                     loadTask.SetResult(result);
-                });
+                }));
             }
             else
             {

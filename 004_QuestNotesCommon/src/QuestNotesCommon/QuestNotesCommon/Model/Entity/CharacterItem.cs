@@ -695,7 +695,7 @@ namespace QuestNotesCommon.Model.Entity
                 return;
             }
 
-            ActionDataBase ad = IEffectableDataExtend.CreateActionData( this, characterId );
+            ActionDataBase ad = IEffectableDataExtend.CreateActionData( this, characterId, false, false );
 
             if ( UserDataManager.IsActiveScene )
             {

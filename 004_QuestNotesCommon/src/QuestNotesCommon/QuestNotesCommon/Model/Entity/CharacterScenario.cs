@@ -113,7 +113,7 @@ namespace QuestNotesCommon.Model.Entity
                 ClearDate = DateTime.Now;
             }
 
-            UserDataManager.SoundManager.Play("https://media.example/sounds/quest-clear", true, "__system");
+            UserDataManager.SoundManager.Play("https://media.example/sounds/quest-clear", true, "__system", 1);
 
 
             if (UserDataManager.Character.CharacterBase.IsMaster() == true) return;

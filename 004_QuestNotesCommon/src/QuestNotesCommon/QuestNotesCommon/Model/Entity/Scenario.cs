@@ -411,7 +411,7 @@ namespace QuestNotesCommon.Model.Entity
                     UserDataManager.ConfigData.PreviousPartyCharacterIds =
                         list.Select(p => p.CharacterBase.PlayerCharacter.Id).ToObservableCollection();
                 }
-                UserDataManager.BoardNavigator.NavigateRequest(Id);
+                UserDataManager.BoardNavigator.NavigateRequest(Id, true);
             }
         }
 

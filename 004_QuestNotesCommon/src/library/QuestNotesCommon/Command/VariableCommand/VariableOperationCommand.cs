@@ -100,7 +100,7 @@ namespace QuestNotesCommon.Command
                 {
                     if (p != null)
                     {
-                        UserDataManager.VariableManager.Set(p.PrivateId, p.Value);
+                        UserDataManager.VariableManager.Set(p.PrivateId, p.Value, Invoker);
                     }
 
                     TaskSource.TrySetResult(true);
@@ -115,7 +115,7 @@ namespace QuestNotesCommon.Command
                 {
                     lock (UserDataManager.VariableManager)
                     {
-                        UserDataManager.VariableManager.Set(p.PrivateId, p.Value);
+                        UserDataManager.VariableManager.Set(p.PrivateId, p.Value, Invoker);
                         UserDataManager.VariableManager.SetLocker(p.PrivateId, p.Locker);
                     }
                 }

@@ -46,7 +46,7 @@ namespace QuestNotesCommon.Model.Action
             var skills = _character.SkillList.List.Where(p => p.Skill.SkillTimingType == SkillTimingType.Action && p.IsAvailable() && !_character.IsForbittenUseSkill(p.Skill.Id));
             foreach (var s in CharacterUtility.OrderSkills(skills))
             {
-                yield return s.CreateActionData(_character.Id, true);
+                yield return s.CreateActionData(_character.Id, true, false);
             }
         }
         private IEnumerable<ActionDataBase> GetReactions()
@@ -68,7 +68,7 @@ namespace QuestNotesCommon.Model.Action
             var skills = _character.SkillList.List.Where(p => p.Skill.SkillTimingType == SkillTimingType.Action && p.IsAvailable());
             foreach (var s in CharacterUtility.OrderSkills(skills))
             {
-                yield return s.CreateActionData(_character.Id, true);
+                yield return s.CreateActionData(_character.Id, true, false);
             }
 
         }

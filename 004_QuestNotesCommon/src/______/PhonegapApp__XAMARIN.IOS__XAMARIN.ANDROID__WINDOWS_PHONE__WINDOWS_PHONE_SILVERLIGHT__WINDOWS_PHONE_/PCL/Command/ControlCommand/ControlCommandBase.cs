@@ -28,6 +28,18 @@ namespace QuestNotesCommon.Command
             [Label("削除")]
             [Description("コントロールを削除します。")]
             Remove,
+
+            /// <summary>
+            /// 作成（<see cref="Show"/>の別名）
+            /// </summary>
+            [Browsable(false)]
+            Create = Show,
+
+            /// <summary>
+            /// 変更（<see cref="Show"/>の別名）
+            /// </summary>
+            [Browsable(false)]
+            Change = Show,
         }
 
         /// <summary>

@@ -403,7 +403,7 @@ namespace QuestNotesCommon.Model.Entity
 					var result = new TargetResult();
 					result.TargetLocation = this.Character.Location;
 					result.TargetCharacterIds.Add(this.Character.Id);
-					DefaultFactory.DefaultActionFactory.CreateActionData(ActionType.FirstAid, UserDataManager.OperateContext.GetCharacter()).SelectTarget(this.Character.Id, result.TargetLocation.Value);
+					Utility.DefaultFactory.DefaultActionFactory.CreateActionData(ActionType.FirstAid, UserDataManager.OperateContext.GetCharacter()).SelectTarget(this.Character.Id, result.TargetLocation.Value);
 				}
 			}
 
