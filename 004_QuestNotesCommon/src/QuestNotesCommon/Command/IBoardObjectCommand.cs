@@ -1,15 +1,9 @@
-using QuestNotesCommon.Model.Entity;
-
 namespace QuestNotesCommon.Command
 {
     /// <summary>
-    /// ボードオブジェクトのプロパティを設定するコマンドを表します。
+    /// ボードオブジェクトのプロパティ（<see cref="Model.Entity.BoardObject"/>）を設定して作成・変更するコマンドを表します。
     /// </summary>
     public interface IBoardObjectCommand
     {
-        /// <summary>
-        /// 設定するボードオブジェクトのプロパティを取得または設定します。
-        /// </summary>
-        BoardObject BoardObject { get; set; }
     }
 }

@@ -1,18 +1,12 @@
-using System.Threading.Tasks;
 using QuestNotesCommon.Model.Action;
 
 namespace QuestNotesCommon.Model.AI
 {
     /// <summary>
-    /// AIアイテムが行うアクション・リアクションのインターフェース
+    /// AIアイテムが行うアクション・リアクション（<see cref="AIActionBase"/>、<see cref="AIReactionBase"/>）のインターフェース
     /// </summary>
     public interface IAIAction
     {
-        /// <summary>
-        /// アクションデータの作成に必要なデータを読み込む
-        /// </summary>
-        /// <returns>読み込みの完了</returns>
-        Task Prepare();
     }
 
     public interface IAIAction<T> : IAIAction where T : ActionDataBase
