@@ -55,13 +55,13 @@ namespace QuestNotesCommon.Model.View.Log
 
       if(Type == TypeAction) {
         var actionType = EnumUtility.ToEnum<ActionType> (Id);
-        if(actionType != ActionType.None) {
-          var data = DefaultFactory.DefaultActionFactory.GetDefaultAction (actionType);
+        if(actionType != ActionType.Empty) {
+          var data = Utility.DefaultFactory.DefaultActionFactory.GetDefaultAction (actionType);
           Url = data.ThumbnailImageUri.ToUrlString ().ToSecureUrl ();
         } else {
           var reactionType = EnumUtility.ToEnum<ReactionType> (Id);
-          if (reactionType != ReactionType.None) {
-            var data = DefaultFactory.DefaultActionFactory.GetDefaultReaction (reactionType);
+          if (reactionType != ReactionType.Empty) {
+            var data = Utility.DefaultFactory.DefaultActionFactory.GetDefaultReaction (reactionType);
             Url = data.ThumbnailImageUri.ToUrlString().ToSecureUrl();
           }
         }
