@@ -110,7 +110,7 @@ namespace QuestNotesCommon.View
 		/// <summary>
 		/// タグを表示します。
 		/// </summary>
-		void ShowCharacterTag(Character character, MessageLog message);
+		void ShowCharacterTag(Character character, MessageLog message = null);
 
 		/// <summary>
 		/// システムメッセージを表示します。

@@ -14,6 +14,8 @@ namespace QuestNotesCommon.Enums
         [Attribute.Label("リアクション")]
         Reaction,        //リアクション
 
-        None = Passive
+        None = Passive,
+
+        Active = Action
     }
 }

@@ -18,6 +18,10 @@ namespace QuestNotesCommon.Model.Entity
         Item,
 
         [Label("チップオブジェクト")]
-        TipObject
+        TipObject,
+
+        None = NonPlayer,
+
+        Npc = NonPlayer
     }
 }

@@ -84,7 +84,7 @@ namespace QuestNotesCommon.Model.Action
         /// 読み込みそのものは<see cref="CreateTask"/>で登録されたタスクが行います。
         /// </summary>
         /// <param name="characterId">キャラクターID</param>
-        public Task<bool> CreateEmptyTask(string characterId)
+        public Task CreateEmptyTask(string characterId)
         {
             lock (_locker)
             {

@@ -206,6 +206,14 @@ namespace QuestNotesCommon.Model.Entity
         }
 
         /// <summary>
+        /// 可視状態（シーンへの参加）の表示を更新する
+        /// </summary>
+        public void RefreshVisibleState()
+        {
+            RaisePropertyChanged(Capitalize.With(nameof(IsVisible)));
+        }
+
+        /// <summary>
         /// 可視状態の変更を全員に通知する
         /// </summary>
         public void SendChangeVisibilityMessage(bool isVisible)

@@ -191,7 +191,7 @@ namespace QuestNotesCommon.Utility
         /// </summary>
         /// <param name="effects"></param>
         /// <param name="action">trueを返した場合は子要素は添わない。</param>
-        public static void RecurrenceTriggeredAction<T>(IEnumerable<EffectData> effects, Func<EffectData, T, bool> action, TriggerContext context) where T:class,IEffect
+        public static void RecurrenceTriggeredAction<T>(this IEnumerable<EffectData> effects, Func<EffectData, T, bool> action, TriggerContext context) where T:class,IEffect
         {
             foreach (EffectData effect in effects)
             {

@@ -80,7 +80,7 @@ namespace QuestNotesCommon.Utility
             }
             //送信することを通知
             message.Target = character.Id;
-            UserDataManager.QuestNotesClient.SendReplyMessage(message, (isSended) =>
+            UserDataManager.QuestNotesClient.SendReplyMessage<bool>(message, (isSended) =>
             {
                 if (isSended)
                 {

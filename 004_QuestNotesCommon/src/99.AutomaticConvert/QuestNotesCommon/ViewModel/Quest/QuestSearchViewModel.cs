@@ -80,11 +80,11 @@ namespace QuestNotesCommon.ViewModel.Quest
                     result = result.Where((p) => p.ScenarioType == QuestNotesCommon.Model.Entity.ScenarioType.Single);
                 }
             }
-            if (option.RequireTime != RequireTime.All)
+            if (option.RequireTime != RequireTimeType.None)
             {
                 result = result.Where((p) => p.RequireTimeType == option.RequireTime);
             }
-            if (option.TargetLevel != TargetLevel.All)
+            if (option.TargetLevel != TargetLevelType.None)
             {
                 result = result.Where((p) => p.TargetLevelType == option.TargetLevel);
             }
@@ -236,11 +236,11 @@ namespace QuestNotesCommon.ViewModel.Quest
                 }
             }
 
-            if (option.TargetLevel != TargetLevel.All)
+            if (option.TargetLevel != TargetLevelType.None)
             {
                 filterCreater.AddFilter<string>((p) => p.Target, option.TargetLevel.ToString());
             }
-            if (option.RequireTime != RequireTime.All)
+            if (option.RequireTime != RequireTimeType.None)
             {
                 filterCreater.AddFilter<string>((p) => p.RequireTime, option.RequireTime.ToString());
             }

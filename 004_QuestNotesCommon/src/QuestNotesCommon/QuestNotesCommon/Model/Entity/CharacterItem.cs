@@ -479,7 +479,7 @@ namespace QuestNotesCommon.Model.Entity
         }
 
         [XmlIgnore, IgnoreDataMember]
-        string IDetailData.Name
+        public string Name
         {
             get { return ActualName; }
         }

@@ -17,6 +17,7 @@ using QuestNotesCommon.View;
 
 namespace QuestNotesCommon.ViewModel.Entrance
 {
+    using BasicIds = QuestNotesCommon.Utility.BasicIds;
     public class RegisterCharacterViewModel : StructuralObjectBase
     {
         /// <summary>
@@ -170,7 +171,7 @@ namespace QuestNotesCommon.ViewModel.Entrance
         {
             var task = new TaskCompletionSource<IEnumerable<Skill>>();
             UserDataManager.QuestNotesClient.GetSkillsAsync(BasicIds.BasicSkillIds.GetBasicSkillIdList().ToObservableCollection(),
-                skills => task.SetResult(skills));
+                (IEnumerable<Skill> skills) => task.SetResult(skills));
             return task.Task;
         }
     }

@@ -291,7 +291,7 @@ namespace QuestNotesCommon.Model.Entity
 
         [IgnoreDataMember()]
         [System.Xml.Serialization.XmlIgnoreAttribute()]
-        string IDetailData.Name
+        public string Name
         {
             get
             {
