@@ -4,7 +4,7 @@ namespace QuestNotesClientHtml.Utility
 {
 	public static class ColorUtility
 	{
-		public static string ToCssRgba(Color color)
+		public static string ToCssRgba(this Color color)
 		{
 			var aret = MathUtility.ToRoundDown(color.A/255.0, 2);
 			return string.Format("rgba({0},{1},{2},{3})", color.R, color.G, color.B, aret);

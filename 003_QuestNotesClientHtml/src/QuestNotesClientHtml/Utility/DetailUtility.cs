@@ -8,7 +8,7 @@ namespace QuestNotesClientHtml.Utility
 {
 	public static class DetailUtility
 	{
-		public static void BindEvent(HtmlElement element, IDetailData data)
+		public static void BindEvent(this HtmlElement element, IDetailData data)
 		{
 			element.TouchStarted += delegate(object s, PointerElementEventArgs e)
 			{
@@ -21,7 +21,7 @@ namespace QuestNotesClientHtml.Utility
 			};
 		}
 
-		public static void ChangeVisiblity(IDetailData data, bool isVisible, bool isRight)
+		public static void ChangeVisiblity(this IDetailData data, bool isVisible, bool isRight = false)
 		{
 			if (isVisible)
 			{

@@ -4,7 +4,7 @@ namespace QuestNotesClientHtml.Utility
 {
 	public static class VisibilityUtility
 	{
-		public static Visibility ToVisible(bool isVisible)
+		public static Visibility ToVisible(this bool isVisible)
 		{
 			if (isVisible)
 			{

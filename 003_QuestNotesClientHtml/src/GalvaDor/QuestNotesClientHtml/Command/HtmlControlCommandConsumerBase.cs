@@ -3,8 +3,6 @@ using PhoneGapSharpCore.Document;
 using QuestNotesClientHtml.Manager;
 using QuestNotesClientHtml.View.Main.Control;
 using QuestNotesCommon.Command;
-using QuestNotesCommon.Type;
-using QuestNotesCommon.ViewModel.Main.Control;
 
 namespace QuestNotesClientHtml.Command
 {

@@ -1,10 +1,8 @@
-using PhoneGapSharpCore.Dependency;
 using PhoneGapSharpCore.Document;
 using QuestNotesClientHtml.View.Main.Control;
 using QuestNotesCommon.Command;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Model.Event;
-using QuestNotesCommon.Model.Player;
 using QuestNotesCommon.Utility;
 
 namespace QuestNotesClientHtml.Command

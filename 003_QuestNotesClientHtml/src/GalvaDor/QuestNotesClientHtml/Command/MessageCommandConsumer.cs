@@ -1,5 +1,4 @@
 using System;
-using PhoneGapSharpCore.Dependency;
 using QuestNotesCommon.Command;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Interface;

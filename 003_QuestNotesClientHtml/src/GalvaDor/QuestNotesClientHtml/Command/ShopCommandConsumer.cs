@@ -1,8 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
 using QuestNotesClientHtml.View.Main.Panel.ShopPanel;
-using QuestNotesClientHtml.View.Main.StatusPanel.ItemPanel;
-using QuestNotesClientHtml.View.Main.StatusPanel.SkillPanel;
 using QuestNotesCommon.Command;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Manager;

@@ -1,4 +1,3 @@
-using PhoneGapSharpCore.Dependency;
 using QuestNotesCommon.Command;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Interface;

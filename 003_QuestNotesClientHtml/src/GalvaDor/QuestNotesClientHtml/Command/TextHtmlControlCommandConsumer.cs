@@ -1,4 +1,3 @@
-using PhoneGapSharpCore.Dependency;
 using QuestNotesClientHtml.View.Main.Control;
 using QuestNotesCommon.Command;
 using QuestNotesCommon.Dependency;

@@ -12,7 +12,6 @@ using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Event;
 using QuestNotesCommon.Model.Service;
-using QuestNotesCommon.Util;
 using QuestNotesClientHtml.View;
 using QuestNotesClientHtml.View.Main.Panel;
 using QuestNotesClientHtml.View.Main.Panel.RepositoryPanel;

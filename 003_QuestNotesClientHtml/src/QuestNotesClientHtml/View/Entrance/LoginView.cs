@@ -6,7 +6,6 @@ using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Document.Elements;
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Utility;
-using PhoneGapSharpCore.Resources;
 using QuestNotesCommon.View;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Model.Entity;

@@ -1,12 +1,10 @@
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Json;
-using PhoneGapSharpCore.Resources;
 using QuestNotesCommon.Attribute.Validation;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Model.Exception;
 using QuestNotesCommon.Model.Service;
 using QuestNotesCommon.View;
 using System;

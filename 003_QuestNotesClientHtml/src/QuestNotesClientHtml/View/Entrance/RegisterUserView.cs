@@ -5,15 +5,12 @@ using PhoneGapSharpCore;
 using QuestNotesCommon.Extend;
 using System.ComponentModel;
 using QuestNotesCommon.ViewModel.Entrance;
-using QuestNotesCommon.Contract.Entity.Request;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesClientHtml.Resoruce;
 using PhoneGapSharpCore.Document;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.View;
-using PhoneGapSharpCore.Storage;
 using PhoneGapSharpCore.Utility;
-using QuestNotesCommon.Model.Exception;
 using QuestNotesCommon.Attribute.Validation;
 using QuestNotesCommon.Model.Service;
 

@@ -1,16 +1,13 @@
 using PhoneGapSharpCore.Document.Elements;
 using QuestNotesClientHtml.Utility;
 using QuestNotesClientHtml.View.Main.CharacterTag;
-using QuestNotesClientHtml.View.Main.Providing;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Interface;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.ViewModel.CharacterTag;
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Document;
 namespace QuestNotesClientHtml.View.Common
 {
-    using PhoneGapSharpCore.Data;
 
     public class CharacterListView : HtmlControlBase
     {

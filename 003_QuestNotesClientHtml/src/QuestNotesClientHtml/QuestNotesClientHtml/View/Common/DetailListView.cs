@@ -1,13 +1,11 @@
 using PhoneGapSharpCore.Document.Elements;
 using QuestNotesClientHtml.Utility;
-using QuestNotesClientHtml.View.Main.Providing;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Interface;
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Document;
 namespace QuestNotesClientHtml.View.Common
 {
-    using PhoneGapSharpCore.Data;
 
     public class DetailListView : HtmlControlBase
     {
@@ -68,10 +66,10 @@ namespace QuestNotesClientHtml.View.Common
             }
         }
 
-        [ScriptCallable]
+        [ScriptCallable(typeof(ScriptCaller<DetailListView, int, bool>))]
         public void Hover(int index,bool hover)
         {
-            DetailUtility.ChangeVisiblity(this.listView.ItemSource[index] as IDetailData, hover, false);
+            QuestNotesClientHtml.Utility.DetailUtility.ChangeVisiblity(this.listView.ItemSource[index] as IDetailData, hover, false);
         }
 
         private void InitializeComponent()

@@ -1,14 +1,11 @@
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Document.Elements;
-using QuestNotesClientHtml.View.Main.Providing;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Interface;
-using QuestNotesCommon.Model.System;
 using QuestNotesCommon.View;
 namespace QuestNotesClientHtml.View.Common
 {
-    using PhoneGapSharpCore.Data;
 
     using QuestNotesClientHtml.View.Main.Panel;
 

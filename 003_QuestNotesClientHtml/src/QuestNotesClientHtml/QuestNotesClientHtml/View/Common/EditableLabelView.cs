@@ -3,22 +3,16 @@ using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Document.Elements;
 using QuestNotesClientHtml.Extend;
 using QuestNotesClientHtml.Utility;
-using QuestNotesClientHtml.View.Main.Search;
-using QuestNotesClientHtml.View.Main.Setting;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Utility;
 using QuestNotesCommon.View;
-using QuestNotesCommon.ViewModel.Basic;
-using QuestNotesCommon.ViewModel.CharacterTag;
 using System;
 using System.Threading.Tasks;
 using PhoneGapSharpCore.Extend;
-using QuestNotesClientHtml.View.Main.Providing;
 namespace QuestNotesClientHtml.View.Common
 {
-    using PhoneGapSharpCore.Data;
 
     public enum InputType
     {
@@ -27,7 +21,8 @@ namespace QuestNotesClientHtml.View.Common
         Int=2,
         Float=3,
         Email=4,
-        Tel=5
+        Tel=5,
+        Number=6
 
     }
     /// <summary>

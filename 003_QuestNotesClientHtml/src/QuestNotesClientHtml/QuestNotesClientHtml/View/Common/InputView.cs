@@ -1,11 +1,9 @@
 using PhoneGapSharpCore.Document.Elements;
-using QuestNotesClientHtml.View.Main.Providing;
 using QuestNotesCommon.Dependency;
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Document;
 namespace QuestNotesClientHtml.View.Common
 {
-    using PhoneGapSharpCore.Data;
 
     public class InputView : PopupView
     {

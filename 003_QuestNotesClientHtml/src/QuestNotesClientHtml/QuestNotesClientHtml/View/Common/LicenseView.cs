@@ -54,7 +54,7 @@ namespace QuestNotesClientHtml.View.Common
         public void Refresh()
         {
             imageBroadcast.Visibility = IsVisible(LicenseType.Broadcast);
-            imageFanfiction.Visibility = IsVisible(LicenseType.Fanficton);
+            imageFanfiction.Visibility = IsVisible(LicenseType.Fanfiction);
             imageReprint.Visibility = IsVisible(LicenseType.Reprint);
             spanAnnotation.Visibility = (!string.IsNullOrEmpty(LicenseData.Message)).ToVisible();
         }

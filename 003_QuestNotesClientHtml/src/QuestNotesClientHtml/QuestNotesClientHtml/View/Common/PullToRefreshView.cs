@@ -6,7 +6,6 @@ using QuestNotesCommon.Dependency;
 using System;
 namespace QuestNotesClientHtml.View.Common
 {
-    using PhoneGapSharpCore.Data;
 
     public class PullToRefreshView : HtmlControlBase
     {
@@ -41,7 +40,7 @@ namespace QuestNotesClientHtml.View.Common
 
         public event EventHandler<HtmlElementEventArgs> Pulled;
 
-        [ScriptCallable]
+        [ScriptCallable(typeof(ScriptCaller<PullToRefreshView>))]
         public virtual void OnPulled()
         {
             if (Pulled != null)

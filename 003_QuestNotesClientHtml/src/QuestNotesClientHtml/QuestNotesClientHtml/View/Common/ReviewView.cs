@@ -4,7 +4,6 @@ using PhoneGapSharpCore.Document.Elements;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Message;
-using QuestNotesCommon.Model.Entity.Account;
 using QuestNotesCommon.Utility;
 using QuestNotesCommon.ViewModel.Quest.Review;
 using System.Threading.Tasks;
@@ -39,7 +38,7 @@ namespace QuestNotesClientHtml.View.Common
         /// <summary>
         /// 切り替えたときの処理
         /// </summary>
-        [ScriptCallable]
+        [ScriptCallable(typeof(ScriptCaller<ReviewView, bool>))]
         public void OnChangeType(bool isReport)
         {
             if (isReport)

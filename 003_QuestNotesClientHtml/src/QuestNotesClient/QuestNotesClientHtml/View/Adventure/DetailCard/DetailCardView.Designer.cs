@@ -3,7 +3,6 @@ namespace QuestNotesClientHtml.View.Common
     using PhoneGapSharpCore;
     using PhoneGapSharpCore.Document;
     using PhoneGapSharpCore.Document.Elements;
-    using QuestNotesCommon.Documents;
     public partial class DetailCardView
     {
         private HtmlElement divMovable;

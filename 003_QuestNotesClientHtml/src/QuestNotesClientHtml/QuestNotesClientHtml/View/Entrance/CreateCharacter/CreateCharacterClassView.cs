@@ -2,7 +2,6 @@ using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Document.Elements;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Model.Resource;
 using QuestNotesCommon.View;
 
 namespace QuestNotesClientHtml.View.Entrance.CreateCharacter

@@ -26,12 +26,12 @@ namespace QuestNotesClientHtml.View.Entrance.CreateCharacter
         {
             var personalityViews = new List<PersonalityView>()
             {
-                new PersonalityView(){ StatusType = Statuses.Active, IsSingleLine = true},
-                new PersonalityView(){ StatusType = Statuses.Generous, IsSingleLine = true},
-                new PersonalityView(){ StatusType = Statuses.Tense, IsSingleLine = true},
-                new PersonalityView(){ StatusType = Statuses.Cool, IsSingleLine = true},
-                new PersonalityView(){ StatusType = Statuses.Sociable, IsSingleLine = true},
-                new PersonalityView(){ StatusType = Statuses.Individualistic, IsSingleLine = true},
+                new PersonalityView(){ StatusType = Statuses.Movement, IsSingleLine = true},
+                new PersonalityView(){ StatusType = Statuses.Sensibility, IsSingleLine = true},
+                new PersonalityView(){ StatusType = Statuses.Seriously, IsSingleLine = true},
+                new PersonalityView(){ StatusType = Statuses.Personality, IsSingleLine = true},
+                new PersonalityView(){ StatusType = Statuses.Courtesy, IsSingleLine = true},
+                new PersonalityView(){ StatusType = Statuses.Devotedly, IsSingleLine = true},
             };
 
             foreach (var p in personalityViews)

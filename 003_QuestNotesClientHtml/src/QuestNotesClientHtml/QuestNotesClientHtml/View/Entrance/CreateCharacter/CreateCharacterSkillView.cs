@@ -6,7 +6,6 @@ using QuestNotesCommon.Extend;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Utility;
-using QuestNotesCommon.ViewModel.Common;
 using QuestNotesCommon.Model.Service;
 
 namespace QuestNotesClientHtml.View.Entrance.CreateCharacter

@@ -5,7 +5,6 @@ using QuestNotesCommon.Enums;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Model.Resource;
 using QuestNotesCommon.Utility;
 using QuestNotesCommon.View;
 using System;
@@ -25,12 +24,12 @@ namespace QuestNotesClientHtml.View.Entrance.CreateCharacter
 
             var statusViews = new List<StatusView>
             {
-                new StatusView(){ StatusType = Statuses.STR },
-                new StatusView(){ StatusType = Statuses.CON },
-                new StatusView(){ StatusType = Statuses.INT },
-                new StatusView(){ StatusType = Statuses.FAT },
-                new StatusView(){ StatusType = Statuses.DEX },
-                new StatusView(){ StatusType = Statuses.AGI },
+                new StatusView(){ StatusType = Statuses.Strength },
+                new StatusView(){ StatusType = Statuses.Constitution },
+                new StatusView(){ StatusType = Statuses.Intelligence },
+                new StatusView(){ StatusType = Statuses.Sense },
+                new StatusView(){ StatusType = Statuses.Dexterity },
+                new StatusView(){ StatusType = Statuses.Agility },
             };
 
             foreach (var s in statusViews)

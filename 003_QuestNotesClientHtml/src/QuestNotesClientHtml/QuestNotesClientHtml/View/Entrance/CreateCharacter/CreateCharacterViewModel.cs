@@ -7,7 +7,6 @@ using QuestNotesCommon.Extend;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Message;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Model.Resource;
 using QuestNotesCommon.Utility;
 using QuestNotesCommon.ViewModel;
 using System.Collections.ObjectModel;

@@ -3,7 +3,6 @@ namespace QuestNotesClientHtml.View.Entrance.AvailableSelect
     using PhoneGapSharpCore;
     using PhoneGapSharpCore.Document;
     using PhoneGapSharpCore.Document.Elements;
-    using QuestNotesCommon.Documents;
     public partial class AvailableSelectView : PopupView
     {
         private HtmlElement container;

@@ -2,7 +2,6 @@ using PhoneGapSharpCore;
 using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Document.Elements;
 using QuestNotesClientHtml.Model;
-using QuestNotesCommon.Documents;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Action;

@@ -3,7 +3,6 @@ namespace QuestNotesClientHtml.View.Entrance.CharacterSelect
     using PhoneGapSharpCore;
     using PhoneGapSharpCore.Document;
     using PhoneGapSharpCore.Document.Elements;
-    using QuestNotesCommon.Documents;
     using System;
     public partial class CharacterSelectView
     {

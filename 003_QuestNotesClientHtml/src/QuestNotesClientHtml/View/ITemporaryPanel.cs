@@ -1,0 +1,10 @@
+namespace QuestNotesClientHtml.View
+{
+    /// <summary>
+    /// 一時的なパネルのインターフェイス
+    /// 閉じられたときにパネルコンテナから取り除かれます。
+    /// </summary>
+    public interface ITemporaryPanel
+    {
+    }
+}
