@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using PhoneGapSharpCore.Utility;
 using PhoneGapSharpCore.Document;
 
@@ -64,6 +65,15 @@ namespace PhoneGapSharpCore.Document.Elements
             {
                 TaskContext.RunOnContext(() => KeyUp(this, new KeyEventArgs(keyCode)));
             }
+        }
+
+        /// <summary>
+        /// フォーカスを外し、Web側の入力値の反映(OnPropertyChanged)が届くのを少し待つ
+        /// </summary>
+        public Task DelayBlur()
+        {
+            Blur();
+            return Task.Delay(100);
         }
 
         public override bool IsRefreshable
