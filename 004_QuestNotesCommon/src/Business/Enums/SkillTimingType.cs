@@ -16,6 +16,8 @@ namespace QuestNotesCommon.Enums
 
         None = Passive,
 
-        Active = Action
+        Active = Action,
+
+        AlwaysEffected = Passive
     }
 }

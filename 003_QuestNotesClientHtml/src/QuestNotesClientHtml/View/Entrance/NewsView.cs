@@ -77,7 +77,7 @@ namespace QuestNotesClientHtml.View.Entrance
 
         void buttonOK_Clicked(object sender, HtmlElementEventArgs e)
         {
-            this.Close(isSucceed: true);
+            this.Close(true);
         }
 
         /// <summary>

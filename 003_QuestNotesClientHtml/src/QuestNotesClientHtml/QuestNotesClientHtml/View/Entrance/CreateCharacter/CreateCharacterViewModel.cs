@@ -15,6 +15,8 @@ using System.Threading.Tasks;
 
 namespace QuestNotesClientHtml.View.Entrance.CreateCharacter
 {
+    using BindableAttribute = PhoneGapSharpCore.Json.BindableAttribute;
+
     public class CreateCharacterViewModel : QuestNotesCommon.ViewModel.Entrance.RegisterCharacterViewModel
     {
         bool CanLevelUpField;
