@@ -34,6 +34,12 @@ namespace QuestNotesCommon.ViewModel.Quest
 		/// <summary>
 		/// すべての期間です(PlayCount の別名)
 		/// </summary>
-		All = PlayCount
+		All = PlayCount,
+
+		/// <summary>
+		/// 新着です
+		/// </summary>
+		[Label("新着")]
+		New = 4
 	}
 }

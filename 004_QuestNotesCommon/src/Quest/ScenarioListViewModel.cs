@@ -58,6 +58,21 @@ namespace QuestNotesCommon.ViewModel.Quest
 		/// ハッシュタグです。
 		/// </summary>
 		[Label("タグ")]
-		Tag
+		Tag,
+
+		/// <summary>
+		/// 検索語句です(Search の別名)
+		/// </summary>
+		QuestSearch = Search,
+
+		/// <summary>
+		/// マスターです(Owner の別名)
+		/// </summary>
+		OwnerSearch = Owner,
+
+		/// <summary>
+		/// ハッシュタグです(Tag の別名)
+		/// </summary>
+		TagSearch = Tag
 	}
 }

@@ -8,6 +8,12 @@ namespace QuestNotesCommon.Enums
 		[QuestNotesCommon.Attribute.Label("許可")]
 		Allow = 0,
 		[QuestNotesCommon.Attribute.Label("不許可")]
-		Prohibit
+		Prohibit,
+
+		//許可(Allow の別名)
+		Ok = Allow,
+
+		//許可(Allow の別名)
+		Licensed = Allow
 	}
 }

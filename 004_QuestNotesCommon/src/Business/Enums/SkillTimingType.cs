@@ -16,6 +16,12 @@ namespace QuestNotesCommon.Enums
 
         None = Passive,
 
-        Active = Action
+        Active = Action,
+
+        /// <summary>
+        /// 使用時
+        /// </summary>
+        [Attribute.Browsable(false)]
+        OnUse = 3
     }
 }

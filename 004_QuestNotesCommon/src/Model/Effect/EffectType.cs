@@ -126,5 +126,11 @@ namespace QuestNotesCommon.Model.Effect
         Recipe,
 
         UseWill,
+
+        /// <summary>
+        /// レシピ(Recipe の別名)
+        /// </summary>
+        [Browsable(false)]
+        RecipeItem = Recipe,
     }
 }

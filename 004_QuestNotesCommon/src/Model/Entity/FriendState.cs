@@ -12,5 +12,11 @@ namespace QuestNotesCommon.Model.Entity
 
         [Label("保留")]
         Invited,
+
+        Accepted = None,
+
+        Waiting = Invited,
+
+        Requesting = Inviting,
     }
 }

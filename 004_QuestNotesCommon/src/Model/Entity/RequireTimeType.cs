@@ -17,6 +17,8 @@ namespace QuestNotesCommon.Model.Entity
         Medium,
 
         [Label("2時間以上")]
-        Long
+        Long,
+
+        Infinity = None
     }
 }

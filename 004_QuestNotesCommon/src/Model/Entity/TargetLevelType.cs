@@ -28,5 +28,7 @@ namespace QuestNotesCommon.Model.Entity
         Over,
 
         Unspecified = None,
+
+        NoConstraint = None,
     }
 }

@@ -19,6 +19,11 @@ namespace QuestNotesCommon.Model.Event
 
         [Description("ボード全員で同期するイベントを指定します。")]
         [Label("全員")]
-        Board
+        Board,
+
+        [Description("カードのイベントを指定します。")]
+        [Label("カード")]
+        [Browsable(false)]
+        Card
     }
 }

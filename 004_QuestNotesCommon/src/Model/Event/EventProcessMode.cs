@@ -6,6 +6,10 @@ namespace QuestNotesCommon.Model.Event
         Default,
         Skip,
         Auto,
-        Suspend
+        Suspend,
+
+        Break = Suspend,
+
+        Message = Auto
     }
 }

@@ -72,5 +72,11 @@ namespace QuestNotesCommon.Command
         /// </summary>
         [Browsable(false)]
         ItemSelection = Item,
+
+        /// <summary>
+        /// ダンジョンの選択
+        /// </summary>
+        [Browsable(false)]
+        DungeonSelection = 7,
     }
 }

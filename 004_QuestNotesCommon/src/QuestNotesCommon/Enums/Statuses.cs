@@ -378,6 +378,8 @@ namespace QuestNotesCommon.Enums
 
         Non = None,
 
-        Empty = None
+        Empty = None,
+
+        NoConstraint = None
     }
 }

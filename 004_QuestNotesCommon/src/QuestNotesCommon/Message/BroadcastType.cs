@@ -49,5 +49,15 @@ namespace QuestNotesCommon.Message
         /// グローバル(personalで送ったキャラクター以外の参加者に配信)
         /// </summary>
         PersonalGlobal,
+
+        /// <summary>
+        /// キャラクター
+        /// </summary>
+        Character,
+
+        /// <summary>
+        /// 全体(盤面 Board の別名)
+        /// </summary>
+        All = Board,
     }
 }

@@ -1,10 +1,8 @@
 using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Document.Elements;
-using QuestNotesClientHtml.View.Main.DataSource;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.ViewModel.Editor;
-using QuestNotesCommon.DataSource;
 using QuestNotesCommon.Dependency;
 
 namespace QuestNotesClientHtml.View.Main.Editor

@@ -7,6 +7,7 @@ using QuestNotesCommon.Interface;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Message;
 using QuestNotesCommon.Model;
+using QuestNotesCommon.Utility;
 
 namespace QuestNotesClientHtml.View.Main.Log
 {

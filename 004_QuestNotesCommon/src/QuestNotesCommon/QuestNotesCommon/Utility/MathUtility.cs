@@ -41,7 +41,7 @@ namespace QuestNotesCommon.Utility
             throw new InvalidOperationException("not supported type");
         }
 
-        public static string GetSignedValueString(int value, bool isShowZero = true, bool hasPlusSign = true, Func<bool> hasPlusFunc = null)
+        public static string GetSignedValueString(this int value, bool isShowZero = true, bool hasPlusSign = true, Func<bool> hasPlusFunc = null)
         {
             if (value == 0 && !isShowZero)
                 return "";

@@ -1,4 +1,3 @@
-using QuestNotesCommon.Result;
 using PhoneGapSharpCore.Json;
 
 namespace QuestNotesClientHtml.View.Main.Window

@@ -65,7 +65,7 @@ namespace QuestNotesClientHtml.View.Main.Window.Quest
             {
                 if (this.reviewView.Validate())
                 {
-                    TaskExtend.ContinueWithOnDispatcher(this.reviewView.SendReview(), delegate (Task p) {
+                    QuestNotesCommon.Extend.TaskExtend.ContinueWithOnDispatcher(this.reviewView.SendReview(), delegate (Task p) {
                         this._viewModel.CharacterScenario.Commit();
                         this.Window.Close();
                     });

@@ -50,7 +50,7 @@ namespace QuestNotesClientHtml.View.Main.Window.Quest
         {
             this.loadingView.Visibility = Visibility.Visible;
             this.pullToRefreshView.IsEnabled = false;
-            TaskExtend.ContinueWithOnDispatcher<System.Collections.Generic.List<CharacterScenario>>(this._viewModel.LoadNext(), delegate (Task<System.Collections.Generic.List<CharacterScenario>> p) {
+            QuestNotesCommon.Extend.TaskExtend.ContinueWithOnDispatcher<System.Collections.Generic.List<CharacterScenario>>(this._viewModel.LoadNext(), delegate (Task<System.Collections.Generic.List<CharacterScenario>> p) {
                 this.loadingView.Visibility = Visibility.Invisible;
                 if (p.Result.Count == this._viewModel.CountPerPage)
                 {

@@ -1,5 +1,4 @@
 using PhoneGapSharpCore;
-using PhoneGapSharpCore.Bridge;
 using PhoneGapSharpCore.Document;
 using QuestNotesClientHtml.Model;
 using QuestNotesClientHtml.View.Main.Log;

@@ -12,6 +12,9 @@ using QuestNotesCommon.ViewModel;
 
 namespace QuestNotesClientHtml.View.Main.Log
 {
+    using BindableAttribute = PhoneGapSharpCore.Json.BindableAttribute;
+    using UserDataManager = QuestNotesCommon.Manager.UserDataManager;
+
     public class ListableLogViewModel : LogViewModel
     {
         [Bindable]

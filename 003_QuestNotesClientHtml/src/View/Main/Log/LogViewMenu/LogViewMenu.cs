@@ -1,11 +1,8 @@
 using System;
 using PhoneGapSharpCore;
-using PhoneGapSharpCore.Bridge;
 using PhoneGapSharpCore.Document;
-using QuestNotesClientHtml.Controls;
 using QuestNotesClientHtml.Manager;
 using QuestNotesClientHtml.Model;
-using QuestNotesClientHtml.Model.Command;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model;

@@ -154,6 +154,10 @@ namespace QuestNotesCommon.ViewModel.Quest
             {
                 scenarioQuery = (Simple.OData.Client.IClientWithCommand<Scenario>)scenarioQuery.OrderByDescending(Capitalize.With("WeeklyPlayCount"));
             }
+            else if (type == RankingType.New)
+            {
+                scenarioQuery = (Simple.OData.Client.IClientWithCommand<Scenario>)scenarioQuery.OrderByDescending(Capitalize.With("PublishDate"));
+            }
             return scenarioQuery;
         }
         public Task<List<Scenario>> SearchNext()

@@ -32,7 +32,7 @@ namespace PhoneGapSharpCore.Utility
         }
 
 
-        static public string ReplaceNewLineEncoded(string text)
+        static public string ReplaceNewLineEncoded(this string text)
         {
             return ReplaceNewLine(Encode(text));
         }

@@ -50,6 +50,7 @@ namespace QuestNotesClientHtml.View.Main.Window.Message
 
             if (inputDataType == InputDataType.CharacterSelection ||
                 inputDataType == InputDataType.DungeonSelection ||
+                inputDataType == InputDataType.Skill ||
                 inputDataType == InputDataType.ItemSelection)
             {
                 this.AddSelectorView(inputDataType);

@@ -9,7 +9,6 @@ using QuestNotesClientHtml.View.Main.Panel;
 using PhoneGapSharpCore.Document.Elements;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Extend;
-using QuestNotesCommon.Model.VariableValue;
 using QuestNotesCommon.Enums;
 
 namespace QuestNotesClientHtml.View.Main.Window.Party

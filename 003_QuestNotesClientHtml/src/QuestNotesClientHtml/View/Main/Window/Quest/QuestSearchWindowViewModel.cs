@@ -13,6 +13,8 @@ using QuestNotesCommon.ViewModel.Quest;
 
 namespace QuestNotesClientHtml.View.Main.Window.Quest
 {
+    using ScenarioType = QuestNotesCommon.ViewModel.Quest.ScenarioType;
+
     public class QuestSearchWindowViewModel : QuestSearchViewModel
     {
         #region プロパティ

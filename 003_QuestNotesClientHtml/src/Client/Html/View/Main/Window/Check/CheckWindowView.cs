@@ -12,7 +12,6 @@ using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Event;
 using QuestNotesCommon.Utility;
-using QuestNotesClientHtml.View.Hud;
 using QuestNotesClientHtml.View.Main.Panel.TacticsPanel;
 
 namespace QuestNotesClientHtml.View.Main.Window.Check

@@ -1,6 +1,7 @@
 using System;
 using QuestNotesClientHtml.View.Main.Panel;
 using QuestNotesClientHtml.View.Main.Panel.CommunityPanel;
+using QuestNotesClientHtml.View.Main.Panel.SelectorPanel;
 using QuestNotesCommon.Manager;
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Document;

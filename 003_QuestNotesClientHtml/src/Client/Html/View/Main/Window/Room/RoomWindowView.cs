@@ -32,7 +32,7 @@ namespace QuestNotesClientHtml.View.Main.Window.Room
 				}
 
 				_faceUrl = value;
-				RaisePropertyChanged(() => FaceUrl);
+				RaisePropertyChanged(Capitalize.With(nameof(FaceUrl)));
 			}
 		}
 
@@ -78,7 +78,7 @@ namespace QuestNotesClientHtml.View.Main.Window.Room
 
 		private void ImgStamp_Clicked(object sender, HtmlElementEventArgs e)
 		{
-			var selector = new IconSelectorView(isStampMode :true);
+			var selector = new IconSelectorView(isStamp :true);
 			selector.Selected +=  (s, e2) =>
 			{
 				_roomLogView.SendStampMessage(e2.Value);
@@ -88,7 +88,7 @@ namespace QuestNotesClientHtml.View.Main.Window.Room
 
 		private void ImgFace_Clicked(object sender, HtmlElementEventArgs e)
 		{
-			var selector = new IconSelectorView(isStampMode: false);
+			var selector = new IconSelectorView(isStamp: false);
 			selector.Selected += (s, e2) =>
 			{
 				_roomLogView.FaceId = e2.Value;
@@ -149,7 +149,7 @@ namespace QuestNotesClientHtml.View.Main.Window.Room
 		void TextBox_KeyUp(object sender, KeyEventArgs e)
 		{
 			if (e.KeyCode == KeyCode.Enter) {
-				TaskExtend.ContinueWithOnDispatcher(inputText.DelayBlur(), p =>
+				QuestNotesCommon.Extend.TaskExtend.ContinueWithOnDispatcher(inputText.DelayBlur(), p =>
 				{
 					Send();
 					inputText.Focus();

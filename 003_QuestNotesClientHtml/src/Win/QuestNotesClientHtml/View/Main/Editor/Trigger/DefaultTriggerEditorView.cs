@@ -6,15 +6,11 @@ using QuestNotesCommon.Attribute;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Model.Scenario;
-using QuestNotesCommon.Resource;
 using QuestNotesCommon.Utility;
 using PhoneGapSharpCore.Document.Elements;
-using PhoneGapSharpCore.Json.Extend;
-using PhoneGapSharpCore.Phoneme;
 using PhoneGapSharpCore;
 using QuestNotesCommon.Trigger;
 using QuestNotesCommon.Enums;
-using PhoneGapSharpCore.Phoneme.Effect;
 
 namespace QuestNotesClientHtml.View.Main.Editor.Trigger
 {

@@ -1,10 +1,8 @@
 using PhoneGapSharpCore.Document;
-using PhoneGapSharpCore.Json.Extend;
 using QuestNotesCommon.Attribute;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Interface;
-using QuestNotesCommon.Resource;
 using QuestNotesCommon.Trigger;
 using QuestNotesCommon.Utility;
 

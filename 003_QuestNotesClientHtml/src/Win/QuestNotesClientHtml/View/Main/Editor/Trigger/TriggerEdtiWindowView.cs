@@ -7,7 +7,6 @@ using QuestNotesCommon.Enums;
 using QuestNotesCommon.Utility;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon;
-using QuestNotesCommon.Resource;
 using QuestNotesClientHtml.Manager;
 
 namespace QuestNotesClientHtml.View.Main.Editor.Trigger
