@@ -18,6 +18,12 @@ namespace QuestNotesCommon.Enums
 
         Active = Action,
 
-        AlwaysEffected = Passive
+        AlwaysEffected = Passive,
+
+        /// <summary>
+        /// 使用時
+        /// </summary>
+        [Attribute.Browsable(false)]
+        OnUse = 3
     }
 }
