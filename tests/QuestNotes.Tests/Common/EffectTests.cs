@@ -21,7 +21,7 @@ namespace QuestNotes.Tests.Common
 
         public EffectTests()
         {
-            // 火+3・斬+2 の攻撃者と、HP12・火防御1・防御2・火に弱い標的
+            // 火+3・斬+2 の攻撃者と、HP12・火防御1・防御2・火に耐性のある標的
             _hero = GameHost.Start();
             _hero.CharacterBase.RevisionData = new RevisionData { HP = 20, SP = 10, AP = 10, Will = 3, Fire = 3, Cut = 2 };
             _hero.RefreshRevision();
@@ -30,7 +30,7 @@ namespace QuestNotes.Tests.Common
                 p.HP = 12;
                 p.FireDef = 1;
                 p.Def = 2;
-                p.TolerantDatas.Add(new TolerantData { ElementType = ElementType.Fire, TolerantType = TolerantType.Weak });
+                p.TolerantDatas.Add(new TolerantData { ElementType = ElementType.Fire, TolerantType = TolerantType.Resist });
             });
         }
 
@@ -52,19 +52,19 @@ namespace QuestNotes.Tests.Common
         }
 
         [Fact]
-        public void DamageAddsTheBonusesTakesTheDefencesAndAppliesTheWeaknessThenKnocksOutAtZero()
+        public void DamageAddsTheBonusesTakesTheDefencesAndTheResistanceAndKnocksOutAtZero()
         {
-            // (6 + 火3-1 + 斬2-0 - 防御2) = 8、火に弱い: 8 + 8/3 = 10
+            // (6 + 火3-1 + 斬2-0 - 防御2) = 8、火に耐性: 8 - 8/3 = 6
             Act(Damage(6));
 
-            Assert.Equal(10, _goblin.DamageHP);
-            Assert.Equal(2, _goblin.CurrentHP);
+            Assert.Equal(6, _goblin.DamageHP);
+            Assert.Equal(6, _goblin.CurrentHP);
             Assert.False(_goblin.IsKnockedOut());
-            Assert.Contains(GameHost.View.Messages, p => p.Contains("goblinに10のダメージ"));
+            Assert.Contains(GameHost.View.Messages, p => p.Contains("goblinに6のダメージ"));
 
             Act(Damage(6));
 
-            Assert.True(_goblin.CurrentHP <= 0);
+            Assert.Equal(0, _goblin.CurrentHP);
             Assert.True(_goblin.IsKnockedOut());
         }
 
@@ -85,14 +85,14 @@ namespace QuestNotes.Tests.Common
         [Fact]
         public void ARateModifierDoublesOrHalvesTheRolledValue()
         {
-            // 基本値6が12になり: (12 + 2 + 2 - 2) = 14、火に弱い: 14 + 4 = 18
+            // 基本値6が12になり: (12 + 2 + 2 - 2) = 14、火に耐性: 14 - 4 = 10
             Act(Damage(6, new RateValueModifier { RateValuModifierType = RateValuModifierType.Double }));
-            Assert.Equal(18, _goblin.DamageHP);
+            Assert.Equal(10, _goblin.DamageHP);
 
-            // 基本値6が3になり: (3 + 2 + 2 - 2) = 5、火に弱い: 5 + 1 = 6
+            // 基本値6が3になり: (3 + 2 + 2 - 2) = 5、火に耐性: 5 - 1 = 4
             _goblin.RefreshStatus();
             Act(Damage(6, new RateValueModifier { RateValuModifierType = RateValuModifierType.Half }));
-            Assert.Equal(6, _goblin.DamageHP);
+            Assert.Equal(4, _goblin.DamageHP);
         }
     }
 }

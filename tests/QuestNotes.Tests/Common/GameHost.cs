@@ -48,8 +48,7 @@ namespace QuestNotes.Tests.Common
             Errors.Clear();
             DataContainerManager.Iniitalize();
             UserDataManager.Iniitalize();
-            // 004 の処理クラスは Initialize 自身が加える（ホストは 003 など他のアセンブリを渡す）
-            ConsumerContainer.Initialize(new System.Reflection.Assembly[0]);
+            ConsumerContainer.Initialize(typeof(UserDataManager).Assembly);
             UserDataManager.Random = new Random(seed);
             UserDataManager.AsyncContext = new InlineAsyncContext();
             UserDataManager.LocalDatabaseManager = new MemoryDatabase();

@@ -121,7 +121,7 @@ namespace QuestNotesCommon.Dependency
 
             var currentAssembly = Assembly.GetExecutingAssembly().GetTypes();
 
-            var types = assemblies.SelectMany(p => p.GetTypes()).Concat(currentAssembly);
+            var types = assemblies.SelectMany(p => p.GetTypes()).Concat(currentAssembly).Distinct();
 
             foreach (var type in types)
             {
