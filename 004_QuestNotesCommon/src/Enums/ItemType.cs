@@ -47,6 +47,8 @@ namespace QuestNotesCommon.Enums
         [Attribute.Label("アクセサリー")]
         Accessory,
 
-        Other = None
+        Other = None,
+        Consumable = UseItem,
+        Leg = Foot
     }
 }

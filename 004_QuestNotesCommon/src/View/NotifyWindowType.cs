@@ -109,6 +109,12 @@ namespace QuestNotesCommon.View
 		XLarge,
 
 		/// <summary>
+		/// 確認です。
+		/// </summary>
+		[Label("確認")]
+		Ok,
+
+		/// <summary>
 		/// 情報です(Info の別名)。
 		/// </summary>
 		Information = Info,

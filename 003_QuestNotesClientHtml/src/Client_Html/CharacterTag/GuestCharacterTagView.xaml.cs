@@ -6,7 +6,6 @@ using QuestNotesCommon.Extend;
 using QuestNotesCommon.Model.Entity;
 using PhoneGapSharpCore;
 using QuestNotesCommon.Message;
-using QuestNotesCommon.Result;
 
 namespace QuestNotesClientHtml.View.Main.CharacterTag
 {

@@ -2,7 +2,6 @@ using PhoneGapSharpCore.Document;
 using System.Collections.Specialized;
 using QuestNotesCommon.Message;
 using QuestNotesCommon.Manager;
-using QuestNotesClientHtml.View.Main.Handle;
 using QuestNotesCommon.Model.Entity;
 
 namespace QuestNotesClientHtml.View.Main.CharacterTag

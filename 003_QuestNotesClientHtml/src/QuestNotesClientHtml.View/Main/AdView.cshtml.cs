@@ -1,4 +1,3 @@
-using PhoneGapSharpCore.Device;
 using PhoneGapSharpCore.Document;
 using QuestNotesCommon.View;
 

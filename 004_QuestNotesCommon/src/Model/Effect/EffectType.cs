@@ -126,5 +126,18 @@ namespace QuestNotesCommon.Model.Effect
         Recipe,
 
         UseWill,
+
+        [Browsable(false)]
+        Knockout,
+
+        [Browsable(false)]
+        Freeze,
+
+        [Browsable(false)]
+        Miss,
+
+        Recovery = Recover,
+
+        Heal = Recover,
     }
 }

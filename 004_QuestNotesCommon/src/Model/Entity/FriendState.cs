@@ -12,5 +12,11 @@ namespace QuestNotesCommon.Model.Entity
 
         [Label("保留")]
         Invited,
+
+        Friended = None,
+
+        Confirmed = None,
+
+        WaitForAccept = Invited,
     }
 }

@@ -20,6 +20,9 @@ namespace QuestNotesCommon.Model.Entity
         [Label("チップオブジェクト")]
         TipObject,
 
+        [Label("その他")]
+        Other,
+
         None = NonPlayer,
 
         Npc = NonPlayer

@@ -29,6 +29,7 @@ namespace QuestNotesCommon.Model.Service
         BaseCharacter = 1 << 24,
         PlayerCharacter = 1 << 25,
         Status = 1 << 26,
-        Min = 1 << 27
+        Min = 1 << 27,
+        ExcludeCharacterItem = 1 << 28
     }
 }

@@ -18,5 +18,11 @@ namespace QuestNotesCommon.Message
         /// </summary>
         [Label("単語")]
         Word,
+
+        /// <summary>
+        /// ユーザー
+        /// </summary>
+        [Label("ユーザー")]
+        User,
     }
 }

@@ -49,5 +49,10 @@ namespace QuestNotesCommon.Message
         /// グローバル(personalで送ったキャラクター以外の参加者に配信)
         /// </summary>
         PersonalGlobal,
+
+        /// <summary>
+        /// 通知(通知ビューのログ)
+        /// </summary>
+        Notify,
     }
 }

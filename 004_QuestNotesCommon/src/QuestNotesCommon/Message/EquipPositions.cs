@@ -65,5 +65,45 @@ namespace QuestNotesCommon.Message
         [Label("なし")]
         [Description("装備する位置を指定しません。")]
         None,
+
+        /// <summary>
+        /// 右手(Right の別名)
+        /// </summary>
+        RightHand = Right,
+
+        /// <summary>
+        /// 左手(Left の別名)
+        /// </summary>
+        LeftHand = Left,
+
+        /// <summary>
+        /// 胴部(Protective の別名)
+        /// </summary>
+        Body = Protective,
+
+        /// <summary>
+        /// 頭部(ProtectiveHead の別名)
+        /// </summary>
+        Head = ProtectiveHead,
+
+        /// <summary>
+        /// 足部(ProtectiveFoot の別名)
+        /// </summary>
+        Leg = ProtectiveFoot,
+
+        /// <summary>
+        /// アクセサリー(Sub の別名)
+        /// </summary>
+        LeftFinger = Sub,
+
+        /// <summary>
+        /// アクセサリー2(Sub2 の別名)
+        /// </summary>
+        Arm = Sub2,
+
+        /// <summary>
+        /// アクセサリー3(Sub3 の別名)
+        /// </summary>
+        Waist = Sub3,
     }
 }

@@ -1,9 +1,7 @@
 using System.Threading.Tasks;
 using PhoneGapSharpCore;
-using PhoneGapSharpCore.Device;
 using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Extend;
-using QuestNotesCommon.Model.Background;
 using QuestNotesCommon.Utility;
 
 namespace QuestNotesClientHtml.View.Main

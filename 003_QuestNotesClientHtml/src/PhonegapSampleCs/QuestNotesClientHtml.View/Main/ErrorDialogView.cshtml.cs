@@ -1,5 +1,4 @@
 using System;
-using PhoneGapSharpCore.Device;
 using PhoneGapSharpCore.Document;
 using QuestNotesCommon.View;
 using QuestNotesCommon.ViewModel;

@@ -2,13 +2,11 @@ using System;
 
 using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Extend;
-using PhoneGapSharpCore.Device;
 using QuestNotesCommon.View;
 using QuestNotesCommon.Message;
 using QuestNotesCommon.ViewModel;
 using QuestNotesCommon.Command;
 using QuestNotesCommon.Model.View;
-using QuestNotesCommon.Model.Background;
 using System.Dynamic;
 using QuestNotesCommon.Interface;
 using QuestNotesCommon.Model.Character;

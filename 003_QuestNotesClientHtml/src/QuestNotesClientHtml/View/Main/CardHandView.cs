@@ -135,7 +135,7 @@ namespace QuestNotesClientHtml.View.Main
                     OnCardSelected(cardAction.EffectableData);
                 };
 
-                DetailUtility.BindEvent(card.Container, action.EffectableData);
+                QuestNotesClientHtml.Utility.DetailUtility.BindEvent(card.Container, action.EffectableData);
                 
                 card.Panned += (s, e) =>
                 {

@@ -106,10 +106,10 @@ namespace QuestNotesClientHtml.View.Main
             }
         }
 
-        public IconSelectorView(bool isStamp)
+        public IconSelectorView(bool isStampMode)
         {
             InitializeComponent();
-            var viewModel = new IconSelectorViewModel(isStamp);
+            var viewModel = new IconSelectorViewModel(isStampMode);
             this.DataContext = viewModel;
         }
 

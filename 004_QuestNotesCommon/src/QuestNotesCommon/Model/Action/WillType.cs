@@ -47,5 +47,29 @@ namespace QuestNotesCommon.Model.Action
         /// </summary>
         [Description("")]
         Default = None,
+
+        /// <summary>
+        /// 効果値（<see cref="Value"/>の別名）
+        /// </summary>
+        [Description("効果に +6の修正を与えます。")]
+        Activation = Value,
+
+        /// <summary>
+        /// AP（<see cref="AP"/>の別名）
+        /// </summary>
+        [Description("消費APに -3の修正を与えます。")]
+        LongRun = AP,
+
+        /// <summary>
+        /// SP（<see cref="SP"/>の別名）
+        /// </summary>
+        [Description("消費SPをなくします。")]
+        Back = SP,
+
+        /// <summary>
+        /// 最後のWillの取り消し（<see cref="None"/>の別名）
+        /// </summary>
+        [Description("")]
+        ReJudge = None,
     }
 }

@@ -116,6 +116,14 @@ namespace QuestNotesCommon.Model.View
         }
 
         /// <summary>
+        /// #RRGGBB 形式のカラーコード（不透明度は含まない）
+        /// </summary>
+        public string ToColorCode()
+        {
+            return string.Format("#{0:X2}{1:X2}{2:X2}", R, G, B);
+        }
+
+        /// <summary>
         /// #AARRGGBB 形式のカラーコード
         /// </summary>
         public override string ToString()

@@ -4,7 +4,6 @@ using System.Collections.Specialized;
 using System.Linq;
 using QuestNotesClientHtml.Utility;
 using QuestNotesClientHtml.View.Main.Panel.TacticsPanel;
-using QuestNotesClientHtml.View.Parts;
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Utility;
@@ -158,8 +157,8 @@ namespace QuestNotesClientHtml.View.Main.Board
             if (UserDataManager.ActionManager.TargetRequest.Request != null)
             {
                 UserDataManager.ActionManager.TargetRequest.SelectTarget(
-                    value: null,
-                    location: this.SelectedLocation);
+                    targetId: null,
+                    point: this.SelectedLocation);
                 return;
             }
 

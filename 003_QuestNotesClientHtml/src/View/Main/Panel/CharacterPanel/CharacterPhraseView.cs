@@ -33,17 +33,17 @@ public class CharacterPhraseView : HtmlControlBase
     /// <param name="e">イベント引数</param>
     void CharacterPhraseView_Loaded(object sender, EventArgs e)
     {
-        Add(CreateEditBox(PhraseType.PhStart));
-        Add(CreateEditBox(PhraseType.PhWaiting));
-        Add(CreateEditBox(PhraseType.Called));
-        Add(CreateEditBox(PhraseType.CmbWin));
-        Add(CreateEditBox(PhraseType.GiveItem));
-        Add(CreateEditBox(PhraseType.AlChChange));
-        Add(CreateEditBox(PhraseType.BadStatus));
-        Add(CreateEditBox(PhraseType.Escape));
-        Add(CreateEditBox(PhraseType.Dead));
-        Add(CreateEditBox(PhraseType.PhDeath));
-        Add(CreateEditBox(PhraseType.GuardEffective));
+        Add(CreateEditBox(PhraseType.FirstPerson));
+        Add(CreateEditBox(PhraseType.SecondPerson));
+        Add(CreateEditBox(PhraseType.InviteParty));
+        Add(CreateEditBox(PhraseType.QuestClear));
+        Add(CreateEditBox(PhraseType.QuestFailure));
+        Add(CreateEditBox(PhraseType.CheckSuccess));
+        Add(CreateEditBox(PhraseType.CheckFailure));
+        Add(CreateEditBox(PhraseType.Assisted));
+        Add(CreateEditBox(PhraseType.Injured));
+        Add(CreateEditBox(PhraseType.Knockedout));
+        Add(CreateEditBox(PhraseType.Invited));
     }
 
     /// <summary>

@@ -59,12 +59,12 @@ public class CharacterStatusView : HtmlControlBase
         _classViews = new List<ClassView>();
 
         _statusViews = new List<StatusView>();
-        _statusViews.Add(new StatusView() { StatusType = Statuses.Physical, });
-        _statusViews.Add(new StatusView() { StatusType = Statuses.Mentality, });
-        _statusViews.Add(new StatusView() { StatusType = Statuses.Agile, });
-        _statusViews.Add(new StatusView() { StatusType = Statuses.Intellectual, });
-        _statusViews.Add(new StatusView() { StatusType = Statuses.Moral, });
-        _statusViews.Add(new StatusView() { StatusType = Statuses.Charm, });
+        _statusViews.Add(new StatusView() { StatusType = Statuses.Strength, });
+        _statusViews.Add(new StatusView() { StatusType = Statuses.Intelligence, });
+        _statusViews.Add(new StatusView() { StatusType = Statuses.Sense, });
+        _statusViews.Add(new StatusView() { StatusType = Statuses.Dexterity, });
+        _statusViews.Add(new StatusView() { StatusType = Statuses.Agility, });
+        _statusViews.Add(new StatusView() { StatusType = Statuses.Constitution, });
         _statusViews.ForEach(p =>
                              {
                                  p.SetDefaultMode();

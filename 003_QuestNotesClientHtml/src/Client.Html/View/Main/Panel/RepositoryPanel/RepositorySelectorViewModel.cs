@@ -1,10 +1,8 @@
 using QuestNotesClientHtml.Extend;
 using PhoneGapSharpCore.Json;
 using PhoneGapSharpCore;
-using PhoneGapSharpCore.Interface;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Model.MainData.PlayerData;
 using QuestNotesCommon.Utility;
 using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Utility;

@@ -4,10 +4,8 @@ using System.Linq;
 using QuestNotesClientHtml.Extend;
 using PhoneGapSharpCore.Json;
 using PhoneGapSharpCore;
-using PhoneGapSharpCore.Interface;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Model.MainData.PlayerData;
 using QuestNotesCommon.Utility;
 using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Utility;
@@ -18,7 +16,6 @@ using QuestNotesClientHtml.View.Main.Panel.SelectorPanel.Item;
 using QuestNotesCommon.Interface;
 using QuestNotesCommon.Extend;
 using System.Collections.Specialized;
-using QuestNotesCommon.Model.MainData;
 
 namespace QuestNotesClientHtml.View.Main.Panel.ShopPanel
 {

@@ -5,15 +5,13 @@ using QuestNotesClientHtml.Extend;
 using PhoneGapSharpCore.Json;
 using PhoneGapSharpCore;
 using System.Runtime.Serialization;
-using PhoneGapSharpCore.Interface;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Model.MainData.PlayerData;
 using QuestNotesCommon.Utility;
 using PhoneGapSharpCore.Utility;
 using QuestNotesCommon.Enums;
 using QuestNotesClientHtml.View.Common;
-using QuestNotesClientHtml.View.Converter;
+using QuestNotesClientHtml.View.Main.Panel.SelectorPanel;
 using QuestNotesCommon.Extend;
 
 namespace QuestNotesClientHtml.View.Main.Panel.SkillPanel

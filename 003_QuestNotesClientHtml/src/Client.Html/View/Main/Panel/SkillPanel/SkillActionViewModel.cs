@@ -3,20 +3,19 @@ using System.Threading.Tasks;
 using QuestNotesClientHtml.Extend;
 using PhoneGapSharpCore.Json;
 using PhoneGapSharpCore;
-using PhoneGapSharpCore.Interface;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Model.MainData.PlayerData;
 using QuestNotesCommon.Utility;
 using PhoneGapSharpCore.Utility;
 using QuestNotesCommon.Enums;
 using QuestNotesClientHtml.View.Common;
-using QuestNotesClientHtml.View.Converter;
 using QuestNotesCommon.Extend;
 using System.ComponentModel;
 
 namespace QuestNotesClientHtml.View.Main.Panel.SkillPanel
 {
+    using BindableAttribute = PhoneGapSharpCore.Json.BindableAttribute;
+
     public class SkillActionViewModel
          : OwnSkillViewModelBase
     {

@@ -20,12 +20,8 @@ using QuestNotesCommon.Model;
 using PhoneGapSharpCore.Json;
 using System.Collections;
 using QuestNotesCommon.Extend;
-using QuestNotesCommon.Utility.Dice;
-using QuestNotesCommon.Utility.Logics;
-using QuestNotesCommon.Event;
 using QuestNotesClientHtml.View.Common;
 using System.Collections.ObjectModel;
-using QuestNotesCommon.AsyncProcess;
 
 namespace QuestNotesClientHtml.View.Main.Board
 {

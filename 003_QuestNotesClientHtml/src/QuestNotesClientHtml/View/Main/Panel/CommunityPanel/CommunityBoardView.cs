@@ -1,17 +1,12 @@
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Document.Elements;
-using PhoneGapSharpCore.Media;
 using QuestNotesCommon.DataContainer;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Extend;
-using QuestNotesCommon.File;
 using QuestNotesCommon.Manager;
-using QuestNotesCommon.Model.Component;
 using QuestNotesCommon.Model.Effect;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Model.Id;
-using QuestNotesCommon.Model.Option;
 using QuestNotesClientHtml.View.Common;
 using QuestNotesClientHtml.View.Main.Panel.SelectorPanel.Character;
 
@@ -64,7 +59,7 @@ namespace QuestNotesClientHtml.View.Main.Panel.CommunityPanel
             }
         }
 
-        public void SetBoard(Board board)
+        public void SetBoard(QuestNotesCommon.Model.Entity.Board board)
         {
             spanBoardName.Text = board.Name;
 

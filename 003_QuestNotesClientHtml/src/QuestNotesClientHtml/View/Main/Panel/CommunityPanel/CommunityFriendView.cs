@@ -3,12 +3,9 @@ using PhoneGapSharpCore;
 using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Document.Elements;
 using QuestNotesCommon.Enums;
-using QuestNotesCommon.File;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Model.Option;
 using QuestNotesClientHtml.View.Main.Panel.SelectorPanel.Character;
-using QuestNotesCommon.Model.Id;
 
 namespace QuestNotesClientHtml.View.Main.Panel.CommunityPanel
 {

@@ -1,9 +1,7 @@
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Document.Elements;
-using PhoneGapSharpCore.Media;
 using QuestNotesCommon.Enums;
-using QuestNotesCommon.File;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Utility;
 

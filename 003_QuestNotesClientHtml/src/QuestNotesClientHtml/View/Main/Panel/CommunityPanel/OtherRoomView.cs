@@ -2,21 +2,16 @@ using System;
 using System.Linq;
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Document.Elements;
-using PhoneGapSharpCore.File;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Extend;
-using QuestNotesCommon.File;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Model.Option;
 using PhoneGapSharpCore.Document;
 using System.Threading.Tasks;
 using QuestNotesCommon.Model.Effect;
-using QuestNotesClientHtml.File;
 using QuestNotesClientHtml.View.Main.Panel.SelectorPanel.Character;
-using QuestNotesClientHtml.View.Main.Panel.SelectorPanel.Room;
+using QuestNotesClientHtml.View.Main.Panel.SelectorPanel;
 using QuestNotesClientHtml.View.Common;
-using QuestNotesCommon.Model.Id;
 using PhoneGapSharpCore.Json;
 
 namespace QuestNotesClientHtml.View.Main.Panel.CommunityPanel

@@ -3,9 +3,7 @@ using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Document.Elements;
 using QuestNotesCommon.DataContainer;
 using QuestNotesCommon.Extend;
-using QuestNotesCommon.File;
 using QuestNotesCommon.Manager;
-using QuestNotesCommon.Model.Component;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Utility;
 

@@ -1,18 +1,12 @@
 using System;
 using PhoneGapSharpCore;
-using PhoneGapSharpCore.Device;
 using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Document.Elements;
-using PhoneGapSharpCore.Media;
 using QuestNotesClientHtml.View.Common;
-using QuestNotesClientHtml.View.Common.StructuralListView;
 using QuestNotesCommon.DataContainer;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Model.Option;
-using QuestNotesCommon.Model.Parameter;
 using QuestNotesClientHtml.View.Main.Panel.SelectorPanel.Character;
-using QuestNotesClientHtml.View.Main.Panel.SelectorPanel.RelationVisualizer;
 
 
 namespace QuestNotesClientHtml.View.Main.Panel.CommunityPanel

@@ -8,7 +8,6 @@ using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Action;
 using PhoneGapSharpCore;
 using QuestNotesCommon.Extend;
-using QuestNotesCommon.Task;
 using QuestNotesCommon.Model.Board;
 
 namespace QuestNotesClientHtml.View.Main.Panel.TacticsPanel

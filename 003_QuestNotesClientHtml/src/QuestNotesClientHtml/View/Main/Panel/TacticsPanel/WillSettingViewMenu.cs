@@ -1,13 +1,11 @@
 using System;
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Document;
-using PhoneGapSharpCore.Media;
 using PhoneGapSharpCore.Document.Elements;
 using QuestNotesCommon.Model.Effect;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesClientHtml.View.Common;
 using QuestNotesCommon.Extend;
-using QuestNotesCommon.Model.Id;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Interface;

@@ -3,7 +3,6 @@ using QuestNotesClientHtml.View.Common;
 using PhoneGapSharpCore.Document;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Manager;
-using QuestNotesCommon.Util;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Attribute;
 using QuestNotesClientHtml.Utility;

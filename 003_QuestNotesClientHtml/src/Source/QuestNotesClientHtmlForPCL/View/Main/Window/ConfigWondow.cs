@@ -2,7 +2,6 @@ using PhoneGapSharpCore.Document;
 using QuestNotesClientHtml.View.Common;
 using QuestNotesCommon;
 using QuestNotesCommon.Dependency;
-using QuestNotesCommon.Util;
 
 namespace QuestNotesClientHtml.View.Main.Panel.ConfigPanel
 {

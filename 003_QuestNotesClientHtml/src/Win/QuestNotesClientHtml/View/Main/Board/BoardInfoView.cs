@@ -2,9 +2,7 @@ using System;
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Document.Elements;
-using PhoneGapSharpCore.Json.Extend;
 using QuestNotesClientHtml.Utility;
-using QuestNotesClientHtml.View.Main.Common;
 using QuestNotesClientHtml.View.Main.Panel;
 using QuestNotesClientHtml.View.Main.Panel.TacticsPanel;
 using QuestNotesClientHtml.View.Main.Window;
@@ -14,7 +12,6 @@ using QuestNotesCommon.Extend;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Scenario;
-using QuestNotesCommon.Resource;
 using QuestNotesCommon.Utility;
 
 namespace QuestNotesClientHtml.View.Main.Board
@@ -142,7 +139,7 @@ namespace QuestNotesClientHtml.View.Main.Board
 			}
 		}
 
-		public void SetBoard(BoardData boardData, Board board)
+		public void SetBoard(BoardData boardData, QuestNotesCommon.Model.Entity.Board board)
 		{
 			spanDefaultPanel.Visibility = Visibility.Hidden;
 

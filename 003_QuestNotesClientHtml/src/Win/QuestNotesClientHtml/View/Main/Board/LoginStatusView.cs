@@ -1,14 +1,11 @@
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Document.Elements;
-using PhoneGapSharpCore.Json.Extend;
-using QuestNotesClientHtml.View.Main.Common;
 using QuestNotesClientHtml.View.Main.Window;
 using QuestNotesCommon.Attribute;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Manager;
-using QuestNotesCommon.Resource;
 using QuestNotesCommon.Utility;
 
 namespace QuestNotesClientHtml.View.Main.Board

@@ -1,7 +1,6 @@
 using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Document.Elements;
 using QuestNotesClientHtml.View.Main.Panel.SkillPanel;
-using QuestNotesClientHtml.View.Main.Panel.TacticsPanel.ComonView;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Action;
 using QuestNotesCommon.Model.Action.Plot;

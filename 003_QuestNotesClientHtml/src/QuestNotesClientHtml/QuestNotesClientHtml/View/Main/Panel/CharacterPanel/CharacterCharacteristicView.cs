@@ -35,12 +35,12 @@ namespace QuestNotesClientHtml.View.Main.Panel.CharacterPanel
         public CharacterCharacteristicView()
         {
             InitializeComponent();
-            _controls.Add(new PersonalityView { StatusType = Statuses.CharacteristicAction });
-            _controls.Add(new PersonalityView { StatusType = Statuses.CharacteristicKnowledge });
-            _controls.Add(new PersonalityView { StatusType = Statuses.CharacteristicAppreaciation });
-            _controls.Add(new PersonalityView { StatusType = Statuses.CharacteristicActive });
-            _controls.Add(new PersonalityView { StatusType = Statuses.CharacteristicPassive });
-            _controls.Add(new PersonalityView { StatusType = Statuses.CharacteristicMind });
+            _controls.Add(new PersonalityView { StatusType = Statuses.Personality });
+            _controls.Add(new PersonalityView { StatusType = Statuses.Courtesy });
+            _controls.Add(new PersonalityView { StatusType = Statuses.Sensibility });
+            _controls.Add(new PersonalityView { StatusType = Statuses.Seriously });
+            _controls.Add(new PersonalityView { StatusType = Statuses.Devotedly });
+            _controls.Add(new PersonalityView { StatusType = Statuses.Movement });
             foreach (var control in _controls)
             {
                 control.Slider.IsEnabled = false;

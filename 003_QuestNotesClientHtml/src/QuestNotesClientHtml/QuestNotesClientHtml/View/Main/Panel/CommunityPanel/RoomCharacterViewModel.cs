@@ -2,13 +2,13 @@ using PhoneGapSharpCore.Document.Elements;
 using QuestNotesCommon;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Supervisor;
 using System.Threading.Tasks;
 using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Model.Service;
 using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore;
 using QuestNotesCommon.View;
+using QuestNotesClientHtml.View.Main.Panel.SelectorPanel;
 
 namespace QuestNotesClientHtml.View.Main.Panel.CommunityPanel
 {

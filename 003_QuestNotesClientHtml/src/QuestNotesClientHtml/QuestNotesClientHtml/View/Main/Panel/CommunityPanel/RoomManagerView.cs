@@ -11,7 +11,6 @@ using QuestNotesCommon.Extend;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
 
-using QuestNotesCommon.Supervisor;
 using QuestNotesCommon.View;
 using System;
 

@@ -4,7 +4,6 @@ using QuestNotesClientHtml.View.Main.Window.Room;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Supervisor;
 using System;
 
 namespace QuestNotesClientHtml.View.Main.Panel.CommunityPanel
@@ -32,7 +31,7 @@ namespace QuestNotesClientHtml.View.Main.Panel.CommunityPanel
             listView.SelectionChanged += listView_SelectionChanged;
         }
 
-        public void SetBoard(Board board)
+        public void SetBoard(QuestNotesCommon.Model.Entity.Board board)
         {
             (DataContext as RoomSearchWindowViewModel).Load();
         }

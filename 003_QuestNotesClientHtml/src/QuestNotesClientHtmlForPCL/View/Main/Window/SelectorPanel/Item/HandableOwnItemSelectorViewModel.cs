@@ -3,7 +3,6 @@ using QuestNotesCommon;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Manager;
-using QuestNotesCommon.Util;
 
 namespace QuestNotesClientHtml.View.Main.Panel.SelectorPanel.Item
 {
@@ -23,10 +22,10 @@ namespace QuestNotesClientHtml.View.Main.Panel.SelectorPanel.Item
 					var itemType = p.Item.ItemType;
 					switch (itemType)
 					{
-						case ItemType.Armor:
-						case ItemType.Weapons:
-						case ItemType.Ring:
-						case ItemType.SubOfWeapons:
+						case ItemType.Head:
+						case ItemType.Body:
+						case ItemType.Foot:
+						case ItemType.Accessory:
 							return false;
 					}
 

@@ -3,7 +3,6 @@ using QuestNotesCommon;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Manager;
-using QuestNotesCommon.Util;
 
 namespace QuestNotesClientHtml.View.Main.Panel.SelectorPanel.Item
 {

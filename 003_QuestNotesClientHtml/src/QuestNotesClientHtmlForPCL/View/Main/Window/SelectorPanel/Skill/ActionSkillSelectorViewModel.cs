@@ -8,7 +8,7 @@ namespace QuestNotesClientHtml.View.Main.Panel.SelectorPanel.Skill
 {
     public class ActionSkillSelectorViewModel : SelectorViewModelBase<CharacterSkill>
 	{
-		public Character Character { get; set; }
+		public QuestNotesCommon.Model.Entity.Character Character { get; set; }
 
 		public override System.Threading.Tasks.Task Load()
 		{

@@ -6,7 +6,7 @@ namespace QuestNotesClientHtml.View.Main.Panel.SelectorPanel.Skill
 {
 	public class ReactionSkillSelectorViewModel : SelectorViewModelBase<QuestNotesCommon.Model.Entity.CharacterSkill>
 	{
-		public Character Character{ get;set;}
+		public QuestNotesCommon.Model.Entity.Character Character{ get;set;}
 
 		public override System.Threading.Tasks.Task Load()
 		{

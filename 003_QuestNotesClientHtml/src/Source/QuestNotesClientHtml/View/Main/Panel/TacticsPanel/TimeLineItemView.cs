@@ -5,9 +5,6 @@ using PhoneGapSharpCore;
 using PhoneGapSharpCore.Json;
 using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Document.Elements;
-using PhoneGapSharpCore.Navigator;
-using PhoneGapSharpCore.Navigator.Notification;
-using PhoneGapSharpCore.Document.Html;
 using QuestNotesCommon;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json;
@@ -16,12 +13,12 @@ using QuestNotesCommon.Extend;
 using QuestNotesClientHtml.Utility;
 using QuestNotesClientHtml.Extend;
 using Newtonsoft.Json.Linq;
-using QuestNotesCommon.Resources;
-using Model = QuestNotesCommon.Model;
 using QuestNotesCommon.Model.Action;
 
 namespace QuestNotesClientHtml.View.Main.Panel.TacticsPanel
 {
+    using Model = QuestNotesCommon.Model;
+
     public class TimeLineViewModel : StructuralObjectBase
     {
         [Bindable]
