@@ -127,10 +127,23 @@ namespace QuestNotesCommon.Model.Effect
 
         UseWill,
 
+        [Browsable(false)]
+        Knockout,
+
+        [Browsable(false)]
+        Freeze,
+
+        [Browsable(false)]
+        Miss,
+
         /// <summary>
         /// レシピ(Recipe の別名)
         /// </summary>
         [Browsable(false)]
         RecipeItem = Recipe,
+
+        Recovery = Recover,
+
+        Heal = Recover,
     }
 }

@@ -18,5 +18,11 @@ namespace QuestNotesCommon.Model.Entity
         Waiting = Invited,
 
         Requesting = Inviting,
+
+        Friended = None,
+
+        Confirmed = None,
+
+        WaitForAccept = Invited,
     }
 }

@@ -56,6 +56,11 @@ namespace QuestNotesCommon.Message
         Character,
 
         /// <summary>
+        /// 通知(通知ビューのログ)
+        /// </summary>
+        Notify,
+
+        /// <summary>
         /// 全体(盤面 Board の別名)
         /// </summary>
         All = Board,
