@@ -75,6 +75,7 @@ namespace QuestNotes.Tests.Framework
         }
     }
 
+    [Collection("Framework")]
     public class FrameworkTests
     {
         private readonly RecordingWebView _webView = new RecordingWebView();

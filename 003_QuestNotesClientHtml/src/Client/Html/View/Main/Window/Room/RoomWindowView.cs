@@ -78,7 +78,7 @@ namespace QuestNotesClientHtml.View.Main.Window.Room
 
 		private void ImgStamp_Clicked(object sender, HtmlElementEventArgs e)
 		{
-			var selector = new IconSelectorView(isStamp :true);
+			var selector = new IconSelectorView(isStampMode :true);
 			selector.Selected +=  (s, e2) =>
 			{
 				_roomLogView.SendStampMessage(e2.Value);
@@ -88,7 +88,7 @@ namespace QuestNotesClientHtml.View.Main.Window.Room
 
 		private void ImgFace_Clicked(object sender, HtmlElementEventArgs e)
 		{
-			var selector = new IconSelectorView(isStamp: false);
+			var selector = new IconSelectorView(isStampMode: false);
 			selector.Selected += (s, e2) =>
 			{
 				_roomLogView.FaceId = e2.Value;
