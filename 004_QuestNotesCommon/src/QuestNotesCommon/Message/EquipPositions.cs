@@ -62,9 +62,6 @@ namespace QuestNotesCommon.Message
         [Label("足部")]
         [Description("足部に装備しているアイテムを指定します。")]
         ProtectiveFoot,
-        [Label("なし")]
-        [Description("装備する位置を指定しません。")]
-        None,
 
         /// <summary>
         /// 右手(Right の別名)
@@ -105,5 +102,10 @@ namespace QuestNotesCommon.Message
         /// アクセサリー3(Sub3 の別名)
         /// </summary>
         Waist = Sub3,
+
+        /// <summary>
+        /// 右手(Right の別名)
+        /// </summary>
+        None = Right,
     }
 }

@@ -216,7 +216,7 @@ namespace QuestNotesCommon.Model.Entity
             {
                 return true;
             }
-            else if ( posiiton == EquipPositions.Left || posiiton == EquipPositions.Right )
+            else if ( posiiton == EquipPositions.Left || posiiton == EquipPositions.None )
             {
                 if (
                     Item.ItemType != ItemType.Foot
