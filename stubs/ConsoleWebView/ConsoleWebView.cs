@@ -1,12 +1,18 @@
 // Stand-in for the phone's WebView (a renderer, not rebuilt here): a console IWebView.
 // It prints every script the program sends, one a line, and turns every line typed on its
 // input into the call the page would make: BindManager.Instance.Call(target, args...).
+// The page work that the program awaits and that no person answers is played here:
+// the IndexedDB of IndexDbClientView (getValue / setValue / clear), from a store of its own.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Document;
 using QuestNotesAndroid;
+using QuestNotesClientHtml.View;
 
 namespace ConsoleWebView
 {
@@ -14,9 +20,34 @@ namespace ConsoleWebView
     {
         private static readonly Regex _argumentRegex = new Regex("\"((?:[^\"\\\\]|\\\\.)*)\"|(\\S+)");
 
+        /// <summary>
+        /// the script of a control's method: (function(){return c5_.method(args);})(); or, awaited,
+        /// (function(){var result = c5_.method(args); return PhoneGapSharp.setTaskResult('7',result);})();
+        /// </summary>
+        private static readonly Regex _controlScriptRegex = new Regex(
+            @"^\(function\(\)\{(?:return|var result =) (\w+)\.(\w+)\((.*)\);(?: return PhoneGapSharp\.setTaskResult\('(\w+)',result\);)?\}\)\(\);$");
+
+        /// <summary>
+        /// one argument of a script: 'text', PhoneGapSharp.parseOrDefault('json'), or a number, true, false, null
+        /// </summary>
+        private static readonly Regex _scriptArgumentRegex = new Regex(
+            @"PhoneGapSharp\.parseOrDefault\('((?:[^'\\]|\\.)*)'\)|'((?:[^'\\]|\\.)*)'|([^,]+)");
+
         private readonly object _outputLocker = new object();
 
+        /// <summary>
+        /// the page's IndexedDB
+        /// </summary>
+        private readonly Dictionary<string, string> _database = new Dictionary<string, string>();
+
         public RootHtmlControl RootControl { get; set; }
+
+        public HubConnectionPage Hub { get; private set; }
+
+        public ConsoleWebView()
+        {
+            Hub = new HubConnectionPage(this);
+        }
 
         public void Navigate(string path)
         {
@@ -26,6 +57,77 @@ namespace ConsoleWebView
         public void Invoke(string script)
         {
             Print(script);
+            var match = _controlScriptRegex.Match(script);
+            if (match.Success)
+            {
+                var control = Find(RootControl, match.Groups[1].Value);
+                var args = _scriptArgumentRegex.Matches(match.Groups[3].Value).Cast<Match>().Select(ReadArgument).ToArray();
+                var taskId = match.Groups[4].Success ? match.Groups[4].Value : null;
+                if (control is IndexDbClientView)
+                {
+                    PlayDatabase(match.Groups[2].Value, args, taskId);
+                }
+                else if (control is SignalRClientView)
+                {
+                    Hub.Play(match.Groups[1].Value, match.Groups[2].Value, args, taskId);
+                }
+            }
+        }
+
+        private static HtmlControlBase Find(HtmlControlBase control, string id)
+        {
+            if (control == null || control.Id == id)
+            {
+                return control;
+            }
+            return control.Controls.ToList().Select(p => Find(p, id)).FirstOrDefault(p => p != null);
+        }
+
+        private static string ReadArgument(Match match)
+        {
+            if (match.Groups[1].Success)
+            {
+                return Regex.Replace(match.Groups[1].Value, @"\\(.)", "$1");
+            }
+            if (match.Groups[2].Success)
+            {
+                return Regex.Replace(match.Groups[2].Value, @"\\(.)", "$1");
+            }
+            var value = match.Groups[3].Value.Trim();
+            return value == "null" ? null : value;
+        }
+
+        private void PlayDatabase(string method, string[] args, string taskId)
+        {
+            string value = null;
+            lock (_database)
+            {
+                switch (method)
+                {
+                    case "getValue":
+                        _database.TryGetValue(args[0], out value);
+                        break;
+                    case "setValue":
+                        _database[args[0]] = args[1];
+                        break;
+                    case "clear":
+                        _database.Clear();
+                        break;
+                }
+            }
+            if (taskId != null)
+            {
+                SetTaskResult(taskId, value == null ? null : "|" + value);
+            }
+        }
+
+        /// <summary>
+        /// the page's answer to an awaited script, made the way the page makes it (a string with its leading '|')
+        /// </summary>
+        public void SetTaskResult(string taskId, string value)
+        {
+            var result = JsonConvert.SerializeObject(new Dictionary<string, string> { { "taskId", taskId }, { "value", value } });
+            Task.Run(() => BindManager.Instance.Call("SetTaskResult", "|" + result));
         }
 
         public void OnLoaded()
