@@ -3,8 +3,10 @@
 // input into the call the page would make: BindManager.Instance.Call(target, args...).
 // The page work that the program awaits and that no person answers is played here:
 // the IndexedDB of IndexDbClientView (getValue / setValue / clear), from a store of its own.
+// It also keeps what it printed (Scripts, Errors), so that a test can run the program on it.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -41,6 +43,15 @@ namespace ConsoleWebView
         private readonly Dictionary<string, string> _database = new Dictionary<string, string>();
 
         public RootHtmlControl RootControl { get; set; }
+
+        /// <summary>
+        /// where the scripts are printed (standard output by default)
+        /// </summary>
+        public TextWriter Output { get; set; } = Console.Out;
+
+        public List<string> Scripts { get; } = new List<string>();
+
+        public List<Exception> Errors { get; } = new List<Exception>();
 
         public HubConnectionPage Hub { get; private set; }
 
@@ -139,7 +150,8 @@ namespace ConsoleWebView
         {
             lock (_outputLocker)
             {
-                Console.Error.WriteLine(e);
+                Errors.Add(e);
+                (Output == Console.Out ? Console.Error : Output).WriteLine(e);
             }
         }
 
@@ -147,7 +159,8 @@ namespace ConsoleWebView
         {
             lock (_outputLocker)
             {
-                Console.WriteLine(line);
+                Scripts.Add(line);
+                Output.WriteLine(line);
             }
         }
 

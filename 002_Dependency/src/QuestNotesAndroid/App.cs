@@ -1,7 +1,15 @@
 using System.Net;
 using System.Reflection;
+using Android.Content.Res;
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Utility;
+using QuestNotesAndroid.Dependency;
+using QuestNotesClientHtml.Manager;
+using QuestNotesClientHtml.Utility;
+using QuestNotesCommon.Dependency;
+using QuestNotesCommon.Model.Client;
+using QuestNotesCommon.Utility;
+using UserDataManager = QuestNotesCommon.Manager.UserDataManager;
 
 namespace QuestNotesAndroid
 {
@@ -27,7 +35,32 @@ namespace QuestNotesAndroid
             };
             HtmlUtility.EncodeFunc = WebUtility.HtmlEncode;
             HtmlUtility.DecodeFunc = WebUtility.HtmlDecode;
-            BindManager.Instance.Load(new[] { Assembly.Load(new AssemblyName("QuestNotesClientHtml")) });
+
+            var clientAssembly = Assembly.Load(new AssemblyName("QuestNotesClientHtml"));
+            SerializeUtility.Serializer = new DefaultSerializer();
+            DependencyUtility.Current = new AndroidDependencyContext();
+            UserDataManager.AsyncContext = new HtmlAsyncContext();
+            UserDataManager.StorageManager = new StorageManager();
+            UserDataManager.LocalDatabaseManager = new LocalDatabaseManager();
+            UserDataManager.SoundManager = new SoundManager(new AssetManager());
+            UserDataManager.ConfigData = LoadConfigData();
+            UserDataManager.ActionManager = new ActionManager();
+            UserDataManager.EventManager = new EventManager();
+            ConsumerContainer.Initialize(new[] { typeof(UserDataManager).Assembly, clientAssembly });
+
+            BindManager.Instance.Load(new[] { clientAssembly });
+            // アセットを読み込んだら(OnAssetLoaded)ログイン画面を表示する
+            webView.RootControl.Loaded += (s, e) => AppStateUtility.ReturnToLoginView();
+        }
+
+        /// <summary>
+        /// 保存したコンフィグ(ConfigDataBase.Save)を読み込む
+        /// </summary>
+        private static ConfigDataBase LoadConfigData()
+        {
+            var config = new ConfigDataBase();
+            config.SetData(UserDataManager.StorageManager.Load(ConfigDataBase.ConfigDataStorageKey).Deserialize<ConfigDataBase>());
+            return config;
         }
 
         /// <summary>

@@ -55,7 +55,7 @@ namespace QuestNotes.Tests.Common
             UserDataManager.MainView = View = new TestMainView();
             UserDataManager.ConfigData = new ConfigDataBase { IsAllowEffectSound = false, IsEnableTutorial = false };
             UserDataManager.ActionManager = new TestActionManager();
-            UserDataManager.EventManager = new TestEventManager();
+            UserDataManager.EventManager = new QuestNotesClientHtml.Manager.EventManager();
             UserDataManager.QuestNotesClient = Server = new LoopbackClient();
             Server.Open();
             UserDataManager.ScenarioData = new ScenarioData { Id = "scenario" };
@@ -232,11 +232,6 @@ namespace QuestNotes.Tests.Common
         protected override void ShowWaitView() { }
         public override void SelectReaction(string characterId) { }
         public override void OnAddManualPlot(bool isAction) { }
-    }
-
-    public class TestEventManager : EventManagerBase
-    {
-        public override bool IsEnableBoardEnterEvent => true;
     }
 
     /// <summary>ゲームサーバーの代わり: 送られたメッセージを記録し、自分宛ての通知だけを送り返す</summary>

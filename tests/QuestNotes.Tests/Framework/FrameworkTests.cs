@@ -82,7 +82,9 @@ namespace QuestNotes.Tests.Framework
 
         public FrameworkTests()
         {
-            App.Start(_webView);
+            // the framework alone (App.Start goes on to the client's login view)
+            BindManager.Instance.WebView = _webView;
+            BindManager.Instance.Load(new[] { typeof(GreetingView).Assembly });
             Call("OnLoaded", "800", "1280");
             Call("OnAssetLoaded");
         }
