@@ -84,6 +84,7 @@ namespace QuestNotes.Tests.Framework
         {
             // the framework alone (App.Start goes on to the client's login view)
             BindManager.Instance.WebView = _webView;
+            TaskContext.RunOnContext = action => action();
             BindManager.Instance.Load(new[] { typeof(GreetingView).Assembly });
             Call("OnLoaded", "800", "1280");
             Call("OnAssetLoaded");
