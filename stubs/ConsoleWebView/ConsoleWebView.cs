@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using PhoneGapSharpCore;
@@ -36,6 +37,11 @@ namespace ConsoleWebView
             @"PhoneGapSharp\.parseOrDefault\('((?:[^'\\]|\\.)*)'\)|'((?:[^'\\]|\\.)*)'|([^,]+)");
 
         private readonly object _outputLocker = new object();
+
+        /// <summary>
+        /// set when the program awaits a page task that a person answers (typed as SetTaskResult)
+        /// </summary>
+        private readonly ManualResetEventSlim _personTaskAsked = new ManualResetEventSlim();
 
         /// <summary>
         /// the page's IndexedDB
@@ -82,6 +88,14 @@ namespace ConsoleWebView
                 {
                     Hub.Play(match.Groups[1].Value, match.Groups[2].Value, args, taskId);
                 }
+                else if (taskId != null)
+                {
+                    _personTaskAsked.Set();
+                }
+            }
+            else if (script.Contains("PhoneGapSharp.setTaskResult("))
+            {
+                _personTaskAsked.Set();
             }
         }
 
@@ -176,7 +190,10 @@ namespace ConsoleWebView
             {
                 return;
             }
-            BindManager.Instance.Call(words[0], words.Skip(1).ToArray()).Wait();
+            // the call ends, or waits for a task that the next lines answer
+            _personTaskAsked.Reset();
+            var call = BindManager.Instance.Call(words[0], words.Skip(1).ToArray());
+            WaitHandle.WaitAny(new[] { ((IAsyncResult)call).AsyncWaitHandle, _personTaskAsked.WaitHandle });
         }
 
         public static void Main(string[] args)
