@@ -1,0 +1,101 @@
+// Stand-in for the QuestNotes game server, which cannot be had here: its SignalR hub (GameHub, at "/hub"; pushes go
+// to the client method "ReceiveMessage"), its HTTP endpoints and its OData feeds. The code names them at *.example
+// URLs; with QUESTNOTES_SERVER set the client sends them here keeping path and query, so each is answered by its path.
+// Its state is in memory: every answer comes from what the run created (GameState). It references QuestNotesCommon so
+// that messages and entities are the project's own classes, read and written as the client reads and writes them.
+// Run: dotnet run --project stubs/GameServer [--urls http://127.0.0.1:5080]
+using System;
+using System.Linq;
+using System.Xml.Linq;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Newtonsoft.Json;
+using QuestNotesCommon.Enums;
+using QuestNotesCommon.Model.Entity;
+
+namespace GameServer
+{
+    public static class Program
+    {
+        public const string DefaultUrl = "http://127.0.0.1:5080";
+
+        public static void Main(string[] args)
+        {
+            var builder = WebApplication.CreateBuilder(args);
+            if (builder.Configuration["urls"] == null)
+            {
+                builder.WebHost.UseUrls(DefaultUrl);
+            }
+            builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
+            builder.Services.AddSingleton<GameState>();
+            builder.Services.AddSignalR().AddNewtonsoftJsonProtocol(p => p.PayloadSerializerSettings = new JsonSerializerSettings());
+            var app = builder.Build();
+            var state = app.Services.GetRequiredService<GameState>();
+            app.MapHub<GameHub>("/hub");
+
+            // 登録と認証: ヘッダーで受け取り、本文で答える(失敗は空)
+            app.MapPost("/Api/simpleregister.ashx", (HttpRequest request) =>
+            {
+                var password = Guid.NewGuid().ToString("N").Remove(8);
+                return Register(state, request.Headers["id"], password, null, true) ? password : "";
+            });
+            app.MapPost("/Api/register.ashx", (HttpRequest request) =>
+            {
+                return Register(state, request.Headers["id"], request.Headers["password"], request.Headers["mail"], false) ? "ok" : "";
+            });
+            app.MapPost("/Api/authenticate.ashx", (HttpRequest request) =>
+            {
+                lock (state)
+                {
+                    User user;
+                    string id = request.Headers["id"];
+                    if (id == null || !state.Users.TryGetValue(id, out user) || user.IsDeleted || user.Password != request.Headers["password"])
+                    {
+                        return "";
+                    }
+                    var key = Guid.NewGuid().ToString("N");
+                    state.Tokens[key] = id;
+                    return key;
+                }
+            });
+
+            // 版: この版のクライアント部品(QuestNotesCommon)の版を、最新かつ必須の版として答える
+            app.MapGet("/Api/Version.ashx", () =>
+            {
+                var version = typeof(User).Assembly.GetName().Version;
+                return version + "-" + version;
+            });
+            app.MapGet("/maintenance.txt", () => "");
+            app.MapGet("/Rss/history.ashx", () =>
+            {
+                lock (state)
+                {
+                    var items = state.History.AsEnumerable().Reverse().Select(p => new XElement("item",
+                        new XElement("title", p.Value), new XElement("description", p.Value), new XElement("pubDate", p.Key.ToUniversalTime().ToString("R"))));
+                    return Results.Text(new XDocument(new XElement("rss", new XElement("channel", items))).ToString(), "application/rss+xml");
+                }
+            });
+            app.Run();
+        }
+
+        /// <summary>
+        /// a new user, unless the id is taken
+        /// </summary>
+        private static bool Register(GameState state, string id, string password, string mail, bool isSimple)
+        {
+            lock (state)
+            {
+                if (string.IsNullOrEmpty(id) || string.IsNullOrEmpty(password) || state.Users.ContainsKey(id))
+                {
+                    return false;
+                }
+                state.Users[id] = new User { Id = id, Name = id, Password = password, EmailAddress = mail, IsSimple = isSimple, UserType = UserType.Free, HighestUserType = UserType.Free };
+                state.AddHistory("新しいユーザーが登録されました。");
+                return true;
+            }
+        }
+    }
+}
