@@ -49,6 +49,12 @@ namespace Simple.OData.Client
         internal JArray GetEntries(string commandText)
         {
             var url = this.Settings.UrlBase.TrimEnd('/') + "/" + commandText;
+            var server = Environment.GetEnvironmentVariable("QUESTNOTES_SERVER");
+            if (!string.IsNullOrEmpty(server))
+            {
+                // the setting QUESTNOTES_SERVER points every request at the game-server stand-in, keeping path and query
+                url = server.TrimEnd('/') + new Uri(url).PathAndQuery;
+            }
             using (var request = new HttpRequestMessage(HttpMethod.Get, url))
             {
                 request.Headers.Add("Accept", "application/json");

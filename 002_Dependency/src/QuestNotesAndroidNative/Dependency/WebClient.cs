@@ -24,7 +24,16 @@ namespace QuestNotesAndroid.Dependency
         public Task<string> DownloadTaskAsync(string url)
         {
             SetHeader();
-            return _client.GetStringAsync(url);
+            return _client.GetStringAsync(GetServerUrl(url));
+        }
+
+        /// <summary>
+        /// 設定 QUESTNOTES_SERVER (サーバーのベースURL) があれば、URLのパスとクエリをそのサーバーに向けます
+        /// </summary>
+        private static string GetServerUrl(string url)
+        {
+            var server = System.Environment.GetEnvironmentVariable("QUESTNOTES_SERVER");
+            return string.IsNullOrEmpty(server) ? url : server.TrimEnd('/') + new System.Uri(url).PathAndQuery;
         }
 
         private void SetHeader()
@@ -42,7 +51,7 @@ namespace QuestNotesAndroid.Dependency
             StringContent content = new StringContent(value);
             try
             {
-                return _client.PostAsync(url, content).Result.Content.ReadAsStringAsync();
+                return _client.PostAsync(GetServerUrl(url), content).Result.Content.ReadAsStringAsync();
 
             }
             catch (System.Exception ex)
@@ -59,7 +68,7 @@ namespace QuestNotesAndroid.Dependency
             StreamContent content = new StreamContent(stream);
             try
             {
-                return _client.PostAsync(url, content).Result.Content.ReadAsStringAsync();
+                return _client.PostAsync(GetServerUrl(url), content).Result.Content.ReadAsStringAsync();
 
             }
             catch (System.Exception ex)
