@@ -136,6 +136,7 @@ namespace GameServer
             {
                 return;
             }
+            LeaveBoard(character);
             character.IsLogin = false;
             character.CharacterBase.PlayerCharacter.LastLogin = DateTime.Now;
             _state.CharacterConnections.Remove(characterId);
@@ -289,6 +290,14 @@ namespace GameServer
             else if (message is UserMessage)
             {
                 ChangeUser(user, (UserMessage)message);
+            }
+            else
+            {
+                var character = _state.GetCharacter(CurrentCharacterId);
+                if (character != null)
+                {
+                    return HandleCharacter(character, message);
+                }
             }
             return null;
         }

@@ -4,18 +4,27 @@ using System.Collections.Generic;
 using System.Linq;
 using QuestNotesCommon.Attribute;
 using QuestNotesCommon.Enums;
+using QuestNotesCommon.Model.Board;
 using QuestNotesCommon.Model.Entity;
+using QuestNotesCommon.Model.Scenario;
 using QuestNotesCommon.Trigger;
 using QuestNotesCommon.Utility.BasicIds;
 
 namespace GameServer
 {
+    using Board = QuestNotesCommon.Model.Entity.Board;
+
     /// <summary>
     /// Everything the run created (users, tokens, characters, boards, who is connected) and the shipped data
     /// (the basic classes and skills, a few items). Every use holds the lock on this object.
     /// </summary>
     public class GameState
     {
+        /// <summary>
+        /// the home point that every new character gets (RegisterCharacterViewModel)
+        /// </summary>
+        public const string HomePointUrl = "http://www.game-host.example/ClientBin/lean.qns";
+
         public readonly Dictionary<string, User> Users = new Dictionary<string, User>();
 
         /// <summary>
@@ -30,6 +39,18 @@ namespace GameServer
         public readonly Dictionary<string, Skill> Skills = new Dictionary<string, Skill>();
 
         public readonly Dictionary<string, Item> Items = new Dictionary<string, Item>();
+
+        public readonly Dictionary<string, Scenario> Scenarios = new Dictionary<string, Scenario>();
+
+        /// <summary>
+        /// the data of each scenario, by scenario id: what its file holds
+        /// </summary>
+        public readonly Dictionary<string, ScenarioData> ScenarioDataList = new Dictionary<string, ScenarioData>();
+
+        /// <summary>
+        /// the boards that characters have entered, by the id they joined with
+        /// </summary>
+        public readonly Dictionary<string, Board> Boards = new Dictionary<string, Board>();
 
         /// <summary>
         /// the characters' progress in scenarios, by character id + "/" + scenario id
@@ -79,7 +100,34 @@ namespace GameServer
             AddItem("short-sword", "ショートソード", ItemType.Sword, 100);
             AddItem("wooden-shield", "木の盾", ItemType.Shield, 80);
             AddItem("leather-armor", "革の鎧", ItemType.Body, 120);
+            AddHomePoint();
             AddHistory("サーバーを開始しました。");
+        }
+
+        /// <summary>
+        /// the home point, an open scenario: a square of tips and the town gate
+        /// </summary>
+        private void AddHomePoint()
+        {
+            var data = new ScenarioData { Id = HomePointUrl };
+            data.BoardDataList.Add(CreateBoard("board:lean--square", "リーンの広場"));
+            data.BoardDataList.Add(CreateBoard("board:lean--gate", "リーンの門"));
+            data.EntryBoardId = data.BoardDataList[0].Id;
+            ScenarioDataList[data.Id] = data;
+            Scenarios[data.Id] = new Scenario { Id = data.Id, Name = "リーン", Url = data.Id, Description = "冒険者が拠点にする町です。", IsReleased = true, HasPublic = true };
+        }
+
+        private static BoardData CreateBoard(string id, string name)
+        {
+            var board = new BoardData { Id = id, Name = name, IsIsolatedByParty = false, EnterPoint = new Location(4, 4) };
+            for (int y = 0; y < board.Size.Y; y++)
+            {
+                for (int x = 0; x < board.Size.X; x++)
+                {
+                    board.TipDataList.Add(new TipData { Location = new Location(x, y) });
+                }
+            }
+            return board;
         }
 
         private void AddItem(string id, string name, ItemType type, int price)

@@ -15,6 +15,8 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Model.Entity;
+using QuestNotesCommon.Model.Scenario;
+using QuestNotesCommon.Utility;
 
 namespace GameServer
 {
@@ -69,6 +71,33 @@ namespace GameServer
                 return version + "-" + version;
             });
             app.MapGet("/maintenance.txt", () => "");
+
+            // シナリオのファイル: 拠点(ClientBin/…)はURLのパスで、クエストはIDで、分けて保存したボードはIDとボードIDで
+            app.MapGet("/ClientBin/{name}", (HttpRequest request) =>
+            {
+                lock (state)
+                {
+                    var data = state.ScenarioDataList.Values.FirstOrDefault(p => p.Id.StartsWith("http") && new Uri(p.Id).AbsolutePath == request.Path);
+                    return data == null ? Results.NotFound() : Results.Text(SerializeUtility.Serialize(data), "application/xml");
+                }
+            });
+            app.MapGet("/scenario/{id}/{boardId?}", (string id, string boardId) =>
+            {
+                lock (state)
+                {
+                    ScenarioData data;
+                    if (!state.ScenarioDataList.TryGetValue(id, out data))
+                    {
+                        return Results.NotFound();
+                    }
+                    var board = data.BoardDataList.FirstOrDefault(p => p.Id == boardId);
+                    if (boardId == null || board == null)
+                    {
+                        return boardId == null ? Results.Text(SerializeUtility.Serialize(data), "application/xml") : Results.NotFound();
+                    }
+                    return Results.Text(SerializeUtility.Serialize(board), "application/xml");
+                }
+            });
             app.MapGet("/Rss/history.ashx", () =>
             {
                 lock (state)

@@ -1,0 +1,265 @@
+// Part of the game-server stand-in (see Program.cs): the hub's scenarios and boards, and the relay of messages
+// between the characters that the run has logged in, with FromCharacterId and BoardId filled in.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using QuestNotesCommon.Message;
+using QuestNotesCommon.Model.Entity;
+using QuestNotesCommon.Model.Service;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    using Board = QuestNotesCommon.Model.Entity.Board;
+    using Character = QuestNotesCommon.Model.Entity.Character;
+
+    public partial class GameHub
+    {
+        public JToken GetScenario(string id)
+        {
+            return Read(() => id != null && _state.Scenarios.ContainsKey(id) ? _state.Scenarios[id] : null);
+        }
+
+        public JToken GetScenarioFromUserId(IdentifyToken token, string userId)
+        {
+            return Read(() => _state.Scenarios.Values.Where(p => p.MasterId == userId).ToList());
+        }
+
+        /// <summary>
+        /// the progress of the logged-in character in a scenario, begun on first request
+        /// </summary>
+        public JToken GetCharacterScenario(IdentifyToken token, string scenarioId, bool isActive)
+        {
+            return Read(() =>
+            {
+                var user = _state.GetUser(token);
+                Scenario scenario;
+                if (user == null || user.UsingCharacterId == null || scenarioId == null || !_state.Scenarios.TryGetValue(scenarioId, out scenario))
+                {
+                    return null;
+                }
+                var key = user.UsingCharacterId + "/" + scenarioId;
+                CharacterScenario characterScenario;
+                if (!_state.CharacterScenarios.TryGetValue(key, out characterScenario))
+                {
+                    characterScenario = new CharacterScenario
+                    {
+                        Id = Guid.NewGuid().ToString(),
+                        OwnerId = user.UsingCharacterId,
+                        CharacterId = user.UsingCharacterId,
+                        ScenarioId = scenarioId,
+                        Scenario = scenario,
+                        StartDate = DateTime.Now,
+                        IsFirstPlay = true,
+                    };
+                    _state.CharacterScenarios[key] = characterScenario;
+                }
+                characterScenario.PlayCount++;
+                return characterScenario;
+            });
+        }
+
+        public JToken GetParty(string id)
+        {
+            return Read(() => _state.Characters.Values.Select(p => p.Party).FirstOrDefault(p => p != null && p.Id == id));
+        }
+
+        public JToken GetRoomCharacter(string roomId)
+        {
+            return Read(() => _state.Characters.Values.Where(p => p.CharacterBase.PlayerCharacter.RoomId == roomId).Select(p => p.Id).ToList());
+        }
+
+        public JToken GetRoundData(IdentifyToken token)
+        {
+            return Read(() => new List<QuestNotesCommon.Model.RoundData>());
+        }
+
+        /// <summary>
+        /// the board the character stands on, or null
+        /// </summary>
+        private Board GetBoard(Character character)
+        {
+            Board board;
+            return character != null && character.Board != null && character.Board.Id != null && _state.Boards.TryGetValue(character.Board.Id, out board) ? board : null;
+        }
+
+        /// <summary>
+        /// the character enters a board: it leaves the one it stood on, and the others on both are told
+        /// </summary>
+        private Board JoinBoard(Character character, JoinMessage message)
+        {
+            LeaveBoard(character);
+            Board board;
+            if (!_state.Boards.TryGetValue(message.TargetId, out board))
+            {
+                board = new Board { Id = message.TargetId, Round = -1, IsOpened = true };
+                board.OwnerScenarioId = message.TargetId.Contains("?") ? message.TargetId.Remove(message.TargetId.IndexOf('?')) : message.TargetId;
+                _state.Boards[board.Id] = board;
+            }
+            board.CharacterIds.Add(character.Id);
+            if (board.OperatorId == null)
+            {
+                board.OperatorId = character.Id;
+            }
+            character.Board = board;
+            character.LocationX = message.Location.X;
+            character.LocationY = message.Location.Y;
+            PushBoard(board, character.Id, new LoginStateChangedMessage { State = LoginState.LoginBoard, NotifierId = board.OperatorId });
+            return board;
+        }
+
+        /// <summary>
+        /// the character leaves its board; the next one there becomes its operator
+        /// </summary>
+        private void LeaveBoard(Character character)
+        {
+            var board = GetBoard(character);
+            if (board == null)
+            {
+                return;
+            }
+            board.CharacterIds.Remove(character.Id);
+            if (board.OperatorId == character.Id)
+            {
+                board.OperatorId = board.CharacterIds.FirstOrDefault();
+            }
+            character.Board = null;
+            PushBoard(board, character.Id, new LoginStateChangedMessage { State = LoginState.LogoutBoard, NotifierId = board.OperatorId, BoardId = board.Id });
+        }
+
+        /// <summary>
+        /// pushes a message from a character to the others on a board
+        /// </summary>
+        private void PushBoard(Board board, string fromCharacterId, CallbackMessageBase message)
+        {
+            message.FromCharacterId = fromCharacterId;
+            message.BoardId = message.BoardId ?? board.Id;
+            foreach (var characterId in board.CharacterIds.Where(p => p != fromCharacterId))
+            {
+                Push(characterId, message);
+            }
+        }
+
+        /// <summary>
+        /// the characters a broadcast goes to, by its BroadcastType and Target
+        /// </summary>
+        private IEnumerable<string> GetReceivers(Character character, BroadcastMessageBase message)
+        {
+            var board = GetBoard(character);
+            var boardIds = board == null ? new List<string> { character.Id } : board.CharacterIds;
+            switch (message.BroadcastType)
+            {
+                case BroadcastType.Personal:
+                case BroadcastType.PersonalGlobal:
+                    return new[] { message.Target };
+                case BroadcastType.BoardOther:
+                    return boardIds.Where(p => p != character.Id);
+                case BroadcastType.BoardOperator:
+                    return new[] { board == null ? character.Id : board.OperatorId };
+                case BroadcastType.Party:
+                    var partyId = message.Target ?? character.PartyId;
+                    return partyId == null ? new[] { character.Id } : _state.Characters.Values.Where(p => p.PartyId == partyId).Select(p => p.Id);
+                case BroadcastType.Room:
+                    var roomId = message.Target ?? character.CharacterBase.PlayerCharacter.RoomId;
+                    return _state.Characters.Values.Where(p => roomId != null && p.CharacterBase.PlayerCharacter.RoomId == roomId).Select(p => p.Id);
+                case BroadcastType.Friend:
+                    return character.CharacterBase.PlayerCharacter.CharacterFriend.Select(p => p.Character).Concat(new[] { character.Id });
+                case BroadcastType.Scenario:
+                    var scenarioId = character.CharacterBase.PlayerCharacter.CurrentScenarioId;
+                    return _state.Characters.Values.Where(p => p.Id == character.Id || (scenarioId != null && p.CharacterBase.PlayerCharacter.CurrentScenarioId == scenarioId)).Select(p => p.Id);
+                default:
+                    return boardIds;
+            }
+        }
+
+        /// <summary>
+        /// the messages of a logged-in character: entering boards, moving between them, and what it tells the others
+        /// </summary>
+        private object HandleCharacter(Character character, MessageBase message)
+        {
+            var board = GetBoard(character);
+            if (message is JoinMessage && ((JoinMessage)message).AttendType == AttendType.Board)
+            {
+                return JoinBoard(character, (JoinMessage)message);
+            }
+            if (message is NavigateMessage)
+            {
+                // 移動はサーバーの折り返しで始まる(取り消しのURLなしは折り返さない)
+                var navigate = (NavigateMessage)message;
+                character.CharacterBase.PlayerCharacter.NavigateRequest = navigate.Url;
+                if (navigate.Url != null)
+                {
+                    Push(character.Id, new NavigateMessage { Url = navigate.Url, X = navigate.X, Y = navigate.Y, FromCharacterId = character.Id, BoardId = board == null ? null : board.Id });
+                }
+                return null;
+            }
+            if (message is NavigateSpecialMessage)
+            {
+                var playerCharacter = character.CharacterBase.PlayerCharacter;
+                var url = playerCharacter.HomePoint;
+                if (((NavigateSpecialMessage)message).Type == NavigateSpecialType.QuestPoint && playerCharacter.CurrentScenarioId != null)
+                {
+                    url = playerCharacter.QuestEnterBoardId ?? playerCharacter.CurrentScenarioId;
+                }
+                else
+                {
+                    playerCharacter.CurrentScenarioId = null;
+                    character.Party = null;
+                }
+                if (board != null)
+                {
+                    Push(character.Id, new NavigateMessage { Url = url, X = -1, Y = -1, FromCharacterId = character.Id, BoardId = board.Id });
+                }
+                return null;
+            }
+            var callback = message as CallbackMessageBase;
+            if (callback == null)
+            {
+                return null;
+            }
+            // 受け取った側が送り主と場所を知るように埋める(移動の応答は元の送り主のまま)
+            if (!(message is MoveMessage && ((MoveMessage)message).RequestType == MoveRequestType.Callback && callback.FromCharacterId != null))
+            {
+                callback.FromCharacterId = character.Id;
+            }
+            callback.BoardId = board == null ? null : board.Id;
+            IEnumerable<string> receivers;
+            if (message is BroadcastMessageBase)
+            {
+                receivers = GetReceivers(character, (BroadcastMessageBase)message).ToList();
+            }
+            else if (message is MoveMessage)
+            {
+                var move = (MoveMessage)message;
+                if (move.RequestType == MoveRequestType.Request)
+                {
+                    var target = _state.GetCharacter(move.TargetCharacterId);
+                    receivers = new[] { target != null && _state.CharacterConnections.ContainsKey(target.Id) ? target.Id : board == null ? character.Id : board.OperatorId };
+                }
+                else
+                {
+                    receivers = (board == null ? new List<string> { character.Id } : board.CharacterIds).Where(p => move.IsBroadcast || p != character.Id).ToList();
+                }
+                if (move.TargetCharacterId == character.Id && move.RequestType == MoveRequestType.None)
+                {
+                    character.LocationX = move.X;
+                    character.LocationY = move.Y;
+                }
+            }
+            else
+            {
+                receivers = (board == null ? new List<string>() : board.CharacterIds).Where(p => p != character.Id).ToList();
+            }
+            foreach (var receiver in receivers.Distinct())
+            {
+                Push(receiver, callback);
+            }
+            if (message is ChatMessage)
+            {
+                // 個人宛ての会話は届いたかどうかを答える
+                return receivers.Any(p => p != character.Id && _state.CharacterConnections.ContainsKey(p));
+            }
+            return null;
+        }
+    }
+}
