@@ -65,6 +65,18 @@ namespace GameServer
         public readonly Dictionary<string, string> CharacterConnections = new Dictionary<string, string>();
 
         /// <summary>
+        /// the files uploaded (FileServiceClient), by path "type/id", and the version each replaced (Rollback)
+        /// </summary>
+        public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
+
+        public readonly Dictionary<string, byte[]> ReplacedFiles = new Dictionary<string, byte[]>();
+
+        /// <summary>
+        /// the error reports sent (Api/Report.ashx)
+        /// </summary>
+        public readonly List<string> Reports = new List<string>();
+
+        /// <summary>
         /// what happened on the server, newest last (Rss/history.ashx)
         /// </summary>
         public readonly List<KeyValuePair<DateTime, string>> History = new List<KeyValuePair<DateTime, string>>();

@@ -5,7 +5,9 @@
 // that messages and entities are the project's own classes, read and written as the client reads and writes them.
 // Run: dotnet run --project stubs/GameServer [--urls http://127.0.0.1:5080]
 using System;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Xml.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -16,6 +18,7 @@ using Newtonsoft.Json;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Scenario;
+using QuestNotesCommon.Model.Service;
 using QuestNotesCommon.Utility;
 
 namespace GameServer
@@ -105,6 +108,68 @@ namespace GameServer
                     var items = state.History.AsEnumerable().Reverse().Select(p => new XElement("item",
                         new XElement("title", p.Value), new XElement("description", p.Value), new XElement("pubDate", p.Key.ToUniversalTime().ToString("R"))));
                     return Results.Text(new XDocument(new XElement("rss", new XElement("channel", items))).ToString(), "application/rss+xml");
+                }
+            });
+
+            // クエストのピックアップ、エラー報告、ODataのフィード
+            app.MapGet("/Api/GetPickup.ashx", () =>
+            {
+                lock (state)
+                {
+                    return SerializeUtility.SerializeList(state.Scenarios.Values.Where(p => p.IsReleased && !p.Id.StartsWith("http")).OrderByDescending(p => p.PlayCount).ToList());
+                }
+            });
+            app.MapPost("/Api/Report.ashx", async (HttpRequest request) =>
+            {
+                var report = await new StreamReader(request.Body).ReadToEndAsync();
+                lock (state)
+                {
+                    state.Reports.Add(report);
+                }
+                return "";
+            });
+            app.MapGet("/odata/{entitySet}", (string entitySet, HttpRequest request) => Results.Text(ODataFeeds.Query(state, entitySet, request.Query), "application/json"));
+
+            // ファイルのアップロード(FileServiceClient): 種類/IDのパスで保存して、そのパスで配る。シナリオはシナリオのデータにもなる
+            app.MapPost("/Api/{api:regex(^(Upload|UploadResource|Rollback)\\.ashx$)}", async (string api, HttpRequest request) =>
+            {
+                var body = new MemoryStream();
+                await request.Body.CopyToAsync(body);
+                var type = api == "UploadResource.ashx" ? "resource" : request.Headers["type"].ToString().ToLower();
+                var id = Uri.UnescapeDataString(request.Headers["id"].ToString());
+                var path = type + "/" + Uri.EscapeDataString(id);
+                lock (state)
+                {
+                    byte[] content;
+                    if (api == "Rollback.ashx")
+                    {
+                        if (!state.ReplacedFiles.TryGetValue(path, out content))
+                        {
+                            return Results.NotFound();
+                        }
+                    }
+                    else
+                    {
+                        content = body.ToArray();
+                        if (state.Files.ContainsKey(path))
+                        {
+                            state.ReplacedFiles[path] = state.Files[path];
+                        }
+                    }
+                    state.Files[path] = content;
+                    if (type == "scenario")
+                    {
+                        state.ScenarioDataList[id] = SerializeUtility.Deserialize<ScenarioData>(Encoding.UTF8.GetString(content));
+                    }
+                    return Results.Text(FileServiceClient.StorageUrl + path);
+                }
+            });
+            app.MapGet("/{type}/{id}", (string type, string id) =>
+            {
+                lock (state)
+                {
+                    byte[] content;
+                    return state.Files.TryGetValue(type + "/" + Uri.EscapeDataString(id), out content) ? Results.Bytes(content) : Results.NotFound();
                 }
             });
             app.Run();
