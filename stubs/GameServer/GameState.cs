@@ -1,0 +1,181 @@
+// Part of the game-server stand-in (see Program.cs): the run's state, in memory, and the plain data it ships.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using QuestNotesCommon.Attribute;
+using QuestNotesCommon.Enums;
+using QuestNotesCommon.Model.Board;
+using QuestNotesCommon.Model.Entity;
+using QuestNotesCommon.Model.Scenario;
+using QuestNotesCommon.Trigger;
+using QuestNotesCommon.Utility.BasicIds;
+
+namespace GameServer
+{
+    using Board = QuestNotesCommon.Model.Entity.Board;
+
+    /// <summary>
+    /// Everything the run created (users, tokens, characters, boards, who is connected) and the shipped data
+    /// (the basic classes and skills, a few items). Every use holds the lock on this object.
+    /// </summary>
+    public class GameState
+    {
+        /// <summary>
+        /// the home point that every new character gets (RegisterCharacterViewModel)
+        /// </summary>
+        public const string HomePointUrl = "http://www.game-host.example/ClientBin/lean.qns";
+
+        public readonly Dictionary<string, User> Users = new Dictionary<string, User>();
+
+        /// <summary>
+        /// token key to user id, handed out by authenticate.ashx
+        /// </summary>
+        public readonly Dictionary<string, string> Tokens = new Dictionary<string, string>();
+
+        public readonly Dictionary<string, Character> Characters = new Dictionary<string, Character>();
+
+        public readonly Dictionary<string, Class> Classes = new Dictionary<string, Class>();
+
+        public readonly Dictionary<string, Skill> Skills = new Dictionary<string, Skill>();
+
+        public readonly Dictionary<string, Item> Items = new Dictionary<string, Item>();
+
+        public readonly Dictionary<string, Scenario> Scenarios = new Dictionary<string, Scenario>();
+
+        /// <summary>
+        /// the data of each scenario, by scenario id: what its file holds
+        /// </summary>
+        public readonly Dictionary<string, ScenarioData> ScenarioDataList = new Dictionary<string, ScenarioData>();
+
+        /// <summary>
+        /// the boards that characters have entered, by the id they joined with
+        /// </summary>
+        public readonly Dictionary<string, Board> Boards = new Dictionary<string, Board>();
+
+        /// <summary>
+        /// the characters' progress in scenarios, by character id + "/" + scenario id
+        /// </summary>
+        public readonly Dictionary<string, CharacterScenario> CharacterScenarios = new Dictionary<string, CharacterScenario>();
+
+        /// <summary>
+        /// the character logged in on each connection (LoginBy), and the connection of each character (the latest)
+        /// </summary>
+        public readonly Dictionary<string, string> ConnectionCharacters = new Dictionary<string, string>();
+
+        public readonly Dictionary<string, string> CharacterConnections = new Dictionary<string, string>();
+
+        /// <summary>
+        /// the files uploaded (FileServiceClient), by path "type/id", and the version each replaced (Rollback)
+        /// </summary>
+        public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
+
+        public readonly Dictionary<string, byte[]> ReplacedFiles = new Dictionary<string, byte[]>();
+
+        /// <summary>
+        /// the error reports sent (Api/Report.ashx)
+        /// </summary>
+        public readonly List<string> Reports = new List<string>();
+
+        /// <summary>
+        /// what happened on the server, newest last (Rss/history.ashx)
+        /// </summary>
+        public readonly List<KeyValuePair<DateTime, string>> History = new List<KeyValuePair<DateTime, string>>();
+
+        public GameState()
+        {
+            foreach (var type in BasicClassTypes.GetBasicClasses())
+            {
+                var name = LabelAttribute.GetText(type);
+                Classes[type.ToString()] = new Class { Id = type.ToString(), Name = name, Description = name + "の基本クラスです。", IsSharable = true };
+            }
+            var skillNames = new Dictionary<string, string>
+            {
+                { BasicSkillIds.IdJump, "跳躍" }, { BasicSkillIds.IdServive, "サバイブ" }, { BasicSkillIds.IdStealth, "隠密" },
+                { BasicSkillIds.IdMemorize, "暗記" }, { BasicSkillIds.IdMuscle, "筋力" }, { BasicSkillIds.IdSympathy, "共感" },
+                { BasicSkillIds.IdNegotiation, "交渉" }, { BasicSkillIds.IdPerception, "知覚" }, { BasicSkillIds.IdMapping, "マッピング" },
+                { BasicSkillIds.IdKnowledge, "知識" }, { BasicSkillIds.IdSociality, "社会力" }, { BasicSkillIds.IdFortune, "幸運" },
+            };
+            foreach (var id in BasicSkillIds.GetBasicSkillIdList())
+            {
+                Skills[id] = new Skill
+                {
+                    Id = id,
+                    Name = skillNames[id],
+                    Description = skillNames[id] + "の判定に使う基本技能です。",
+                    MaxLevel = 10,
+                    SkillType = SkillType.Base,
+                    SkillTimingType = SkillTimingType.Passive,
+                    IsSharable = true,
+                };
+            }
+            AddItem("potion", "ポーション", ItemType.UseItem, 50);
+            AddItem("short-sword", "ショートソード", ItemType.Sword, 100);
+            AddItem("wooden-shield", "木の盾", ItemType.Shield, 80);
+            AddItem("leather-armor", "革の鎧", ItemType.Body, 120);
+            AddHomePoint();
+            AddHistory("サーバーを開始しました。");
+        }
+
+        /// <summary>
+        /// the home point, an open scenario: a square of tips and the town gate
+        /// </summary>
+        private void AddHomePoint()
+        {
+            var data = new ScenarioData { Id = HomePointUrl };
+            data.BoardDataList.Add(CreateBoard("board:lean--square", "リーンの広場"));
+            data.BoardDataList.Add(CreateBoard("board:lean--gate", "リーンの門"));
+            data.EntryBoardId = data.BoardDataList[0].Id;
+            ScenarioDataList[data.Id] = data;
+            Scenarios[data.Id] = new Scenario { Id = data.Id, Name = "リーン", Url = data.Id, Description = "冒険者が拠点にする町です。", IsReleased = true, HasPublic = true };
+        }
+
+        private static BoardData CreateBoard(string id, string name)
+        {
+            var board = new BoardData { Id = id, Name = name, IsIsolatedByParty = false, EnterPoint = new Location(4, 4) };
+            for (int y = 0; y < board.Size.Y; y++)
+            {
+                for (int x = 0; x < board.Size.X; x++)
+                {
+                    board.TipDataList.Add(new TipData { Location = new Location(x, y) });
+                }
+            }
+            return board;
+        }
+
+        private void AddItem(string id, string name, ItemType type, int price)
+        {
+            Items[id] = new Item { Id = id, Name = name, Type = (int)type, Price = price, CanOnShop = true, IsSharable = true, Description = name + "です。" };
+        }
+
+        public void AddHistory(string text)
+        {
+            History.Add(new KeyValuePair<DateTime, string>(DateTime.Now, text));
+        }
+
+        /// <summary>
+        /// the user of a token that authenticate.ashx handed out, or null
+        /// </summary>
+        public User GetUser(QuestNotesCommon.Model.Service.IdentifyToken token)
+        {
+            string userId;
+            User user;
+            if (token == null || token.Key == null || !Tokens.TryGetValue(token.Key, out userId) || userId != token.Id
+                || !Users.TryGetValue(userId, out user))
+            {
+                return null;
+            }
+            return user;
+        }
+
+        public Character GetCharacter(string id)
+        {
+            Character character;
+            return id != null && Characters.TryGetValue(id, out character) ? character : null;
+        }
+
+        public IEnumerable<Character> GetCharacters(User user)
+        {
+            return Characters.Values.Where(p => p.CharacterBase.PlayerCharacter != null && p.CharacterBase.PlayerCharacter.UserId == user.Id);
+        }
+    }
+}
