@@ -91,6 +91,7 @@ namespace GameServer
                 user.UsingCharacterId = characterId;
                 user.LastLogin = DateTime.Now;
                 character.IsLogin = true;
+                character.CharacterBase.PlayerCharacter.LastLogin = null;
             }
             await SendOutbox();
         }
