@@ -25,7 +25,7 @@ namespace ConsoleWebView
         /// (function(){var result = c5_.method(args); return PhoneGapSharp.setTaskResult('7',result);})();
         /// </summary>
         private static readonly Regex _controlScriptRegex = new Regex(
-            @"^\(function\(\)\{(?:return|var result =) (\w+)\.(\w+)\((.*)\);(?: return PhoneGapSharp\.setTaskResult\('(\w+)',result\);)?\}\)\(\);$");
+            @"^\(function\(\)\{(?:return|var result =) (\w+)\.(\w+)\((.*?)\);(?: return PhoneGapSharp\.setTaskResult\('(\w+)',result\);)?\}\)\(\);$");
 
         /// <summary>
         /// one argument of a script: 'text', PhoneGapSharp.parseOrDefault('json'), or a number, true, false, null
