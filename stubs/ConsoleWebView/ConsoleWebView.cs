@@ -43,6 +43,8 @@ namespace ConsoleWebView
         /// </summary>
         private readonly ManualResetEventSlim _personTaskAsked = new ManualResetEventSlim();
 
+        private readonly List<Task> _waitingCalls = new List<Task>();
+
         /// <summary>
         /// the page's IndexedDB
         /// </summary>
@@ -190,10 +192,14 @@ namespace ConsoleWebView
             {
                 return;
             }
-            // the call ends, or waits for a task that the next lines answer
+            // the call ends, or waits for a task that the next lines answer; an answer waits in turn for the calls
+            // that waited for it to end or to ask again
             _personTaskAsked.Reset();
             var call = BindManager.Instance.Call(words[0], words.Skip(1).ToArray());
-            WaitHandle.WaitAny(new[] { ((IAsyncResult)call).AsyncWaitHandle, _personTaskAsked.WaitHandle });
+            _waitingCalls.RemoveAll(p => p.IsCompleted);
+            var calls = words[0] == "SetTaskResult" ? Task.WhenAll(_waitingCalls.Concat(new[] { call })) : call;
+            WaitHandle.WaitAny(new[] { ((IAsyncResult)calls).AsyncWaitHandle, _personTaskAsked.WaitHandle });
+            _waitingCalls.Add(call);
         }
 
         public static void Main(string[] args)

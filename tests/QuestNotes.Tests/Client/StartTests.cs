@@ -1,4 +1,3 @@
-using System.Threading;
 using QuestNotesCommon.Manager;
 using Xunit;
 
@@ -18,8 +17,31 @@ namespace QuestNotes.Tests.Client
             page.WaitForScript("buttonLogin", "divSwitch");
             page.WaitForScript("PhoneGapSharp.Binder.bind", "\\\"UserId\\\":\\\"stored-player\\\"");
             page.WaitForScript("<div id=\\\"c", "News");
-            // the version check has no server to ask yet: its failure (and the login view reading it) ends here, not in a later test
-            SpinWait.SpinUntil(() => page.Errors.Count >= 2, 5000);
+            page.WaitForScript("_content').html('", "サーバーを開始しました。");
+            Assert.Empty(page.Errors);
+        }
+
+        [Fact]
+        public void ANewPlayerAcceptsTheTermsRegistersAtOneTapAndLogsInAsThatUser()
+        {
+            var page = ClientHost.Start();
+            UserDataManager.StorageManager.Delete("userId");
+            UserDataManager.StorageManager.Delete("password");
+            page.Call("OnLoaded 800 1280");
+            page.Call("OnAssetLoaded");
+
+            page.Call(page.ControlId("divStart") + ".divStart.OnClicked");
+            var term = page.ControlId("buttonOKWithAccept");
+            page.Call(term + ".checkbox.OnChecked");
+            page.AnswerTask("checkbox').prop('checked')", "true");
+            page.Call(term + ".buttonOKWithAccept.OnClicked");
+
+            page.WaitForScript("Loading Characters...");
+            var userId = UserDataManager.StorageManager.Load("userId");
+            Assert.Equal(12, userId.Length);
+            Assert.Equal(userId, UserDataManager.User.Id);
+            page.WaitForScript("bindc", "Characters", "\\\"Id\\\":\\\"" + userId + "@0\\\"");
+            Assert.Empty(page.Errors);
         }
     }
 }
