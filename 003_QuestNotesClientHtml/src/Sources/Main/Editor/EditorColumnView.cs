@@ -10,6 +10,7 @@ using QuestNotesCommon.Extend;
 using QuestNotesClientHtml.View.Main.Editor.Trigger;
 using QuestNotesClientHtml.View.Main.Window;
 using QuestNotesCommon.Trigger;
+using QuestNotesCommon.Attribute;
 
 namespace QuestNotesClientHtml.View.Main.Editor
 {
@@ -49,6 +50,7 @@ namespace QuestNotesClientHtml.View.Main.Editor
             {
                 this.divSelect.Visibility = Visibility.Visible;
                 this._select = new EnumSelectSource(this.EditableProperty.Type);
+                this._select.SelectedItem = LabelAttribute.GetText((Enum)this.EditableProperty.GetValue());
                 this.DataContext = this._select;
             }
             else if (EditableProperty.Type == typeof(bool))
@@ -60,13 +62,13 @@ namespace QuestNotesClientHtml.View.Main.Editor
             {
                 this.divTrigger.Visibility = Visibility.Visible;
                 this._trigger = this.EditableProperty.GetValue() as TriggerBase;
-                this.divTriggerHeader.Text = this._trigger.ToString();
+                this.divTriggerHeader.Text = Convert.ToString(this._trigger);
                 this.buttonTrigger.Clicked += this.ButtonTrigger_Clicked;
             }
             else
             {
                 this.divInput.Visibility = Visibility.Visible;
-                this.input.Value = EditableProperty.GetValue().ToString();
+                this.input.Value = Convert.ToString(EditableProperty.GetValue());
             }
         }
 
@@ -74,7 +76,7 @@ namespace QuestNotesClientHtml.View.Main.Editor
         {
             var view = new WindowView<TriggerEdtiWindowView>()
             {
-                WindowContent = { Trigger = this._trigger }
+                WindowContent = { Trigger = this._trigger ?? (TriggerBase)Activator.CreateInstance(this.EditableProperty.Type) }
             };
             view.WindowContent.Edited += (s, e2) =>
             {
@@ -90,7 +92,7 @@ namespace QuestNotesClientHtml.View.Main.Editor
             {
                 if (this.EditableProperty.Type.IsEnum)
                 {
-                    var value = Enum.Parse(this.EditableProperty.Type, this._select.SelectedValue);
+                    var value = Enum.GetValues(this.EditableProperty.Type).OfType<Enum>().First(p => LabelAttribute.GetText(p) == this._select.SelectedValue);
                     this.EditableProperty.SetValue(value);
                 }
                 else if (EditableProperty.Type == typeof(bool))

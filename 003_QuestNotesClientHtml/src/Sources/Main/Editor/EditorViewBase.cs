@@ -58,7 +58,7 @@ namespace QuestNotesClientHtml.View.Main.Editor
 
         public override void SetData(object data)
         {
-            this.EditableData = (data as T).Clone();
+            this.EditableData = data as T;
         }
 
         public IEnumerable<EditorColumnView> CreateColumnViews()

@@ -67,6 +67,15 @@ namespace QuestNotesCommon.Model.Editor
                 (current as VariablePropertyBase).Value = value.ToString();
                 return;
             }
+            if (value is string && current != null && !(current is string))
+            {
+                // 入力された文字列は、数値などの変換できる型にだけ反映する
+                if (!(current is IConvertible))
+                {
+                    return;
+                }
+                value = Convert.ChangeType(value, Type);
+            }
             PropertyInfo.SetValue(Source, value);
         }
 

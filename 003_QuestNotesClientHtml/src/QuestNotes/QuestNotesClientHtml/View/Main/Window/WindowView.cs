@@ -1,4 +1,5 @@
 using System;
+using PhoneGapSharpCore;
 using PhoneGapSharpCore.Document;
 using QuestNotesClientHtml.Manager;
 
@@ -132,6 +133,12 @@ namespace QuestNotesClientHtml.View.Main.Window
         /// </summary>
         public void Show()
         {
+            // メイン画面がない時(エディタの呼び出し元など)はルートに表示する
+            if (UserDataManager.GetLayoutRootView() == null)
+            {
+                BindManager.Instance.WebView.RootControl.Add(this);
+                return;
+            }
             WindowLayoutView layout = UserDataManager.GetLayoutRootView().WindowLayoutView;
             layout.Show(this);
         }
@@ -141,6 +148,11 @@ namespace QuestNotesClientHtml.View.Main.Window
         /// </summary>
         public void Close()
         {
+            if (UserDataManager.GetLayoutRootView() == null)
+            {
+                this.Parent.Remove(this);
+                return;
+            }
             WindowLayoutView layout = UserDataManager.GetLayoutRootView().WindowLayoutView;
             layout.Close(this);
         }

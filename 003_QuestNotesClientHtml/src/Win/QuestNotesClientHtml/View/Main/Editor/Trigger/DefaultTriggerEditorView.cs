@@ -41,6 +41,10 @@ namespace QuestNotesClientHtml.View.Main.Editor.Trigger
 	[ConsumerType(typeof(EffectDependencyTypeReactionTrigger))]
 	[ConsumerType(typeof(StatusTrigger))]
 	[ConsumerType(typeof(ActionTrigger))]
+	[ConsumerType(typeof(CountTrigger))]
+	[ConsumerType(typeof(PlotTrigger))]
+	[ConsumerType(typeof(EffectTypeReactionPassiveTrigger))]
+	[ConsumerType(typeof(ActionTypeReactionPassiveTrigger))]
 	public class DefaultTriggerEditorView : TriggerEditorViewBase<TriggerBase>
 	{
 		HtmlElement container;
