@@ -2,17 +2,12 @@
 // run does; once the page has loaded its assets, the trigger editor opens for one timing, and the trigger that it
 // hands back through Edited is printed. Cancel prints nothing.
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using QuestNotesAndroid;
-using QuestNotesClientHtml.View.Main.Editor;
 using QuestNotesClientHtml.View.Main.Editor.Trigger;
 using QuestNotesClientHtml.View.Main.Window;
-using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
@@ -27,24 +22,22 @@ namespace TriggerEditor
             Console.SetOut(reads);
             var webView = new ConsoleWebView.ConsoleWebView();
             App.Start(webView);
-            // the editor views, found by the trigger they edit
-            ConsumerContainer.Initialize(new[] { typeof(UserDataManager).Assembly, typeof(EditorViewBase).Assembly });
-            // the editor edits for the character that is logged in
-            UserDataManager.Character = new Character { CharacterBase = new CharacterBase { Name = "editor" } };
+            // after the start's login view, the editor
             webView.RootControl.Loaded += (s, e) => Open();
 
-            // each line typed is the page's call; a call that reads an input's value from the page waits for the
-            // page's answer (a SetTaskResult line), so it must not keep the lines after it from being read
-            var calls = new List<Task>();
+            // each line typed is the page's call (a call that waits for the page's answer returns, and the answer is
+            // typed next); an answer lets the call that waited for it go on: before the next line, it may read the
+            // next value
             var answers = 0;
             string line;
             while ((line = Console.ReadLine()) != null)
             {
-                var text = line;
-                answers += text.StartsWith("SetTaskResult") ? 1 : 0;
-                calls.Add(Task.Run(() => webView.Call(text)));
-                // the next line waits until every call has ended, but for those that wait for an answer
-                SpinWait.SpinUntil(() => calls.Count(p => !p.IsCompleted) <= Math.Max(0, reads.Count - answers));
+                webView.Call(line);
+                if (line.StartsWith("SetTaskResult"))
+                {
+                    answers++;
+                    SpinWait.SpinUntil(() => reads.Count > answers, 500);
+                }
             }
         }
 
@@ -53,6 +46,8 @@ namespace TriggerEditor
         /// </summary>
         private static void Open()
         {
+            // the editor lists the trigger types for the character that is logged in
+            UserDataManager.Character = new Character { CharacterBase = new CharacterBase { Name = "editor" } };
             var window = new WindowView<TriggerEdtiWindowView>();
             window.WindowContent.EditableTimingType = EditableTimingType.Target;
             window.WindowContent.Edited += (s, e) => Console.WriteLine("Edited {0}: {1}", e.Value.GetType().Name, e.Value);
@@ -61,8 +56,8 @@ namespace TriggerEditor
     }
 
     /// <summary>
-    /// the console's output, counting the scripts that read an element's value from the page ($('#id').val()):
-    /// the person answers each with a SetTaskResult line while the call that reads it waits
+    /// the console's output, counting the scripts that read an element's value from the page ($('#id').val()),
+    /// each answered by a SetTaskResult line
     /// </summary>
     public class PageReadCounter : TextWriter
     {

@@ -3,10 +3,13 @@
 // input into the call the page would make: BindManager.Instance.Call(target, args...).
 // The page work that the program awaits and that no person answers is played here:
 // the IndexedDB of IndexDbClientView (getValue / setValue / clear), from a store of its own.
+// It also keeps what it printed (Scripts, Errors), so that a test can run the program on it.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using PhoneGapSharpCore;
@@ -36,11 +39,25 @@ namespace ConsoleWebView
         private readonly object _outputLocker = new object();
 
         /// <summary>
+        /// set when the program awaits a page task that a person answers (typed as SetTaskResult)
+        /// </summary>
+        private readonly ManualResetEventSlim _personTaskAsked = new ManualResetEventSlim();
+
+        /// <summary>
         /// the page's IndexedDB
         /// </summary>
         private readonly Dictionary<string, string> _database = new Dictionary<string, string>();
 
         public RootHtmlControl RootControl { get; set; }
+
+        /// <summary>
+        /// where the scripts are printed (standard output by default)
+        /// </summary>
+        public TextWriter Output { get; set; } = Console.Out;
+
+        public List<string> Scripts { get; } = new List<string>();
+
+        public List<Exception> Errors { get; } = new List<Exception>();
 
         public HubConnectionPage Hub { get; private set; }
 
@@ -71,6 +88,14 @@ namespace ConsoleWebView
                 {
                     Hub.Play(match.Groups[1].Value, match.Groups[2].Value, args, taskId);
                 }
+                else if (taskId != null)
+                {
+                    _personTaskAsked.Set();
+                }
+            }
+            else if (script.Contains("PhoneGapSharp.setTaskResult("))
+            {
+                _personTaskAsked.Set();
             }
         }
 
@@ -139,7 +164,8 @@ namespace ConsoleWebView
         {
             lock (_outputLocker)
             {
-                Console.Error.WriteLine(e);
+                Errors.Add(e);
+                (Output == Console.Out ? Console.Error : Output).WriteLine(e);
             }
         }
 
@@ -147,7 +173,8 @@ namespace ConsoleWebView
         {
             lock (_outputLocker)
             {
-                Console.WriteLine(line);
+                Scripts.Add(line);
+                Output.WriteLine(line);
             }
         }
 
@@ -163,7 +190,10 @@ namespace ConsoleWebView
             {
                 return;
             }
-            BindManager.Instance.Call(words[0], words.Skip(1).ToArray()).Wait();
+            // the call ends, or waits for a task that the next lines answer
+            _personTaskAsked.Reset();
+            var call = BindManager.Instance.Call(words[0], words.Skip(1).ToArray());
+            WaitHandle.WaitAny(new[] { ((IAsyncResult)call).AsyncWaitHandle, _personTaskAsked.WaitHandle });
         }
 
         public static void Main(string[] args)

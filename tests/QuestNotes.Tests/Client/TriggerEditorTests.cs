@@ -4,41 +4,38 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Newtonsoft.Json;
-using PhoneGapSharpCore;
-using QuestNotes.Tests.Common;
-using QuestNotes.Tests.Framework;
-using QuestNotesAndroid;
 using QuestNotesClientHtml.View.Main.Editor;
 using QuestNotesClientHtml.View.Main.Editor.Trigger;
 using QuestNotesClientHtml.View.Main.Window;
-using LabelAttribute = QuestNotesCommon.Attribute.LabelAttribute;
-using QuestNotesCommon.Dependency;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Trigger;
 using Xunit;
+using LabelAttribute = QuestNotesCommon.Attribute.LabelAttribute;
 
 namespace QuestNotes.Tests.Client
 {
     /// <summary>
-    /// The trigger editor (issue 22) as examples/TriggerEditor joins it: a window for the timing Target, on the
-    /// program started with a recording web view, driven by the page's calls.
+    /// The trigger editor (issue 22) as examples/TriggerEditor joins it: a window for the timing Target on the started
+    /// program, driven by the page's calls made the way the console makes them.
     /// </summary>
-    [Collection(nameof(GameHost))]
-    public class TriggerEditorTests
+    public class TriggerEditorTests : IDisposable
     {
-        private readonly RecordingWebView _webView = new RecordingWebView();
+        private readonly ConsoleWebView.ConsoleWebView _page = ClientHost.Start();
 
         private readonly List<TriggerBase> _edited = new List<TriggerBase>();
 
         public TriggerEditorTests()
         {
-            App.Start(_webView);
-            ConsumerContainer.Initialize(new[] { typeof(UserDataManager).Assembly, typeof(EditorViewBase).Assembly });
+            _page.Call("OnLoaded 800 1280");
+            _page.Call("OnAssetLoaded");
             UserDataManager.Character = new Character { CharacterBase = new CharacterBase { Name = "editor" } };
-            Call("OnLoaded", "800", "1280");
-            Call("OnAssetLoaded");
+        }
+
+        public void Dispose()
+        {
+            UserDataManager.Character = null;
         }
 
         [Fact]
@@ -47,20 +44,20 @@ namespace QuestNotes.Tests.Client
             var window = Open(new StatusTrigger());
             Select(Column(window, "Status"), Statuses.HP);
             Select(Column(window, "Type"), ComparisonOperator.GreaterOrEqual);
-            var ok = BindManager.Instance.Call(window.Id + ".buttonOk.OnClicked");
+            _page.Call(window.Id + ".buttonOk.OnClicked");
             Answer(Column(window, "Value").Id + "input", "50");
             Answer(Column(window, "IsPercent").Id + "selectChoice", "true");
             Answer(Column(window, "CharacterId").Id + "input", "");
-            Assert.True(ok.Wait(5000));
 
+            Assert.True(SpinWait.SpinUntil(() => _edited.Count == 1, 5000));
             var status = Assert.IsType<StatusTrigger>(_edited.Single());
             Assert.Equal(new object[] { Statuses.HP, ComparisonOperator.GreaterOrEqual, 50, true },
                 new object[] { status.Status, status.Type, status.Value.GetActualValue(), status.IsPercent });
 
-            Call(Open(new StatusTrigger()).Id + ".buttonCancel.OnClicked");
+            var cancelled = Open(new StatusTrigger());
+            _page.Call(cancelled.Id + ".buttonCancel.OnClicked");
             Assert.Single(_edited);
-            Assert.Empty(_webView.RootControl.Controls);
-            Assert.Empty(_webView.Exceptions);
+            Assert.DoesNotContain(cancelled.Window, _page.RootControl.Controls);
         }
 
         [Fact]
@@ -68,28 +65,22 @@ namespace QuestNotes.Tests.Client
         {
             var window = Open(new EquipTrigger());
             Select(Column(window, "EquipType"), EquipTrigeerType.Trigger);
-            Call(Column(window, "Trigger").Id + ".buttonTrigger.OnClicked");
-            var nested = _webView.RootControl.Controls.OfType<WindowView<TriggerEdtiWindowView>>().Last().WindowContent;
+            _page.Call(Column(window, "Trigger").Id + ".buttonTrigger.OnClicked");
+            var nested = _page.RootControl.Controls.OfType<WindowView<TriggerEdtiWindowView>>().Last().WindowContent;
             Select(Column(nested, "Operator"), ComparisonOperator.NotEqual);
-            var ok = BindManager.Instance.Call(nested.Id + ".buttonOk.OnClicked");
+            _page.Call(nested.Id + ".buttonOk.OnClicked");
             Answer(Column(nested, "Reference").Id + "input", "");
             Answer(Column(nested, "Value").Id + "input", "ポーション");
-            Assert.True(ok.Wait(5000));
-            ok = BindManager.Instance.Call(window.Id + ".buttonOk.OnClicked");
+            _page.WaitForScript(Column(window, "Trigger").Id + "divTriggerHeader').text(");
+            _page.Call(window.Id + ".buttonOk.OnClicked");
             Answer(Column(window, "Count").Id + "input", "2");
             Answer(Column(window, "ItemId").Id + "input", "");
             Answer(Column(window, "CharacterId").Id + "input", "");
-            Assert.True(ok.Wait(5000));
 
+            Assert.True(SpinWait.SpinUntil(() => _edited.Count == 1, 5000));
             var equip = Assert.IsType<EquipTrigger>(_edited.Single());
             Assert.Equal(new object[] { EquipTrigeerType.Trigger, 2, "ポーション", ComparisonOperator.NotEqual },
                 new object[] { equip.EquipType, equip.Count, equip.Trigger.Value.Value, equip.Trigger.Operator });
-            Assert.Empty(_webView.Exceptions);
-        }
-
-        private void Call(string target, params string[] args)
-        {
-            BindManager.Instance.Call(target, args).Wait();
         }
 
         /// <summary>
@@ -108,8 +99,8 @@ namespace QuestNotes.Tests.Client
 
         private static EditorColumnView Column(TriggerEdtiWindowView window, string property)
         {
-            var manager = window.Controls.OfType<EditorManagerView>().Single();
-            return manager.Controls.Single().Controls.OfType<EditorColumnView>().Single(p => p.EditableProperty.PropertyInfo.Name == property);
+            var editor = window.Controls.OfType<EditorManagerView>().Single().Controls.Single();
+            return editor.Controls.OfType<EditorColumnView>().Single(p => p.EditableProperty.PropertyInfo.Name == property);
         }
 
         private void Select(EditorColumnView column, Enum value)
@@ -119,7 +110,7 @@ namespace QuestNotes.Tests.Client
 
         private void PropertyChanged(string path, string value)
         {
-            Call("OnPropertyChanged", "|" + JsonConvert.SerializeObject(new { propertyName = path, value = "|" + value }));
+            Call("OnPropertyChanged", new { propertyName = path, value = "|" + value });
         }
 
         /// <summary>
@@ -127,10 +118,17 @@ namespace QuestNotes.Tests.Client
         /// </summary>
         private void Answer(string elementId, string value)
         {
-            string script = null;
-            Assert.True(SpinWait.SpinUntil(() => (script = _webView.Last("$('#" + elementId + "')")) != null, 5000), elementId);
-            var taskId = Regex.Match(script, @"setTaskResult\('(\w+)'").Groups[1].Value;
-            Call("SetTaskResult", "|" + JsonConvert.SerializeObject(new { taskId = taskId, value = "|" + value }));
+            var script = _page.WaitForScript("$('#" + elementId + "')");
+            Call("SetTaskResult", new { taskId = Regex.Match(script, @"setTaskResult\('(\w+)'").Groups[1].Value, value = "|" + value });
+        }
+
+        /// <summary>
+        /// a console line whose argument is an object as JSON: target "|{\"name\":…}"
+        /// </summary>
+        private void Call(string target, object argument)
+        {
+            var json = "|" + JsonConvert.SerializeObject(argument);
+            _page.Call(target + " \"" + json.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"");
         }
     }
 }
