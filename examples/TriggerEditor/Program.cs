@@ -2,9 +2,6 @@
 // run does; once the page has loaded its assets, the trigger editor opens for one timing, and the trigger that it
 // hands back through Edited is printed. Cancel prints nothing.
 using System;
-using System.IO;
-using System.Text;
-using System.Threading;
 using QuestNotesAndroid;
 using QuestNotesClientHtml.View.Main.Editor.Trigger;
 using QuestNotesClientHtml.View.Main.Window;
@@ -18,26 +15,17 @@ namespace TriggerEditor
     {
         public static void Main(string[] args)
         {
-            var reads = new PageReadCounter(Console.Out);
-            Console.SetOut(reads);
             var webView = new ConsoleWebView.ConsoleWebView();
             App.Start(webView);
             // after the start's login view, the editor
             webView.RootControl.Loaded += (s, e) => Open();
 
             // each line typed is the page's call (a call that waits for the page's answer returns, and the answer is
-            // typed next); an answer lets the call that waited for it go on: before the next line, it may read the
-            // next value
-            var answers = 0;
+            // typed next)
             string line;
             while ((line = Console.ReadLine()) != null)
             {
                 webView.Call(line);
-                if (line.StartsWith("SetTaskResult"))
-                {
-                    answers++;
-                    SpinWait.SpinUntil(() => reads.Count > answers, 500);
-                }
             }
         }
 
@@ -52,41 +40,6 @@ namespace TriggerEditor
             window.WindowContent.EditableTimingType = EditableTimingType.Target;
             window.WindowContent.Edited += (s, e) => Console.WriteLine("Edited {0}: {1}", e.Value.GetType().Name, e.Value);
             window.Show();
-        }
-    }
-
-    /// <summary>
-    /// the console's output, counting the scripts that read an element's value from the page ($('#id').val()),
-    /// each answered by a SetTaskResult line
-    /// </summary>
-    public class PageReadCounter : TextWriter
-    {
-        private readonly TextWriter _output;
-
-        private int _count;
-
-        public PageReadCounter(TextWriter output)
-        {
-            _output = output;
-        }
-
-        public int Count
-        {
-            get { return _count; }
-        }
-
-        public override Encoding Encoding
-        {
-            get { return _output.Encoding; }
-        }
-
-        public override void WriteLine(string value)
-        {
-            _output.WriteLine(value);
-            if (value != null && value.StartsWith("(function(){var result = $("))
-            {
-                Interlocked.Increment(ref _count);
-            }
         }
     }
 }
