@@ -176,5 +176,21 @@ namespace QuestNotes.Tests.Framework
             var exception = Assert.IsType<MethodNotFoundException>(_webView.Exceptions.Single());
             Assert.Equal(typeof(GreetingView).FullName + ".Clear", exception.Message);
         }
+
+        [Fact]
+        public void ParentDataContextReachesTheChildrenThatInheritItButNotOneWithItsOwn()
+        {
+            var parent = new GreetingView();
+            var inheriting = new GreetingView();
+            var own = new GreetingView { DataContext = new Person { Name = "own" } };
+            parent.Add(inheriting);
+            parent.Add(own);
+
+            var person = new Person { Name = "Ann" };
+            parent.DataContext = person;
+
+            Assert.Same(person, inheriting.DataContext);
+            Assert.Equal("own", ((Person)own.DataContext).Name);
+        }
     }
 }

@@ -106,12 +106,14 @@ namespace PhoneGapSharpCore.Document
                     return;
                 }
                 Unbind();
+                var oldValue = _dataContext;
                 _dataContext = value;
                 if (IsLoaded)
                 {
                     Bind();
                 }
-                foreach (var control in Controls.Where(p => p.CascadeDataContextEnabled).ToList())
+                // 子が自分で設定したDataContextは上書きしない(受け継いだものだけを差し替える)
+                foreach (var control in Controls.Where(p => p.CascadeDataContextEnabled && (p.DataContext == null || p.DataContext == oldValue)).ToList())
                 {
                     control.DataContext = value;
                 }
