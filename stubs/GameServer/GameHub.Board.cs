@@ -92,8 +92,8 @@ namespace GameServer
             Board board;
             if (!_state.Boards.TryGetValue(message.TargetId, out board))
             {
+                // 持ち主のシナリオは空のまま: 最初に入ったキャラクターがボードを初期化して(オブジェクトの配置)知らせる
                 board = new Board { Id = message.TargetId, Round = -1, IsOpened = true };
-                board.OwnerScenarioId = message.TargetId.Contains("?") ? message.TargetId.Remove(message.TargetId.IndexOf('?')) : message.TargetId;
                 _state.Boards[board.Id] = board;
             }
             board.CharacterIds.Add(character.Id);
@@ -121,7 +121,7 @@ namespace GameServer
             board.CharacterIds.Remove(character.Id);
             if (board.OperatorId == character.Id)
             {
-                board.OperatorId = board.CharacterIds.FirstOrDefault();
+                board.OperatorId = board.CharacterIds.FirstOrDefault(_state.Characters.ContainsKey);
             }
             character.Board = null;
             PushBoard(board, character.Id, new LoginStateChangedMessage { State = LoginState.LogoutBoard, NotifierId = board.OperatorId, BoardId = board.Id });
@@ -173,6 +173,52 @@ namespace GameServer
         }
 
         /// <summary>
+        /// puts an object of the board's scenario (an NPC, an enemy) on the board, and tells the characters there that
+        /// it logged in, as they learn of a character that joins; the reply is its character id. Its base character is
+        /// the scenario's own (Create: LocalSourceId) or one of the server's (CreateById), which the client loads.
+        /// </summary>
+        private string CreateObject(Board board, ObjectMessage message)
+        {
+            var boardObject = new Character
+            {
+                Id = Guid.NewGuid().ToString(),
+                PrivateId = message.ObjectId,
+                BaseCharacterId = message.BaseCharacterId,
+                LocalSourceId = message.Type == ObjectMessageType.Create ? message.BaseCharacterId : null,
+                BoardObject = message.BoardObject,
+                Location = message.Location,
+                IsVisible = message.IsVisible,
+                ActualLevel = message.ActualLevel,
+            };
+            _state.Objects[boardObject.Id] = boardObject;
+            board.CharacterIds.Add(boardObject.Id);
+            PushBoard(board, boardObject.Id, new LoginStateChangedMessage { State = LoginState.LoginBoard, NotifierId = board.OperatorId });
+            return boardObject.Id;
+        }
+
+        /// <summary>
+        /// keeps a character variable in the character's progress in the board's scenario, which the client reads
+        /// back when it loads the scenario again
+        /// </summary>
+        private void SaveVariable(Character character, Board board, VariableMessage message)
+        {
+            CharacterScenario characterScenario;
+            if (message.VariableType != VariableType.Character || board.OwnerScenarioId == null
+                || !_state.CharacterScenarios.TryGetValue(character.Id + "/" + board.OwnerScenarioId, out characterScenario))
+            {
+                return;
+            }
+            var id = characterScenario.Id + "@" + message.VariableId;
+            var variable = characterScenario.CharacterVariable.FirstOrDefault(p => p.Id == id);
+            if (variable == null)
+            {
+                variable = new CharacterVariable { Id = id, CharacterScenarioId = characterScenario.Id };
+                characterScenario.CharacterVariable.Add(variable);
+            }
+            variable.Value = message.Value;
+        }
+
+        /// <summary>
         /// the messages of a logged-in character: entering boards, moving between them, and what it tells the others
         /// </summary>
         private object HandleCharacter(Character character, MessageBase message)
@@ -212,6 +258,27 @@ namespace GameServer
                 }
                 return null;
             }
+            if (message is ObjectMessage && board != null
+                && (((ObjectMessage)message).Type == ObjectMessageType.Create || ((ObjectMessage)message).Type == ObjectMessageType.CreateById))
+            {
+                return CreateObject(board, (ObjectMessage)message);
+            }
+            if (message is BoardMessage && board != null)
+            {
+                var boardMessage = (BoardMessage)message;
+                if (boardMessage.Type == BoardMessageType.Name)
+                {
+                    board.Name = boardMessage.Value;
+                }
+                else if (boardMessage.Type == BoardMessageType.OwnerScenarioId)
+                {
+                    board.OwnerScenarioId = boardMessage.Value;
+                }
+            }
+            if (message is VariableMessage && board != null)
+            {
+                SaveVariable(character, board, (VariableMessage)message);
+            }
             var callback = message as CallbackMessageBase;
             if (callback == null)
             {
@@ -240,10 +307,12 @@ namespace GameServer
                 {
                     receivers = (board == null ? new List<string> { character.Id } : board.CharacterIds).Where(p => move.IsBroadcast || p != character.Id).ToList();
                 }
-                if (move.TargetCharacterId == character.Id && move.RequestType == MoveRequestType.None)
+                // 自分か、ボードのオブジェクト(その移動は管理者が知らせる)の位置を覚える
+                var moved = move.TargetCharacterId == character.Id ? character : _state.GetObject(move.TargetCharacterId);
+                if (moved != null && move.RequestType == MoveRequestType.None)
                 {
-                    character.LocationX = move.X;
-                    character.LocationY = move.Y;
+                    moved.LocationX = move.X;
+                    moved.LocationY = move.Y;
                 }
             }
             else

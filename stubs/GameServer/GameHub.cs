@@ -145,12 +145,12 @@ namespace GameServer
 
         public JToken GetCharacter(string id)
         {
-            return Read(() => _state.GetCharacter(id));
+            return Read(() => _state.GetCharacter(id) ?? _state.GetObject(id));
         }
 
         public JToken GetCharacterWithFlag(string id, GetCharacterDataFlag flag)
         {
-            return Read(() => _state.GetCharacter(id));
+            return Read(() => _state.GetCharacter(id) ?? _state.GetObject(id));
         }
 
         public JToken GetCharacterFromName(string name)
@@ -170,7 +170,7 @@ namespace GameServer
 
         private IEnumerable<CharacterItem> CharacterItems
         {
-            get { return _state.Characters.Values.SelectMany(p => p.CharacterBase.CharacterItem); }
+            get { return _state.Characters.Values.SelectMany(p => p.CharacterBase.CharacterItem).Concat(_state.ShopItems.Values); }
         }
 
         private IEnumerable<CharacterSkill> CharacterSkills

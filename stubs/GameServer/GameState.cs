@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using QuestNotesCommon.Attribute;
 using QuestNotesCommon.Enums;
-using QuestNotesCommon.Model.Board;
 using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Scenario;
 using QuestNotesCommon.Trigger;
@@ -16,9 +15,10 @@ namespace GameServer
 
     /// <summary>
     /// Everything the run created (users, tokens, characters, boards, who is connected) and the shipped data
-    /// (the basic classes and skills, a few items). Every use holds the lock on this object.
+    /// (the basic classes and skills, the items, the home point and the quests: GameState.Scenarios.cs).
+    /// Every use holds the lock on this object.
     /// </summary>
-    public class GameState
+    public partial class GameState
     {
         /// <summary>
         /// the home point that every new character gets (RegisterCharacterViewModel)
@@ -33,6 +33,11 @@ namespace GameServer
         public readonly Dictionary<string, string> Tokens = new Dictionary<string, string>();
 
         public readonly Dictionary<string, Character> Characters = new Dictionary<string, Character>();
+
+        /// <summary>
+        /// the objects that scenarios put on boards (ObjectMessage: NPCs, enemies), by their character id
+        /// </summary>
+        public readonly Dictionary<string, Character> Objects = new Dictionary<string, Character>();
 
         public readonly Dictionary<string, Class> Classes = new Dictionary<string, Class>();
 
@@ -108,43 +113,10 @@ namespace GameServer
                     IsSharable = true,
                 };
             }
-            AddItem("potion", "ポーション", ItemType.UseItem, 50);
-            AddItem("short-sword", "ショートソード", ItemType.Sword, 100);
-            AddItem("wooden-shield", "木の盾", ItemType.Shield, 80);
-            AddItem("leather-armor", "革の鎧", ItemType.Body, 120);
+            AddItems();
             AddHomePoint();
+            AddQuests();
             AddHistory("サーバーを開始しました。");
-        }
-
-        /// <summary>
-        /// the home point, an open scenario: a square of tips and the town gate
-        /// </summary>
-        private void AddHomePoint()
-        {
-            var data = new ScenarioData { Id = HomePointUrl };
-            data.BoardDataList.Add(CreateBoard("board:lean--square", "リーンの広場"));
-            data.BoardDataList.Add(CreateBoard("board:lean--gate", "リーンの門"));
-            data.EntryBoardId = data.BoardDataList[0].Id;
-            ScenarioDataList[data.Id] = data;
-            Scenarios[data.Id] = new Scenario { Id = data.Id, Name = "リーン", Url = data.Id, Description = "冒険者が拠点にする町です。", IsReleased = true, HasPublic = true };
-        }
-
-        private static BoardData CreateBoard(string id, string name)
-        {
-            var board = new BoardData { Id = id, Name = name, IsIsolatedByParty = false, EnterPoint = new Location(4, 4) };
-            for (int y = 0; y < board.Size.Y; y++)
-            {
-                for (int x = 0; x < board.Size.X; x++)
-                {
-                    board.TipDataList.Add(new TipData { Location = new Location(x, y) });
-                }
-            }
-            return board;
-        }
-
-        private void AddItem(string id, string name, ItemType type, int price)
-        {
-            Items[id] = new Item { Id = id, Name = name, Type = (int)type, Price = price, CanOnShop = true, IsSharable = true, Description = name + "です。" };
         }
 
         public void AddHistory(string text)
@@ -171,6 +143,12 @@ namespace GameServer
         {
             Character character;
             return id != null && Characters.TryGetValue(id, out character) ? character : null;
+        }
+
+        public Character GetObject(string id)
+        {
+            Character character;
+            return id != null && Objects.TryGetValue(id, out character) ? character : null;
         }
 
         public IEnumerable<Character> GetCharacters(User user)

@@ -17,6 +17,20 @@ namespace GameServer
             @"contains\(([\w/]+),'((?:[^']|'')*)'\)|([\w/]+) (eq|ne|gt|ge|lt|le) ('(?:[^']|'')*'|[^ )]+)");
 
         /// <summary>
+        /// orders values of one type (numbers, dates, texts) by value, and any other pair by their text
+        /// </summary>
+        private static readonly Comparer<JToken> _valueComparer = Comparer<JToken>.Create((x, y) =>
+        {
+            var a = x as JValue;
+            var b = y as JValue;
+            if (a != null && b != null && a.Value is IComparable && b.Value != null && a.Value.GetType() == b.Value.GetType())
+            {
+                return ((IComparable)a.Value).CompareTo(b.Value);
+            }
+            return string.CompareOrdinal(x == null ? null : x.ToString(), y == null ? null : y.ToString());
+        });
+
+        /// <summary>
         /// the entries of an entity set, as the feed {"value":[...]}
         /// </summary>
         public static string Query(GameState state, string entitySet, IQueryCollection query)
@@ -33,7 +47,7 @@ namespace GameServer
             foreach (var order in query["$orderby"].ToString().Split(',').Where(p => p != "").Reverse())
             {
                 var path = order.Split(' ')[0];
-                entries = order.EndsWith(" desc") ? entries.OrderByDescending(p => Get(p, path)?.ToString()).ToList() : entries.OrderBy(p => Get(p, path)?.ToString()).ToList();
+                entries = order.EndsWith(" desc") ? entries.OrderByDescending(p => Get(p, path), _valueComparer).ToList() : entries.OrderBy(p => Get(p, path), _valueComparer).ToList();
             }
             entries = entries.Skip(ReadInt(query["$skip"], 0)).Take(ReadInt(query["$top"], int.MaxValue));
             return new JObject(new JProperty("value", new JArray(entries))).ToString();
