@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
 using QuestNotesAndroid;
+using QuestNotesCommon.Manager;
 using Xunit;
 
 // The tests share the program's static state (BindManager, UserDataManager): they run one after another.
@@ -31,6 +32,65 @@ namespace QuestNotes.Tests.Client
             var page = new ConsoleWebView.ConsoleWebView { Output = TextWriter.Null };
             App.Start(page);
             return page;
+        }
+
+        /// <summary>
+        /// A new player on the console as the README runs it: the one-tap start, a character made in the first slot
+        /// (named as given), logged in, and on the home point's board. Returns the board view's control id.
+        /// </summary>
+        public static string EnterBoardAsNewPlayer(this ConsoleWebView.ConsoleWebView page, string name)
+        {
+            UserDataManager.StorageManager.Delete("userId");
+            UserDataManager.StorageManager.Delete("password");
+            page.Call("OnLoaded 800 1280");
+            page.Call("OnAssetLoaded");
+            var login = page.ControlId("divStart");
+            page.WaitForScript("PhoneGapSharp.Binder.bind", "bind" + login);
+            page.Call(login + ".divStart.OnClicked");
+            var term = page.ControlId("buttonOKWithAccept");
+            page.Call(term + ".checkbox.OnChecked");
+            page.AnswerTask("checkbox').prop('checked')", "true");
+            page.Call(term + ".buttonOKWithAccept.OnClicked");
+            var select = page.ControlId("characterSlot1Div");
+            var slot = UserDataManager.StorageManager.Load("userId") + "@0";
+            page.WaitForScript("Characters", slot);
+            page.Call(select + ".Select \"|" + slot + "\"");
+            page.Call(select + ".buttonOK.OnClicked");
+            page.SetBound(page.ControlId("inputName"), "Character.CharacterBase.Name", "|" + name);
+            var create = page.ControlId("buttonOK");
+            page.Call(create + ".buttonOK.OnClicked");
+            page.Call(create + ".buttonOK.OnClicked");
+            var classes = page.ControlId("radiosClass");
+            page.WaitForScript("PhoneGapSharp.Binder", "bind" + classes, "IsChecked");
+            page.SetBound(classes, "Classes.0.IsChecked", "true");
+            page.Call(create + ".buttonOK.OnClicked");
+            page.Call(create + ".buttonOK.OnClicked");
+            page.Call(create + ".buttonOK.OnClicked");
+            page.CloseDialog("キャラクターを作成してもよろしいですか？", "buttonCancel");
+            page.CloseDialog("新規キャラクター[" + name + "]を作成しますか？", "buttonOK");
+            page.CloseDialog("新規キャラクターを登録しました。", "buttonCancel");
+            page.WaitForScript("Characters", name);
+            page.Call(select + ".Select \"|" + slot + "\"");
+            page.Call(select + ".buttonOK.OnClicked");
+            return Regex.Match(page.WaitForScript(".initBoard("), "return (c\\d+_)\\.initBoard").Groups[1].Value;
+        }
+
+        /// <summary>
+        /// The page's two-way binding: a bound member changed on the page (a string value with its leading '|')
+        /// </summary>
+        public static void SetBound(this ConsoleWebView.ConsoleWebView page, string controlId, string path, string value)
+        {
+            page.Call("OnPropertyChanged \"|{\\\"propertyName\\\":\\\"bind" + controlId + "." + path
+                + "\\\",\\\"value\\\":\\\"" + value + "\\\"}\"");
+        }
+
+        /// <summary>
+        /// Presses a button of the dialog that shows the message given
+        /// </summary>
+        public static void CloseDialog(this ConsoleWebView.ConsoleWebView page, string message, string button)
+        {
+            page.WaitForScript("_contentText').html('" + message);
+            page.Call(page.ControlId("contentText") + "." + button + ".OnClicked");
         }
 
         private static string StartServer()
