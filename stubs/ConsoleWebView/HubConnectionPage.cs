@@ -141,6 +141,21 @@ namespace ConsoleWebView
             connection.DisposeAsync();
         }
 
+        /// <summary>
+        /// the page goes away: every connection closes
+        /// </summary>
+        public void CloseAll()
+        {
+            lock (_connections)
+            {
+                foreach (var connection in _connections.Values)
+                {
+                    connection.DisposeAsync();
+                }
+                _connections.Clear();
+            }
+        }
+
         private void Answer(string taskId, string value)
         {
             if (taskId != null)

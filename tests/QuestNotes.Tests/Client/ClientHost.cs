@@ -26,12 +26,32 @@ namespace QuestNotes.Tests.Client
 
         public static string ServerUrl => _server.Value;
 
+        private static ConsoleWebView.ConsoleWebView _page;
+
+        /// <summary>
+        /// Starts the program anew: the page of the last test closes its hub connection and leaves the main screen
+        /// </summary>
         public static ConsoleWebView.ConsoleWebView Start()
         {
             Environment.SetEnvironmentVariable("QUESTNOTES_SERVER", ServerUrl);
-            var page = new ConsoleWebView.ConsoleWebView { Output = TextWriter.Null };
-            App.Start(page);
-            return page;
+            _page?.Hub.CloseAll();
+            UserDataManager.MainView = null;
+            UserDataManager.Character = null;
+            _page = new ConsoleWebView.ConsoleWebView { Output = TextWriter.Null };
+            App.Start(_page);
+            return _page;
+        }
+
+        /// <summary>
+        /// The page loads its assets, and the login view shows, bound to its view model. Returns the view's id.
+        /// </summary>
+        public static string ShowLoginView(this ConsoleWebView.ConsoleWebView page)
+        {
+            page.Call("OnLoaded 800 1280");
+            page.Call("OnAssetLoaded");
+            var login = page.ControlId("divStart");
+            page.WaitForScript("PhoneGapSharp.Binder.bind", "bind" + login);
+            return login;
         }
 
         /// <summary>
@@ -42,11 +62,7 @@ namespace QuestNotes.Tests.Client
         {
             UserDataManager.StorageManager.Delete("userId");
             UserDataManager.StorageManager.Delete("password");
-            page.Call("OnLoaded 800 1280");
-            page.Call("OnAssetLoaded");
-            var login = page.ControlId("divStart");
-            page.WaitForScript("PhoneGapSharp.Binder.bind", "bind" + login);
-            page.Call(login + ".divStart.OnClicked");
+            page.Call(page.ShowLoginView() + ".divStart.OnClicked");
             var term = page.ControlId("buttonOKWithAccept");
             page.Call(term + ".checkbox.OnChecked");
             page.AnswerTask("checkbox').prop('checked')", "true");

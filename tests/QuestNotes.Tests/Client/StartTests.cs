@@ -27,10 +27,7 @@ namespace QuestNotes.Tests.Client
             var page = ClientHost.Start();
             UserDataManager.StorageManager.Delete("userId");
             UserDataManager.StorageManager.Delete("password");
-            page.Call("OnLoaded 800 1280");
-            page.Call("OnAssetLoaded");
-
-            page.Call(page.ControlId("divStart") + ".divStart.OnClicked");
+            page.Call(page.ShowLoginView() + ".divStart.OnClicked");
             var term = page.ControlId("buttonOKWithAccept");
             page.Call(term + ".checkbox.OnChecked");
             page.AnswerTask("checkbox').prop('checked')", "true");
