@@ -183,7 +183,7 @@ namespace ConsoleWebView
         /// <summary>
         /// "target arg1 arg2 ..." (an argument with spaces in double quotes) to the page's call
         /// </summary>
-        public void Call(string line)
+        public virtual void Call(string line)
         {
             var words = _argumentRegex.Matches(line).Cast<Match>()
                 .Select(p => p.Groups[1].Success ? Regex.Unescape(p.Groups[1].Value) : p.Groups[2].Value)

@@ -16,5 +16,19 @@ namespace QuestNotes.Tests.Client
             Assert.EndsWith("board:lean--square", UserDataManager.Character.Board.Id);
             Assert.Empty(page.Errors);
         }
+    
+
+        [Fact]
+        public void TwoPlayersOnTheSameBoardSeeEachOther()
+        {
+            var page = ClientHost.Start();
+            page.EnterBoardAsNewPlayer("One" + System.Guid.NewGuid().ToString("N").Remove(6));
+            using (var other = new ClientHost.SecondClient())
+            {
+                var name = "Two" + System.Guid.NewGuid().ToString("N").Remove(6);
+                other.EnterBoardAsNewPlayer(name);
+                page.WaitForScript(name);
+            }
+        }
     }
 }

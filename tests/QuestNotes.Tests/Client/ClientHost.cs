@@ -68,12 +68,11 @@ namespace QuestNotes.Tests.Client
             page.AnswerTask("checkbox').prop('checked')", "true");
             page.Call(term + ".buttonOKWithAccept.OnClicked");
             var select = page.ControlId("characterSlot1Div");
-            var slot = UserDataManager.StorageManager.Load("userId") + "@0";
-            page.WaitForScript("Characters", slot);
+            var slot = Regex.Match(page.WaitForScript("Characters", "@0\\\""), "\"(\\w+@0)\\\\\"").Groups[1].Value;
             page.Call(select + ".Select \"|" + slot + "\"");
             page.Call(select + ".buttonOK.OnClicked");
             page.SetBound(page.ControlId("inputName"), "Character.CharacterBase.Name", "|" + name);
-            var create = page.ControlId("buttonOK");
+            var create = page.ControlId("buttonOK", "次へ");
             page.Call(create + ".buttonOK.OnClicked");
             page.Call(create + ".buttonOK.OnClicked");
             var classes = page.ControlId("radiosClass");
@@ -109,15 +108,54 @@ namespace QuestNotes.Tests.Client
             page.Call(page.ControlId("contentText") + "." + button + ".OnClicked");
         }
 
+        /// <summary>
+        /// Another player: the console program run as a second device (its own data folder, XDG_DATA_HOME), on the same
+        /// server, driven by the lines typed to it
+        /// </summary>
+        public class SecondClient : ConsoleWebView.ConsoleWebView, IDisposable
+        {
+            private readonly Process _process;
+
+            public SecondClient()
+            {
+                var info = new ProcessStartInfo("dotnet", $"\"{GetStubPath("ConsoleWebView")}\"")
+                {
+                    RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+                };
+                info.Environment["QUESTNOTES_SERVER"] = ServerUrl;
+                info.Environment["XDG_DATA_HOME"] = Directory.CreateTempSubdirectory().FullName;
+                _process = Process.Start(info);
+                _process.OutputDataReceived += (s, e) => { lock (Scripts) { if (e.Data != null) Scripts.Add(e.Data); } };
+                _process.ErrorDataReceived += (s, e) => { lock (Errors) { if (e.Data != null) Errors.Add(new Exception(e.Data)); } };
+                _process.BeginOutputReadLine();
+                _process.BeginErrorReadLine();
+            }
+
+            public override void Call(string line)
+            {
+                _process.StandardInput.WriteLine(line);
+                Thread.Sleep(200);
+            }
+
+            public void Dispose()
+            {
+                _process.Kill();
+            }
+        }
+
+        private static string GetStubPath(string name)
+        {
+            return Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs", name, "bin",
+                new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net10.0", name + ".dll"));
+        }
+
         private static string StartServer()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            var configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
-            var server = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory,
-                "../../../../../stubs/GameServer/bin", configuration, "net10.0/GameServer.dll"));
+            var server = GetStubPath("GameServer");
             var process = Process.Start(new ProcessStartInfo("dotnet", $"\"{server}\" --urls {url}") { RedirectStandardOutput = true });
             AppDomain.CurrentDomain.ProcessExit += (s, e) => process.Kill();
             using (var client = new HttpClient())
@@ -141,9 +179,9 @@ namespace QuestNotes.Tests.Client
         /// <summary>
         /// The id of the (last) control whose template holds the element given: c12_ for id=\"c12_divStart\"
         /// </summary>
-        public static string ControlId(this ConsoleWebView.ConsoleWebView page, string elementId)
+        public static string ControlId(this ConsoleWebView.ConsoleWebView page, string elementId, params string[] texts)
         {
-            var script = page.WaitForScript("_" + elementId + "\\\"");
+            var script = page.WaitForScript(texts.Concat(new[] { "_" + elementId + "\\\"" }).ToArray());
             return Regex.Matches(script, "id=\\\\\"(c\\d+_)" + elementId + "\\\\\"").Cast<Match>().Last().Groups[1].Value;
         }
 
