@@ -67,6 +67,27 @@ namespace GameServer
                 }
             });
 
+            // 管理側: ユーザーの会員タイプを変える(ヘッダーの id と type)。それまでの種別は最高の種別に残り(User.UnbindFederation と同じ)、
+            // 利用するスロットの選択はやり直しになる
+            app.MapPost("/Api/Admin/ChangeUserType.ashx", (HttpRequest request) =>
+            {
+                lock (state)
+                {
+                    User user;
+                    UserType type;
+                    string id = request.Headers["id"];
+                    if (id == null || !state.Users.TryGetValue(id, out user) || !Enum.TryParse(request.Headers["type"], out type))
+                    {
+                        return "";
+                    }
+                    user.HighestType = Math.Max(user.HighestType, user.Type);
+                    user.UserType = type;
+                    user.AvailableCharacterIds = null;
+                    user.AvailableCharacterIdsUpdate = null;
+                    return "ok";
+                }
+            });
+
             // 版: この版のクライアント部品(QuestNotesCommon)の版を、最新かつ必須の版として答える
             app.MapGet("/Api/Version.ashx", () =>
             {

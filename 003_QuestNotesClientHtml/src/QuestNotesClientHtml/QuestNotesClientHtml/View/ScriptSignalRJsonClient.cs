@@ -62,7 +62,7 @@ namespace QuestNotesClientHtml.View
 
         public override void CloseConnection()
         {
-            SignalRClientBase.Proxy.Dispose();
+            SignalRClientBase.Proxy?.Dispose();
         }
     }
 }

@@ -73,7 +73,8 @@ namespace QuestNotesClientHtml.View.Common
 			var revisionPropertyName = string.Format("{0}.{1}.{2}", typeof (CharacterBase).Name, typeof (RevisionData).Name,
 			                                         this.StatusType.ToString());
 			if (e.PropertyName == propertyName
-			    || e.PropertyName == revisionPropertyName)
+			    || e.PropertyName == revisionPropertyName
+			    || e.PropertyName == "CharacterBase.PlayerCharacter.CP")
 			{
 				this.RefreshValue();
 			}
