@@ -28,6 +28,8 @@ namespace QuestNotes.Tests.Client
         public static ConsoleWebView.ConsoleWebView Start()
         {
             Environment.SetEnvironmentVariable("QUESTNOTES_SERVER", ServerUrl);
+            // the program's storage (the stored user) in a folder of this build's own, not shared with test runs beside it
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(AppContext.BaseDirectory, "data"));
             var page = new ConsoleWebView.ConsoleWebView { Output = TextWriter.Null };
             App.Start(page);
             return page;

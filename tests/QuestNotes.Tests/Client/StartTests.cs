@@ -17,7 +17,7 @@ namespace QuestNotes.Tests.Client
             page.WaitForScript("buttonLogin", "divSwitch");
             page.WaitForScript("PhoneGapSharp.Binder.bind", "\\\"UserId\\\":\\\"stored-player\\\"");
             page.WaitForScript("<div id=\\\"c", "News");
-            page.WaitForScript("_content').html('", "サーバーを開始しました。");
+            page.WaitForScript("_content').html('", "GMT<br />");
             Assert.Empty(page.Errors);
         }
 
@@ -29,6 +29,7 @@ namespace QuestNotes.Tests.Client
             UserDataManager.StorageManager.Delete("password");
             page.Call("OnLoaded 800 1280");
             page.Call("OnAssetLoaded");
+            page.WaitForScript("Binder.bind(", "CurrentUserId");
 
             page.Call(page.ControlId("divStart") + ".divStart.OnClicked");
             var term = page.ControlId("buttonOKWithAccept");
