@@ -34,6 +34,8 @@ namespace QuestNotes.Tests.Client
         public static ConsoleWebView.ConsoleWebView Start()
         {
             Environment.SetEnvironmentVariable("QUESTNOTES_SERVER", ServerUrl);
+            // the program's storage (the stored user) in a folder of this build's own, not shared with test runs beside it
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(AppContext.BaseDirectory, "data"));
             _page?.Hub.CloseAll();
             UserDataManager.MainView = null;
             UserDataManager.Character = null;
