@@ -102,6 +102,7 @@ namespace GameServer
                 board.OperatorId = character.Id;
             }
             character.Board = board;
+            character.CharacterBase.PlayerCharacter.NavigateRequest = null;
             character.LocationX = message.Location.X;
             character.LocationY = message.Location.Y;
             PushBoard(board, character.Id, new LoginStateChangedMessage { State = LoginState.LoginBoard, NotifierId = board.OperatorId });
@@ -224,6 +225,7 @@ namespace GameServer
         private object HandleCharacter(Character character, MessageBase message)
         {
             var board = GetBoard(character);
+            if (message is MoveMessage && ((MoveMessage)message).RequestType == MoveRequestType.None) return HandleMove(character, board, (MoveMessage)message);
             if (message is JoinMessage && ((JoinMessage)message).AttendType == AttendType.Board)
             {
                 return JoinBoard(character, (JoinMessage)message);

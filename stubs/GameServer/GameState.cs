@@ -115,6 +115,7 @@ namespace GameServer
             }
             AddItems();
             AddHomePoint();
+            AddBoardMusic();
             AddQuests();
             AddHistory("サーバーを開始しました。");
         }
