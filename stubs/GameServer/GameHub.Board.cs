@@ -323,9 +323,9 @@ namespace GameServer
             {
                 Push(receiver, callback);
             }
-            if (message is ChatMessage)
+            if (message is ChatMessage || message is StampChatMessage || message is DiceChatMessage)
             {
-                // 個人宛ての会話は届いたかどうかを答える
+                // 個人宛ての会話・スタンプ・ダイスは届いたかどうかを答える
                 return receivers.Any(p => p != character.Id && _state.CharacterConnections.ContainsKey(p));
             }
             return null;

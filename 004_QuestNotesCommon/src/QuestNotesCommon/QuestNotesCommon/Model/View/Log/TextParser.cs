@@ -11,7 +11,7 @@ namespace QuestNotesCommon.Model.View.Log
         private static readonly Regex UrlRegex = new Regex(@"\[?(?<url>http(s)?://([\w+?\.\w+])+([a-zA-Z0-9\~\!\@\#\$\%\^\&amp;\*_\-\=\+\\\/\?\.\:\;\'\,]*)?)\]?", RegexOptions.IgnoreCase);
         private static readonly Regex DetailRegex = new Regex(@"\[?(?<type>character|skill|item):(?<id>[@a-zA-Z0-9:\-]*)\]?", RegexOptions.IgnoreCase);
         private static readonly Regex IconRegex = new Regex(@"\[?icon:(?<type>character|skill|item|effect|condition|action|check|will|license):(?<id>[@a-zA-Z0-9:\-]*)\]?", RegexOptions.IgnoreCase);
-        private static readonly Regex DiceRegex = new Regex(@"\[?dice:\[(?<value>[0-9,]*)\](?<revision>[-\+][0-9]*)?\]?", RegexOptions.IgnoreCase);
+        private static readonly Regex DiceRegex = new Regex(@"\[?dice:\[(?<value>[0-9,]*)\](?<revision>[-\+]?[0-9]*)?\]?", RegexOptions.IgnoreCase);
         public static readonly Regex FaceRegex = new Regex(@"\[face:(?<id>[a-zA-Z0-9]*)\]", RegexOptions.IgnoreCase);
 
         private bool _isEnableDice = true;
