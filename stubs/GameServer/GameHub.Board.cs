@@ -224,6 +224,10 @@ namespace GameServer
         private object HandleCharacter(Character character, MessageBase message)
         {
             var board = GetBoard(character);
+            if (message is EquipMessage) return HandleEquip(character, board, (EquipMessage)message);
+            if (message is ClassMessage) return HandleClass(character, board, (ClassMessage)message);
+            if (message is SkillLevelUpMessage) return HandleSkillLevelUp(character, board, (SkillLevelUpMessage)message);
+            if (message is CharacterDataMessage) return HandleCharacterData(character, board, (CharacterDataMessage)message);
             if (message is JoinMessage && ((JoinMessage)message).AttendType == AttendType.Board)
             {
                 return JoinBoard(character, (JoinMessage)message);

@@ -331,6 +331,7 @@ namespace GameServer
                     IsEnabled = true,
                     IsMainClass = true,
                     Level = 1,
+                    ActualLevel = 1,
                 });
             }
             characterBase.CharacterSkill = new ObservableCollection<CharacterSkill>();
@@ -347,6 +348,11 @@ namespace GameServer
                 });
             }
             characterBase.CharacterItem = new ObservableCollection<CharacterItem>();
+            // 持ち物の始めは薬と武器を一つずつ(使う・装備する)
+            foreach (var itemId in new[] { "potion", "short-sword" })
+            {
+                characterBase.CharacterItem.Add(new CharacterItem { Id = Guid.NewGuid().ToString(), OwnerId = characterBase.Id, BaseItem = itemId, Item = _state.Items[itemId] });
+            }
             _state.Characters[characterBase.Id] = new Character { Id = characterBase.Id, CharacterBase = characterBase };
             _state.AddHistory(string.Format("新しい冒険者[{0}]が登録されました。", characterBase.Name));
         }

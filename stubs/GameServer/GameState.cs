@@ -114,6 +114,7 @@ namespace GameServer
                 };
             }
             AddItems();
+            AddCharacterData();
             AddHomePoint();
             AddQuests();
             AddHistory("サーバーを開始しました。");

@@ -26,7 +26,7 @@ namespace QuestNotesCommon.Model.Entity
         /// <summary>
         /// 現在の補正データ（基礎の補正に、レベルシンク、装備・パッシブスキル・状態異常の効果、重量を加えたもの）
         /// </summary>
-        [XmlIgnore, IgnoreDataMember]
+        [XmlIgnore, IgnoreDataMember, Bindable]
         public RevisionData RevisionData
         {
             get

@@ -64,7 +64,7 @@ namespace QuestNotesCommon.Message
                         
                         if (character.IsSamePartyWith(UserDataManager.Character.Id))
                         {
-                            character.SkillList.ShowMessage(true, skill);
+                            character.SkillList.ShowMessage(false, skill);
                         }
                     }
                 }

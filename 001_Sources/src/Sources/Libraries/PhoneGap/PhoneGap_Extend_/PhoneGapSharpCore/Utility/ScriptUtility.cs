@@ -104,10 +104,10 @@ namespace PhoneGapSharpCore.Utility
 
         public static string Serialize(object value,JsonResolver resolver)
         {
-            return EvacuationNewLine(EscapeDoubleQuate(EscapeBaskSlash(EvacuationNewLine(JsonConvert.SerializeObject(value, new JsonSerializerSettings()
+            return EvacuationNewLine(EscapeDoubleQuate(EvacuationNewLine(EscapeBaskSlash(JsonConvert.SerializeObject(value, new JsonSerializerSettings()
             {
                 ContractResolver = resolver
-            }), false))).Replace("\\\\n",""),true);
+            })), false)).Replace("\\\\n",""),true);
         }
 
 
