@@ -228,6 +228,7 @@ namespace GameServer
             if (message is ClassMessage) return HandleClass(character, board, (ClassMessage)message);
             if (message is SkillLevelUpMessage) return HandleSkillLevelUp(character, board, (SkillLevelUpMessage)message);
             if (message is CharacterDataMessage) return HandleCharacterData(character, board, (CharacterDataMessage)message);
+            if (message is ItemMessage) HandleItemUse(character, (ItemMessage)message);
             if (message is JoinMessage && ((JoinMessage)message).AttendType == AttendType.Board)
             {
                 return JoinBoard(character, (JoinMessage)message);

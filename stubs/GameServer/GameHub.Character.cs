@@ -1,7 +1,7 @@
-// Part of the game-server stand-in (see Program.cs): the character panel's messages, kept in the run's state and told to
-// the character and the others on its board: equipping (EquipMessage), the class level-up with the skill it teaches
-// (ClassMessage, answered by SkillMessage), the skill level-up with its chosen effect (SkillLevelUpMessage), the
-// character's data (CharacterDataMessage: licence, message, phrases...).
+// Part of the game-server stand-in (see Program.cs): the character, item and skill panels' messages, kept in the run's
+// state and told to the character and the others on its board: equipping (EquipMessage), using up an item (ItemMessage),
+// the class level-up with the skill it teaches (ClassMessage, answered by SkillMessage), the skill level-up with its
+// chosen effect (SkillLevelUpMessage), the character's data (CharacterDataMessage: licence, message, phrases...).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -92,6 +92,25 @@ namespace GameServer
             playerCharacter.CP -= SkillLevelUpData.RequreCP;
             PushBoardAndSelf(character, board, message);
             return null;
+        }
+
+        /// <summary>
+        /// an item used up outside tactics leaves the character's items (kept aside while the use may be cancelled)
+        /// </summary>
+        private void HandleItemUse(Character character, ItemMessage message)
+        {
+            var items = character.CharacterBase.CharacterItem;
+            var item = items.FirstOrDefault(p => p.Id == message.CharacterItemId);
+            if (message.ItemMessageType == ItemMessageType.Use && item != null)
+            {
+                items.Remove(item);
+                _state.UsedItems[item.Id] = item;
+            }
+            else if (message.ItemMessageType == ItemMessageType.UseCancel && item == null && _state.UsedItems.TryGetValue(message.CharacterItemId, out item))
+            {
+                items.Add(item);
+                _state.UsedItems.Remove(item.Id);
+            }
         }
 
         /// <summary>

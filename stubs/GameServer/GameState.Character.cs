@@ -15,6 +15,11 @@ namespace GameServer
     public partial class GameState
     {
         /// <summary>
+        /// the items used up (ItemMessage Use), by id, until the use is cancelled
+        /// </summary>
+        public readonly Dictionary<string, CharacterItem> UsedItems = new Dictionary<string, CharacterItem>();
+
+        /// <summary>
         /// the skill each basic class teaches at its first level-up (its id is "class-skill:" and the class id)
         /// </summary>
         private static readonly Dictionary<ClassType, string> ClassSkillNames = new Dictionary<ClassType, string>

@@ -12,7 +12,7 @@ namespace QuestNotes.Tests.Client
         /// <summary>
         /// A new player on the board opens the footer's character panel (1); returns the tab control's id
         /// </summary>
-        private static string OpenCharacterPanel(ConsoleWebView.ConsoleWebView page, string name)
+        internal static string OpenCharacterPanel(ConsoleWebView.ConsoleWebView page, string name)
         {
             page.EnterBoardAsNewPlayer(name);
             page.Call(page.ControlId("menu") + ".OnSelectionChanged 1");
@@ -37,14 +37,14 @@ namespace QuestNotes.Tests.Client
             Assert.Empty(page.Errors);
         }
 
-        [Fact]
-        public void AClassLevelUpIsOfferedOnlyForAnEarnedLevelAndTeachesAClassSkill()
+        /// <summary>
+        /// The class view's level-up, once the character has earned a class level (as a finished quest gives it),
+        /// teaches the class's skill; returns the class view's id
+        /// </summary>
+        internal static string LearnClassSkill(ConsoleWebView.ConsoleWebView page)
         {
-            var page = ClientHost.Start();
-            OpenCharacterPanel(page, "Class" + Guid.NewGuid().ToString("N").Remove(6));
             var classView = page.ControlId("buttonUp", "LV");
             page.WaitForScript("id=\\\"" + classView + "buttonUp\\\" style=\\\"display:none;\\\"");
-
             // クエストを終えたときのクラス経験値(1点でLV2に届く)
             TaskContext.RunOnContext(CharacterUtility.GiveClassExperience);
             page.WaitForScript(classView + ".changeVisible('buttonUp','visible')");
@@ -52,10 +52,20 @@ namespace QuestNotes.Tests.Client
             page.WaitForScript("\\\"ActualName\\\":\\\"強打\\\"");
             page.Call(page.ControlId("listView") + ".listView.OnSelectionChanged 0");
             page.Call(page.ControlId("buttonGet", "習得") + ".buttonGet.OnClicked");
+            page.WaitForScript(".addSystemLog('[強打]を覚えました。'");
+            return classView;
+        }
+
+        [Fact]
+        public void AClassLevelUpIsOfferedOnlyForAnEarnedLevelAndTeachesAClassSkill()
+        {
+            var page = ClientHost.Start();
+            OpenCharacterPanel(page, "Class" + Guid.NewGuid().ToString("N").Remove(6));
+
+            var classView = LearnClassSkill(page);
 
             page.WaitForScript("Message.ClassMessage", "\\\\\\\"SkillId\\\\\\\":\\\\\\\"class-skill:Warrior\\\\\\\"");
             page.WaitForScript(classView + ".changeVisible('buttonUp','collapse')");
-            page.WaitForScript(".addSystemLog('[強打]を覚えました。'");
             Assert.Equal(2, UserDataManager.Character.CharacterBase.CharacterClass[0].Level);
         }
 

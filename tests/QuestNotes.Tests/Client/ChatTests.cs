@@ -56,6 +56,10 @@ namespace QuestNotes.Tests.Client
                 other.Call(other.ControlId("divDescription") + ".container.OnClicked");
                 other.WaitForScript(".addMessage('secret','" + one + "'");
                 other.WaitForScript("bind" + otherLog + ".TargetName','" + one + "'");
+                // 一覧で全体に戻すと盤面のログだけが見える
+                other.Call(otherLog + ".listView.OnSelectionChanged 0");
+                other.WaitForScript("bind" + otherLog + ".TargetName','全体'");
+                other.WaitForScript(otherLog + ".changeVisible('divConversation','collapse')");
             }
         }
 

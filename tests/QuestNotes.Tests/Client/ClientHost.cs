@@ -35,6 +35,8 @@ namespace QuestNotes.Tests.Client
         {
             Environment.SetEnvironmentVariable("QUESTNOTES_SERVER", ServerUrl);
             _page?.Hub.CloseAll();
+            // the last main screen stops following the character (UserDataManager.CharacterChanged)
+            (UserDataManager.MainView as PhoneGapSharpCore.Document.HtmlControlBase)?.OnUnloaded();
             UserDataManager.MainView = null;
             UserDataManager.Character = null;
             _page = new ConsoleWebView.ConsoleWebView { Output = TextWriter.Null };
