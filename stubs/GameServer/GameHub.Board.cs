@@ -226,6 +226,11 @@ namespace GameServer
         {
             var board = GetBoard(character);
             if (message is MoveMessage && ((MoveMessage)message).RequestType == MoveRequestType.None) return HandleMove(character, board, (MoveMessage)message);
+            if (message is EquipMessage) return HandleEquip(character, board, (EquipMessage)message);
+            if (message is ClassMessage) return HandleClass(character, board, (ClassMessage)message);
+            if (message is SkillLevelUpMessage) return HandleSkillLevelUp(character, board, (SkillLevelUpMessage)message);
+            if (message is CharacterDataMessage) return HandleCharacterData(character, board, (CharacterDataMessage)message);
+            if (message is ItemMessage) HandleItemUse(character, (ItemMessage)message);
             if (message is JoinMessage && ((JoinMessage)message).AttendType == AttendType.Board)
             {
                 return JoinBoard(character, (JoinMessage)message);
@@ -325,9 +330,9 @@ namespace GameServer
             {
                 Push(receiver, callback);
             }
-            if (message is ChatMessage)
+            if (message is ChatMessage || message is StampChatMessage || message is DiceChatMessage)
             {
-                // 個人宛ての会話は届いたかどうかを答える
+                // 個人宛ての会話・スタンプ・ダイスは届いたかどうかを答える
                 return receivers.Any(p => p != character.Id && _state.CharacterConnections.ContainsKey(p));
             }
             return null;

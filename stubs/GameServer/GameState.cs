@@ -114,6 +114,7 @@ namespace GameServer
                 };
             }
             AddItems();
+            AddCharacterData();
             AddHomePoint();
             AddBoardMusic();
             AddQuests();

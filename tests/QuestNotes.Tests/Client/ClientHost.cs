@@ -37,6 +37,8 @@ namespace QuestNotes.Tests.Client
             // the program's storage (the stored user) in a folder of this build's own, not shared with test runs beside it
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(AppContext.BaseDirectory, "data"));
             _page?.Hub.CloseAll();
+            // the last main screen stops following the character (UserDataManager.CharacterChanged)
+            (UserDataManager.MainView as PhoneGapSharpCore.Document.HtmlControlBase)?.OnUnloaded();
             UserDataManager.MainView = null;
             UserDataManager.Character = null;
             _page = new ConsoleWebView.ConsoleWebView { Output = TextWriter.Null };
