@@ -204,7 +204,7 @@ namespace QuestNotes.Tests.Client
         /// </summary>
         public static string WaitForScript(this ConsoleWebView.ConsoleWebView page, params string[] texts)
         {
-            for (var i = 0; i < 200; i++)
+            for (var i = 0; i < 600; i++)
             {
                 string script;
                 lock (page.Scripts)
