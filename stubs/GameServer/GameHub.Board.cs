@@ -55,6 +55,7 @@ namespace GameServer
                     _state.CharacterScenarios[key] = characterScenario;
                 }
                 characterScenario.PlayCount++;
+                if (isActive) _state.GetCharacter(user.UsingCharacterId).CharacterBase.PlayerCharacter.CurrentScenarioId = scenarioId;
                 return characterScenario;
             });
         }
@@ -224,6 +225,8 @@ namespace GameServer
         private object HandleCharacter(Character character, MessageBase message)
         {
             var board = GetBoard(character);
+            if (message is QuestStateMessage) return HandleQuestState(character, board, (QuestStateMessage)message);
+            if (message is ReviewMessage) return HandleReview(character, (ReviewMessage)message);
             if (message is JoinMessage && ((JoinMessage)message).AttendType == AttendType.Board)
             {
                 return JoinBoard(character, (JoinMessage)message);
@@ -305,7 +308,7 @@ namespace GameServer
                 }
                 else
                 {
-                    receivers = (board == null ? new List<string> { character.Id } : board.CharacterIds).Where(p => move.IsBroadcast || p != character.Id).ToList();
+                    receivers = (board == null ? new List<string> { character.Id } : board.CharacterIds).Where(p => p != character.Id).ToList();
                 }
                 // 自分か、ボードのオブジェクト(その移動は管理者が知らせる)の位置を覚える
                 var moved = move.TargetCharacterId == character.Id ? character : _state.GetObject(move.TargetCharacterId);

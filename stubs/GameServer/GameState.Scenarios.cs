@@ -91,7 +91,8 @@ namespace GameServer
                 new ShopCommand { ItemIdList = ShopItems.Keys.ToList() }));
             square.ControlList.Add(new TextControlCommand { TargetId = "lean-notice", Content = "掲示板", LocationX = (double?)20, LocationY = (double?)20, ClickEventId = "notice" });
             square.EventList.Add(CreateEvent("notice", "掲示板",
-                Message("【掲示板】東の門の先でゴブリンが目撃されています。冒険者ギルドでは薬草集めとゴブリン退治の依頼を受け付けています。")));
+                Message("【掲示板】東の門の先でゴブリンが目撃されています。冒険者ギルドでは薬草集めとゴブリン退治の依頼を受け付けています。"),
+                new WindowCommand { WindowCommandType = WindowCommandType.QuestSearchOpen }));
 
             var gate = CreateBoard("board:lean--gate", "リーンの門", new Location(1, 4), false);
             gate.TipObjectList.Add(CreateTipObject(0, 4, "to-square"));

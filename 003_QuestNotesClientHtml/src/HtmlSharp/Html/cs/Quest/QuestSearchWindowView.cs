@@ -36,6 +36,7 @@ namespace QuestNotesClientHtml.View.Main.Window.Quest
             this._viewModel.PropertyChanged += new PropertyChangedEventHandler(this.viewModel_PropertyChanged);
             base.CascadeDataContextEnabled = false;
             base.DataContext = this._viewModel;
+            this.listView.ItemSource = this._viewModel.CurrentScenarios;
             base.Loaded += new EventHandler<EventArgs>(this.QuestSearchWindowView_Loaded);
             this.Height = new double?(Screen.Height * 0.7);
             this.listContainer.Height = this.Height.Value - 120.0;

@@ -363,6 +363,7 @@ namespace QuestNotesClientHtml.View.Main
         {
             UserDataManager.TriggeredVisibleManager.Start();
             DataContext = UserDataManager.Character;
+            this.InitializeNavigateWindow();
             UserDataManager.BoardNavigator.StartLoad();
         }
 
