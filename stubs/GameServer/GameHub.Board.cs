@@ -103,6 +103,7 @@ namespace GameServer
                 board.OperatorId = character.Id;
             }
             character.Board = board;
+            character.CharacterBase.PlayerCharacter.NavigateRequest = null;
             character.LocationX = message.Location.X;
             character.LocationY = message.Location.Y;
             PushBoard(board, character.Id, new LoginStateChangedMessage { State = LoginState.LoginBoard, NotifierId = board.OperatorId });
@@ -227,6 +228,8 @@ namespace GameServer
             var board = GetBoard(character);
             if (message is QuestStateMessage) return HandleQuestState(character, board, (QuestStateMessage)message);
             if (message is ReviewMessage) return HandleReview(character, (ReviewMessage)message);
+            if (message is BlockMessage) return HandleBlock(character, (BlockMessage)message);
+            if (message is ReportMessage) return HandleReport(character, (ReportMessage)message);
             if (message is JoinMessage && ((JoinMessage)message).AttendType == AttendType.Board)
             {
                 return JoinBoard(character, (JoinMessage)message);
@@ -254,6 +257,8 @@ namespace GameServer
                 {
                     playerCharacter.CurrentScenarioId = null;
                     character.Party = null;
+                    // ホームへは、クエストを離れたキャラクターをサーバーのデータで読み込み直してから移動する
+                    url = QuestNotesCommon.Model.Board.BoardNavigator.IsRequestedRefreshBeforeNavigating + url;
                 }
                 if (board != null)
                 {

@@ -1,6 +1,7 @@
 // Part of the game-server stand-in (see Program.cs): quests. The state of the quest the character plays
 // (QuestStateMessage: a quest cleared is told back to the party, a quest completed pays its reward) and the reviews of
-// a quest (ReviewMessage: a review read back by the OData feed "Review", or a report of the quest).
+// a quest (ReviewMessage: a review read back by the OData feed "Review", or a report of the quest). Also what the
+// config sends of its user: the block list (BlockMessage) and a report of a character (ReportMessage).
 using System;
 using System.Linq;
 using QuestNotesCommon.Message;
@@ -25,24 +26,29 @@ namespace GameServer
 
         /// <summary>
         /// Completed (the completion view's OK): the money and experience the client reckoned from the scenario go to
-        /// the character, once, and the answer is whether they were given (SendReplyMessage&lt;bool&gt;). Any other state
-        /// (the scenario's QuestStateCommand) is kept and told to the party, the sender too, which then shows it.
+        /// the character, the first time only, and the quest can be played again; the answer is true unless no quest is
+        /// played (SendReplyMessage&lt;bool&gt;). Any other state (the scenario's QuestStateCommand) is kept and told to
+        /// the party, the sender too, which then shows it.
         /// </summary>
         private object HandleQuestState(Character character, Board board, QuestStateMessage message)
         {
             var characterScenario = GetPlayingScenario(character);
             if (message.State == QuestState.Completed)
             {
-                if (characterScenario == null || characterScenario.IsCompleted)
+                if (characterScenario == null)
                 {
                     return false;
                 }
-                character.CharacterBase.PlayerCharacter.Money += message.Money;
-                character.CharacterBase.GiveExperience(message.Experience);
-                characterScenario.IsCompleted = true;
+                if (!characterScenario.IsCompleted)
+                {
+                    character.CharacterBase.PlayerCharacter.Money += message.Money;
+                    character.CharacterBase.GiveExperience(message.Experience);
+                    characterScenario.IsCompleted = true;
+                    characterScenario.ClearDate = DateTime.Now;
+                    characterScenario.Scenario.ClearCount++;
+                }
                 characterScenario.IsFirstPlay = false;
-                characterScenario.ClearDate = DateTime.Now;
-                characterScenario.Scenario.ClearCount++;
+                characterScenario.QuestState = QuestState.Completed;
                 return true;
             }
             if (characterScenario != null)
@@ -87,6 +93,31 @@ namespace GameServer
             });
             scenario.TotalRate += message.Rate;
             scenario.RateCount++;
+            return null;
+        }
+
+        /// <summary>
+        /// the user's block list: a block added (answered with the block, as User.AddBlock reads it) or deleted by its id
+        /// </summary>
+        private object HandleBlock(Character character, BlockMessage message)
+        {
+            var user = _state.Users[character.CharacterBase.PlayerCharacter.UserId];
+            if (message.BlockMessageType == BlockMessageType.Delete)
+            {
+                user.Block.Remove(user.Block.FirstOrDefault(p => p.Id == message.Target));
+                return null;
+            }
+            var block = new Block { Id = Guid.NewGuid().ToString(), Target = message.Target, IsCharacter = message.BlockType == BlockType.Character, UserId = user.Id };
+            user.Block.Add(block);
+            return block;
+        }
+
+        /// <summary>
+        /// a report of a character, kept with the reports (not told to anyone)
+        /// </summary>
+        private object HandleReport(Character character, ReportMessage message)
+        {
+            _state.Reports.Add(string.Format("{0} {1} {2}: {3}", character.Id, message.TargetCharacterId, message.UserReportReason, message.Text));
             return null;
         }
     }

@@ -73,11 +73,9 @@ namespace QuestNotes.Tests.Client
             var board = page.EnterBoardAsNewPlayer("Herbalist" + Guid.NewGuid().ToString("N").Remove(6));
             var money = UserDataManager.Character.CharacterBase.PlayerCharacter.Money;
             AcceptHerbQuest(page);
-            Walk(page, board, new[] { 2, 5, 3, 5, 4, 5, 5, 5, 6, 5, 7, 5, 8, 5, 8, 4, 8, 3, 8, 2 });
-            ReadMessage(page, "薬草を見つけた！");
 
-            var completion = page.ControlId("divButtonOK", ".Rewards");
-            var rewards = page.WaitForScript("bind" + completion, "Rewards");
+            var completion = FinishHerbQuest(page, board, 0);
+            var rewards = page.WaitForScript("Binder.bind(", "bind" + completion, "Rewards");
             Assert.Contains("ActualValue\\\":10,\\\"Description\\\":\\\"薬草の納品", rewards);
             page.WaitForScript("addSystemLog('60ルド&nbsp;手に入れた。'");
             page.WaitForScript("addSystemLog('40EXP&nbsp;手に入れた。'");
@@ -103,25 +101,76 @@ namespace QuestNotes.Tests.Client
             Assert.Contains(Feed("Review"), p => (string)p["Text"] == "薬草がすぐ見つかりました" && (int)p["Rate"] == 8);
         }
 
-        /// <summary>
-        /// The notice on the square (its click event shows a message, then opens the search). Returns the search's id.
-        /// </summary>
-        internal static string OpenQuestSearch(ConsoleWebView.ConsoleWebView page)
+        [Fact]
+        public void AQuestCompletedAgainPaysNoReward()
         {
-            page.WaitForScript("lean-noticecontainer').text('掲示板')");
-            Thread.Sleep(500);
-            page.Call("lean-notice.container.OnClicked");
-            ReadMessage(page, "【掲示板】");
-            return page.ControlId("selectSearchType");
+            var page = ClientHost.Start();
+            UserDataManager.ConfigData.IsEnableTutorial = false;
+            var board = page.EnterBoardAsNewPlayer("Replayer" + Guid.NewGuid().ToString("N").Remove(6));
+            AcceptHerbQuest(page);
+            var completion = FinishHerbQuest(page, board, 0);
+            page.Call(completion + ".buttonOK.OnClicked");
+            Answer(page, completion + "checkbox').prop('checked')", "false");
+            page.WaitForScript("Binder.unbind('bind" + completion + "')");
+            var money = UserDataManager.Character.CharacterBase.PlayerCharacter.Money;
+
+            page.Call(page.ControlId("menu") + ".OnSelectionChanged 6");
+            page.Call(page.ControlId("buttonReturnStart") + ".buttonReturnHome.OnClicked");
+            var confirm = page.ControlId("divCheckbox", "buttonCancel");
+            page.WaitForScript(confirm + "divMessage').text('");
+            var count = Scripts(page).Count;
+            page.Call(confirm + ".buttonOK.OnClicked");
+            Answer(page, confirm + "checkbox').prop('checked')", "false");
+            var search = OpenQuestSearch(page, count);
+            WaitAfter(page, count, "bind" + search + ".CurrentScenarios", "ゴブリン退治");
+            page.Call(search + ".listView.OnSelectionChanged 0");
+            page.Call(search + ".buttonShow.OnClicked");
+            var quest = Regex.Match(WaitAfter(page, count, "_buttonAccept\\\""), "id=\\\\\"(c\\d+_)buttonAccept").Groups[1].Value;
+            WaitAfter(page, count, "bind" + quest, "薬草集め");
+            page.Call(quest + ".buttonAccept.OnClicked");
+            ReadMessage(page, "森の奥", count);
+            completion = FinishHerbQuest(page, board, count);
+
+            WaitAfter(page, count, completion + "divMessage').text('既にクリアしたクエストなので報酬はもらえません。')");
+            Assert.Contains("\\\"Rewards\\\":[]", page.WaitForScript("Binder.bind(", "bind" + completion));
+            page.Call(completion + ".buttonOK.OnClicked");
+            Answer(page, completion + "checkbox').prop('checked')", "false");
+            WaitAfter(page, count, "Binder.unbind('bind" + completion + "')");
+            Assert.Equal(money, UserDataManager.Character.CharacterBase.PlayerCharacter.Money);
+            Assert.Equal(money, (int)Feed("CharacterBase").First(p => (string)p["Id"] == UserDataManager.Character.Id)["PlayerCharacter"]["Money"]);
         }
 
         /// <summary>
-        /// Reads on past the scenario's message that begins with the text, once the log has it
+        /// Steps from the forest's entry onto the herb and reads its message (sent after the first scripts, count): the
+        /// quest is cleared. Returns the completion window's id.
         /// </summary>
-        internal static void ReadMessage(ConsoleWebView.ConsoleWebView page, string text)
+        internal static string FinishHerbQuest(ConsoleWebView.ConsoleWebView page, string board, int count)
         {
-            page.WaitForScript("addSystemLog('" + text);
-            page.Call(Regex.Match(page.WaitForScript("showText('" + text), "(c\\d+_)\\.showText").Groups[1].Value + ".OnNext");
+            Walk(page, board, new[] { 2, 5, 3, 5, 4, 5, 5, 5, 6, 5, 7, 5, 8, 5, 8, 4, 8, 3, 8, 2 });
+            ReadMessage(page, "薬草を見つけた！", count);
+            return Regex.Match(WaitAfter(page, count, "_divButtonOK\\\"", ".Rewards"), "id=\\\\\"(c\\d+_)divButtonOK").Groups[1].Value;
+        }
+
+        /// <summary>
+        /// The notice on the square (its click event shows a message, then opens the search). Returns the search's id.
+        /// </summary>
+        internal static string OpenQuestSearch(ConsoleWebView.ConsoleWebView page, int count = 0)
+        {
+            WaitAfter(page, count, "lean-noticecontainer').text('掲示板')");
+            Thread.Sleep(500);
+            page.Call("lean-notice.container.OnClicked");
+            ReadMessage(page, "【掲示板】", count);
+            return Regex.Match(WaitAfter(page, count, "_selectSearchType\\\""), "id=\\\\\"(c\\d+_)selectSearchType").Groups[1].Value;
+        }
+
+        /// <summary>
+        /// Reads on past the scenario's message that begins with the text (sent after the first scripts, count), once the
+        /// log has it
+        /// </summary>
+        internal static void ReadMessage(ConsoleWebView.ConsoleWebView page, string text, int count = 0)
+        {
+            WaitAfter(page, count, "addSystemLog('" + text);
+            page.Call(Regex.Match(WaitAfter(page, count, "showText('" + text), "(c\\d+_)\\.showText").Groups[1].Value + ".OnNext");
         }
 
         /// <summary>
@@ -155,8 +204,14 @@ namespace QuestNotes.Tests.Client
             for (var i = 0; i < path.Length; i += 2)
             {
                 var location = "{\\\"X\\\":" + path[i] + ",\\\"Y\\\":" + path[i + 1] + "}";
-                page.Call(board + ".Tip_Clicked " + location.Replace("\\", ""));
-                page.WaitForScript(".moveTo(", location);
+                var count = Scripts(page).Count;
+                for (var tries = 0; tries < 20 && !Scripts(page).Skip(count).Any(p => p.Contains(".moveTo(") && p.Contains(location)); tries++)
+                {
+                    // the board takes a click once the event before has ended
+                    page.Call(board + ".Tip_Clicked " + location.Replace("\\", ""));
+                    Thread.Sleep(500);
+                }
+                WaitAfter(page, count, ".moveTo(", location);
                 Thread.Sleep(300);
             }
         }
@@ -177,11 +232,37 @@ namespace QuestNotes.Tests.Client
             return Names(Scripts(page).Skip(count).Last(p => p.Contains("bind" + search + ".CurrentScenarios")));
         }
 
+        /// <summary>
+        /// Waits until a script sent after the first ones (count) holds every text given, and returns it
+        /// </summary>
+        internal static string WaitAfter(ConsoleWebView.ConsoleWebView page, int count, params string[] texts)
+        {
+            for (var i = 0; i < 200; i++)
+            {
+                var script = Scripts(page).Skip(count).LastOrDefault(p => texts.All(p.Contains));
+                if (script != null)
+                {
+                    return script;
+                }
+                Thread.Sleep(50);
+            }
+            throw new TimeoutException("no new script holds " + string.Join(", ", texts) + "\n" + string.Join("\n", Scripts(page).Skip(count)) + string.Join("\n", page.Errors));
+        }
+
+        /// <summary>
+        /// The scripts printed so far (the page prints on while they are copied: copied again then)
+        /// </summary>
         private static List<string> Scripts(ConsoleWebView.ConsoleWebView page)
         {
-            lock (page.Scripts)
+            while (true)
             {
-                return page.Scripts.ToList();
+                try
+                {
+                    return page.Scripts.ToList();
+                }
+                catch (ArgumentException)
+                {
+                }
             }
         }
 

@@ -137,6 +137,7 @@ namespace QuestNotesCommon.Utility
                     character.CharacterBase = loaded.CharacterBase;
                 }
                 character.Condition = loaded.Condition;
+                character.IsVisible = loaded.IsVisible;
                 character.DamageHP = loaded.DamageHP;
                 character.DamageSP = loaded.DamageSP;
                 character.DamageAP = loaded.DamageAP;

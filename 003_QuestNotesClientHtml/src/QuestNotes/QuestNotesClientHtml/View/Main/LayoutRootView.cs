@@ -239,6 +239,7 @@ namespace QuestNotesClientHtml.View.Main
             footerView.SelectionChanged += _footerView_SelectionChanged;
 
             UserDataManager.CharacterChanged += UserDataManager_CharacterChanged;
+            UserDataManager.BoardNavigator.Navigated += BoardNavigator_Navigated;
 
             Unloaded += LayoutRootView_Unloaded;
             Loaded += LayoutRootView_Loaded;
@@ -363,7 +364,6 @@ namespace QuestNotesClientHtml.View.Main
         {
             UserDataManager.TriggeredVisibleManager.Start();
             DataContext = UserDataManager.Character;
-            this.InitializeNavigateWindow();
             UserDataManager.BoardNavigator.StartLoad();
         }
 
@@ -376,6 +376,12 @@ namespace QuestNotesClientHtml.View.Main
         {
             UserDataManager.TriggeredVisibleManager.Stop();
             UserDataManager.CharacterChanged -= UserDataManager_CharacterChanged;
+            UserDataManager.BoardNavigator.Navigated -= BoardNavigator_Navigated;
+        }
+
+        void BoardNavigator_Navigated(object sender, QuestNotesCommon.Extend.EventArgs<NavigateCommand> e)
+        {
+            ResetBoardView(e.Value);
         }
 
         void UserDataManager_CharacterChanged(object sender, EventArgs e)
@@ -650,6 +656,7 @@ namespace QuestNotesClientHtml.View.Main
             if (command == null || command.ResetsControl)
             {
                 this.controlLayoutView.ClearWithoubBoard();
+                UserDataManager.ControlManager.Clear();
                 this.partyTagView.Visibility = Visibility.Visible;
                 this.guestTagView.Visibility = Visibility.Visible;
                 this.colorBalanceView.ClearColor();

@@ -38,6 +38,7 @@ namespace QuestNotesClientHtml.View.Main.Panel.ConfigPanel
         private void ConfigBlockView_Loaded(object sender, EventArgs e)
         {
             this.DataContext = UserDataManager.User;
+            this.listView.ItemSource = UserDataManager.User.Block;
         }
 
         /// <summary>
