@@ -55,6 +55,7 @@ namespace GameServer
                     _state.CharacterScenarios[key] = characterScenario;
                 }
                 characterScenario.PlayCount++;
+                if (isActive) _state.GetCharacter(user.UsingCharacterId).CharacterBase.PlayerCharacter.CurrentScenarioId = scenarioId;
                 return characterScenario;
             });
         }
@@ -231,6 +232,10 @@ namespace GameServer
             if (message is SkillLevelUpMessage) return HandleSkillLevelUp(character, board, (SkillLevelUpMessage)message);
             if (message is CharacterDataMessage) return HandleCharacterData(character, board, (CharacterDataMessage)message);
             if (message is ItemMessage) HandleItemUse(character, (ItemMessage)message);
+            if (message is QuestStateMessage) return HandleQuestState(character, board, (QuestStateMessage)message);
+            if (message is ReviewMessage) return HandleReview(character, (ReviewMessage)message);
+            if (message is BlockMessage) return HandleBlock(character, (BlockMessage)message);
+            if (message is ReportMessage) return HandleReport(character, (ReportMessage)message);
             if (message is JoinMessage && ((JoinMessage)message).AttendType == AttendType.Board)
             {
                 return JoinBoard(character, (JoinMessage)message);
@@ -258,6 +263,8 @@ namespace GameServer
                 {
                     playerCharacter.CurrentScenarioId = null;
                     character.Party = null;
+                    // ホームへは、クエストを離れたキャラクターをサーバーのデータで読み込み直してから移動する
+                    url = QuestNotesCommon.Model.Board.BoardNavigator.IsRequestedRefreshBeforeNavigating + url;
                 }
                 if (board != null)
                 {

@@ -656,6 +656,7 @@ namespace QuestNotesClientHtml.View.Main
             if (command == null || command.ResetsControl)
             {
                 this.controlLayoutView.ClearWithoubBoard();
+                UserDataManager.ControlManager.Clear();
                 this.partyTagView.Visibility = Visibility.Visible;
                 this.guestTagView.Visibility = Visibility.Visible;
                 this.colorBalanceView.ClearColor();
