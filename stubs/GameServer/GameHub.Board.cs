@@ -123,6 +123,11 @@ namespace GameServer
             {
                 board.OperatorId = board.CharacterIds.FirstOrDefault(_state.Characters.ContainsKey);
             }
+            if (board.OperatorId == null)
+            {
+                // プレイヤーのいなくなったボードのアクティブシーンは終わる
+                board.Round = -1;
+            }
             character.Board = null;
             PushBoard(board, character.Id, new LoginStateChangedMessage { State = LoginState.LogoutBoard, NotifierId = board.OperatorId, BoardId = board.Id });
         }
@@ -224,6 +229,7 @@ namespace GameServer
         private object HandleCharacter(Character character, MessageBase message)
         {
             var board = GetBoard(character);
+            if (message is RoundChangeMessage && board != null) return HandleRoundChange(character, board, (RoundChangeMessage)message);
             if (message is JoinMessage && ((JoinMessage)message).AttendType == AttendType.Board)
             {
                 return JoinBoard(character, (JoinMessage)message);
@@ -305,7 +311,7 @@ namespace GameServer
                 }
                 else
                 {
-                    receivers = (board == null ? new List<string> { character.Id } : board.CharacterIds).Where(p => move.IsBroadcast || p != character.Id).ToList();
+                    receivers = (board == null ? new List<string> { character.Id } : board.CharacterIds).Where(p => (move.IsBroadcast && move.RequestType == MoveRequestType.Callback) || p != character.Id).ToList();
                 }
                 // 自分か、ボードのオブジェクト(その移動は管理者が知らせる)の位置を覚える
                 var moved = move.TargetCharacterId == character.Id ? character : _state.GetObject(move.TargetCharacterId);

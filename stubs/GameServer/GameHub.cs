@@ -318,6 +318,8 @@ namespace GameServer
             characterBase.PlayerCharacter = playerCharacter;
             characterBase.PlayerCharacterId = playerCharacter.Id;
             characterBase.IsPlayerCharacter = true;
+            // プレイヤーキャラクターは味方の陣営(CharacterBaseの既定は敵)
+            characterBase.AISide = QuestNotesCommon.Model.AI.AISideType.Player;
             characterBase.CharacterClass = new ObservableCollection<CharacterClass>();
             Class mainClass;
             if (message.ClassId != null && _state.Classes.TryGetValue(message.ClassId, out mainClass))

@@ -260,6 +260,8 @@ namespace QuestNotesCommon.Model.Action
                         }
                         foreach (var item in UserDataManager.Scene.GetAttendCharacters(true, true))
                         {
+                            // 消費したAPはラウンドごとに戻る
+                            item.DamageAP = 0;
                             var roundData = roundDatas.Where(p => p.CharacterId == item.Id).FirstOrDefault();
                             if (roundData != null)
                             {

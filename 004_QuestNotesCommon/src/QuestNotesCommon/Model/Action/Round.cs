@@ -205,7 +205,7 @@ namespace QuestNotesCommon.Model.Action
 
         /// <summary>
         /// 各キャラクターの指定した番目のアクションを、ステップとしてリアクションを求めます。
-        /// アクションが残っていない場合はラウンドを終了します。
+        /// アクションが残っていない場合はラウンドを終了し、最初のステップから無い場合はアクティブシーンを終了します。
         /// </summary>
         private void SetStep(int step)
         {
@@ -218,6 +218,12 @@ namespace QuestNotesCommon.Model.Action
             var actionDatas = GetStepActions(step).ToList();
             if (!actionDatas.Any())
             {
+                if (step == 0)
+                {
+                    // 誰も行動しなかったラウンド（敵がいなくなった時の自動終了など）でアクティブシーンを終える
+                    End();
+                    return;
+                }
                 NextRound();
                 return;
             }

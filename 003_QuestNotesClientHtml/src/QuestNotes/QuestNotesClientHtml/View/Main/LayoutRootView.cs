@@ -239,6 +239,7 @@ namespace QuestNotesClientHtml.View.Main
             footerView.SelectionChanged += _footerView_SelectionChanged;
 
             UserDataManager.CharacterChanged += UserDataManager_CharacterChanged;
+            UserDataManager.BoardNavigator.Navigated += BoardNavigator_Navigated;
 
             Unloaded += LayoutRootView_Unloaded;
             Loaded += LayoutRootView_Loaded;
@@ -375,6 +376,12 @@ namespace QuestNotesClientHtml.View.Main
         {
             UserDataManager.TriggeredVisibleManager.Stop();
             UserDataManager.CharacterChanged -= UserDataManager_CharacterChanged;
+            UserDataManager.BoardNavigator.Navigated -= BoardNavigator_Navigated;
+        }
+
+        void BoardNavigator_Navigated(object sender, QuestNotesCommon.Extend.EventArgs<NavigateCommand> e)
+        {
+            ResetBoardView(e.Value);
         }
 
         void UserDataManager_CharacterChanged(object sender, EventArgs e)

@@ -122,12 +122,12 @@ namespace QuestNotesClientHtml.View.Main.Window.Message
 
         private void control_OKClicked(object sender, QuestNotesCommon.Extend.EventArgs<String> e)
         {
+            this._inputValue = e.Value;
             this.OnInput();
 
             this.Window.Close();
             var control = sender as MessageInputView;
             control.OKClicked -= this.control_OKClicked;
-            this._inputValue = e.Value;
             this.MessageCommandConsumer.GoNext();
         }
 
