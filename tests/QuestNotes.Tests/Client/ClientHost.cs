@@ -41,6 +41,8 @@ namespace QuestNotes.Tests.Client
             _page?.RootControl.Clear();
             UserDataManager.MainView = null;
             UserDataManager.Character = null;
+            // a new run of the program: its managers (the board navigator, the scene, …) are new
+            UserDataManager.Iniitalize();
             _page = new ConsoleWebView.ConsoleWebView { Output = TextWriter.Null };
             App.Start(_page);
             return _page;
