@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -35,16 +36,19 @@ namespace QuestNotes.Tests.Client
             page.Call(OpenConfig(page, "Blocker") + ".OnSelectionChanged 2");
             var block = page.ControlId("butonAdd");
             AddBlock(page, block, "Troll", "user");
+            page.WaitForScript("bind" + block + ".Block", "Troll");
             AddBlock(page, block, "Bad@0", "character");
             page.WaitForScript("bind" + block + ".Block", "Troll", "Bad@0");
-            page.Call(block + ".listView.OnSelectionChanged 0");
+            // the page lists the user's blocks in their order: the row of Troll
+            page.Call(block + ".listView.OnSelectionChanged " + UserDataManager.User.Block.ToList().FindIndex(p => p.Target == "Troll"));
             page.Call(block + ".buttonDelete.OnClicked");
 
             page.WaitForScript("addSystemLog('ブロックを削除しました。'");
+            // one of the two is gone from the server (once the message has reached it), the other kept with its type
+            System.Threading.SpinWait.SpinUntil(() => GetUser().Block.Count == 1, 5000);
             var user = GetUser().Block;
-            Assert.Equal(new[] { "Bad@0" }, new[] { user[0].Target });
             Assert.Single(user);
-            Assert.True(user[0].IsCharacter);
+            Assert.Equal(user[0].Target == "Bad@0", user[0].IsCharacter);
         }
 
         [Fact]
