@@ -160,14 +160,14 @@ namespace ConsoleWebView
         /// </summary>
         public void CloseAll()
         {
+            HubConnection[] connections;
             lock (_connections)
             {
-                foreach (var connection in _connections.Values)
-                {
-                    connection.DisposeAsync();
-                }
+                connections = _connections.Values.ToArray();
                 _connections.Clear();
             }
+            // closed when this returns: no message reaches the page after it
+            Task.WaitAll(connections.Select(p => p.DisposeAsync().AsTask()).ToArray());
         }
 
         private void Answer(string taskId, string value)

@@ -36,16 +36,27 @@ namespace QuestNotes.Tests.Client
             Environment.SetEnvironmentVariable("QUESTNOTES_SERVER", ServerUrl);
             // the program's storage (the stored user) in a folder of this build's own, not shared with test runs beside it
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(AppContext.BaseDirectory, "data"));
-            _page?.Hub.CloseAll();
-            // the last page's views unload (its main screen stops following the character and the board navigator)
-            _page?.RootControl.Clear();
+            if (_page != null)
+            {
+                _page.Hub.CloseAll();
+                UserDataManager.AIWorker?.StopDefault();
+                // the last program's work on its way (a hub message, a saved setting) ends: its page prints nothing more
+                var quiet = Stopwatch.StartNew();
+                for (var count = -1; count != _page.Scripts.Count && quiet.ElapsedMilliseconds < 10000; Thread.Sleep(300))
+                {
+                    count = _page.Scripts.Count;
+                }
+                // the last page's views unload (its main screen stops following the character and the board navigator)
+                _page.RootControl.Clear();
+                _page = null;
+            }
             UserDataManager.MainView = null;
             UserDataManager.Character = null;
             // a new run of the program: its managers (the board navigator, the scene, …) are new
             UserDataManager.Iniitalize();
-            _page = new ConsoleWebView.ConsoleWebView { Output = TextWriter.Null };
-            App.Start(_page);
-            return _page;
+            var page = new ConsoleWebView.ConsoleWebView { Output = TextWriter.Null };
+            App.Start(page);
+            return _page = page;
         }
 
         /// <summary>
@@ -163,6 +174,8 @@ namespace QuestNotes.Tests.Client
             listener.Stop();
             var server = GetStubPath("GameServer");
             var process = Process.Start(new ProcessStartInfo("dotnet", $"\"{server}\" --urls {url}") { RedirectStandardOutput = true });
+            // what the server prints is read, so that it never waits on a full pipe
+            process.BeginOutputReadLine();
             AppDomain.CurrentDomain.ProcessExit += (s, e) => process.Kill();
             using (var client = new HttpClient())
             {

@@ -1,5 +1,5 @@
-using System.Linq;
 using System;
+using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using QuestNotesCommon.Manager;
@@ -44,11 +44,11 @@ namespace QuestNotes.Tests.Client
             page.Call(block + ".buttonDelete.OnClicked");
 
             page.WaitForScript("addSystemLog('ブロックを削除しました。'");
-            // one of the two is gone from the server (once the message has reached it), the other kept with its type
+            // Troll is gone from the server (once the message has reached it), Bad@0 kept as a character
             System.Threading.SpinWait.SpinUntil(() => GetUser().Block.Count == 1, 5000);
             var user = GetUser().Block;
-            Assert.Single(user);
-            Assert.Equal(user[0].Target == "Bad@0", user[0].IsCharacter);
+            Assert.Equal(new[] { "Bad@0" }, user.Select(p => p.Target));
+            Assert.True(user[0].IsCharacter);
         }
 
         [Fact]
