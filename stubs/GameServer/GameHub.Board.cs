@@ -224,6 +224,10 @@ namespace GameServer
         private object HandleCharacter(Character character, MessageBase message)
         {
             var board = GetBoard(character);
+            if (message is ShopMessage) return HandleShop(character, board, (ShopMessage)message);
+            if (message is RepositoryMessage) return HandleRepository(character, board, (RepositoryMessage)message);
+            if (message is CraftMessage) return HandleCraft(character, board, (CraftMessage)message);
+            if (message is CustomizeMessage) return HandleCustomize(character, board, (CustomizeMessage)message);
             if (message is JoinMessage && ((JoinMessage)message).AttendType == AttendType.Board)
             {
                 return JoinBoard(character, (JoinMessage)message);
