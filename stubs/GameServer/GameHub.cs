@@ -60,11 +60,17 @@ namespace GameServer
 
         public JToken GetUser(string id, IdentifyToken token)
         {
-            return Read(() =>
+            var result = Read(() =>
             {
                 User user;
                 return id != null && _state.Users.TryGetValue(id, out user) ? user : null;
             });
+            if (result != null)
+            {
+                // 倉庫のアイテムは添えない: クライアントはODataのCharacterItemで読む(RepositoryViewModel)
+                result["CharacterItem"] = null;
+            }
+            return result;
         }
 
         public bool ValidateUser(string id, string password)

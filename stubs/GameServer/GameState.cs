@@ -115,6 +115,7 @@ namespace GameServer
             }
             AddItems();
             AddHomePoint();
+            AddWorkshops();
             AddQuests();
             AddHistory("サーバーを開始しました。");
         }

@@ -76,10 +76,27 @@ namespace QuestNotes.Tests.Client
         /// </summary>
         public static void WaitForBoard()
         {
-            for (var i = 0; i < 200 && !UserDataManager.MainView.IsEnabledBoard; i++)
+            Until(() => UserDataManager.MainView.IsEnabledBoard);
+        }
+
+        public static void Until(Func<bool> condition)
+        {
+            for (var i = 0; i < 200 && !condition(); i++)
             {
                 Thread.Sleep(50);
             }
+        }
+
+        /// <summary>
+        /// A new player buys the wares at the indexes given; once they are in the character's items, the shop is closed
+        /// </summary>
+        public static void Buy(this ConsoleWebView.ConsoleWebView page, string name, params int[] wares)
+        {
+            var shop = page.OpenShop(name);
+            page.Choose(shop.Wares, wares);
+            page.Call(shop.Buy + ".buttonDeal.OnClicked");
+            Until(() => ItemNames.Length == wares.Length);
+            page.Closed(shop.Cart);
         }
 
         /// <summary>

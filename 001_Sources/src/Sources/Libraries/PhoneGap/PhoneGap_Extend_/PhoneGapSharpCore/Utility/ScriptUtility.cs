@@ -22,7 +22,7 @@ namespace PhoneGapSharpCore.Utility
                 return text.Replace(EvacuateMark, EscapedNewLine);
 
             }
-            return text.Replace(EscapedNewLine, EvacuateMark);
+            return text.Replace("\\\\n", EvacuateMark);
         }
         static string EscapeBaskSlash(string text)
         {
