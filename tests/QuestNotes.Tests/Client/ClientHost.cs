@@ -35,6 +35,7 @@ namespace QuestNotes.Tests.Client
         {
             Environment.SetEnvironmentVariable("QUESTNOTES_SERVER", ServerUrl);
             _page?.Hub.CloseAll();
+            UserDataManager.AIWorker?.StopDefault();
             UserDataManager.MainView = null;
             UserDataManager.Character = null;
             _page = new ConsoleWebView.ConsoleWebView { Output = TextWriter.Null };

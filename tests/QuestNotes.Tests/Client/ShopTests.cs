@@ -32,7 +32,8 @@ namespace QuestNotes.Tests.Client
             _next = page.ControlId("divNext");
             _panels = page.ControlId("panelRoot");
             page.Call(board + ".Tip_Clicked {\"X\":5,\"Y\":3}");
-            page.WaitForScript(".moveTo(", "{\\\"X\\\":5,\\\"Y\\\":3}");
+            // its own diagonal step takes 0.7 s (a character of another player who stands there shows at once)
+            page.WaitForScript(".moveTo(", "{\\\"X\\\":5,\\\"Y\\\":3}'),0.7)");
             return page.ClickMerchant();
         }
 
@@ -100,11 +101,13 @@ namespace QuestNotes.Tests.Client
         }
 
         /// <summary>
-        /// The list (DetailListView) of a view
+        /// The list (DetailListView) of a view, once bound (the page's calls reach it)
         /// </summary>
         public static string ListOf(this ConsoleWebView.ConsoleWebView page, string view)
         {
-            return Regex.Match(page.WaitForScript("addElement('" + view + "containerlistView'"), "<div id=\\\\\"(c\\d+_)").Groups[1].Value;
+            var list = Regex.Match(page.WaitForScript("addElement('" + view + "containerlistView'"), "<div id=\\\\\"(c\\d+_)").Groups[1].Value;
+            page.WaitForScript("),'" + list + "');");
+            return list;
         }
 
         /// <summary>
@@ -121,10 +124,12 @@ namespace QuestNotes.Tests.Client
         }
 
         /// <summary>
-        /// The program started anew logs in the stored user and its first character, and enters the board
+        /// The program started anew logs in the stored user and its first character, and enters the board (loaded)
         /// </summary>
         public static ConsoleWebView.ConsoleWebView LoginAgain(string name)
         {
+            // the page's last hub calls reach the server before the program is closed
+            Thread.Sleep(500);
             var page = ClientHost.Start();
             page.Call(page.ShowLoginView() + ".divStart.OnClicked");
             var select = page.ControlId("characterSlot1Div");
@@ -132,6 +137,7 @@ namespace QuestNotes.Tests.Client
             page.Call(select + ".Select \"|" + UserDataManager.User.Id + "@0\"");
             page.Call(select + ".buttonOK.OnClicked");
             page.WaitForScript(".initBoard(");
+            WaitForBoard();
             return page;
         }
 

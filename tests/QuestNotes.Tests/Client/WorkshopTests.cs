@@ -17,7 +17,9 @@ namespace QuestNotes.Tests.Client
         {
             page.Forget();
             page.Call(repository + ".buttonMoney.OnClicked");
-            page.Call(page.ControlId("buttonOK", "預けておく金額") + ".buttonOK.OnClicked");
+            var input = page.ControlId("buttonOK", "預けておく金額");
+            page.WaitForScript("_.open();");
+            page.Call(input + ".buttonOK.OnClicked");
             page.AnswerTask("text').val()", "|" + value);
         }
 
@@ -40,6 +42,7 @@ namespace QuestNotes.Tests.Client
             page.WaitForScript("RepositoryMessage");
             SetRepositoryMoney(page, repository, "50");
             page.WaitForScript("addSystemLog('50ルド預けました。'");
+            page.WaitForScript("RepositoryMessage", "\":50,");
             Assert.Empty(ShopSteps.ItemNames);
             Assert.Equal(100, ShopSteps.Money);
 
@@ -74,6 +77,7 @@ namespace QuestNotes.Tests.Client
             page.Forget();
             page.Call("lean-CraftOpen.container.OnClicked");
             var craft = page.ControlId("buttonEdit");
+            page.WaitForScript("),'" + craft + "');");
             page.Call(craft + ".buttonEdit.OnClicked");
             page.Choose(page.ControlId("buttonGet"), 0);
             page.WaitForScript("bind" + craft + ".RecipeName','ハイポーションのレシピ')");
@@ -126,6 +130,7 @@ namespace QuestNotes.Tests.Client
             page.Forget();
             page.Call("lean-CustomizeOpen.container.OnClicked");
             var window = page.ControlId("buttonSelectItem");
+            page.WaitForScript("divTitle').text('Customize')");
             page.Call(window + ".buttonSelectItem.OnClicked");
             page.Choose(page.ControlId("buttonGet"), 0);
             page.WaitForScript(window + "divTargetName').text('ショートソード')");
