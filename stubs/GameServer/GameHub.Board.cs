@@ -242,6 +242,10 @@ namespace GameServer
             if (message is BlockMessage) return HandleBlock(character, (BlockMessage)message);
             if (message is ReportMessage) return HandleReport(character, (ReportMessage)message);
             if (message is RoundChangeMessage && board != null) return HandleRoundChange(character, board, (RoundChangeMessage)message);
+            if (message is ShopMessage) return HandleShop(character, board, (ShopMessage)message);
+            if (message is RepositoryMessage) return HandleRepository(character, board, (RepositoryMessage)message);
+            if (message is CraftMessage) return HandleCraft(character, board, (CraftMessage)message);
+            if (message is CustomizeMessage) return HandleCustomize(character, board, (CustomizeMessage)message);
             if (message is JoinMessage && ((JoinMessage)message).AttendType == AttendType.Board)
             {
                 return JoinBoard(character, (JoinMessage)message);

@@ -117,6 +117,7 @@ namespace GameServer
             AddCharacterData();
             AddHomePoint();
             AddBoardMusic();
+            AddWorkshops();
             AddQuests();
             AddHistory("サーバーを開始しました。");
         }
