@@ -224,6 +224,10 @@ namespace GameServer
         private object HandleCharacter(Character character, MessageBase message)
         {
             var board = GetBoard(character);
+            if (message is SendMailMessage) return HandleSendMail(character, board, (SendMailMessage)message);
+            if (message is MailMessage) return HandleMail(character, board, (MailMessage)message);
+            if (message is InviteMessageBase && ((InviteMessageBase)message).InviteType != InviteType.Scenario) return HandleInvitation(character, board, (InviteMessageBase)message);
+            if (message is TradeMessage) return HandleTrade(character, board, (TradeMessage)message);
             if (message is JoinMessage && ((JoinMessage)message).AttendType == AttendType.Board)
             {
                 return JoinBoard(character, (JoinMessage)message);

@@ -170,7 +170,7 @@ namespace GameServer
 
         private IEnumerable<CharacterItem> CharacterItems
         {
-            get { return _state.Characters.Values.SelectMany(p => p.CharacterBase.CharacterItem).Concat(_state.ShopItems.Values); }
+            get { return _state.Characters.Values.SelectMany(p => p.CharacterBase.CharacterItem).Concat(_state.ShopItems.Values).Concat(UserItems); }
         }
 
         private IEnumerable<CharacterSkill> CharacterSkills

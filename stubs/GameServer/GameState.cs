@@ -116,6 +116,7 @@ namespace GameServer
             AddItems();
             AddHomePoint();
             AddQuests();
+            AddVeterans();
             AddHistory("サーバーを開始しました。");
         }
 

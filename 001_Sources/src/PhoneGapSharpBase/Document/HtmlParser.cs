@@ -279,6 +279,11 @@ namespace PhoneGapSharpCore.Document
                 if (tag != null)
                 {
                     var htmlElement = element.Value;
+                    var source = tag.Attribute(XName.Get(SourceAttributeName));
+                    if (htmlElement is Elements.ListView && source != null && source.Value.Contains(ForeachText))
+                    {
+                        ((Elements.ListView)htmlElement).ItemSourcePath = Regex.Match(source.Value, @"foreach:(?:root\.\$bind\w+\.)?([\w.]+)").Groups[1].Value;
+                    }
                     foreach (var attribute in htmlElement.Attributes)
                     {
                         SetAttributeValue(tag, attribute.Key, attribute.Value);

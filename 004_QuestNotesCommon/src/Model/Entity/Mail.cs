@@ -96,8 +96,23 @@ namespace QuestNotesCommon.Model.Entity
             }
         }
 
+        private bool IsProtectedField;
         [DataMember]
-        public bool IsProtected { get; set; }
+        public bool IsProtected
+        {
+            get
+            {
+                return IsProtectedField;
+            }
+            set
+            {
+                if (IsProtectedField != value)
+                {
+                    IsProtectedField = value;
+                    RaisePropertyChanged(Capitalize.With("IsProtected"));
+                }
+            }
+        }
 
         private bool IsSelectedField;
         public bool IsSelected

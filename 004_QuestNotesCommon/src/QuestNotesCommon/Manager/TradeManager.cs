@@ -21,7 +21,7 @@ namespace QuestNotesCommon.Manager
         {
             lock (_locker)
             {
-                foreach (var item in _trades)
+                foreach (var item in _trades.ToList())
                 {
                     item.Cancel();
                 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using PhoneGapSharpCore.Utility;
 
 namespace PhoneGapSharpCore.Document.Elements
 {
@@ -11,7 +12,28 @@ namespace PhoneGapSharpCore.Document.Elements
     {
         private int _selectedIndex = -1;
 
-        public IList ItemSource { get; set; }
+        private IList _itemSource;
+
+        /// <summary>
+        /// 一覧の項目(設定されていなければ、テンプレートの foreach でバインドした親のDataContextのパスから得る)
+        /// </summary>
+        public IList ItemSource
+        {
+            get
+            {
+                if (_itemSource == null && ItemSourcePath != null && Parent.DataContext != null)
+                {
+                    return ReflectionUtility.GetPropertyValue(Parent.DataContext, ItemSourcePath) as IList;
+                }
+                return _itemSource;
+            }
+            set { _itemSource = value; }
+        }
+
+        /// <summary>
+        /// テンプレートの data-bind-source="foreach:パス" のパス
+        /// </summary>
+        public string ItemSourcePath { get; set; }
 
         public int SelectedIndex
         {

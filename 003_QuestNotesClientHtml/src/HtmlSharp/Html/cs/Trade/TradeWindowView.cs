@@ -104,6 +104,10 @@ namespace QuestNotesClientHtml.View.Main.Window.Trade
 
         private void buttonOrder_Clicked(object sender, HtmlElementEventArgs e)
         {
+            if ((this._viewModel.CharacterItemsOwn.Count > 0 || this._viewModel.MoneyOwn > 0) && !this._viewModel.Validate())
+            {
+                return;
+            }
             this.buttonOrder.IsEnabled = false;
             this.buttonDelete.IsEnabled = false;
             this.buttonAdd.IsEnabled = false;

@@ -24,6 +24,11 @@ namespace QuestNotesCommon.ViewModel.Mail
             SendMailMessage(MailMessageType.Protect);
         }
 
+        public void UnprotectSelectedMail()
+        {
+            SendMailMessage(MailMessageType.Unprotect);
+        }
+
         void SendMailMessage(MailMessageType type)
         {
             var ids = Mails.Where(p => p.IsSelected).Select(p => p.Id);

@@ -30,6 +30,29 @@ namespace QuestNotesClientHtml.View.Main.Panel.MailPanel
             listView.SelectionChanged += listView_SelectionChanged;
             DataContext = _viewModel;
             buttonDelete.Clicked += buttonDelete_Clicked;
+            buttonPreserve.Clicked += buttonPreserve_Clicked;
+        }
+
+        private void buttonPreserve_Clicked(object sender, HtmlElementEventArgs e)
+        {
+            var mail = listView.SelectedItem as Mail;
+            if (mail == null)
+            {
+                UserDataManager.MainView.LogView.AddMessage("メールを選択してください");
+                return;
+            }
+
+            mail.IsSelected = true;
+            if (mail.IsProtected)
+            {
+                _viewModel.UnprotectSelectedMail();
+            }
+            else
+            {
+                _viewModel.ProtectSelectedMail();
+            }
+            mail.IsProtected = !mail.IsProtected;
+            mail.IsSelected = false;
         }
 
         private void listView_SelectionChanged(object sender, HtmlElementEventArgs e)

@@ -1,0 +1,65 @@
+// Part of the game-server stand-in (see Program.cs): the data it ships for the community's jobs: three users, each with
+// a character that owns a few items, logged in with their ids and passwords: two of level 5 (the level from which a
+// character may give items and money: mail attachments, trades) and a novice of level 1.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using QuestNotesCommon.Enums;
+using QuestNotesCommon.Message;
+using QuestNotesCommon.Model.Entity;
+using QuestNotesCommon.Utility.BasicIds;
+
+namespace GameServer
+{
+    public partial class GameState
+    {
+        /// <summary>
+        /// the users (id and password alike), their characters' names and levels
+        /// </summary>
+        public static readonly string[][] Veterans =
+        {
+            new[] { "veteran1", "古参アラン", "5" },
+            new[] { "veteran2", "古参ベル", "5" },
+            new[] { "novice1", "新米ニナ", "1" },
+        };
+
+        /// <summary>
+        /// the trades going on: each trading character's offer (TradeMessage), and those who confirmed the trade
+        /// </summary>
+        public readonly Dictionary<string, TradeMessage> TradeOffers = new Dictionary<string, TradeMessage>();
+
+        public readonly HashSet<string> TradeConfirmed = new HashSet<string>();
+
+        private void AddVeterans()
+        {
+            var mainClass = Classes[BasicClassTypes.GetBasicClasses().First().ToString()];
+            foreach (var veteran in Veterans)
+            {
+                Users[veteran[0]] = new User { Id = veteran[0], Name = veteran[0], Password = veteran[0], UserType = UserType.Free, HighestUserType = UserType.Free };
+                var characterBase = new CharacterBase
+                {
+                    Id = veteran[0] + "@0", Name = veteran[1], Level = int.Parse(veteran[2]), IsPlayerCharacter = true, PlayerCharacterId = veteran[0] + "@0", Side = 1,
+                    Strength = 10, Intelligence = 10, Sense = 10, Dexterity = 10, Agility = 10, Constitution = 10, Age = 1, Sex = true,
+                    FaceImage = "https://www.game-host.example/image/character/YoungM0.png",
+                };
+                characterBase.PlayerCharacter = new PlayerCharacter
+                {
+                    Id = characterBase.Id, UserId = veteran[0], CharacterBase = characterBase, HomePoint = HomePointUrl, Money = 1000,
+                    Devotedly = 50, Personality = 50, Movement = 50, Seriously = 50, Courtesy = 50, Sensibility = 50,
+                };
+                characterBase.CharacterClass = new ObservableCollection<CharacterClass>
+                {
+                    new CharacterClass { Id = Guid.NewGuid().ToString(), ClassId = mainClass.Id, CharacterBaseId = characterBase.Id, Class = mainClass, IsEnabled = true, IsMainClass = true, Level = 1 },
+                };
+                characterBase.CharacterSkill = new ObservableCollection<CharacterSkill>();
+                characterBase.CharacterItem = new ObservableCollection<CharacterItem>();
+                foreach (var itemId in new[] { "potion", "potion", "herb", "wooden-shield" })
+                {
+                    characterBase.CharacterItem.Add(new CharacterItem { Id = Guid.NewGuid().ToString(), BaseItem = itemId, Item = Items[itemId], OwnerId = characterBase.Id });
+                }
+                Characters[characterBase.Id] = new Character { Id = characterBase.Id, CharacterBase = characterBase };
+            }
+        }
+    }
+}

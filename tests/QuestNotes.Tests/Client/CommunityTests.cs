@@ -1,0 +1,257 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using QuestNotesCommon.Manager;
+using Xunit;
+
+namespace QuestNotes.Tests.Client
+{
+    /// <summary>
+    /// Mail, community and trade (issue 20) between two players: the program started here and a second client, each
+    /// logged in as one of the server's characters (GameState.Veterans: two of level 5, a novice of level 1).
+    /// </summary>
+    public class CommunityTests
+    {
+        private const string Alan = "古参アラン";
+
+        private const string Bell = "古参ベル";
+
+        /// <summary>
+        /// A shipped player logs in with its id and password, enters the board, opens the community panel (answering whether to
+        /// show the tutorials: no) and its board tab lists the characters there
+        /// </summary>
+        private static void LoginAs(ConsoleWebView.ConsoleWebView page, string userId)
+        {
+            if (!(page is ClientHost.SecondClient))
+            {
+                UserDataManager.StorageManager.Delete("userId");
+                UserDataManager.ConfigData.IsEnableTutorial = null;
+            }
+            var login = page.ShowLoginView();
+            page.Call(login + ".divSwitch.OnClicked");
+            page.SetBound(login, "UserId", "|" + userId);
+            page.SetBound(login, "Password", "|" + userId);
+            page.Call(login + ".Login");
+            var select = page.ControlId("characterSlot1Div");
+            page.WaitForScript("Characters", userId + "@0\\\"");
+            page.Call(select + ".Select \"|" + userId + "@0\"");
+            page.Call(select + ".buttonOK.OnClicked");
+            page.WaitForScript(".initBoard(");
+            OpenPanel(page, 4);
+            page.CloseDialog("チュートリアルを表示しますか？", "buttonCancel");
+        }
+
+        private static void OpenPanel(ConsoleWebView.ConsoleWebView page, int index)
+        {
+            page.Call(page.ControlId("menu") + ".OnSelectionChanged " + index);
+        }
+
+        /// <summary>
+        /// Selects the entry whose text (Name, ActualName, …) is given in the list last bound with it
+        /// </summary>
+        private static void Select(ConsoleWebView.ConsoleWebView page, string listViewId, string member, string text)
+        {
+            var script = page.WaitForScript("bind" + listViewId, "\\\"" + member + "\\\":\\\"" + text + "\\\"");
+            var texts = Regex.Matches(script, "\\\\\"" + member + "\\\\\":\\\\\"([^\\\\]*)\\\\\"").Cast<Match>().Select(p => p.Groups[1].Value).ToList();
+            page.Call(listViewId + ".listView.OnSelectionChanged " + texts.IndexOf(text));
+        }
+
+        /// <summary>
+        /// The menu of a character on the board tab of the community panel (a double click on it in the list)
+        /// </summary>
+        private static string OpenMenu(ConsoleWebView.ConsoleWebView page, string name)
+        {
+            var list = page.ControlId("listView", "ActualFaceImage");
+            Select(page, list, "Name", name);
+            page.Call(list + ".listView.OnDoubleClicked");
+            return page.ControlId("buttonTrade");
+        }
+
+        /// <summary>
+        /// The item selector that a button opened: an item chosen
+        /// </summary>
+        private static void PickItem(ConsoleWebView.ConsoleWebView page, string name)
+        {
+            var selector = page.ControlId("buttonGet");
+            Select(page, page.ControlId("listView", selector + "containerlistView"), "ActualName", name);
+            page.Call(selector + ".buttonGet.OnClicked");
+        }
+
+        /// <summary>
+        /// The page asks the other for a trade from the other's menu, the other accepts, and both trade windows open
+        /// </summary>
+        private static string[] StartTrade(ConsoleWebView.ConsoleWebView page, string name, ConsoleWebView.ConsoleWebView other, string otherName)
+        {
+            page.Call(OpenMenu(page, otherName) + ".buttonTrade.OnClicked");
+            other.CloseDialog(name + "からトレードを申請されました。", "buttonOK");
+            return new[] { page.ControlId("inputMoney"), other.ControlId("inputMoney") };
+        }
+
+        /// <summary>
+        /// An item and money offered in the trade window, and the offer sent
+        /// </summary>
+        private static void Offer(ConsoleWebView.ConsoleWebView page, string trade, string item, int money)
+        {
+            page.Call(trade + ".buttonAdd.OnClicked");
+            PickItem(page, item);
+            page.SetBound(trade, "MoneyOwn", money.ToString());
+            page.Call(trade + ".buttonOrder.OnClicked");
+        }
+
+        private static int CountItems(string name)
+        {
+            return UserDataManager.Character.CharacterBase.CharacterItem.Count(p => p.ActualName == name);
+        }
+
+        [Fact]
+        public void AMailWithAnItemReachesTheOtherWhoReadsRepliesProtectsAndDeletesIt()
+        {
+            var page = ClientHost.Start();
+            LoginAs(page, "veteran1");
+            using (var other = new ClientHost.SecondClient())
+            {
+                LoginAs(other, "veteran2");
+                OpenPanel(page, 5);
+                page.Call(page.ControlId("items", "送信") + ".OnSelectionChanged 1");
+                var sender = page.ControlId("buttonSend");
+                page.Call(sender + ".buttonEditPresent.OnClicked");
+                PickItem(page, "ポーション");
+                page.Call(sender + ".buttonSend.OnClicked");
+                page.AnswerTask(sender + "inputTo", "|veteran2@0");
+                page.AnswerTask(sender + "textAreaContent", "|薬をどうぞ");
+                page.CloseDialog("送信しますか？", "buttonOK");
+                page.WaitForScript("_contentText').html('メールを送信しました。");
+
+                OpenPanel(other, 5);
+                var inbox = other.ControlId("buttonPreserve");
+                other.WaitForScript("bind" + inbox, "Mails", Alan);
+                other.Call(inbox + ".listView.OnSelectionChanged 0");
+                other.WaitForScript("_divContent\\\">薬をどうぞ");
+                other.WaitForScript("_contentText').html('[ポーション]を受け取りました。");
+                var reader = other.ControlId("buttonReply");
+                other.Call(reader + ".buttonReply.OnClicked");
+                var reply = other.ControlId("buttonSend");
+                other.Call(reply + ".buttonSend.OnClicked");
+                other.AnswerTask(reply + "inputTo", "|veteran1@0");
+                other.AnswerTask(reply + "textAreaContent", "|ありがとう");
+                other.CloseDialog("送信しますか？", "buttonOK");
+                page.WaitForScript("addSystemLog('" + Bell + "からメールを受け取りました。");
+                Assert.Equal("ありがとう", UserDataManager.User.Mail.First().Content);
+
+                other.Call(reader + ".buttonCancel.OnClicked");
+                other.Call(inbox + ".buttonPreserve.OnClicked");
+                other.WaitForScript("bind" + inbox + ".Mails.0.IsProtected',true");
+                other.Call(inbox + ".buttonPreserve.OnClicked");
+                other.WaitForScript("bind" + inbox + ".Mails.0.IsProtected',false");
+                other.Call(inbox + ".buttonDelete.OnClicked");
+                other.WaitForScript("bind" + inbox + ".Mails',PhoneGapSharp.parseOrDefault('[]')");
+            }
+        }
+
+        [Fact]
+        public void AMailWithoutARecipientIsRefused()
+        {
+            var page = ClientHost.Start();
+            LoginAs(page, "novice1");
+            OpenPanel(page, 5);
+            page.Call(page.ControlId("items", "送信") + ".OnSelectionChanged 1");
+            var sender = page.ControlId("buttonSend");
+            page.Call(sender + ".buttonSend.OnClicked");
+            page.AnswerTask(sender + "inputTo", "|");
+            page.AnswerTask(sender + "textAreaContent", "|こんにちは");
+            page.CloseDialog("宛先を入力してください", "buttonCancel");
+            Assert.DoesNotContain(page.Scripts, p => p.Contains("送信しますか？"));
+        }
+
+        [Fact]
+        public void BothOfferItemsAndMoneyAndOnceBothConfirmTheyChangeHands()
+        {
+            var page = ClientHost.Start();
+            LoginAs(page, "veteran1");
+            using (var other = new ClientHost.SecondClient())
+            {
+                LoginAs(other, "veteran2");
+                var trade = StartTrade(page, Alan, other, Bell);
+                var herbs = CountItems("薬草");
+                var shields = CountItems("木の盾");
+                var money = UserDataManager.Character.CharacterBase.PlayerCharacter.Money;
+                Offer(page, trade[0], "薬草", 100);
+                Offer(other, trade[1], "木の盾", 30);
+                page.WaitForScript(trade[0] + ".changeVisible('buttonTrade','visible')");
+                page.Call(trade[0] + ".buttonTrade.OnClicked");
+                page.WaitForScript("相手プレイヤーの決定を待っています。");
+                other.WaitForScript(trade[1] + ".changeVisible('buttonTrade','visible')");
+                other.Call(trade[1] + ".buttonTrade.OnClicked");
+
+                page.WaitForScript("addSystemLog('トレードが成立しました。");
+                page.WaitForScript("addSystemLog('100ルド失った。");
+                page.WaitForScript("addSystemLog('30ルド手に入れた。");
+                other.WaitForScript("addSystemLog('100ルド手に入れた。");
+                Assert.Equal(new[] { herbs - 1, shields + 1, money - 70 },
+                    new[] { CountItems("薬草"), CountItems("木の盾"), UserDataManager.Character.CharacterBase.PlayerCharacter.Money });
+            }
+        }
+
+        [Fact]
+        public void ACancelledTradeEndsOnBothSidesAndNothingChangesHands()
+        {
+            var page = ClientHost.Start();
+            LoginAs(page, "veteran1");
+            using (var other = new ClientHost.SecondClient())
+            {
+                LoginAs(other, "veteran2");
+                var trade = StartTrade(page, Alan, other, Bell);
+                var potions = CountItems("ポーション");
+                page.Call(trade[0] + ".buttonAdd.OnClicked");
+                PickItem(page, "ポーション");
+                page.WaitForScript("bindc", ".CharacterItemsOwn',", "ポーション");
+                other.Call(trade[1] + ".buttonCancel.OnClicked");
+
+                page.WaitForScript("addSystemLog('キャンセルされました。");
+                page.WaitForScript("PhoneGapSharp.Binder.unbind('bind" + trade[0] + "')");
+                other.WaitForScript("PhoneGapSharp.Binder.unbind('bind" + trade[1] + "')");
+                Assert.Equal(potions, CountItems("ポーション"));
+            }
+        }
+
+        [Fact]
+        public void ACharacterUnderLevel5CanOnlyReceiveInATrade()
+        {
+            var page = ClientHost.Start();
+            LoginAs(page, "novice1");
+            using (var other = new ClientHost.SecondClient())
+            {
+                LoginAs(other, "veteran1");
+                var trade = StartTrade(other, Alan, page, "新米ニナ").Reverse().ToArray();
+                page.SetBound(trade[0], "MoneyOwn", "10");
+                page.Call(trade[0] + ".buttonOrder.OnClicked");
+
+                page.CloseDialog("レベル5未満の場合は、受け取ることしかできません。", "buttonCancel");
+                Assert.DoesNotContain(page.Scripts, p => p.Contains("TradeMessage"));
+            }
+        }
+
+        [Fact]
+        public void OneSidesConfirmationAloneChangesNothing()
+        {
+            var page = ClientHost.Start();
+            LoginAs(page, "veteran1");
+            using (var other = new ClientHost.SecondClient())
+            {
+                LoginAs(other, "veteran2");
+                var trade = StartTrade(page, Alan, other, Bell);
+                var potions = CountItems("ポーション");
+                var money = UserDataManager.Character.CharacterBase.PlayerCharacter.Money;
+                Offer(page, trade[0], "ポーション", 50);
+                other.Call(trade[1] + ".buttonOrder.OnClicked");
+                page.WaitForScript(trade[0] + ".changeVisible('buttonTrade','visible')");
+                page.Call(trade[0] + ".buttonTrade.OnClicked");
+                page.WaitForScript("相手プレイヤーの決定を待っています。");
+                page.Call(trade[0] + ".buttonCancel.OnClicked");
+
+                other.WaitForScript("addSystemLog('キャンセルされました。");
+                Assert.Equal(new[] { potions, money }, new[] { CountItems("ポーション"), UserDataManager.Character.CharacterBase.PlayerCharacter.Money });
+                Assert.DoesNotContain(other.Scripts, p => p.Contains("トレードが成立しました。") || p.Contains("ルド手に入れた。"));
+            }
+        }
+    }
+}
