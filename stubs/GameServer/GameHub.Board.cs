@@ -228,6 +228,10 @@ namespace GameServer
             if (message is MailMessage) return HandleMail(character, board, (MailMessage)message);
             if (message is InviteMessageBase && ((InviteMessageBase)message).InviteType != InviteType.Scenario) return HandleInvitation(character, board, (InviteMessageBase)message);
             if (message is TradeMessage) return HandleTrade(character, board, (TradeMessage)message);
+            if (message is FriendMessage) return HandleFriend(character, board, (FriendMessage)message);
+            if (message is BlockMessage) return HandleBlock(character, board, (BlockMessage)message);
+            if (message is PartyMessage) return HandleParty(character, board, (PartyMessage)message);
+            if (message is AttendMessageBase && ((AttendMessageBase)message).AttendType != AttendType.Board) return HandleAttend(character, board, (AttendMessageBase)message);
             if (message is JoinMessage && ((JoinMessage)message).AttendType == AttendType.Board)
             {
                 return JoinBoard(character, (JoinMessage)message);

@@ -106,6 +106,20 @@ namespace GameServer
         /// </summary>
         private object HandleInvite(Character character, Board board, InviteMessage message)
         {
+            var target = _state.GetCharacter(message.TargetId);
+            if (message.InviteType == InviteType.Friend && target != null && GetFriend(character, target.Id) == null)
+            {
+                AddFriend(character, target, FriendState.Inviting);
+                AddFriend(target, character, FriendState.Invited);
+            }
+            if (message.InviteType == InviteType.PartyNpc || message.InviteType == InviteType.PartyNpcGuest)
+            {
+                return AddPartyNpc(character, board, message);
+            }
+            if (message.InviteType == InviteType.Party && character.Party != null)
+            {
+                message.Value = character.Party.Name;
+            }
             message.FromCharacterId = character.Id;
             Push(message.TargetId, message);
             return null;
@@ -127,6 +141,19 @@ namespace GameServer
                 _state.TradeOffers[target.Id] = new TradeMessage { TargeCharacterId = character.Id, CharacterItemIds = new string[0] };
                 Push(target.Id, new AcceptMessage { InviteType = InviteType.TradeStart, TargetId = target.Id, FromCharacterId = character.Id });
                 Push(character.Id, new AcceptMessage { InviteType = InviteType.TradeStart, TargetId = character.Id, FromCharacterId = target.Id });
+            }
+            else if (message.InviteType == InviteType.Party && target.Party != null)
+            {
+                LeaveParty(character);
+                JoinParty(target.Party, character);
+                Push(character.Id, new AcceptMessage { InviteType = InviteType.Party, TargetId = target.Party.Id, FromCharacterId = target.Id });
+            }
+            else if (message.InviteType == InviteType.Friend && GetFriend(character, target.Id) != null)
+            {
+                GetFriend(character, target.Id).FriendState = FriendState.None;
+                GetFriend(target, character.Id).FriendState = FriendState.None;
+                message.FromCharacterId = character.Id;
+                Push(target.Id, message);
             }
             else if (message.InviteType == InviteType.Trade && IsTrading(character, target))
             {
@@ -208,8 +235,186 @@ namespace GameServer
             {
                 EndTrade(character, target);
             }
+            if (target != null && message.InviteType == InviteType.Friend)
+            {
+                RemoveFriend(character, target);
+            }
             message.FromCharacterId = character.Id;
             Push(message.TargetId, message);
+            return null;
+        }
+
+        /// <summary>
+        /// a character's friendship with another (asked, accepted or not yet), or null
+        /// </summary>
+        private CharacterFriend GetFriend(Character character, string targetId)
+        {
+            return character.CharacterBase.PlayerCharacter.CharacterFriend.FirstOrDefault(p => p.Character == targetId);
+        }
+
+        private void AddFriend(Character character, Character target, FriendState state)
+        {
+            character.CharacterBase.PlayerCharacter.CharacterFriend.Add(new CharacterFriend
+            {
+                Id = Guid.NewGuid().ToString(), Owner = character.Id, Character = target.Id, State = state.ToString(),
+                PlayerCharacterTarget = target.CharacterBase.PlayerCharacter,
+            });
+        }
+
+        /// <summary>
+        /// a friendship ends on both sides
+        /// </summary>
+        private void RemoveFriend(Character character, Character target)
+        {
+            character.CharacterBase.PlayerCharacter.CharacterFriend.Remove(GetFriend(character, target.Id));
+            target.CharacterBase.PlayerCharacter.CharacterFriend.Remove(GetFriend(target, character.Id));
+        }
+
+        /// <summary>
+        /// a friend removed (FriendMessage Delete)
+        /// </summary>
+        private object HandleFriend(Character character, Board board, FriendMessage message)
+        {
+            var target = _state.GetCharacter(message.TargetId);
+            if (target != null && message.Operation == DataOperations.Delete)
+            {
+                RemoveFriend(character, target);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// tells a character's friends that it logged in or out
+        /// </summary>
+        private void NotifyFriends(Character character, LoginState state)
+        {
+            foreach (var friend in character.CharacterBase.PlayerCharacter.CharacterFriend.Where(p => p.FriendState == FriendState.None))
+            {
+                Push(friend.Character, new LoginStateChangedMessage { State = state, FromCharacterId = character.Id });
+            }
+        }
+
+        /// <summary>
+        /// a block of the user's added (the reply: the block kept, whose target is a character id or a word) or deleted (by id)
+        /// </summary>
+        private object HandleBlock(Character character, Board board, BlockMessage message)
+        {
+            var user = GetOwner(character);
+            if (message.BlockMessageType == BlockMessageType.Delete)
+            {
+                user.Block.Remove(user.Block.FirstOrDefault(p => p.Id == message.Target));
+                return null;
+            }
+            var block = new Block { Id = Guid.NewGuid().ToString(), Target = message.Target, IsCharacter = message.BlockType == BlockType.Character, UserId = user.Id };
+            user.Block.Add(block);
+            return block;
+        }
+
+        /// <summary>
+        /// a party created by the character, who leaves the one it was in: the reply
+        /// </summary>
+        private object HandleParty(Character character, Board board, PartyMessage message)
+        {
+            LeaveParty(character);
+            var party = new Party { Id = Guid.NewGuid().ToString(), OwnerId = character.Id, OperatorId = character.Id, Name = message.Name };
+            party.Character.Add(character);
+            character.Party = party;
+            return party;
+        }
+
+        /// <summary>
+        /// a character joins a party: the players already in it are told (AcceptMessage from the one who joined)
+        /// </summary>
+        private void JoinParty(Party party, Character character)
+        {
+            foreach (var member in party.Character.Where(p => _state.Characters.ContainsKey(p.Id)))
+            {
+                Push(member.Id, new AcceptMessage { InviteType = InviteType.Party, TargetId = party.Id, FromCharacterId = character.Id });
+            }
+            party.Character.Add(character);
+            character.Party = party;
+        }
+
+        /// <summary>
+        /// a character leaves its party (by leaving or kicked): the players left are told, the next of them owns it if
+        /// it owned it, and the party ends with its last player
+        /// </summary>
+        private void LeaveParty(Character character)
+        {
+            var party = character.Party;
+            if (party == null)
+            {
+                return;
+            }
+            party.Character.Remove(character);
+            character.Party = null;
+            if (_state.Objects.Remove(character.Id))
+            {
+                LeaveBoard(character);
+            }
+            var players = party.Character.Where(p => _state.Characters.ContainsKey(p.Id)).ToList();
+            if (party.OwnerId == character.Id && players.Any())
+            {
+                party.OwnerId = party.OperatorId = players.First().Id;
+            }
+            foreach (var player in players)
+            {
+                Push(player.Id, new LeaveMessage { AttendType = AttendType.Party, TargetId = party.Id, OwnerId = party.OwnerId, NotifierId = party.OperatorId, FromCharacterId = character.Id });
+            }
+            if (!players.Any())
+            {
+                party.Character.ToList().ForEach(LeaveParty);
+            }
+        }
+
+        /// <summary>
+        /// a character (one of the user's own, or another player's found for the party) joins the inviter's party as an
+        /// NPC, on the inviter's board; the inviter without a party gets one. The reply: the new party member's id
+        /// </summary>
+        private object AddPartyNpc(Character character, Board board, InviteMessage message)
+        {
+            var characterBase = _state.Characters.Values.Select(p => p.CharacterBase).FirstOrDefault(p => p.Id == message.TargetId);
+            if (characterBase == null || board == null)
+            {
+                return null;
+            }
+            if (character.Party == null)
+            {
+                HandleParty(character, board, new PartyMessage { Name = Party.GetDefaultName(character) });
+            }
+            int level;
+            var npc = new Character
+            {
+                Id = Guid.NewGuid().ToString(), BaseCharacterId = characterBase.Id, CharacterBase = characterBase, IsPartyMember = true, IsLogin = true,
+                IsTemp = message.InviteType == InviteType.PartyNpcGuest, Board = board, LocationX = character.LocationX, LocationY = character.LocationY,
+                ActualLevel = int.TryParse(message.Value, out level) ? level : characterBase.Level,
+            };
+            _state.Objects[npc.Id] = npc;
+            board.CharacterIds.Add(npc.Id);
+            PushBoard(board, npc.Id, new LoginStateChangedMessage { State = LoginState.LoginBoard, NotifierId = board.OperatorId });
+            JoinParty(character.Party, npc);
+            return npc.Id;
+        }
+
+        /// <summary>
+        /// joining, leaving or kicking from a party or a room
+        /// </summary>
+        private object HandleAttend(Character character, Board board, AttendMessageBase message)
+        {
+            if (message.AttendType == AttendType.Party && message is LeaveMessage)
+            {
+                LeaveParty(character);
+            }
+            else if (message.AttendType == AttendType.Party && message is KickMessage && character.Party != null)
+            {
+                var target = character.Party.Character.FirstOrDefault(p => p.Id == ((KickMessage)message).TargetCharacterId);
+                if (target != null && character.Party.OwnerId == character.Id)
+                {
+                    LeaveParty(target);
+                    message.FromCharacterId = character.Id;
+                    Push(target.Id, message);
+                }
+            }
             return null;
         }
     }

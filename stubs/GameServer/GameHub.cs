@@ -92,6 +92,7 @@ namespace GameServer
                 user.LastLogin = DateTime.Now;
                 character.IsLogin = true;
                 character.CharacterBase.PlayerCharacter.LastLogin = null;
+                NotifyFriends(character, LoginState.LoginFriend);
             }
             await SendOutbox();
         }
@@ -140,6 +141,7 @@ namespace GameServer
             LeaveBoard(character);
             character.IsLogin = false;
             character.CharacterBase.PlayerCharacter.LastLogin = DateTime.Now;
+            NotifyFriends(character, LoginState.LogoutFriend);
             _state.CharacterConnections.Remove(characterId);
         }
 

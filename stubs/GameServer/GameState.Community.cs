@@ -1,6 +1,7 @@
-// Part of the game-server stand-in (see Program.cs): the data it ships for the community's jobs: three users, each with
-// a character that owns a few items, logged in with their ids and passwords: two of level 5 (the level from which a
-// character may give items and money: mail attachments, trades) and a novice of level 1.
+// Part of the game-server stand-in (see Program.cs): the data it ships for the community's jobs: three users, logged in
+// with their ids and passwords, whose characters own a few items, shared with an AI for others' parties: two of level 5
+// (the level from which a character may give items and money: mail attachments, trades), the first with a second
+// character (to take into its party), and a novice of level 1.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -15,13 +16,15 @@ namespace GameServer
     public partial class GameState
     {
         /// <summary>
-        /// the users (id and password alike), their characters' names and levels
+        /// the characters (id: user id, id and password alike, "@" slot), their names, levels and roles in a party found
+        /// for others (OData CharacterBase, CreatePartyViewModel)
         /// </summary>
         public static readonly string[][] Veterans =
         {
-            new[] { "veteran1", "古参アラン", "5" },
-            new[] { "veteran2", "古参ベル", "5" },
-            new[] { "novice1", "新米ニナ", "1" },
+            new[] { "veteran1@0", "古参アラン", "5", null },
+            new[] { "veteran1@1", "アランの弟子", "5", null },
+            new[] { "veteran2@0", "古参ベル", "5", "Attacker" },
+            new[] { "novice1@0", "新米ニナ", "1", "Supporter" },
         };
 
         /// <summary>
@@ -34,19 +37,21 @@ namespace GameServer
         private void AddVeterans()
         {
             var mainClass = Classes[BasicClassTypes.GetBasicClasses().First().ToString()];
+            var ai = CreateEnemy(null, null);
             foreach (var veteran in Veterans)
             {
-                Users[veteran[0]] = new User { Id = veteran[0], Name = veteran[0], Password = veteran[0], UserType = UserType.Free, HighestUserType = UserType.Free };
+                var userId = veteran[0].Remove(veteran[0].IndexOf('@'));
+                Users[userId] = new User { Id = userId, Name = userId, Password = userId, UserType = UserType.Free, HighestUserType = UserType.Free };
                 var characterBase = new CharacterBase
                 {
-                    Id = veteran[0] + "@0", Name = veteran[1], Level = int.Parse(veteran[2]), IsPlayerCharacter = true, PlayerCharacterId = veteran[0] + "@0", Side = 1,
+                    Id = veteran[0], Name = veteran[1], Level = int.Parse(veteran[2]), IsPlayerCharacter = true, PlayerCharacterId = veteran[0], Side = 1,
                     Strength = 10, Intelligence = 10, Sense = 10, Dexterity = 10, Agility = 10, Constitution = 10, Age = 1, Sex = true,
-                    FaceImage = "https://www.game-host.example/image/character/YoungM0.png",
+                    FaceImage = "https://www.game-host.example/image/character/YoungM0.png", IsSharable = true, AI = ai.AI, AIReaction = ai.AIReaction,
                 };
                 characterBase.PlayerCharacter = new PlayerCharacter
                 {
-                    Id = characterBase.Id, UserId = veteran[0], CharacterBase = characterBase, HomePoint = HomePointUrl, Money = 1000,
-                    Devotedly = 50, Personality = 50, Movement = 50, Seriously = 50, Courtesy = 50, Sensibility = 50,
+                    Id = characterBase.Id, UserId = userId, CharacterBase = characterBase, HomePoint = HomePointUrl, Money = 1000, Role = veteran[3], UsedCP = 100,
+                    Devotedly = 50, Personality = 50, Movement = 50, Seriously = 50, Courtesy = 50, Sensibility = 50, LastLogin = DateTime.Now,
                 };
                 characterBase.CharacterClass = new ObservableCollection<CharacterClass>
                 {

@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using QuestNotesClientHtml.View.Main.Window;
+using QuestNotesClientHtml.View.Main.Window.Party;
 using QuestNotesCommon.Manager;
 using Xunit;
 
@@ -51,16 +54,23 @@ namespace QuestNotes.Tests.Client
         private static void Select(ConsoleWebView.ConsoleWebView page, string listViewId, string member, string text)
         {
             var script = page.WaitForScript("bind" + listViewId, "\\\"" + member + "\\\":\\\"" + text + "\\\"");
-            var texts = Regex.Matches(script, "\\\\\"" + member + "\\\\\":\\\\\"([^\\\\]*)\\\\\"").Cast<Match>().Select(p => p.Groups[1].Value).ToList();
-            page.Call(listViewId + ".listView.OnSelectionChanged " + texts.IndexOf(text));
+            page.Call(listViewId + ".listView.OnSelectionChanged " + Texts(script, member).IndexOf(text));
         }
 
         /// <summary>
-        /// The menu of a character on the board tab of the community panel (a double click on it in the list)
+        /// The texts of a member in the entries of a list that a script binds
         /// </summary>
-        private static string OpenMenu(ConsoleWebView.ConsoleWebView page, string name)
+        private static List<string> Texts(string script, string member)
         {
-            var list = page.ControlId("listView", "ActualFaceImage");
+            return Regex.Matches(script, "\\\\\"" + member + "\\\\\":\\\\\"([^\\\\]*)\\\\\"").Cast<Match>().Select(p => p.Groups[1].Value).ToList();
+        }
+
+        /// <summary>
+        /// The menu of a character in a list of the community panel (a double click on it): by default the board tab's
+        /// </summary>
+        private static string OpenMenu(ConsoleWebView.ConsoleWebView page, string name, string holder = "spanBoardName")
+        {
+            var list = page.ControlId("listView", page.ControlId(holder) + "containercharacterListView");
             Select(page, list, "Name", name);
             page.Call(list + ".listView.OnDoubleClicked");
             return page.ControlId("buttonTrade");
@@ -95,6 +105,28 @@ namespace QuestNotes.Tests.Client
             PickItem(page, item);
             page.SetBound(trade, "MoneyOwn", money.ToString());
             page.Call(trade + ".buttonOrder.OnClicked");
+        }
+
+        /// <summary>
+        /// The config panel's tab given (0 システム, 1 基本, 2 ブロック); returns the view that holds the element given
+        /// </summary>
+        private static string OpenConfig(ConsoleWebView.ConsoleWebView page, int tab, string elementId)
+        {
+            OpenPanel(page, 6);
+            page.Call(page.ControlId("items", "ブロック") + ".OnSelectionChanged " + tab);
+            return page.ControlId(elementId);
+        }
+
+        /// <summary>
+        /// The player talks to a character from its menu on the board tab: the log view, aimed at it, sends what is typed
+        /// </summary>
+        private static string Talk(ConsoleWebView.ConsoleWebView page, string name, string text)
+        {
+            page.Call(OpenMenu(page, name) + ".buttonTalk.OnClicked");
+            var log = page.ControlId("inputText");
+            page.SetBound(log, "CurrentText", "|" + text);
+            page.Call(log + ".imgSend.OnClicked");
+            return log;
         }
 
         private static int CountItems(string name)
@@ -251,6 +283,110 @@ namespace QuestNotes.Tests.Client
                 other.WaitForScript("addSystemLog('キャンセルされました。");
                 Assert.Equal(new[] { potions, money }, new[] { CountItems("ポーション"), UserDataManager.Character.CharacterBase.PlayerCharacter.Money });
                 Assert.DoesNotContain(other.Scripts, p => p.Contains("トレードが成立しました。") || p.Contains("ルド手に入れた。"));
+            }
+        }
+
+        [Fact]
+        public void APartyIsJoinedByTheOtherPlayerAndNpcsTheOtherIsKickedAndItsOwnerLeaves()
+        {
+            var page = ClientHost.Start();
+            LoginAs(page, "veteran1");
+            using (var other = new ClientHost.SecondClient())
+            {
+                LoginAs(other, "veteran2");
+                var tabs = page.ControlId("items", "パーティー");
+                page.Call(tabs + ".OnSelectionChanged 2");
+                var manager = page.ControlId("butonCreate");
+                page.Call(manager + ".butonCreate.OnClicked");
+                page.AnswerTask(manager + "textBox", "|アランの一行");
+                page.WaitForScript("addSystemLog('パーティーを作成しました。");
+                page.Call(tabs + ".OnSelectionChanged 0");
+                page.Call(OpenMenu(page, Bell) + ".buttonParty.OnClicked");
+                other.CloseDialog(Alan + "からパーティー「アランの一行」への参加申請されました。", "buttonOK");
+                other.WaitForScript("bindc", ".Items',", Alan, Bell);
+
+                // パーティーの編成(クエストを受ける時に開く): 自分の別のキャラクターをNPCとして加えて外し、サポーターを探して加える
+                var window = new WindowView<CreatePartyWindowView>();
+                window.Show();
+                var party = window.WindowContent.Id;
+                page.Call(party + ".RequestFriendInvite");
+                var find = page.ControlId("buttonAdd", "buttonClose");
+                Select(page, find, "Name", "アランの弟子");
+                page.Call(find + ".buttonAdd.OnClicked");
+                var items = page.WaitForScript("bind" + party + ".CreatePartyViewItems", "アランの弟子");
+                Assert.Contains(UserDataManager.Character.Party.Character, p => p.Name == "アランの弟子" && p.IsPartyMember);
+                page.Call(party + ".Kick " + Texts(items, "Name").IndexOf("アランの弟子"));
+                page.WaitForScript("bind" + party + ".CreatePartyViewItems", Bell, "[なし(ゲスト)]");
+                page.Call(party + ".RequestQuickInvite 2");
+                page.WaitForScript("bind" + party + ".CreatePartyViewItems", Bell, "新米ニナ");
+
+                page.Call(tabs + ".OnSelectionChanged 2");
+                page.Call(OpenMenu(page, Bell, "containerpartyManagerView") + ".buttonPartyKick.OnClicked");
+                page.CloseDialog(Bell + "をパーティーからキックしますか？", "buttonOK");
+                other.WaitForScript("addSystemLog('パーティーからキックされました。");
+                page.Call(manager + ".butonLeave.OnClicked");
+                page.WaitForScript("addSystemLog('パーティーから離脱しました。");
+                Assert.Null(UserDataManager.Character.Party);
+            }
+        }
+
+        [Fact]
+        public void FriendsSeeEachOthersLoginStateUntilOneRemovesTheOther()
+        {
+            var page = ClientHost.Start();
+            LoginAs(page, "veteran1");
+            string friends;
+            using (var other = new ClientHost.SecondClient())
+            {
+                LoginAs(other, "veteran2");
+                other.Call(other.ControlId("items", "フレンド") + ".OnSelectionChanged 3");
+                var otherFriends = other.ControlId("buttonAccept");
+                page.Call(OpenMenu(page, Bell) + ".buttonFriend.OnClicked");
+                other.WaitForScript("bind" + otherFriends, Alan, "(保留)");
+                other.CloseDialog(Alan + "からフレンド申請されました。", "buttonOK");
+                page.WaitForScript("addSystemLog('" + Bell + "とフレンドになりました。");
+                page.Call(page.ControlId("items", "フレンド") + ".OnSelectionChanged 3");
+                friends = page.ControlId("buttonAccept");
+                page.WaitForScript("bind" + friends, Bell, "FriendStateMessage\\\":\\\"(オンライン)");
+                other.WaitForScript("bind" + otherFriends + ".Items.0.PlayerCharacterTarget.FriendStateMessage','(オンライン)'");
+            }
+            page.WaitForScript("bind" + friends + ".Items.0.PlayerCharacterTarget.FriendStateMessage','(0分前)'");
+
+            page.Call(friends + ".listView.OnSelectionChanged 0");
+            page.Call(friends + ".buttonDelete.OnClicked");
+            page.CloseDialog(Bell + "とのフレンドを解除しますか？", "buttonOK");
+            page.WaitForScript("addSystemLog('フレンドを解除しました。");
+            Assert.Empty(UserDataManager.Character.CharacterBase.PlayerCharacter.CharacterFriend);
+        }
+
+        [Fact]
+        public void ABlockedCharactersPrivateMessagesStopUntilItIsUnblocked()
+        {
+            var page = ClientHost.Start();
+            LoginAs(page, "veteran1");
+            using (var other = new ClientHost.SecondClient())
+            {
+                LoginAs(other, "veteran2");
+                foreach (var client in new[] { page, other })
+                {
+                    client.SetBound(OpenConfig(client, 1, "selectEnableDirectChat"), "IsEnabledDirectChatFromAnyone", "true");
+                }
+                var block = OpenConfig(page, 2, "selectBlockType");
+                page.Call(block + ".butonAdd.OnClicked");
+                page.AnswerTask(block + "textBoxName", "|veteran2@0");
+                page.AnswerTask(block + "selectBlockType", "|character");
+                page.WaitForScript("addSystemLog('[キャラクター]veteran2@0をブロックに追加しました。");
+                OpenPanel(other, 4);
+                var log = Talk(other, Alan, "ブロック中の話");
+                other.WaitForScript("(To&nbsp;" + Alan + "&nbsp;:&nbsp;ブロック中の話)");
+
+                page.Call(block + ".listView.OnSelectionChanged 0");
+                page.Call(block + ".buttonDelete.OnClicked");
+                page.WaitForScript("addSystemLog('ブロックを削除しました。");
+                other.SetBound(log, "CurrentText", "|解除後の話");
+                other.Call(log + ".imgSend.OnClicked");
+                page.WaitForScript("(From&nbsp;" + Bell + "&nbsp;:&nbsp;解除後の話)");
+                Assert.DoesNotContain(page.Scripts, p => p.Contains("ブロック中の話"));
             }
         }
     }

@@ -63,6 +63,7 @@ namespace QuestNotesClientHtml.View.Main.CharacterTag
 			buttonFriend.Clicked += buttonFriend_Clicked;
 			buttonFriendRemove.Clicked += buttonFriendRemove_Clicked;
 			buttonParty.Clicked += buttonParty_Clicked;
+			buttonPartyKick.Clicked += buttonPartyKick_Clicked;
 			buttonOperate.Clicked += this.buttonOperate_Clicked;
 			buttonTrade.Clicked += this.buttonTrade_Clicked;
 			buttonTalk.Clicked += this.buttonTalk_Clicked;
@@ -270,6 +271,13 @@ namespace QuestNotesClientHtml.View.Main.CharacterTag
 		private void buttonParty_Clicked(object sender, HtmlElementEventArgs e)
 		{
 			UserDataManager.Character.CharacterBase.PlayerCharacter.InviteToParty(this._character.Id);
+
+			this.Close(true);
+		}
+
+		private void buttonPartyKick_Clicked(object sender, HtmlElementEventArgs e)
+		{
+			UserDataManager.Character.CharacterBase.PlayerCharacter.KickFromParty(this._character.Id);
 
 			this.Close(true);
 		}

@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
+using PhoneGapSharpCore;
 using PhoneGapSharpCore.Json;
 using QuestNotesCommon.Extend;
 using QuestNotesCommon.Manager;
@@ -12,7 +13,7 @@ namespace QuestNotesCommon.ViewModel
     /// パーティーに加える自分の他のキャラクターを探すビューモデルです。
     /// キャラクターのいないスロットは名前のない CharacterBase(IDのみ)として並びます。
     /// </summary>
-    public class CharacterFindViewModel
+    public class CharacterFindViewModel : StructuralObjectBase
     {
         public CharacterFindViewModel()
         {

@@ -57,8 +57,15 @@ namespace QuestNotesCommon.Model.Entity {
 		[IgnoreDataMember]
 		public virtual PlayerCharacter PlayerCharacter { get; set; }
 		
+		private PlayerCharacter PlayerCharacterTargetField;
 		[Bindable]
 		[DataMember]
-		public virtual PlayerCharacter PlayerCharacterTarget { get; set; }
+		public virtual PlayerCharacter PlayerCharacterTarget {
+			get { return this.PlayerCharacterTargetField; }
+			set {
+				this.PlayerCharacterTargetField = value;
+				this.RaisePropertyChanged(Capitalize.With("PlayerCharacterTarget"));
+			}
+		}
 	}
 }
