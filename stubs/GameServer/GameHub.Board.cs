@@ -113,6 +113,7 @@ namespace GameServer
         /// </summary>
         private void LeaveBoard(Character character)
         {
+            LeaveRoom(character);
             var board = GetBoard(character);
             if (board == null)
             {
@@ -231,6 +232,7 @@ namespace GameServer
             if (message is FriendMessage) return HandleFriend(character, board, (FriendMessage)message);
             if (message is BlockMessage) return HandleBlock(character, board, (BlockMessage)message);
             if (message is PartyMessage) return HandleParty(character, board, (PartyMessage)message);
+            if (message is RoomMessage) return HandleRoom(character, board, (RoomMessage)message);
             if (message is AttendMessageBase && ((AttendMessageBase)message).AttendType != AttendType.Board) return HandleAttend(character, board, (AttendMessageBase)message);
             if (message is JoinMessage && ((JoinMessage)message).AttendType == AttendType.Board)
             {

@@ -401,7 +401,15 @@ namespace GameServer
         /// </summary>
         private object HandleAttend(Character character, Board board, AttendMessageBase message)
         {
-            if (message.AttendType == AttendType.Party && message is LeaveMessage)
+            if (message.AttendType == AttendType.Room && message is JoinMessage)
+            {
+                return JoinRoom(character, board, (JoinMessage)message);
+            }
+            if (message.AttendType == AttendType.Room && message is LeaveMessage)
+            {
+                LeaveRoom(character);
+            }
+            else if (message.AttendType == AttendType.Party && message is LeaveMessage)
             {
                 LeaveParty(character);
             }
@@ -416,6 +424,95 @@ namespace GameServer
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// the room a character is in, or null
+        /// </summary>
+        private Room GetRoom(Character character)
+        {
+            var roomId = character.CharacterBase.PlayerCharacter.RoomId;
+            return roomId == null ? null : _state.Boards.Values.SelectMany(p => p.Room).FirstOrDefault(p => p.Id == roomId);
+        }
+
+        /// <summary>
+        /// a room created on the character's board (its owner enters it; everyone there is told, not of its password)
+        /// </summary>
+        private object HandleRoom(Character character, Board board, RoomMessage message)
+        {
+            if (message.Type != RoomMessageType.Create || board == null)
+            {
+                return null;
+            }
+            LeaveRoom(character);
+            var room = new Room
+            {
+                Id = Guid.NewGuid().ToString(), Name = message.Name, Password = message.Password, HasPassword = !string.IsNullOrEmpty(message.Password),
+                MaxCount = message.MaxCount, OwnerId = character.Id, BoardId = board.Id, IsSession = message.IsSession,
+            };
+            room.PlayerCharacter.Add(character.CharacterBase.PlayerCharacter);
+            character.CharacterBase.PlayerCharacter.RoomId = room.Id;
+            board.Room.Add(room);
+            PushBoard(board, null, new RoomMessage
+            {
+                Type = RoomMessageType.Create, RoomId = room.Id, Name = room.Name, MaxCount = room.MaxCount, HasPassword = room.HasPassword,
+                OwnerId = room.OwnerId, IsSession = room.IsSession,
+            });
+            return null;
+        }
+
+        /// <summary>
+        /// a character enters a room with its password, while there is a place: the reply is the room (null: refused);
+        /// those in it are told
+        /// </summary>
+        private object JoinRoom(Character character, Board board, JoinMessage message)
+        {
+            var room = board == null ? null : board.Room.FirstOrDefault(p => p.Id == message.TargetId);
+            if (room == null || (room.HasPassword && room.Password != message.Password) || room.PlayerCharacter.Count >= room.MaxCount)
+            {
+                return null;
+            }
+            LeaveRoom(character);
+            foreach (var member in room.PlayerCharacter)
+            {
+                Push(member.Id, new JoinMessage { AttendType = AttendType.Room, TargetId = room.Id, FromCharacterId = character.Id, BoardId = board.Id });
+            }
+            room.PlayerCharacter.Add(character.CharacterBase.PlayerCharacter);
+            character.CharacterBase.PlayerCharacter.RoomId = room.Id;
+            return room;
+        }
+
+        /// <summary>
+        /// a player leaves its room: those left are told (the next owns it if it owned it), and an empty room ends
+        /// </summary>
+        private void LeaveRoom(Character character)
+        {
+            if (!_state.Characters.ContainsKey(character.Id))
+            {
+                return;
+            }
+            var room = GetRoom(character);
+            character.CharacterBase.PlayerCharacter.RoomId = null;
+            if (room == null)
+            {
+                return;
+            }
+            room.PlayerCharacter.Remove(character.CharacterBase.PlayerCharacter);
+            var board = _state.Boards[room.BoardId];
+            if (!room.PlayerCharacter.Any())
+            {
+                board.Room.Remove(room);
+                PushBoard(board, null, new RoomMessage { Type = RoomMessageType.Destroy, RoomId = room.Id });
+                return;
+            }
+            if (room.OwnerId == character.Id)
+            {
+                room.OwnerId = room.PlayerCharacter.First().Id;
+            }
+            foreach (var member in room.PlayerCharacter)
+            {
+                Push(member.Id, new LeaveMessage { AttendType = AttendType.Room, TargetId = room.Id, OwnerId = room.OwnerId, FromCharacterId = character.Id, BoardId = board.Id });
+            }
         }
     }
 }

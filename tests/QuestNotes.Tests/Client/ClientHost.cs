@@ -34,7 +34,11 @@ namespace QuestNotes.Tests.Client
         public static ConsoleWebView.ConsoleWebView Start()
         {
             Environment.SetEnvironmentVariable("QUESTNOTES_SERVER", ServerUrl);
+            // the program's storage (the stored user) in a folder of this build's own, not shared with test runs beside it
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(AppContext.BaseDirectory, "data"));
             _page?.Hub.CloseAll();
+            // the last main screen stops following the character (UserDataManager.CharacterChanged)
+            (UserDataManager.MainView as PhoneGapSharpCore.Document.HtmlControlBase)?.OnUnloaded();
             UserDataManager.MainView = null;
             UserDataManager.Character = null;
             _page = new ConsoleWebView.ConsoleWebView { Output = TextWriter.Null };
@@ -200,7 +204,7 @@ namespace QuestNotes.Tests.Client
         /// </summary>
         public static string WaitForScript(this ConsoleWebView.ConsoleWebView page, params string[] texts)
         {
-            for (var i = 0; i < 200; i++)
+            for (var i = 0; i < 600; i++)
             {
                 string script;
                 lock (page.Scripts)

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using QuestNotesClientHtml.View.Main.Window;
 using QuestNotesClientHtml.View.Main.Window.Party;
 using QuestNotesCommon.Manager;
@@ -129,6 +130,62 @@ namespace QuestNotes.Tests.Client
             return log;
         }
 
+        /// <summary>
+        /// Answers the page task (the nth, from 0) whose script holds the text given: an element read more than once
+        /// </summary>
+        private static void AnswerTask(ConsoleWebView.ConsoleWebView page, string text, string value, int nth)
+        {
+            string script = null;
+            SpinWait.SpinUntil(() =>
+            {
+                lock (page.Scripts)
+                {
+                    script = page.Scripts.Where(p => p.Contains(text) && p.Contains("PhoneGapSharp.setTaskResult(")).Skip(nth).FirstOrDefault();
+                }
+                return script != null;
+            }, 10000);
+            page.Call("SetTaskResult \"|{\\\"taskId\\\":\\\"" + Regex.Match(script, "setTaskResult\\('(\\w+)'").Groups[1].Value + "\\\",\\\"value\\\":\\\"" + value + "\\\"}\"");
+        }
+
+        /// <summary>
+        /// A room created from the room tab of the community panel (its owner enters it and its window opens)
+        /// </summary>
+        private static void CreateRoom(ConsoleWebView.ConsoleWebView page, string name, string password)
+        {
+            page.Call(page.ControlId("items", "ルーム") + ".OnSelectionChanged 1");
+            page.Call(page.ControlId("buttonCreate", "OwnerCharacterName") + ".buttonCreate.OnClicked");
+            var manager = page.ControlId("butonCreate", "selectAttendeeCount");
+            page.Call(manager + ".butonCreate.OnClicked");
+            AnswerTask(page, manager + "textBoxName", "|" + name, 0);
+            AnswerTask(page, manager + "textBoxName", "|" + name, 1);
+            page.AnswerTask(manager + "textBoxPassword", "|" + password);
+            page.AnswerTask(manager + "selectAttendeeCount", "|4");
+            page.WaitForScript("_divTitle').text('Room - " + name + "')");
+        }
+
+        /// <summary>
+        /// The room chosen on the room tab, joined with the password typed (the page's password input)
+        /// </summary>
+        private static void JoinRoom(ConsoleWebView.ConsoleWebView page, string name, string password)
+        {
+            Select(page, page.ControlId("buttonCreate", "OwnerCharacterName"), "Name", name);
+            page.Call(page.ControlId("butonJoin") + ".butonJoin.OnClicked");
+            var input = page.ControlId("text", "パスワードを入力してください。");
+            page.Call(input + ".buttonOK.OnClicked");
+            page.AnswerTask(input + "text", "|" + password);
+        }
+
+        /// <summary>
+        /// Whether a script the program sent holds the text given
+        /// </summary>
+        private static bool Printed(ConsoleWebView.ConsoleWebView page, string text)
+        {
+            lock (page.Scripts)
+            {
+                return page.Scripts.Any(p => p.Contains(text));
+            }
+        }
+
         private static int CountItems(string name)
         {
             return UserDataManager.Character.CharacterBase.CharacterItem.Count(p => p.ActualName == name);
@@ -191,7 +248,7 @@ namespace QuestNotes.Tests.Client
             page.AnswerTask(sender + "inputTo", "|");
             page.AnswerTask(sender + "textAreaContent", "|こんにちは");
             page.CloseDialog("宛先を入力してください", "buttonCancel");
-            Assert.DoesNotContain(page.Scripts, p => p.Contains("送信しますか？"));
+            Assert.False(Printed(page, "送信しますか？"));
         }
 
         [Fact]
@@ -258,7 +315,7 @@ namespace QuestNotes.Tests.Client
                 page.Call(trade[0] + ".buttonOrder.OnClicked");
 
                 page.CloseDialog("レベル5未満の場合は、受け取ることしかできません。", "buttonCancel");
-                Assert.DoesNotContain(page.Scripts, p => p.Contains("TradeMessage"));
+                Assert.False(Printed(page, "TradeMessage"));
             }
         }
 
@@ -282,7 +339,7 @@ namespace QuestNotes.Tests.Client
 
                 other.WaitForScript("addSystemLog('キャンセルされました。");
                 Assert.Equal(new[] { potions, money }, new[] { CountItems("ポーション"), UserDataManager.Character.CharacterBase.PlayerCharacter.Money });
-                Assert.DoesNotContain(other.Scripts, p => p.Contains("トレードが成立しました。") || p.Contains("ルド手に入れた。"));
+                Assert.False(Printed(other, "トレードが成立しました。") || Printed(other, "ルド手に入れた。"));
             }
         }
 
@@ -333,30 +390,32 @@ namespace QuestNotes.Tests.Client
         [Fact]
         public void FriendsSeeEachOthersLoginStateUntilOneRemovesTheOther()
         {
-            var page = ClientHost.Start();
-            LoginAs(page, "veteran1");
-            string friends;
-            using (var other = new ClientHost.SecondClient())
+            using (var one = new ClientHost.SecondClient())
             {
-                LoginAs(other, "veteran2");
-                other.Call(other.ControlId("items", "フレンド") + ".OnSelectionChanged 3");
-                var otherFriends = other.ControlId("buttonAccept");
-                page.Call(OpenMenu(page, Bell) + ".buttonFriend.OnClicked");
-                other.WaitForScript("bind" + otherFriends, Alan, "(保留)");
-                other.CloseDialog(Alan + "からフレンド申請されました。", "buttonOK");
-                page.WaitForScript("addSystemLog('" + Bell + "とフレンドになりました。");
-                page.Call(page.ControlId("items", "フレンド") + ".OnSelectionChanged 3");
-                friends = page.ControlId("buttonAccept");
-                page.WaitForScript("bind" + friends, Bell, "FriendStateMessage\\\":\\\"(オンライン)");
-                other.WaitForScript("bind" + otherFriends + ".Items.0.PlayerCharacterTarget.FriendStateMessage','(オンライン)'");
-            }
-            page.WaitForScript("bind" + friends + ".Items.0.PlayerCharacterTarget.FriendStateMessage','(0分前)'");
+                LoginAs(one, "veteran1");
+                string friends;
+                using (var other = new ClientHost.SecondClient())
+                {
+                    LoginAs(other, "veteran2");
+                    other.Call(other.ControlId("items", "フレンド") + ".OnSelectionChanged 3");
+                    var otherFriends = other.ControlId("buttonAccept");
+                    one.Call(OpenMenu(one, Bell) + ".buttonFriend.OnClicked");
+                    other.WaitForScript("bind" + otherFriends, Alan, "(保留)");
+                    other.CloseDialog(Alan + "からフレンド申請されました。", "buttonOK");
+                    one.WaitForScript("addSystemLog('" + Bell + "とフレンドになりました。");
+                    one.Call(one.ControlId("items", "フレンド") + ".OnSelectionChanged 3");
+                    friends = one.ControlId("buttonAccept");
+                    one.WaitForScript("bind" + friends, Bell, "FriendStateMessage\\\":\\\"(オンライン)");
+                    other.WaitForScript("bind" + otherFriends + ".Items.0.PlayerCharacterTarget.FriendStateMessage','(オンライン)'");
+                }
+                one.WaitForScript("bind" + friends + ".Items.0.PlayerCharacterTarget.FriendStateMessage','(0分前)'");
 
-            page.Call(friends + ".listView.OnSelectionChanged 0");
-            page.Call(friends + ".buttonDelete.OnClicked");
-            page.CloseDialog(Bell + "とのフレンドを解除しますか？", "buttonOK");
-            page.WaitForScript("addSystemLog('フレンドを解除しました。");
-            Assert.Empty(UserDataManager.Character.CharacterBase.PlayerCharacter.CharacterFriend);
+                one.Call(friends + ".listView.OnSelectionChanged 0");
+                one.Call(friends + ".buttonDelete.OnClicked");
+                one.CloseDialog(Bell + "とのフレンドを解除しますか？", "buttonOK");
+                one.WaitForScript("addSystemLog('フレンドを解除しました。");
+                one.WaitForScript("bind" + friends + ".Items',PhoneGapSharp.parseOrDefault('[]')");
+            }
         }
 
         [Fact]
@@ -386,7 +445,85 @@ namespace QuestNotes.Tests.Client
                 other.SetBound(log, "CurrentText", "|解除後の話");
                 other.Call(log + ".imgSend.OnClicked");
                 page.WaitForScript("(From&nbsp;" + Bell + "&nbsp;:&nbsp;解除後の話)");
-                Assert.DoesNotContain(page.Scripts, p => p.Contains("ブロック中の話"));
+                Assert.False(Printed(page, "ブロック中の話"));
+            }
+        }
+
+        [Fact]
+        public void ARoomWithAPasswordIsFoundJoinedWithItTalkedInAndLeft()
+        {
+            var page = ClientHost.Start();
+            LoginAs(page, "veteran1");
+            using (var other = new ClientHost.SecondClient())
+            {
+                LoginAs(other, "veteran2");
+                CreateRoom(page, "秘密の部屋", "aikotoba");
+                other.Call(other.ControlId("items", "ルーム") + ".OnSelectionChanged 1");
+                other.WaitForScript("bindc", "秘密の部屋", "\\\"HasPassword\\\":true");
+                JoinRoom(other, "秘密の部屋", "machigai");
+                other.WaitForScript("addSystemLog('ルームに入れませんでした。");
+                JoinRoom(other, "秘密の部屋", "aikotoba");
+                other.WaitForScript("_divTitle').text('Room - 秘密の部屋')");
+                page.WaitForScript(".addSystemMessage('" + Bell + "が参加しました。')");
+
+                var otherRoom = other.ControlId("buttonLeave", "imgSend");
+                other.SetBound(otherRoom, "Text", "|こんばんは");
+                other.Call(otherRoom + ".imgSend.OnClicked");
+                page.WaitForScript(".addMessage('こんばんは','" + Bell + "'");
+                other.Call(otherRoom + ".buttonLeave.OnClicked");
+                page.WaitForScript(".addSystemMessage('" + Bell + "が離脱しました。')");
+                Assert.Single(UserDataManager.Character.CharacterBase.PlayerCharacter.Room.Characters);
+            }
+        }
+
+        [Fact]
+        public void ARoomsPasswordStaysWithTheServerWhichChecksIt()
+        {
+            var page = ClientHost.Start();
+            LoginAs(page, "veteran1");
+            using (var other = new ClientHost.SecondClient())
+            {
+                LoginAs(other, "veteran2");
+                CreateRoom(other, "鍵の部屋", "himitsu");
+                page.Call(page.ControlId("items", "ルーム") + ".OnSelectionChanged 1");
+                page.WaitForScript("bindc", "鍵の部屋", "\\\"HasPassword\\\":true");
+                Assert.False(Printed(page, "himitsu"));
+                JoinRoom(page, "鍵の部屋", "himitsu");
+
+                page.WaitForScript("_divTitle').text('Room - 鍵の部屋')");
+                var room = UserDataManager.Character.CharacterBase.PlayerCharacter.Room;
+                Assert.Equal(new object[] { true, null }, new object[] { room.HasPassword, room.Password });
+            }
+        }
+
+        [Fact]
+        public void ABlockedCharactersInvitationsAreIgnoredWhileItsMailArrives()
+        {
+            var page = ClientHost.Start();
+            LoginAs(page, "veteran1");
+            using (var other = new ClientHost.SecondClient())
+            {
+                LoginAs(other, "veteran2");
+                var block = OpenConfig(page, 2, "selectBlockType");
+                page.Call(block + ".butonAdd.OnClicked");
+                page.AnswerTask(block + "textBoxName", "|veteran2@0");
+                page.AnswerTask(block + "selectBlockType", "|character");
+                page.WaitForScript("をブロックに追加しました。");
+                other.Call(OpenMenu(other, Alan) + ".buttonTrade.OnClicked");
+                other.WaitForScript("addSystemLog('トレードを要請しました。");
+                OpenPanel(other, 5);
+                other.Call(other.ControlId("items", "送信") + ".OnSelectionChanged 1");
+                var sender = other.ControlId("buttonSend");
+                other.Call(sender + ".buttonSend.OnClicked");
+                other.AnswerTask(sender + "inputTo", "|veteran1@0");
+                other.AnswerTask(sender + "textAreaContent", "|トレードしませんか");
+                other.CloseDialog("送信しますか？", "buttonOK");
+
+                page.WaitForScript("addSystemLog('" + Bell + "からメールを受け取りました。");
+                Assert.False(Printed(page, "トレードを申請されました"));
+                page.Call(block + ".listView.OnSelectionChanged 0");
+                page.Call(block + ".buttonDelete.OnClicked");
+                page.WaitForScript("addSystemLog('ブロックを削除しました。");
             }
         }
     }

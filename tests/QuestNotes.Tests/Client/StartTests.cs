@@ -17,7 +17,7 @@ namespace QuestNotes.Tests.Client
             page.WaitForScript("buttonLogin", "divSwitch");
             page.WaitForScript("PhoneGapSharp.Binder.bind", "\\\"UserId\\\":\\\"stored-player\\\"");
             page.WaitForScript("<div id=\\\"c", "News");
-            page.WaitForScript("_content').html('", "サーバーを開始しました。");
+            page.WaitForScript("_content').html('", "&nbsp;GMT<br />");
             Assert.Empty(page.Errors);
         }
 

@@ -30,7 +30,9 @@ namespace QuestNotes.Tests.Client
         {
             _page.Call("OnLoaded 800 1280");
             _page.Call("OnAssetLoaded");
-            UserDataManager.Character = new Character { CharacterBase = new CharacterBase { Name = "editor" } };
+            UserDataManager.Character = new Character { CharacterBase = new CharacterBase { Name = "editor", PlayerCharacter = new PlayerCharacter() } };
+            // no main screen (an earlier test may have entered the game): the window goes on the root, as in the example
+            UserDataManager.MainView = null;
         }
 
         public void Dispose()
