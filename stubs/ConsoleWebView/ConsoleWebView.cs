@@ -175,7 +175,10 @@ namespace ConsoleWebView
         {
             lock (_outputLocker)
             {
-                Scripts.Add(line);
+                lock (Scripts)
+                {
+                    Scripts.Add(line);
+                }
                 Output.WriteLine(line);
             }
         }

@@ -27,6 +27,11 @@ namespace ConsoleWebView
         /// </summary>
         private readonly Dictionary<string, HubConnection> _connections = new Dictionary<string, HubConnection>();
 
+        /// <summary>
+        /// the calls on their way to the hub: a close lets them arrive first, as the page's own connection sends what it was given
+        /// </summary>
+        private readonly List<Task> _invokes = new List<Task>();
+
         public HubConnectionPage(ConsoleWebView webView)
         {
             _webView = webView;
@@ -103,7 +108,13 @@ namespace ConsoleWebView
                 return;
             }
             var args = JsonDocument.Parse(argsJson ?? "[]").RootElement.EnumerateArray().Select(p => (object)p.Clone()).ToArray();
-            connection.InvokeCoreAsync(method, typeof(JsonElement), args).ContinueWith(p =>
+            var invoke = connection.InvokeCoreAsync(method, typeof(JsonElement), args);
+            lock (_invokes)
+            {
+                _invokes.RemoveAll(p => p.IsCompleted);
+                _invokes.Add(invoke);
+            }
+            invoke.ContinueWith(p =>
             {
                 if (p.Exception != null)
                 {
@@ -138,7 +149,10 @@ namespace ConsoleWebView
                 }
                 _connections.Remove(controlId);
             }
-            connection.DisposeAsync();
+            lock (_invokes)
+            {
+                Task.WhenAll(_invokes).ContinueWith(p => connection.DisposeAsync());
+            }
         }
 
         /// <summary>

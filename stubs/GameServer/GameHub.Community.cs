@@ -85,6 +85,7 @@ namespace GameServer
             }
             return null;
         }
+
         /// <summary>
         /// an invitation (trade, friend, party, room), its acceptance or its cancellation
         /// </summary>

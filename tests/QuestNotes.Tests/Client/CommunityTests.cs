@@ -186,6 +186,26 @@ namespace QuestNotes.Tests.Client
             }
         }
 
+        /// <summary>
+        /// The block chosen in the block list deleted; waits until its message is on its way to the server
+        /// </summary>
+        private static void Unblock(ConsoleWebView.ConsoleWebView page, string block)
+        {
+            page.Call(block + ".listView.OnSelectionChanged 0");
+            page.Call(block + ".buttonDelete.OnClicked");
+            page.WaitForScript("addSystemLog('ブロックを削除しました。");
+            page.WaitForScript("QuestNotesCommon.Message.BlockMessage", "BlockMessageType\\\\\\\":1");
+        }
+
+        /// <summary>
+        /// The player leaves its room from the room window; waits until its message is on its way to the server
+        /// </summary>
+        private static void LeaveRoom(ConsoleWebView.ConsoleWebView page)
+        {
+            page.Call(page.ControlId("buttonLeave", "imgSend") + ".buttonLeave.OnClicked");
+            page.WaitForScript("QuestNotesCommon.Message.LeaveMessage");
+        }
+
         private static int CountItems(string name)
         {
             return UserDataManager.Character.CharacterBase.CharacterItem.Count(p => p.ActualName == name);
@@ -306,16 +326,18 @@ namespace QuestNotes.Tests.Client
         public void ACharacterUnderLevel5CanOnlyReceiveInATrade()
         {
             var page = ClientHost.Start();
-            LoginAs(page, "novice1");
+            LoginAs(page, "veteran1");
             using (var other = new ClientHost.SecondClient())
             {
-                LoginAs(other, "veteran1");
-                var trade = StartTrade(other, Alan, page, "新米ニナ").Reverse().ToArray();
-                page.SetBound(trade[0], "MoneyOwn", "10");
-                page.Call(trade[0] + ".buttonOrder.OnClicked");
+                LoginAs(other, "novice1");
+                var trade = StartTrade(page, Alan, other, "新米ニナ");
+                other.SetBound(trade[1], "MoneyOwn", "10");
+                other.Call(trade[1] + ".buttonOrder.OnClicked");
 
-                page.CloseDialog("レベル5未満の場合は、受け取ることしかできません。", "buttonCancel");
-                Assert.False(Printed(page, "TradeMessage"));
+                other.CloseDialog("レベル5未満の場合は、受け取ることしかできません。", "buttonCancel");
+                Assert.False(Printed(other, "TradeMessage"));
+                page.Call(trade[0] + ".buttonCancel.OnClicked");
+                other.WaitForScript("addSystemLog('キャンセルされました。");
             }
         }
 
@@ -439,9 +461,7 @@ namespace QuestNotes.Tests.Client
                 var log = Talk(other, Alan, "ブロック中の話");
                 other.WaitForScript("(To&nbsp;" + Alan + "&nbsp;:&nbsp;ブロック中の話)");
 
-                page.Call(block + ".listView.OnSelectionChanged 0");
-                page.Call(block + ".buttonDelete.OnClicked");
-                page.WaitForScript("addSystemLog('ブロックを削除しました。");
+                Unblock(page, block);
                 other.SetBound(log, "CurrentText", "|解除後の話");
                 other.Call(log + ".imgSend.OnClicked");
                 page.WaitForScript("(From&nbsp;" + Bell + "&nbsp;:&nbsp;解除後の話)");
@@ -473,6 +493,7 @@ namespace QuestNotes.Tests.Client
                 other.Call(otherRoom + ".buttonLeave.OnClicked");
                 page.WaitForScript(".addSystemMessage('" + Bell + "が離脱しました。')");
                 Assert.Single(UserDataManager.Character.CharacterBase.PlayerCharacter.Room.Characters);
+                LeaveRoom(page);
             }
         }
 
@@ -493,6 +514,7 @@ namespace QuestNotes.Tests.Client
                 page.WaitForScript("_divTitle').text('Room - 鍵の部屋')");
                 var room = UserDataManager.Character.CharacterBase.PlayerCharacter.Room;
                 Assert.Equal(new object[] { true, null }, new object[] { room.HasPassword, room.Password });
+                LeaveRoom(page);
             }
         }
 
@@ -521,9 +543,7 @@ namespace QuestNotes.Tests.Client
 
                 page.WaitForScript("addSystemLog('" + Bell + "からメールを受け取りました。");
                 Assert.False(Printed(page, "トレードを申請されました"));
-                page.Call(block + ".listView.OnSelectionChanged 0");
-                page.Call(block + ".buttonDelete.OnClicked");
-                page.WaitForScript("addSystemLog('ブロックを削除しました。");
+                Unblock(page, block);
             }
         }
     }
