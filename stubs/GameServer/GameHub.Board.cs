@@ -115,6 +115,7 @@ namespace GameServer
         /// </summary>
         private void LeaveBoard(Character character)
         {
+            LeaveRoom(character);
             var board = GetBoard(character);
             if (board == null)
             {
@@ -246,6 +247,14 @@ namespace GameServer
             if (message is RepositoryMessage) return HandleRepository(character, board, (RepositoryMessage)message);
             if (message is CraftMessage) return HandleCraft(character, board, (CraftMessage)message);
             if (message is CustomizeMessage) return HandleCustomize(character, board, (CustomizeMessage)message);
+            if (message is SendMailMessage) return HandleSendMail(character, board, (SendMailMessage)message);
+            if (message is MailMessage) return HandleMail(character, board, (MailMessage)message);
+            if (message is InviteMessageBase && ((InviteMessageBase)message).InviteType != InviteType.Scenario) return HandleInvitation(character, board, (InviteMessageBase)message);
+            if (message is TradeMessage) return HandleTrade(character, board, (TradeMessage)message);
+            if (message is FriendMessage) return HandleFriend(character, board, (FriendMessage)message);
+            if (message is PartyMessage) return HandleParty(character, board, (PartyMessage)message);
+            if (message is RoomMessage) return HandleRoom(character, board, (RoomMessage)message);
+            if (message is AttendMessageBase && ((AttendMessageBase)message).AttendType != AttendType.Board) return HandleAttend(character, board, (AttendMessageBase)message);
             if (message is JoinMessage && ((JoinMessage)message).AttendType == AttendType.Board)
             {
                 return JoinBoard(character, (JoinMessage)message);

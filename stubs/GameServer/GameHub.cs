@@ -98,6 +98,7 @@ namespace GameServer
                 user.LastLogin = DateTime.Now;
                 character.IsLogin = true;
                 character.CharacterBase.PlayerCharacter.LastLogin = null;
+                NotifyFriends(character, LoginState.LoginFriend);
             }
             await SendOutbox();
         }
@@ -146,6 +147,7 @@ namespace GameServer
             LeaveBoard(character);
             character.IsLogin = false;
             character.CharacterBase.PlayerCharacter.LastLogin = DateTime.Now;
+            NotifyFriends(character, LoginState.LogoutFriend);
             _state.CharacterConnections.Remove(characterId);
         }
 
@@ -176,7 +178,7 @@ namespace GameServer
 
         private IEnumerable<CharacterItem> CharacterItems
         {
-            get { return _state.Characters.Values.SelectMany(p => p.CharacterBase.CharacterItem).Concat(_state.ShopItems.Values); }
+            get { return _state.Characters.Values.SelectMany(p => p.CharacterBase.CharacterItem).Concat(_state.ShopItems.Values).Concat(UserItems); }
         }
 
         private IEnumerable<CharacterSkill> CharacterSkills
