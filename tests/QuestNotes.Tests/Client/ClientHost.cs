@@ -55,8 +55,21 @@ namespace QuestNotes.Tests.Client
             // a new run of the program: its managers (the board navigator, the scene, …) are new
             UserDataManager.Iniitalize();
             var page = new ConsoleWebView.ConsoleWebView { Output = TextWriter.Null };
-            App.Start(page);
-            return _page = page;
+            for (var tries = 1; ; tries++)
+            {
+                try
+                {
+                    App.Start(page);
+                    return _page = page;
+                }
+                catch (System.IO.IsolatedStorage.IsolatedStorageException) when (tries < 5)
+                {
+                    // the phone's storage file (the config) is still held a moment by the last program's run
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                    Thread.Sleep(500);
+                }
+            }
         }
 
         /// <summary>
