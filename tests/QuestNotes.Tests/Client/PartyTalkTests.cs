@@ -1,0 +1,87 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using QuestNotesCommon.Manager;
+using Xunit;
+
+namespace QuestNotes.Tests.Client
+{
+    /// <summary>
+    /// Issue 18's party jobs: talk in the party and level sync, with the server's players (GameState.Veterans)
+    /// </summary>
+    public class PartyTalkTests
+    {
+        /// <summary>
+        /// A shipped player (password = id) logs in, enters the board and opens the community panel (no tutorials)
+        /// </summary>
+        private static void LoginAs(ConsoleWebView.ConsoleWebView page, string userId)
+        {
+            if (!(page is ClientHost.SecondClient))
+            {
+                UserDataManager.StorageManager.Delete("userId");
+                UserDataManager.ConfigData.IsEnableTutorial = null;
+            }
+            var login = page.ShowLoginView();
+            page.Call(login + ".divSwitch.OnClicked");
+            page.SetBound(login, "UserId", "|" + userId);
+            page.SetBound(login, "Password", "|" + userId);
+            page.Call(login + ".Login");
+            var select = page.ControlId("characterSlot1Div");
+            page.WaitForScript("Characters", userId + "@0\\\"");
+            page.Call(select + ".Select \"|" + userId + "@0\"");
+            page.Call(select + ".buttonOK.OnClicked");
+            page.WaitForScript(".initBoard(");
+            page.Call(page.ControlId("menu") + ".OnSelectionChanged 4");
+            page.CloseDialog("チュートリアルを表示しますか？", "buttonCancel");
+        }
+
+        /// <summary>
+        /// veteran1 (the page) makes a party on the community panel and invites veteran2 (the other) from its menu on
+        /// the board tab; the other accepts
+        /// </summary>
+        private static void MakeParty(ConsoleWebView.ConsoleWebView page, ConsoleWebView.ConsoleWebView other)
+        {
+            var tabs = page.ControlId("items", "パーティー");
+            page.Call(tabs + ".OnSelectionChanged 2");
+            var manager = page.ControlId("butonCreate");
+            page.Call(manager + ".butonCreate.OnClicked");
+            page.AnswerTask(manager + "textBox", "|アランの一行");
+            page.WaitForScript("addSystemLog('パーティーを作成しました。");
+            page.Call(tabs + ".OnSelectionChanged 0");
+            var list = page.ControlId("listView", page.ControlId("spanBoardName") + "containercharacterListView");
+            var script = page.WaitForScript("bind" + list, "\\\"Name\\\":\\\"古参ベル\\\"");
+            var names = Regex.Matches(script, "\\\\\"Name\\\\\":\\\\\"([^\\\\]*)\\\\\"").Cast<Match>().Select(p => p.Groups[1].Value).ToList();
+            page.Call(list + ".listView.OnSelectionChanged " + names.IndexOf("古参ベル"));
+            page.Call(list + ".listView.OnDoubleClicked");
+            page.Call(page.ControlId("buttonTrade") + ".buttonParty.OnClicked");
+            other.CloseDialog("古参アランからパーティー「アランの一行」への参加申請されました。", "buttonOK");
+            other.WaitForScript("bindc", ".Items',", "古参アラン", "古参ベル");
+        }
+
+        [Fact]
+        public void APartyMessageReachesTheOtherMemberAndNotAPlayerOutsideTheParty()
+        {
+            var page = ClientHost.Start();
+            LoginAs(page, "veteran1");
+            using (var other = new ClientHost.SecondClient())
+            using (var outsider = new ClientHost.SecondClient())
+            {
+                LoginAs(other, "veteran2");
+                LoginAs(outsider, "novice1");
+                MakeParty(page, other);
+                other.Call(other.ControlId("menu") + ".OnSelectionChanged 0");
+                page.Call(page.ControlId("menu") + ".OnSelectionChanged 0");
+                var log = page.ControlId("imgSend");
+
+                page.SetBound(log, "Target", "|/party");
+                page.SetBound(log, "CurrentText", "|集合しよう");
+                page.Call(log + ".imgSend.OnClicked");
+
+                // パーティーの発言はログに種類(Party)で、発言者のタグに顔つきで出る
+                other.WaitForScript(".addMessage('集合しよう','Party')");
+                page.WaitForScript(".addMessage('集合しよう','Party')");
+                Assert.DoesNotContain(outsider.Scripts.ToArray(), p => p.Contains("集合しよう"));
+            }
+        }
+    }
+}
