@@ -236,6 +236,7 @@ namespace GameServer
             if (message is EquipMessage) return HandleEquip(character, board, (EquipMessage)message);
             if (message is ClassMessage) return HandleClass(character, board, (ClassMessage)message);
             if (message is SkillLevelUpMessage) return HandleSkillLevelUp(character, board, (SkillLevelUpMessage)message);
+            if (message is LevelSyncMessage) return HandleLevelSync(character, board, (LevelSyncMessage)message);
             if (message is CharacterDataMessage) return HandleCharacterData(character, board, (CharacterDataMessage)message);
             if (message is ItemMessage) HandleItemUse(character, (ItemMessage)message);
             if (message is QuestStateMessage) return HandleQuestState(character, board, (QuestStateMessage)message);

@@ -58,6 +58,17 @@ namespace QuestNotes.Tests.Client
             other.WaitForScript("bindc", ".Items',", "古参アラン", "古参ベル");
         }
 
+        /// <summary>
+        /// The player leaves its party (community panel, tab パーティー): the server keeps a party past its players' logins
+        /// </summary>
+        private static void LeaveParty(ConsoleWebView.ConsoleWebView page)
+        {
+            page.Call(page.ControlId("menu") + ".OnSelectionChanged 4");
+            page.Call(page.ControlId("items", "パーティー") + ".OnSelectionChanged 2");
+            page.Call(page.ControlId("butonCreate") + ".butonLeave.OnClicked");
+            page.WaitForScript("addSystemLog('パーティーから離脱しました。");
+        }
+
         [Fact]
         public void APartyMessageReachesTheOtherMemberAndNotAPlayerOutsideTheParty()
         {
@@ -81,6 +92,47 @@ namespace QuestNotes.Tests.Client
                 other.WaitForScript(".addMessage('集合しよう','Party')");
                 page.WaitForScript(".addMessage('集合しよう','Party')");
                 Assert.DoesNotContain(outsider.Scripts.ToArray(), p => p.Contains("集合しよう"));
+                LeaveParty(other);
+                LeaveParty(page);
+            }
+        }
+
+        /// <summary>
+        /// The character panel's level sync (footer 1): its menu lists the check points the character has reached, the
+        /// first is chosen
+        /// </summary>
+        private static void ChooseLevelSync(ConsoleWebView.ConsoleWebView page)
+        {
+            page.Call(page.ControlId("menu") + ".OnSelectionChanged 1");
+            page.Call(page.ControlId("buttonLevelSync") + ".buttonLevelSync.OnClicked");
+            page.Call(page.ControlId("container", ".SyncList") + ".Select 0");
+        }
+
+        [Fact]
+        public void LevelSyncToACheckPointIsRefusedOnThePublicBoardAndTakenOnThePartysPrivateBoard()
+        {
+            var page = ClientHost.Start();
+            LoginAs(page, "veteran1");
+            using (var other = new ClientHost.SecondClient())
+            {
+                LoginAs(other, "veteran2");
+                MakeParty(page, other);
+                ChooseLevelSync(page);
+                page.WaitForScript("\\\"SyncList\\\":[\\\"LV5\\\"]");
+                page.WaitForScript(".addSystemLog('パブリックボードではレベルシンクを変更できません。'");
+
+                // 宿屋の個室はパーティーごとのボード
+                page.Call("lean-inn.container.OnClicked");
+                page.WaitForScript("宿屋の個室");
+                ChooseLevelSync(page);
+                page.CloseDialog("LV5(100CP)にレベルシンクしますか？", "buttonOK");
+
+                page.WaitForScript(".addSystemLog('レベル5(CP100)にレベルシンクしました。'");
+                other.WaitForScript(".addSystemLog('古参アランがレベル5(CP100)にレベルシンクしました。'");
+                Assert.Equal(5, UserDataManager.Character.ActualLevel);
+                Assert.Equal(10, UserDataManager.Character.Default.Strength);
+                LeaveParty(other);
+                LeaveParty(page);
             }
         }
     }

@@ -155,6 +155,7 @@ namespace QuestNotesCommon.Model.Entity
                 {
                     if (party != null)
                     {
+                        party.ReplaceOrder();
                         UserDataManager.Character.Party = party;
                         UserDataManager.MainView.LogView.AddMessage("パーティーを作成しました。", null);
                     }
