@@ -131,6 +131,12 @@ namespace QuestNotes.Tests.Client
                 other.WaitForScript(".addSystemLog('古参アランがレベル5(CP100)にレベルシンクしました。'");
                 Assert.Equal(5, UserDataManager.Character.ActualLevel);
                 Assert.Equal(10, UserDataManager.Character.Default.Strength);
+                // もう一度押すと解除
+                page.Call(page.ControlId("buttonLevelSync") + ".buttonLevelSync.OnClicked");
+                page.CloseDialog("レベルシンクを解除しますか？", "buttonOK");
+                page.WaitForScript(".addSystemLog('レベルシンクを解除しました。'");
+                other.WaitForScript(".addSystemLog('古参アランがレベルシンクを解除しました。'");
+                Assert.Equal(0, UserDataManager.Character.ActualLevel);
                 LeaveParty(other);
                 LeaveParty(page);
             }
