@@ -1,0 +1,110 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using PhoneGapSharpCore;
+using QuestNotesCommon.Manager;
+using Xunit;
+
+namespace QuestNotes.Tests.Client
+{
+    public class EventGapTests
+    {
+        /// <summary>
+        /// From the square's (4,4), walks one tip a call through the door to the goblin, reads its meeting and waits
+        /// for the hand. Returns the goblin's tag id; the action view of the tactics panel is given out.
+        /// </summary>
+        private static string WalkToGoblin(ConsoleWebView.ConsoleWebView page, out string actions)
+        {
+            var board = Regex.Match(page.WaitForScript(".initBoard("), "return (c\\d+_)\\.initBoard").Groups[1].Value;
+            foreach (var x in new[] { 5, 6, 7, 8, 9, 2, 3, 4, 5 })
+            {
+                if (x == 2)
+                {
+                    page.WaitForScript(".moveTo(", "{\\\"X\\\":6,\\\"Y\\\":4}");
+                }
+                page.Call(board + ".Tip_Clicked {\"X\":" + x + ",\"Y\":4}");
+                Thread.Sleep(900);
+            }
+            var goblin = page.ControlId("divName", "ゴブリン<");
+            EventTests.Next(page, "ゴブリンが襲いかかってきた！");
+            actions = page.ControlId("thumbnailCover", "IsActionEditable");
+            page.WaitForScript("addSystemLog('Round&nbsp;1'");
+            for (var i = 0; i < 100 && UserDataManager.EventManager.HasMainEvent; i++)
+            {
+                Thread.Sleep(100);
+            }
+            return goblin;
+        }
+
+        [Fact]
+        public void ASkillChosenInTheSkillPanelIsPlottedOnATargetAndWantingSpAsksFirst()
+        {
+            var page = ClientHost.Start();
+            CharacterPanelTests.OpenCharacterPanel(page, "G" + Guid.NewGuid().ToString("N").Remove(6));
+            CharacterPanelTests.LearnClassSkill(page);
+            string actions;
+            var goblin = WalkToGoblin(page, out actions);
+            var reactions = page.ControlId("buttonDetail");
+
+            page.Call(page.ControlId("menu") + ".OnSelectionChanged 3");
+            var list = page.ControlId("listView", "LevelUpAt");
+            page.WaitForScript("bind" + list, "\\\"ActualName\\\":\\\"強打\\\"");
+            page.Call(list + ".listView.OnSelectionChanged 0");
+            page.Call(page.ControlId("buttonUse", "checkboxSkillAction") + ".buttonUse.OnClicked");
+            page.Call(goblin + ".container.OnDoubleClicked");
+            page.WaitForScript("bind" + actions, "ActionViewItems", "強打");
+            // ゴブリンとの戦いで消耗したように、SPが強打に必要な2しか残っていない
+            TaskContext.RunOnContext(() => UserDataManager.Character.DamageSP = UserDataManager.Character.CurrentSP + UserDataManager.Character.DamageSP - 2);
+            var sent = EventTests.WaitAfter(page, 0, "RoundActionMessage");
+            page.Call(actions + ".buttonOK.OnClicked");
+            page.CloseDialog("SPが足りません。SPがなくなると「気絶」状態になりますがよろしいですか？", "buttonCancel");
+            Thread.Sleep(1000);
+            Assert.Same(sent, EventTests.WaitAfter(page, 0, "RoundActionMessage"));
+
+            var from = page.Scripts.Count;
+            page.Call(actions + ".buttonOK.OnClicked");
+            var dialog = Regex.Match(EventTests.WaitAfter(page, from, "_contentText').html('SPが足りません。"), "#(c\\d+_)contentText").Groups[1].Value;
+            page.Call(dialog + ".buttonOK.OnClicked");
+            EventTests.WaitAfter(page, from, "RoundActionMessage", "ActionType\\\\\\\\\\\\\\\":4");
+            page.Call(reactions + ".buttonOK.OnClicked");
+            page.WaitForScript("addSystemLog('", "&nbsp;:&nbsp;強打！'");
+            page.WaitForScript("addSystemLog('", "ゴブリンに3のダメージ");
+            page.WaitForScript("addSystemLog('", "は[", "気絶]になった");
+        }
+
+        [Fact]
+        public void APotionPlottedOnOneselfInTacticsRecoversWhenTheRoundResolves()
+        {
+            var page = ClientHost.Start();
+            var name = "P" + Guid.NewGuid().ToString("N").Remove(6);
+            page.EnterBoardAsNewPlayer(name);
+            string actions;
+            WalkToGoblin(page, out actions);
+            var reactions = page.ControlId("buttonDetail");
+            var own = page.ControlId("divName", name + "<");
+            TaskContext.RunOnContext(() => UserDataManager.Character.DamageHP = 8);
+
+            page.Call(page.ControlId("menu") + ".OnSelectionChanged 2");
+            var list = page.ControlId("listView", "foreach:root.$bind");
+            page.WaitForScript("bind" + list, "\\\"ActualName\\\":\\\"ポーション\\\"");
+            page.Call(list + ".listView.OnSelectionChanged 0");
+            page.Call(page.ControlId("buttonUse", "checkboxConsumable") + ".buttonUse.OnClicked");
+            page.Call(own + ".container.OnDoubleClicked");
+            page.WaitForScript("bind" + actions, "ActionViewItems", "ポーション");
+            var from = page.Scripts.Count;
+            page.Call(actions + ".buttonOK.OnClicked");
+            EventTests.WaitAfter(page, from, "Binder.bind", "ActionViewItems", "CharacterName");
+            Thread.Sleep(300);
+            page.Call(reactions + ".buttonOK.OnClicked");
+            var recovered = page.WaitForScript("addSystemLog('", name + "は5回復した");
+            // the tag's HP, before the recovery is logged, goes 5 up
+            lock (page.Scripts)
+            {
+                var hps = page.Scripts.Take(page.Scripts.IndexOf(recovered)).Where(p => p.Contains(".CurrentHP',"))
+                    .Select(p => int.Parse(Regex.Match(p, "CurrentHP',(\\d+)").Groups[1].Value)).Distinct().ToList();
+                Assert.Equal(hps[hps.Count - 2] + 5, hps.Last());
+            }
+        }
+    }
+}
