@@ -118,6 +118,7 @@ namespace GameServer
             AddHomePoint();
             AddBoardMusic();
             AddWorkshops();
+            AddControls();
             AddQuests();
             AddVeterans();
             AddHistory("サーバーを開始しました。");

@@ -106,5 +106,19 @@ namespace QuestNotes.Tests.Client
                 Assert.Equal(hps[hps.Count - 2] + 5, hps.Last());
             }
         }
+
+        [Fact]
+        public void TheSquaresButtonAndImageControlsShowAndAnswerAPressWithTheirEvents()
+        {
+            var page = ClientHost.Start();
+            page.EnterBoardAsNewPlayer("C" + Guid.NewGuid().ToString("N").Remove(6));
+            page.WaitForScript("lean-belldivText\\\">鐘を鳴らす</span>");
+            page.WaitForScript("lean-fountainimage\\\" src=\\\"Image/Board/fountain.png\\\"");
+            page.WaitForScript(".moveTo(", "{\\\"X\\\":6,\\\"Y\\\":2}");
+            page.Call("lean-bell.button.OnClicked");
+            EventTests.Next(page, "カーン、カーン……広場に鐘の音が響いた。");
+            page.Call("lean-fountain.image.OnClicked");
+            EventTests.Next(page, "噴水の水が陽の光にきらめいている。");
+        }
     }
 }

@@ -1,0 +1,22 @@
+// Part of the game-server stand-in (see Program.cs): the shipped data of the home point's square for the scenario's
+// control commands: a button control and an image control, each answering a press with its event.
+using System.Linq;
+using QuestNotesCommon.Command;
+
+namespace GameServer
+{
+    public partial class GameState
+    {
+        /// <summary>
+        /// the square's button 鐘を鳴らす (lean-bell) and image 噴水 (lean-fountain), each clicked to run its message
+        /// </summary>
+        private void AddControls()
+        {
+            var square = ScenarioDataList[HomePointUrl].BoardDataList.First(p => p.Id == "board:lean--square");
+            square.ControlList.Add(new ButtonControlCommand { TargetId = "lean-bell", Text = "鐘を鳴らす", LocationX = (double?)20, LocationY = (double?)180, ClickEventId = "bell" });
+            square.EventList.Add(CreateEvent("bell", "鐘", Message("カーン、カーン……広場に鐘の音が響いた。")));
+            square.ControlList.Add(new ImageControlCommand { TargetId = "lean-fountain", ImageUrl = "Image/Board/fountain.png", LocationX = (double?)20, LocationY = (double?)220, ClickEventId = "fountain" });
+            square.EventList.Add(CreateEvent("fountain", "噴水", Message("噴水の水が陽の光にきらめいている。")));
+        }
+    }
+}
