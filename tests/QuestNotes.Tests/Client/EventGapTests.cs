@@ -120,5 +120,26 @@ namespace QuestNotes.Tests.Client
             page.Call("lean-fountain.image.OnClicked");
             EventTests.Next(page, "噴水の水が陽の光にきらめいている。");
         }
+
+        [Fact]
+        public void TheFountainAsksForAnItemChosenThroughTheMessageSelector()
+        {
+            var page = ClientHost.Start();
+            var name = "S" + Guid.NewGuid().ToString("N").Remove(6);
+            page.EnterBoardAsNewPlayer(name);
+            page.WaitForScript(".moveTo(", "{\\\"X\\\":6,\\\"Y\\\":2}");
+            page.Call("lean-fountain.image.OnClicked");
+            EventTests.Next(page, "噴水の水が陽の光にきらめいている。");
+            EventTests.Next(page, "噴水に投げ入れる品を選んでください。");
+            var selector = page.ControlId("divItemName");
+            page.Call(selector + ".buttonEdit.OnClicked");
+            var list = page.ControlId("listView", "foreach:root.$bind");
+            page.WaitForScript("bind" + list, "\\\"ActualName\\\":\\\"ポーション\\\"");
+            page.Call(list + ".listView.OnSelectionChanged 0");
+            page.Call(page.ControlId("buttonGet") + ".buttonGet.OnClicked");
+            page.WaitForScript("#" + selector + "divItemName').text('ポーション')");
+            page.Call(selector + ".buttonOK.OnClicked");
+            page.WaitForScript("addSystemLog('" + name + "が[ポーション]を入力しました'");
+        }
     }
 }
