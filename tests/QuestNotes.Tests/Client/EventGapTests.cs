@@ -141,5 +141,27 @@ namespace QuestNotes.Tests.Client
             page.Call(selector + ".buttonOK.OnClicked");
             page.WaitForScript("addSystemLog('" + name + "が[ポーション]を入力しました'");
         }
+
+        [Fact]
+        public void TheBellRungByOnePlayerIsHeardByTheOtherOnTheBoard()
+        {
+            var page = ClientHost.Start();
+            var one = "B" + Guid.NewGuid().ToString("N").Remove(6);
+            page.EnterBoardAsNewPlayer(one);
+            using (var other = new ClientHost.SecondClient())
+            {
+                other.EnterBoardAsNewPlayer("H" + Guid.NewGuid().ToString("N").Remove(6));
+                page.WaitForScript(".LoginCount',2)");
+                other.WaitForScript(".LoginCount',2)");
+                page.Call("lean-bell.button.OnClicked");
+                // the event of the whole board (EventInvokeMessage, relayed) shows on the other's page too
+                var window = Regex.Match(other.WaitForScript("divTitle').text('[Board]Message')"), "#(c\\d+_)divTitle").Groups[1].Value;
+                other.WaitForScript(".showText('カーン、カーン……広場に鐘の音が響いた。");
+                var from = other.Scripts.Count;
+                // and follows the ringer's reading (EventGoNextMessage): its window closes
+                EventTests.Next(page, "カーン、カーン……広場に鐘の音が響いた。");
+                EventTests.WaitAfter(other, from, window + ".changeVisible('','collapse')");
+            }
+        }
     }
 }
