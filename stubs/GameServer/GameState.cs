@@ -119,6 +119,7 @@ namespace GameServer
             AddBoardMusic();
             AddWorkshops();
             AddInn();
+            AddControls();
             AddQuests();
             AddVeterans();
             AddHistory("サーバーを開始しました。");
