@@ -277,6 +277,8 @@ namespace GameServer
                 if (((NavigateSpecialMessage)message).Type == NavigateSpecialType.QuestPoint && playerCharacter.CurrentScenarioId != null)
                 {
                     url = playerCharacter.QuestEnterBoardId ?? playerCharacter.CurrentScenarioId;
+                    // クエストのやり直し: キャラクターは全回復して(クリアや失敗の通知で隠れたのも)クエストポイントに戻る
+                    Push(character.Id, new StatusMessage { Status = QuestNotesCommon.Enums.Statuses.All, TargetCharacterId = character.Id, FromCharacterId = character.Id });
                 }
                 else
                 {
