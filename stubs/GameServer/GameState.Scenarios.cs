@@ -168,7 +168,8 @@ namespace GameServer
 
             var goblin = new ScenarioData { Id = "quest-goblin", RewardMoney = 100 };
             goblin.RewardList.Add(new RewardData { Description = "ゴブリン討伐", Value = 15 });
-            goblin.Characters.Add(CreateEnemy("local:goblin", "ゴブリン"));
+            // 巣のゴブリンは強い(10d6): 一撃でキャラクターを倒しうる(全滅でゲームオーバー)
+            goblin.Characters.Add(CreateEnemy("local:goblin", "ゴブリン", 10));
             var den = CreateBoard("board:quest-goblin--den", "ゴブリンの巣", new Location(1, 4), true);
             den.EventIgnitions.Add(new BoardEventIgnition { EventId = "intro", IgnitionType = BoardEventIgnitionType.Enter });
             den.EventList.Add(CreateEvent("intro", "依頼の説明", Message("巣に棲みついたゴブリンを退治してほしい、という依頼だ。")));
@@ -269,14 +270,15 @@ namespace GameServer
         }
 
         /// <summary>
-        /// a weak enemy whose AI attacks the nearest enemy and dodges (the editor's default AI items)
+        /// a weak enemy (unless its attack dice say otherwise) whose AI attacks the nearest enemy and dodges (the
+        /// editor's default AI items)
         /// </summary>
-        private static CharacterBase CreateEnemy(string id, string name)
+        private static CharacterBase CreateEnemy(string id, string name, int atkDice = 1)
         {
             var enemy = CreateScenarioCharacter(id, name, AISideType.Enemy);
             enemy.Strength = 8;
             enemy.Agility = 8;
-            enemy.RevisionData = new RevisionData { HP = 10, SP = 4, AP = 7, Will = 1, Move = 2, AtkDice = 1, Range = 1 };
+            enemy.RevisionData = new RevisionData { HP = 10, SP = 4, AP = 7, Will = 1, Move = 2, AtkDice = atkDice, Range = 1 };
             var editor = new AIEditorViewModel();
             var action = editor.CreateDefaultItem(false);
             action.Action = new DefaultAIAction { Type = ActionType.Attack };

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Threading;
 using QuestNotesCommon.Manager;
 using Xunit;
 
@@ -10,6 +12,63 @@ namespace QuestNotes.Tests.Client
     /// </summary>
     public class QuestGapTests
     {
+        [Fact]
+        public void TheGoblinsAttacksKnockingThePartyOutAreGameOverAndReturnToTheQuestPoint()
+        {
+            var page = ClientHost.Start();
+            UserDataManager.ConfigData.IsEnableTutorial = false;
+            var board = page.EnterBoardAsNewPlayer("Fallen" + Guid.NewGuid().ToString("N").Remove(6));
+            var search = QuestTests.OpenQuestSearch(page);
+            page.WaitForScript("bind" + search + ".CurrentScenarios", "ゴブリン退治");
+            var quest = QuestTests.ShowQuest(page, search, 1);
+            page.WaitForScript("bind" + quest, "ゴブリン退治");
+            page.Call(quest + ".buttonAccept.OnClicked");
+            QuestTests.ReadMessage(page, "巣に棲みついたゴブリン");
+            QuestTests.Walk(page, board, new[] { 2, 4, 3, 4, 4, 4, 5, 4 });
+            QuestTests.ReadMessage(page, "ゴブリンが襲いかかってきた！");
+            var actions = page.ControlId("thumbnailCover", "IsActionEditable");
+            var reactions = page.ControlId("buttonDetail");
+
+            // the player plots nothing and takes no reaction: the goblin's attacks (10d6) resolve round by round
+            for (var round = 1; !IsLost(page); round++)
+            {
+                Assert.True(round < 10);
+                var count = page.Scripts.Count;
+                QuestTests.WaitAfter(page, 0, "addSystemLog('Round&nbsp;" + round + "'");
+                Thread.Sleep(500);
+                page.Call(actions + ".buttonOK.OnClicked");
+                QuestTests.WaitAfter(page, count, "Binder.bind", "ActionViewItems", "CharacterName");
+                Thread.Sleep(300);
+                page.Call(reactions + ".buttonOK.OnClicked");
+                Thread.Sleep(1500);
+            }
+            var name = UserDataManager.Character.Name;
+            page.WaitForScript("addSystemLog('", "ゴブリンは攻撃した。");
+            page.WaitForScript("addSystemLog('", name + "に", "のダメージ");
+            page.WaitForScript("addSystemLog('", name + "は[", "気絶]になった");
+            page.WaitForScript("addSystemLog('パーティー全員が戦闘不能になりました・・・。'");
+            var gameOver = page.ControlId("buttonReturnQuest", "buttonClose");
+            page.Call(gameOver + ".buttonReturnQuest.OnClicked");
+            var confirm = page.ControlId("divCheckbox", "buttonCancel");
+            page.WaitForScript(confirm + "divMessage').text('");
+            var from = page.Scripts.Count;
+            page.Call(confirm + ".buttonOK.OnClicked");
+            QuestTests.Answer(page, confirm + "checkbox').prop('checked')", "false");
+
+            QuestTests.WaitAfter(page, from, "addSystemLog('" + name + "&nbsp;は全回復しました。'");
+            QuestTests.WaitAfter(page, from, "PhoneGapSharp.Binder.bind", "ゴブリンの巣");
+            Assert.StartsWith("board:quest-goblin--den@", UserDataManager.Character.Board.Id);
+            Assert.False(UserDataManager.ActionManager.SceneState.CheckGameOver());
+        }
+
+        private static bool IsLost(ConsoleWebView.ConsoleWebView page)
+        {
+            lock (page.Scripts)
+            {
+                return page.Scripts.Any(p => p.Contains("addSystemLog('クエストに失敗しました。'"));
+            }
+        }
+
         [Fact]
         public void AfterACompletedQuestTheQuestPointShowsTheCharacter()
         {
