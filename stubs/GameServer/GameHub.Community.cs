@@ -432,7 +432,8 @@ namespace GameServer
             LeaveRoom(character);
             var room = new Room
             {
-                Id = Guid.NewGuid().ToString(), Name = message.Name, Password = message.Password, HasPassword = !string.IsNullOrEmpty(message.Password),
+                // セッションのルームはシナリオのIDを名前とIDにする(SessionSearchViewModel がIDでシナリオを読む)
+                Id = message.IsSession ? message.Name : Guid.NewGuid().ToString(), Name = message.Name, Password = message.Password, HasPassword = !string.IsNullOrEmpty(message.Password),
                 MaxCount = message.MaxCount, OwnerId = character.Id, BoardId = board.Id, IsSession = message.IsSession,
             };
             room.PlayerCharacter.Add(character.CharacterBase.PlayerCharacter);

@@ -66,7 +66,7 @@ namespace GameServer
                     return state.Scenarios.Values.Where(p => p.Id.StartsWith("http") == isBoard && (value == null || p.Name.Contains(value))
                         && (owner == null || p.MasterId == owner.Trim('\'')));
                 case "Room":
-                    return characters.Select(p => p.CharacterBase.PlayerCharacter.Room).Where(p => p != null).Distinct();
+                    return state.Boards.Values.SelectMany(p => p.Room);
                 case "Review":
                     return state.Users.Values.SelectMany(p => p.Review);
                 case "CharacterBase":

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using QuestNotesCommon.Manager;
+using QuestNotesCommon.Message;
 using Xunit;
 
 namespace QuestNotes.Tests.Client
@@ -59,6 +60,24 @@ namespace QuestNotes.Tests.Client
             QuestTests.WaitAfter(page, from, "PhoneGapSharp.Binder.bind", "ゴブリンの巣");
             Assert.StartsWith("board:quest-goblin--den@", UserDataManager.Character.Board.Id);
             Assert.False(UserDataManager.ActionManager.SceneState.CheckGameOver());
+        }
+
+        [Fact]
+        public void TheSearchsSessionsListTheSessionRoomsOfTheServer()
+        {
+            var page = ClientHost.Start();
+            page.EnterBoardAsNewPlayer("Sessioner" + Guid.NewGuid().ToString("N").Remove(6));
+            var search = QuestTests.OpenQuestSearch(page);
+            page.WaitForScript("bind" + search + ".CurrentScenarios", "ゴブリン退治");
+            // a game master's session of the goblin quest (its room named by the scenario), as the game master's tool opens it
+            UserDataManager.QuestNotesClient.SendMessage(new RoomMessage { Type = RoomMessageType.Create, Name = "quest-goblin", MaxCount = 4, IsSession = true });
+            page.WaitForScript("divTitle').text('Room - quest-goblin')");
+
+            page.SetBound(search, "SearchType", "Session");
+            var count = page.Scripts.Count;
+            page.Call(search + ".buttonSearch.OnClicked");
+            var list = QuestTests.WaitAfter(page, count, "bind" + search + ".CurrentScenarios", "ゴブリン退治");
+            Assert.DoesNotContain("薬草集め", list);
         }
 
         private static bool IsLost(ConsoleWebView.ConsoleWebView page)

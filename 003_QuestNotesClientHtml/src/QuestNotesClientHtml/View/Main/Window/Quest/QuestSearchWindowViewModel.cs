@@ -128,6 +128,10 @@ namespace QuestNotesClientHtml.View.Main.Window.Quest
             {
                 return LoadRankingScenarios( RankingType, GetSearchOption());
             }
+            else if (SearchType == SearchType.Session)
+            {
+                return new SessionSearchViewModel().Load().ContinueWith(p => p.Result.Select(session => session.Scenario).ToList());
+            }
             
             return Search( GetQueryTypeFrom( SearchType), Query, GetSearchOption());
         }
@@ -193,7 +197,7 @@ namespace QuestNotesClientHtml.View.Main.Window.Quest
             {
                 return LoadNewScenariosNext();
             }
-            else if (SearchType == SearchType.Pickup)
+            else if (SearchType == SearchType.Pickup || SearchType == SearchType.Session)
             {
                 return TaskUtility.AsTask(new List<Scenario>());
             }

@@ -26,5 +26,9 @@ namespace QuestNotesClientHtml.View.Main.Window.Quest
         /// タグで検索
         /// </summary>
         TagSearch,
+        /// <summary>
+        /// セッション
+        /// </summary>
+        Session,
     }
 }
