@@ -51,7 +51,7 @@ namespace QuestNotes.Tests.Client
             characterClass.Levelup("class-skill:Warrior");
             Assert.Equal(2, characterClass.Level);
             Assert.False(characterClass.CanGetSkill());
-            Assert.Contains(GameHost.Server.Sent.OfType<ClassMessage>(), p => p.Type == ClassMessageType.Up && p.SkillId == "class-skill:Warrior");
+            Assert.Contains(GameHost.Sent<ClassMessage>(), p => p.Type == ClassMessageType.Up && p.SkillId == "class-skill:Warrior");
 
             // LV3 には2点、LV4 には4点、LV5 が最高
             Assert.False(characterClass.GiveExperience());
@@ -89,11 +89,11 @@ namespace QuestNotes.Tests.Client
 
             new SkillLevelUpViewModel { CharacterSkill = skill }.SendLevelUpMessage(choice);
             Assert.Equal(4 - SkillLevelUpData.RequreCP, hero.CharacterBase.PlayerCharacter.CP);
-            Assert.Equal("strike", Assert.Single(GameHost.Server.Sent.OfType<SkillLevelUpMessage>()).CharacterSkillId);
+            Assert.Equal("strike", Assert.Single(GameHost.Sent<SkillLevelUpMessage>()).CharacterSkillId);
 
             hero.ActualLevel = 5;
             new SkillLevelUpViewModel { CharacterSkill = skill }.SendLevelUpMessage(choice);
-            Assert.Single(GameHost.Server.Sent.OfType<SkillLevelUpMessage>());
+            Assert.Single(GameHost.Sent<SkillLevelUpMessage>(2));
         }
     }
 }

@@ -22,6 +22,7 @@ using QuestNotesCommon.Model.View;
 using QuestNotesCommon.Utility;
 using QuestNotesCommon.View;
 using QuestNotesCommon.ViewModel;
+using QuestNotes.Tests.Client;
 using Xunit;
 using Character = QuestNotesCommon.Model.Entity.Character;
 using Board = QuestNotesCommon.Model.Entity.Board;
@@ -33,8 +34,8 @@ namespace QuestNotes.Tests.Common
     public class GameHostCollection { }
 
     /// <summary>
-    /// The start and the host the program is handed (002/003 write them): the dispatcher, the main view with its log,
-    /// the action and event managers, and a game server that relays what the client sends.
+    /// The program as App.Start joins it (ClientHost), with the rules' own screen (a main view with its log, an action
+    /// manager without the tactics panel) and a game server that relays what the client sends.
     /// The player "hero" stands on a board whose tips cover (0,0)-(5,5).
     /// </summary>
     public static class GameHost
@@ -42,18 +43,19 @@ namespace QuestNotes.Tests.Common
         public static TestMainView View { get; private set; }
         public static LoopbackClient Server { get; private set; }
         public static List<Exception> Errors { get; } = new List<Exception>();
+        public static ConsoleWebView.ConsoleWebView Page { get; private set; }
 
         public static Character Start(int seed = 1)
         {
             Errors.Clear();
+            // the program as its start joins it (its dispatcher, async context, local database on the page, consumers),
+            // up to the login view; the board and the screen below are the rules' own
+            Page = ClientHost.Start();
+            Page.ShowLoginView();
             DataContainerManager.Iniitalize();
-            UserDataManager.Iniitalize();
-            ConsumerContainer.Initialize(typeof(UserDataManager).Assembly);
             UserDataManager.Random = new Random(seed);
-            UserDataManager.AsyncContext = new InlineAsyncContext();
-            UserDataManager.LocalDatabaseManager = new MemoryDatabase();
             UserDataManager.MainView = View = new TestMainView();
-            UserDataManager.ConfigData = new ConfigDataBase { IsAllowEffectSound = false, IsEnableTutorial = false };
+            UserDataManager.ConfigData = new ConfigDataBase { IsAllowEffectSound = false, IsEnableTutorial = false, EffectInterval = 0 };
             UserDataManager.ActionManager = new TestActionManager();
             UserDataManager.EventManager = new QuestNotesClientHtml.Manager.EventManager();
             UserDataManager.QuestNotesClient = Server = new LoopbackClient();
@@ -102,6 +104,19 @@ namespace QuestNotes.Tests.Common
             return new Character { Id = id, CharacterBase = characterBase, Location = location };
         }
 
+        /// <summary>
+        /// The messages of the type given that the client has sent, once as many are on their way (it sends in the
+        /// background: RequestAsync), or after two seconds
+        /// </summary>
+        public static List<T> Sent<T>(int count = 1)
+        {
+            System.Threading.SpinWait.SpinUntil(() => { lock (Server.Sent) return Server.Sent.OfType<T>().Count() >= count; }, 2000);
+            lock (Server.Sent)
+            {
+                return Server.Sent.OfType<T>().ToList();
+            }
+        }
+
         public static T Wait<T>(Task<T> task)
         {
             Wait((Task)task);
@@ -111,54 +126,8 @@ namespace QuestNotes.Tests.Common
         public static void Wait(Task task)
         {
             Assert.True(task.Wait(TimeSpan.FromSeconds(5)), "the task did not end: " + string.Join("\n", Errors.Concat<object>(View.Messages)));
-            Assert.Empty(Errors);
+            Assert.Empty(Errors.Concat(Page.Errors));
         }
-    }
-
-    /// <summary>ディスパッチャー: 呼ばれたスレッドで一つずつ実行し、例外は記録する</summary>
-    public class InlineAsyncContext : IAsyncContext
-    {
-        private readonly object _locker = new object();
-
-        public TaskCompletionSource<bool> RoomLoadTask { get; set; }
-        public TaskCompletionSource<bool> MainViewLoadTask { get; set; } = new TaskCompletionSource<bool>();
-        public TaskCompletionSource<bool> MainViewInitTask { get; set; } = new TaskCompletionSource<bool>();
-
-        public Task DispatcherBeginInvoke(Action action)
-        {
-            lock (_locker)
-            {
-                try
-                {
-                    action();
-                    return Task.CompletedTask;
-                }
-                catch (Exception e)
-                {
-                    GameHost.Errors.Add(e);
-                    return Task.FromException(e);
-                }
-            }
-        }
-
-        public Task DispatcherBeginInvoke<T>(Action<T> action, T arg) => DispatcherBeginInvoke(() => action(arg));
-        public void DispatcherBeginInvokeContinueWithRoomLoad(Action action) => DispatcherBeginInvoke(action);
-        public Task InvokeHandled(Action action) => DispatcherBeginInvoke(action);
-        public void RequestAsync(Action action, bool isIgnore) => action();
-        public Task Delay(TimeSpan timeSpan) => Task.CompletedTask; // 演出の待ち時間は待たない
-        public Task WhenAll(IEnumerable<Task> tasks) => Task.WhenAll(tasks);
-        public Task WhenAll(params Task[] tasks) => Task.WhenAll(tasks);
-        public void Reset() { }
-    }
-
-    /// <summary>端末のローカルデータベース（メモリ上）</summary>
-    public class MemoryDatabase : ILocalDatabaseManager
-    {
-        private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
-
-        public Task<T> Get<T>(string key) => Task.FromResult(_values.TryGetValue(key, out var value) ? (T)value : default(T));
-        public void Set<T>(string key, T value) { lock (_values) _values[key] = value; }
-        public void Clear() => _values.Clear();
     }
 
     /// <summary>メイン画面とログ: ログに出た文を集める</summary>
@@ -262,7 +231,10 @@ namespace QuestNotes.Tests.Common
                 if (method == "SendMessage" || method == "SendReplyMessage")
                 {
                     var message = SerializeUtility.Deserialize<MessageBase>((string)args[1]);
-                    _client.Sent.Add(message);
+                    lock (_client.Sent)
+                    {
+                        _client.Sent.Add(message);
+                    }
                     // 対象への通知（所持金など）は対象に届く
                     if (message is ValueTargetMessageBase target && target.TargetCharacterId == UserDataManager.Character.Id)
                     {

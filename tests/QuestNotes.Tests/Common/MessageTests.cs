@@ -24,8 +24,9 @@ namespace QuestNotes.Tests.Common
         private static DiceChatMessage Chat(string command, string text)
         {
             var chat = new LogViewModel(BroadcastType.Board) { Target = command, Text = text };
+            var sent = GameHost.Server.Sent.OfType<DiceChatMessage>().Count();
             chat.SendMessage();
-            return GameHost.Server.Sent.OfType<DiceChatMessage>().LastOrDefault();
+            return GameHost.Sent<DiceChatMessage>(sent + 1).LastOrDefault();
         }
 
         [Fact]

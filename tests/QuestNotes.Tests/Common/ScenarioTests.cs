@@ -45,6 +45,7 @@ namespace QuestNotes.Tests.Common
             Assert.True(GameHost.Wait(invoker.Invoke()));
 
             Assert.Equal("50", UserDataManager.VariableManager.Get("reward", invoker));
+            System.Threading.SpinWait.SpinUntil(() => _hero.CharacterBase.PlayerCharacter.Money == 150, 5000);
             Assert.Equal(150, _hero.CharacterBase.PlayerCharacter.Money);
             Assert.Contains("50ルド手に入れた。", GameHost.View.Messages);
         }
