@@ -23,7 +23,7 @@ namespace QuestNotes.Tests.Client
         /// A shipped player logs in with its id and password, enters the board, opens the community panel (answering whether to
         /// show the tutorials: no) and its board tab lists the characters there
         /// </summary>
-        private static void LoginAs(ConsoleWebView.ConsoleWebView page, string userId)
+        internal static void LoginAs(ConsoleWebView.ConsoleWebView page, string userId)
         {
             if (!(page is ClientHost.SecondClient))
             {

@@ -10,33 +10,6 @@ namespace QuestNotes.Tests.Client
 {
     public class EventGapTests
     {
-        /// <summary>
-        /// From the square's (4,4), walks one tip a call through the door to the goblin, reads its meeting and waits
-        /// for the hand. Returns the goblin's tag id; the action view of the tactics panel is given out.
-        /// </summary>
-        private static string WalkToGoblin(ConsoleWebView.ConsoleWebView page, out string actions)
-        {
-            var board = Regex.Match(page.WaitForScript(".initBoard("), "return (c\\d+_)\\.initBoard").Groups[1].Value;
-            foreach (var x in new[] { 5, 6, 7, 8, 9, 2, 3, 4, 5 })
-            {
-                if (x == 2)
-                {
-                    page.WaitForScript(".moveTo(", "{\\\"X\\\":6,\\\"Y\\\":4}");
-                }
-                page.Call(board + ".Tip_Clicked {\"X\":" + x + ",\"Y\":4}");
-                Thread.Sleep(900);
-            }
-            var goblin = page.ControlId("divName", "ゴブリン<");
-            EventTests.Next(page, "ゴブリンが襲いかかってきた！");
-            actions = page.ControlId("thumbnailCover", "IsActionEditable");
-            page.WaitForScript("addSystemLog('Round&nbsp;1'");
-            for (var i = 0; i < 100 && UserDataManager.EventManager.HasMainEvent; i++)
-            {
-                Thread.Sleep(100);
-            }
-            return goblin;
-        }
-
         [Fact]
         public void ASkillChosenInTheSkillPanelIsPlottedOnATargetAndWantingSpAsksFirst()
         {
@@ -44,7 +17,7 @@ namespace QuestNotes.Tests.Client
             CharacterPanelTests.OpenCharacterPanel(page, "G" + Guid.NewGuid().ToString("N").Remove(6));
             CharacterPanelTests.LearnClassSkill(page);
             string actions;
-            var goblin = WalkToGoblin(page, out actions);
+            var goblin = TacticsTests.WalkToGoblin(page, out actions);
             var reactions = page.ControlId("buttonDetail");
 
             page.Call(page.ControlId("menu") + ".OnSelectionChanged 3");
@@ -80,7 +53,7 @@ namespace QuestNotes.Tests.Client
             var name = "P" + Guid.NewGuid().ToString("N").Remove(6);
             page.EnterBoardAsNewPlayer(name);
             string actions;
-            WalkToGoblin(page, out actions);
+            TacticsTests.WalkToGoblin(page, out actions);
             var reactions = page.ControlId("buttonDetail");
             var own = page.ControlId("divName", name + "<");
             TaskContext.RunOnContext(() => UserDataManager.Character.DamageHP = 8);

@@ -11,12 +11,13 @@ namespace QuestNotes.Tests.Client
     /// </summary>
     public class GameOverTests
     {
-        [Fact]
-        public void APartyAllDownInTheGoblinsSceneIsGameOverAndReturnsToTheQuestPoint()
+        /// <summary>
+        /// A new player accepts the goblin quest from the notice's search and walks to the den's goblin, who starts the scene
+        /// </summary>
+        internal static void MeetTheDenGoblin(ConsoleWebView.ConsoleWebView page, string name)
         {
-            var page = ClientHost.Start();
             UserDataManager.ConfigData.IsEnableTutorial = false;
-            var board = page.EnterBoardAsNewPlayer("Loser" + Guid.NewGuid().ToString("N").Remove(6));
+            var board = page.EnterBoardAsNewPlayer(name + Guid.NewGuid().ToString("N").Remove(6));
             var search = QuestTests.OpenQuestSearch(page);
             page.WaitForScript("bind" + search + ".CurrentScenarios", "ゴブリン退治");
             var quest = QuestTests.ShowQuest(page, search, 1);
@@ -25,17 +26,34 @@ namespace QuestNotes.Tests.Client
             QuestTests.ReadMessage(page, "巣に棲みついたゴブリン");
             QuestTests.Walk(page, board, new[] { 2, 4, 3, 4, 4, 4, 5, 4 });
             QuestTests.ReadMessage(page, "ゴブリンが襲いかかってきた！");
+        }
 
-            UserDataManager.Character.AddCondition(DefaultConditionFactory.CreateKnockout());
-            UserDataManager.ActionManager.SceneState.CheckGameState();
+        /// <summary>
+        /// The game over window's return to the quest point, confirmed (its check box not checked). Returns the count of
+        /// the scripts before the return
+        /// </summary>
+        internal static int ReturnToQuestPoint(ConsoleWebView.ConsoleWebView page)
+        {
             var gameOver = page.ControlId("buttonReturnQuest", "buttonClose");
-            page.WaitForScript("addSystemLog('クエストに失敗しました。'");
             page.Call(gameOver + ".buttonReturnQuest.OnClicked");
             var confirm = page.ControlId("divCheckbox", "buttonCancel");
             page.WaitForScript(confirm + "divMessage').text('");
             var count = page.Scripts.Count;
             page.Call(confirm + ".buttonOK.OnClicked");
             QuestTests.Answer(page, confirm + "checkbox').prop('checked')", "false");
+            return count;
+        }
+
+        [Fact]
+        public void APartyAllDownInTheGoblinsSceneIsGameOverAndReturnsToTheQuestPoint()
+        {
+            var page = ClientHost.Start();
+            MeetTheDenGoblin(page, "Loser");
+
+            UserDataManager.Character.AddCondition(DefaultConditionFactory.CreateKnockout());
+            UserDataManager.ActionManager.SceneState.CheckGameState();
+            page.WaitForScript("addSystemLog('クエストに失敗しました。'");
+            var count = ReturnToQuestPoint(page);
 
             QuestTests.WaitAfter(page, count, "PhoneGapSharp.Binder.bind", "ゴブリンの巣");
             QuestTests.WaitAfter(page, count, ".moveTo(", "{\\\"X\\\":6,\\\"Y\\\":4}");

@@ -12,30 +12,6 @@ namespace QuestNotes.Tests.Client
     public class PartyTalkTests
     {
         /// <summary>
-        /// A shipped player (password = id) logs in, enters the board and opens the community panel (no tutorials)
-        /// </summary>
-        private static void LoginAs(ConsoleWebView.ConsoleWebView page, string userId)
-        {
-            if (!(page is ClientHost.SecondClient))
-            {
-                UserDataManager.StorageManager.Delete("userId");
-                UserDataManager.ConfigData.IsEnableTutorial = null;
-            }
-            var login = page.ShowLoginView();
-            page.Call(login + ".divSwitch.OnClicked");
-            page.SetBound(login, "UserId", "|" + userId);
-            page.SetBound(login, "Password", "|" + userId);
-            page.Call(login + ".Login");
-            var select = page.ControlId("characterSlot1Div");
-            page.WaitForScript("Characters", userId + "@0\\\"");
-            page.Call(select + ".Select \"|" + userId + "@0\"");
-            page.Call(select + ".buttonOK.OnClicked");
-            page.WaitForScript(".initBoard(");
-            page.Call(page.ControlId("menu") + ".OnSelectionChanged 4");
-            page.CloseDialog("チュートリアルを表示しますか？", "buttonCancel");
-        }
-
-        /// <summary>
         /// veteran1 (the page) makes a party on the community panel and invites veteran2 (the other) from its menu on
         /// the board tab; the other accepts
         /// </summary>
@@ -73,12 +49,12 @@ namespace QuestNotes.Tests.Client
         public void APartyMessageReachesTheOtherMemberAndNotAPlayerOutsideTheParty()
         {
             var page = ClientHost.Start();
-            LoginAs(page, "veteran1");
+            CommunityTests.LoginAs(page, "veteran1");
             using (var other = new ClientHost.SecondClient())
             using (var outsider = new ClientHost.SecondClient())
             {
-                LoginAs(other, "veteran2");
-                LoginAs(outsider, "novice1");
+                CommunityTests.LoginAs(other, "veteran2");
+                CommunityTests.LoginAs(outsider, "novice1");
                 MakeParty(page, other);
                 other.Call(other.ControlId("menu") + ".OnSelectionChanged 0");
                 page.Call(page.ControlId("menu") + ".OnSelectionChanged 0");
@@ -112,10 +88,10 @@ namespace QuestNotes.Tests.Client
         public void LevelSyncToACheckPointIsRefusedOnThePublicBoardAndTakenOnThePartysPrivateBoard()
         {
             var page = ClientHost.Start();
-            LoginAs(page, "veteran1");
+            CommunityTests.LoginAs(page, "veteran1");
             using (var other = new ClientHost.SecondClient())
             {
-                LoginAs(other, "veteran2");
+                CommunityTests.LoginAs(other, "veteran2");
                 MakeParty(page, other);
                 ChooseLevelSync(page);
                 page.WaitForScript("\\\"SyncList\\\":[\\\"LV5\\\"]");

@@ -17,16 +17,7 @@ namespace QuestNotes.Tests.Client
         public void TheGoblinsAttacksKnockingThePartyOutAreGameOverAndReturnToTheQuestPoint()
         {
             var page = ClientHost.Start();
-            UserDataManager.ConfigData.IsEnableTutorial = false;
-            var board = page.EnterBoardAsNewPlayer("Fallen" + Guid.NewGuid().ToString("N").Remove(6));
-            var search = QuestTests.OpenQuestSearch(page);
-            page.WaitForScript("bind" + search + ".CurrentScenarios", "ゴブリン退治");
-            var quest = QuestTests.ShowQuest(page, search, 1);
-            page.WaitForScript("bind" + quest, "ゴブリン退治");
-            page.Call(quest + ".buttonAccept.OnClicked");
-            QuestTests.ReadMessage(page, "巣に棲みついたゴブリン");
-            QuestTests.Walk(page, board, new[] { 2, 4, 3, 4, 4, 4, 5, 4 });
-            QuestTests.ReadMessage(page, "ゴブリンが襲いかかってきた！");
+            GameOverTests.MeetTheDenGoblin(page, "Fallen");
             var actions = page.ControlId("thumbnailCover", "IsActionEditable");
             var reactions = page.ControlId("buttonDetail");
 
@@ -48,13 +39,7 @@ namespace QuestNotes.Tests.Client
             page.WaitForScript("addSystemLog('", name + "に", "のダメージ");
             page.WaitForScript("addSystemLog('", name + "は[", "気絶]になった");
             page.WaitForScript("addSystemLog('パーティー全員が戦闘不能になりました・・・。'");
-            var gameOver = page.ControlId("buttonReturnQuest", "buttonClose");
-            page.Call(gameOver + ".buttonReturnQuest.OnClicked");
-            var confirm = page.ControlId("divCheckbox", "buttonCancel");
-            page.WaitForScript(confirm + "divMessage').text('");
-            var from = page.Scripts.Count;
-            page.Call(confirm + ".buttonOK.OnClicked");
-            QuestTests.Answer(page, confirm + "checkbox').prop('checked')", "false");
+            var from = GameOverTests.ReturnToQuestPoint(page);
 
             QuestTests.WaitAfter(page, from, "addSystemLog('" + name + "&nbsp;は全回復しました。'");
             QuestTests.WaitAfter(page, from, "PhoneGapSharp.Binder.bind", "ゴブリンの巣");

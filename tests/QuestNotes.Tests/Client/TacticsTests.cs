@@ -9,13 +9,23 @@ namespace QuestNotes.Tests.Client
     public class TacticsTests
     {
         /// <summary>
-        /// A new player walks one tip a call to the square's door (9,4) and on the gate up to the goblin, whose
-        /// meeting starts the scene. Returns the goblin's tag id; the action view of the tactics panel is given out.
+        /// A new player walks to the goblin (WalkToGoblin) once the guide stands on the square
         /// </summary>
         private static string MeetGoblin(ConsoleWebView.ConsoleWebView page, out string actions)
         {
-            var board = page.EnterBoardAsNewPlayer("T" + System.Guid.NewGuid().ToString("N").Remove(6));
+            page.EnterBoardAsNewPlayer("T" + System.Guid.NewGuid().ToString("N").Remove(6));
             page.WaitForScript(".moveTo(", "{\\\"X\\\":2,\\\"Y\\\":2}");
+            return WalkToGoblin(page, out actions);
+        }
+
+        /// <summary>
+        /// From the square's (4,4), walks one tip a call to the door (9,4) and on the gate up to the goblin, whose
+        /// meeting starts the scene, and waits for the hand. Returns the goblin's tag id; the action view of the tactics
+        /// panel is given out.
+        /// </summary>
+        internal static string WalkToGoblin(ConsoleWebView.ConsoleWebView page, out string actions)
+        {
+            var board = Regex.Match(page.WaitForScript(".initBoard("), "return (c\\d+_)\\.initBoard").Groups[1].Value;
             foreach (var x in new[] { 5, 6, 7, 8, 9, 2, 3, 4, 5 })
             {
                 if (x == 2)
