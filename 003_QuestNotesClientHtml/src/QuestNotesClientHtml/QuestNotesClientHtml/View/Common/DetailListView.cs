@@ -62,7 +62,6 @@ namespace QuestNotesClientHtml.View.Common
         {
             get
             {
-                this.listView.ItemSource = this.DataContext == null ? null : this.DataContext.GetType().GetProperty(this.BindSourcePropertyName).GetValue(this.DataContext, null) as System.Collections.IList;
                 return this.listView.SelectedItem as IDetailData;
             }
         }
