@@ -5,6 +5,8 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using PhoneGapSharpCore;
+using QuestNotesCommon.Attribute;
+using QuestNotesCommon.Enums;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Media;
 using Xunit;
@@ -17,11 +19,20 @@ namespace QuestNotes.Tests.Client
         public void ANewCharacterEntersTheHomePointsBoard()
         {
             var page = ClientHost.Start();
+            // the tutorials not yet asked about
+            UserDataManager.ConfigData.IsEnableTutorial = null;
+            UserDataManager.ConfigData.TutorialSet.Clear();
             var board = page.EnterBoardAsNewPlayer("Board" + System.Guid.NewGuid().ToString("N").Remove(6));
 
             Assert.NotEmpty(board);
             page.WaitForScript("_spanScenarioName').text('リーン')");
             Assert.EndsWith("board:lean--square", UserDataManager.Character.Board.Id);
+            // OK to 「チュートリアルを表示しますか？」 shows that screen's tutorial in a dialog
+            var from = page.Scripts.Count;
+            page.CloseDialog("チュートリアルを表示しますか？", "buttonOK");
+            var text = Regex.Match(EventTests.WaitAfter(page, from, "_contentText').html('"), "html\\('(.*)'\\)").Groups[1].Value;
+            Assert.Contains(text, Enum.GetValues<TutorialType>().Select(p => DescriptionAttribute.GetText(p)));
+            UserDataManager.ConfigData.IsEnableTutorial = null;
             WaitForBoard("board:lean--square");
             Assert.Empty(page.Errors);
         }
@@ -206,7 +217,10 @@ namespace QuestNotes.Tests.Client
         /// </summary>
         private static void Return(ConsoleWebView.ConsoleWebView page, string button)
         {
+            var from = page.Scripts.Count;
             page.Call(page.ControlId("menu") + ".OnSelectionChanged 6");
+            // one tap opens the config, after a board change too
+            Assert.Matches("initPanel|replace", EventTests.WaitAfter(page, from, page.ControlId("panelRoot") + "."));
             page.Call(page.ControlId(button) + "." + button + ".OnClicked");
             var confirm = page.ControlId("divCheckbox");
             page.Call(confirm + ".buttonOK.OnClicked");

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace QuestNotes.Tests.Client
@@ -44,6 +45,13 @@ namespace QuestNotes.Tests.Client
                 other.WaitForScript("bind" + otherLog + ".WritingStatusText','" + one + "が入力中です。'");
                 Say(page, log, "", "hello");
                 other.WaitForScript(".addMessage(", one + "&nbsp;:&nbsp;hello','Board'");
+                // the speaker's tag shows it in its conversation view, on the page by then
+                var said = other.WaitForScript(".addMessage('hello'");
+                lock (other.Scripts)
+                {
+                    var view = Regex.Match(said, "return (c\\d+_)\\.addMessage").Groups[1].Value;
+                    Assert.InRange(other.Scripts.FindIndex(p => p.Contains("<div id=\\\"" + view + "\\\"")), 0, other.Scripts.IndexOf(said) - 1);
+                }
                 // 盤面の発言は10秒に一度: ダイスはもう一人が振る
                 Say(other, otherLog, "/dice", "2d6");
                 page.WaitForScript(".addMessage('" + two + "のダイスロール&nbsp;:&nbsp;(2d6)", "Image/Dice/d6-", "'Dice'");

@@ -86,9 +86,10 @@ namespace QuestNotes.Tests.Client
 
         /// <summary>
         /// A new player on the console as the README runs it: the one-tap start, a character made in the first slot
-        /// (named as given), logged in, and on the home point's board. Returns the board view's control id.
+        /// (named as given, with the basic skill of the place given raised), logged in, and on the home point's board.
+        /// Returns the board view's control id.
         /// </summary>
-        public static string EnterBoardAsNewPlayer(this ConsoleWebView.ConsoleWebView page, string name)
+        public static string EnterBoardAsNewPlayer(this ConsoleWebView.ConsoleWebView page, string name, int? basicSkill = null)
         {
             UserDataManager.StorageManager.Delete("userId");
             UserDataManager.StorageManager.Delete("password");
@@ -109,6 +110,10 @@ namespace QuestNotes.Tests.Client
             page.WaitForScript("PhoneGapSharp.Binder", "bind" + classes, "IsChecked");
             page.SetBound(classes, "Classes.0.IsChecked", "true");
             page.Call(create + ".buttonOK.OnClicked");
+            if (basicSkill != null)
+            {
+                page.Call(page.ControlId("buttonReset") + ".LevelUpAt " + basicSkill);
+            }
             page.Call(create + ".buttonOK.OnClicked");
             page.Call(create + ".buttonOK.OnClicked");
             page.CloseDialog("キャラクターを作成してもよろしいですか？", "buttonCancel");

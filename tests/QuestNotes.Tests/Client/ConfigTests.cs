@@ -68,6 +68,17 @@ namespace QuestNotes.Tests.Client
             var user = GetUser();
             Assert.Equal("owner@example.com", user.EmailAddress);
             Assert.NotEqual("", Authenticate(user.Id, "pass1234"));
+
+            // the phone keeps the new password: スタート at the next start logs the stored user in
+            page = ClientHost.Start();
+            page.Call(page.ShowLoginView() + ".divStart.OnClicked");
+            var select = page.ControlId("characterSlot1Div");
+            page.WaitForScript("Characters", user.Id + "@0");
+            page.Call(select + ".Select \"|" + user.Id + "@0\"");
+            page.Call(select + ".buttonOK.OnClicked");
+            page.Call(OpenConfig(page) + ".OnSelectionChanged 3");
+            account = page.ControlId("buttonWithdraw");
+            password = page.ControlId("divLabel", "パスワード:");
             page.Call(password + ".buttonEdit.OnClicked");
             EnterPassword(page, "wrong");
             page.CloseDialog("パスワードが違います。", "buttonOK");
@@ -79,6 +90,7 @@ namespace QuestNotes.Tests.Client
             page.CloseDialog("QuestNotesをプレイしていただきありがとうございました。", "buttonOK");
             QuestTests.WaitAfter(page, logins, "_divStart\\\"");
             Assert.Null(UserDataManager.StorageManager.Load("userId"));
+            Assert.Null(UserDataManager.StorageManager.Load("password"));
             Assert.Equal("", Authenticate(user.Id, "pass1234"));
         }
 
@@ -109,6 +121,14 @@ namespace QuestNotes.Tests.Client
         {
             UserDataManager.ConfigData.IsEnableTutorial = false;
             page.EnterBoardAsNewPlayer(name + Guid.NewGuid().ToString("N").Remove(6));
+            return OpenConfig(page);
+        }
+
+        /// <summary>
+        /// The player on the square opens the config from the footer. Returns the id of its tabs.
+        /// </summary>
+        private static string OpenConfig(ConsoleWebView.ConsoleWebView page)
+        {
             page.WaitForScript("lean-noticecontainer').text('掲示板')");
             page.Call(page.ControlId("menu") + ".OnSelectionChanged 6");
             return page.ControlId("navbar", "システム");

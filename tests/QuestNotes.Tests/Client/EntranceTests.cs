@@ -124,13 +124,19 @@ namespace QuestNotes.Tests.Client
             page.Call(done + ".buttonCancel.OnClicked");
             page.WaitForScript("Characters", "member5@2");
 
-            // the next start reads the chosen slots back from the server (an empty slot is listed by its place, x@0 to x@2)
+            // the next start reads the chosen slots back from the server (an empty slot is listed by its own id)
             page = Start(false);
             page.Call(page.ControlId("divStart") + ".divStart.OnClicked");
-            page.WaitForScript("Characters", "member5@2");
+            page.WaitForScript("Characters", "member5@4");
             Assert.Equal("member5@0,member5@2,member5@4", UserDataManager.User.AvailableCharacterIds);
             Assert.Equal(3, Scripts(page).Count(p => p.Contains("'GetCharacterWithFlag'")));
             Assert.DoesNotContain(Scripts(page), p => p.Contains("会員タイプが変更されました"));
+            // the kept empty slot @4 opens the creation for that slot
+            var select = page.ControlId("characterSlot1Div");
+            Clear(page);
+            page.Call(select + ".Select \"|member5@4\"");
+            page.Call(select + ".buttonOK.OnClicked");
+            page.WaitForScript("buttonOK\\\">次へ");
         }
 
         [Fact]

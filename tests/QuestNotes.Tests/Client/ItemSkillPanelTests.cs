@@ -13,7 +13,8 @@ namespace QuestNotes.Tests.Client
         {
             var page = ClientHost.Start();
             var name = "Item" + Guid.NewGuid().ToString("N").Remove(6);
-            page.EnterBoardAsNewPlayer(name);
+            // 知覚 (the eighth basic skill) raised at the creation
+            page.EnterBoardAsNewPlayer(name, 7);
             page.WaitForScript("_spanScenarioName').text('リーン')");
             page.Call(page.ControlId("menu") + ".OnSelectionChanged 2");
             var list = page.ControlId("listView", "foreach:root.$bind");
@@ -30,6 +31,10 @@ namespace QuestNotes.Tests.Client
             page.WaitForScript(".addSystemLog(", name + "は5回復した");
             Assert.Equal(3, UserDataManager.Character.DamageHP);
             Assert.DoesNotContain(UserDataManager.Character.CharacterBase.CharacterItem, p => p.Item.Id == "potion");
+
+            // the skill panel binds 知覚 as the server holds it: a basic skill the player can't level up
+            page.Call(page.ControlId("menu") + ".OnSelectionChanged 3");
+            Assert.Matches("知覚[^}]*CanLevelUp\\\\\":false", page.WaitForScript("\\\"ActualName\\\":\\\"知覚\\\""));
         }
 
         [Fact]

@@ -110,7 +110,8 @@ namespace QuestNotes.Tests.Client
             string actions;
             var goblin = MeetGoblin(page, out actions);
             PlayCard(page, "攻撃", goblin);
-            page.WaitForScript("ActionViewItems", "攻撃");
+            // the plot names its target's tip as x,y
+            Assert.Matches("TargetLocation\\\\\":\\\\\"\\d+,\\d+\\\\\"", page.WaitForScript("ActionViewItems", "攻撃"));
             Thread.Sleep(500);
             PlayCard(page, "攻撃", goblin);
             page.WaitForScript("ActionViewItems", "攻撃", "},{", "攻撃");

@@ -374,18 +374,18 @@ namespace PhoneGapSharpCore.Document
         }
 
         /// <summary>
-        /// Web側に追加された時。まだロードされていない子コントロールをロードする
+        /// Web側に追加された時。まだロードされていない子コントロールをロードしてから Loaded を発生させる
         /// </summary>
         public void OnLoaded()
         {
             IsLoaded = true;
-            if (Loaded != null)
-            {
-                Loaded(this, new EventArgs());
-            }
             foreach (var control in Controls.Where(p => !p.IsLoaded).ToList())
             {
                 control.Load();
+            }
+            if (Loaded != null)
+            {
+                Loaded(this, new EventArgs());
             }
         }
 

@@ -12,7 +12,7 @@ namespace QuestNotesClientHtml.View.Main
         private int? _selectedIndex;
 
         /// <summary>
-        /// 選択中のメニューのインデックス(選択なしはnull)
+        /// 選択中のメニューのインデックス(選択なしはnull)。設定しても SelectionChanged は発生しない(パネルに合わせる時)
         /// </summary>
         public int? SelectedIndex
         {
@@ -22,20 +22,10 @@ namespace QuestNotesClientHtml.View.Main
             }
             set
             {
-                if (_selectedIndex == value)
-                {
-                    return;
-                }
-
                 _selectedIndex = value;
                 if (IsLoaded)
                 {
                     Invoke("select", value ?? -1);
-                }
-
-                if (SelectionChanged != null)
-                {
-                    SelectionChanged(this, new HtmlElementEventArgs());
                 }
             }
         }
@@ -48,13 +38,11 @@ namespace QuestNotesClientHtml.View.Main
         [ScriptCallable(typeof(ScriptCaller<FooterView, int>))]
         public void OnSelectionChanged(int index)
         {
-            if (index < 0 || SelectedIndex == index)
+            SelectedIndex = index < 0 || SelectedIndex == index ? (int?)null : index;
+            if (SelectionChanged != null)
             {
-                SelectedIndex = null;
-                return;
+                SelectionChanged(this, new HtmlElementEventArgs());
             }
-
-            SelectedIndex = index;
         }
 
         public FooterView()

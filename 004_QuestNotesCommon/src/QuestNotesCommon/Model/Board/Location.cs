@@ -132,6 +132,14 @@ namespace QuestNotesCommon.Model.Board
             }
         }
 
+        /// <summary>
+        /// 地点を「x,y」の文字列で取得します。
+        /// </summary>
+        public override string ToString()
+        {
+            return this.X + "," + this.Y;
+        }
+
         public static bool operator ==(Location left, Location right)
         {
             return left.Equals(right);

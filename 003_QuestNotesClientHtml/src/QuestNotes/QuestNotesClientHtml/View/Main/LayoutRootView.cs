@@ -649,6 +649,11 @@ namespace QuestNotesClientHtml.View.Main
             this.InitializeNavigateWindow();
             MainPanelView.DefaultPanel = null;
             MainPanelView.Close();
+            if (this.footerView.SelectedIndex != 0)
+            {
+                // 閉じたパネルのメニューは選択されていない(ログは開いたまま)
+                this.footerView.SelectedIndex = null;
+            }
             this.ColorBalanceView.ClearColor();
             this.PageMessageView.Visibility = Visibility.Collapsed;
             TacticsView.StopTimer();

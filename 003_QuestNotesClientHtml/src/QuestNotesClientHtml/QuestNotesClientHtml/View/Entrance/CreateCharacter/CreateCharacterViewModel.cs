@@ -4,6 +4,7 @@ using PhoneGapSharpCore.Json;
 using QuestNotesClientHtml.Model;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Extend;
+using QuestNotesCommon.Interface;
 using QuestNotesCommon.Manager;
 using QuestNotesCommon.Message;
 using QuestNotesCommon.Model.Entity;
@@ -93,10 +94,10 @@ namespace QuestNotesClientHtml.View.Entrance.CreateCharacter
 
         public Task LoadSkillData()
         {
-            // 初期スキルを取得
+            // 初期スキルを取得(作成用の複製: 読み込んだスキルはキャッシュのものなので変えない)
             return LoadSkills().ContinueWithOnDispatcher(p =>
                 {
-                    foreach (var s in p.Result)
+                    foreach (var s in p.Result.CloneList())
                     {
                         // ユーザ設定可能にしておく
                         s.IsEnableUserLevelup = true;

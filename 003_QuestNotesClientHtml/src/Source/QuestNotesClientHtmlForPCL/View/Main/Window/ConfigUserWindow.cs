@@ -56,7 +56,7 @@ namespace QuestNotesClientHtml.View.Main.Panel.ConfigPanel
 				.ContinueWithIfOnDispatcher(p=>
 				{
 					UserDataManager.StorageManager.Delete("userId");
-					if(DependencyUtility.Current.GetDeviceType() != QuestNotesCommon.Dependency.Devices.HtmlApp)
+					if(DependencyUtility.Current.GetDeviceType() != QuestNotesCommon.Dependency.Devices.Web)
 					{
 						UserDataManager.StorageManager.Delete("password");
 					}
@@ -129,7 +129,7 @@ namespace QuestNotesClientHtml.View.Main.Panel.ConfigPanel
 
 		private void editableLabelViewPassword_EditComepleted(object sender, QuestNotesCommon.Extend.EventArgs<string> e)
 		{
-			if (UserDataManager.User.AttemptToChangePassword(e.Value) && DependencyUtility.Current.GetDeviceType() != Devices.HtmlApp)
+			if (UserDataManager.User.AttemptToChangePassword(e.Value) && DependencyUtility.Current.GetDeviceType() != Devices.Web)
 			{
 				UserDataManager.StorageManager.Save("password", e.Value);
 			}

@@ -9,6 +9,7 @@ using QuestNotesCommon.Utility;
 using QuestNotesClientHtml.View.Entrance.AvailableSelect;
 using QuestNotesClientHtml.View.Entrance.CreateCharacter;
 using System;
+using System.Linq;
 using QuestNotesCommon.Dependency;
 
 namespace QuestNotesClientHtml.View.Entrance.CharacterSelect
@@ -185,7 +186,7 @@ namespace QuestNotesClientHtml.View.Entrance.CharacterSelect
         private Character CreateEmptyCharacter(int index)
         {
             var character                           = new Character();
-            character.Id                            = UserDataManager.UserId + "@" + index;
+            character.Id                            = UserDataManager.User.GetActualAvailableCharacterIds().ElementAt(index);
             character.CharacterBase = new CharacterBase();
             character.CharacterBase.Name = "[Empty]";
             character.CharacterBase.Level = 0;
