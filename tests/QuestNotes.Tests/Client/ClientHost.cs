@@ -112,7 +112,9 @@ namespace QuestNotes.Tests.Client
             page.Call(create + ".buttonOK.OnClicked");
             if (basicSkill != null)
             {
-                page.Call(page.ControlId("buttonReset") + ".LevelUpAt " + basicSkill);
+                var skills = page.ControlId("buttonReset");
+                page.WaitForScript("bind" + skills, "幸運"); // the basic skills loaded, up to the last
+                page.Call(skills + ".LevelUpAt " + basicSkill);
             }
             page.Call(create + ".buttonOK.OnClicked");
             page.Call(create + ".buttonOK.OnClicked");

@@ -194,7 +194,7 @@ namespace QuestNotes.Tests.Client
             page.Call(tabs + ".OnSelectionChanged 1");
             var sell = page.ControlId("buttonDeal", "売却");
             var own = page.ControlId("buttonGet");
-            page.WaitForScript("bind" + page.ListOf(own) + "\\\":{", "ポーション");
+            page.WaitForScript("bind" + page.ListOf(own), "ポーション");
             page.Choose(own, 3);
             page.Call(sell + ".buttonDeal.OnClicked");
             page.WaitForScript("addSystemLog('25ルド手に入れた。'");
