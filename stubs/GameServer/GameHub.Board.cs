@@ -132,6 +132,7 @@ namespace GameServer
                 board.Round = -1;
             }
             character.Board = null;
+            character.Location = QuestNotesCommon.Model.Board.Location.NoLocation;
             PushBoard(board, character.Id, new LoginStateChangedMessage { State = LoginState.LogoutBoard, NotifierId = board.OperatorId, BoardId = board.Id });
         }
 
@@ -288,6 +289,8 @@ namespace GameServer
                     // ホームへは、クエストを離れたキャラクターをサーバーのデータで読み込み直してから移動する
                     url = QuestNotesCommon.Model.Board.BoardNavigator.IsRequestedRefreshBeforeNavigating + url;
                 }
+                // the tip it stood on belongs to the board it leaves: the character it reads back joins at the entry
+                character.Location = QuestNotesCommon.Model.Board.Location.NoLocation;
                 if (board != null)
                 {
                     Push(character.Id, new NavigateMessage { Url = url, X = -1, Y = -1, FromCharacterId = character.Id, BoardId = board.Id });

@@ -99,6 +99,7 @@ namespace QuestNotes.Tests.Client
 
                 Return(page, "buttonReturnHome");
                 WaitForBoard("board:lean--square");
+                Assert.Equal((4, 4), WalkEnd());
                 WaitForLoginCount(other, 2);
             }
             page.Call(board + ".Tip_Clicked {\"X\":9,\"Y\":4}");
