@@ -318,6 +318,11 @@ namespace GameServer
             {
                 SaveVariable(character, board, (VariableMessage)message);
             }
+            if (message is VariableMessage && ((VariableMessage)message).VariableType.IsPrivate())
+            {
+                // a character's own variable is kept for it, and not told to the others on the board
+                return null;
+            }
             var callback = message as CallbackMessageBase;
             if (callback == null)
             {

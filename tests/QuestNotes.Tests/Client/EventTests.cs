@@ -94,6 +94,9 @@ namespace QuestNotes.Tests.Client
         {
             var page = ClientHost.Start();
             var guide = TalkToGuide(page);
+            using var other = new ClientHost.SecondClient();
+            var board = other.EnterBoardAsNewPlayer("O" + Guid.NewGuid().ToString("N").Remove(6));
+            other.WaitForScript(".LoginCount',2)");
             AnswerGuide(page, "guide-yes", "広場の東に門があり", "Alice", Seed(false));
 
             page.WaitForScript("_contentText\\\"> <div>判定に成功しました<br />目標値：9");
@@ -104,6 +107,10 @@ namespace QuestNotes.Tests.Client
             Thread.Sleep(500);
             page.Call(guide + ".container.OnDoubleClicked");
             Next(page, "おかえりなさい、Alice&nbsp;さん。");
+            // the name is the first player's own: the other player, who gave none, gets the first talk
+            QuestTests.Walk(other, board, new[] { 4, 3, 3, 2 });
+            other.Call(other.ControlId("divName", "案内人ミーナ<") + ".container.OnDoubleClicked");
+            other.WaitForScript(".showText('ようこそ");
         }
 
         [Fact]
