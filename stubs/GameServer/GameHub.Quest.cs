@@ -43,6 +43,8 @@ namespace GameServer
                 {
                     character.CharacterBase.PlayerCharacter.Money += message.Money;
                     character.CharacterBase.GiveExperience(message.Experience);
+                    // the main class's experience, which the client gives on clear (CharacterScenario.Clear)
+                    character.CharacterBase.GetMainClass()?.GiveExperience();
                     characterScenario.IsCompleted = true;
                     characterScenario.ClearDate = DateTime.Now;
                     characterScenario.Scenario.ClearCount++;

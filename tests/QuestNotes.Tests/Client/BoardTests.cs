@@ -205,7 +205,7 @@ namespace QuestNotes.Tests.Client
         /// <summary>
         /// the config panel's system tab: return home or to the quest point, confirmed without a review
         /// </summary>
-        private static void Return(ConsoleWebView.ConsoleWebView page, string button)
+        internal static void Return(ConsoleWebView.ConsoleWebView page, string button)
         {
             page.Call(page.ControlId("menu") + ".OnSelectionChanged 6");
             page.Call(page.ControlId(button) + "." + button + ".OnClicked");

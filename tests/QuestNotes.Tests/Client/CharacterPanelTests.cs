@@ -1,8 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
-using PhoneGapSharpCore;
 using QuestNotesCommon.Manager;
-using QuestNotesCommon.Utility;
 using Xunit;
 
 namespace QuestNotes.Tests.Client
@@ -38,16 +36,28 @@ namespace QuestNotes.Tests.Client
         }
 
         /// <summary>
-        /// The class view's level-up, once the character has earned a class level (as a finished quest gives it),
-        /// teaches the class's skill; returns the class view's id
+        /// The class view's level-up, once the character has earned a class level (the herb quest cleared and completed
+        /// gives it, kept by the server for the program started anew, whose page is given back), teaches the class's
+        /// skill; returns the class view's id
         /// </summary>
-        internal static string LearnClassSkill(ConsoleWebView.ConsoleWebView page)
+        internal static string LearnClassSkill(ref ConsoleWebView.ConsoleWebView page)
         {
             var classView = page.ControlId("buttonUp", "LV");
             page.WaitForScript("id=\\\"" + classView + "buttonUp\\\" style=\\\"display:none;\\\"");
-            // クエストを終えたときのクラス経験値(1点でLV2に届く)
-            TaskContext.RunOnContext(CharacterUtility.GiveClassExperience);
-            page.WaitForScript(classView + ".changeVisible('buttonUp','visible')");
+            // 薬草集めのクラス経験値(1点でLV2に届く): クリアして完了し、ホームに戻ってから起動し直す
+            UserDataManager.ConfigData.IsEnableTutorial = false;
+            var board = Regex.Match(page.WaitForScript(".initBoard("), "return (c\\d+_)\\.initBoard").Groups[1].Value;
+            QuestTests.AcceptHerbQuest(page);
+            var completion = QuestTests.FinishHerbQuest(page, board, 0);
+            page.Call(completion + ".buttonOK.OnClicked");
+            QuestTests.Answer(page, completion + "checkbox').prop('checked')", "false");
+            var count = page.Scripts.Count;
+            BoardTests.Return(page, "buttonReturnHome");
+            QuestTests.WaitAfter(page, count, ".initBoard(");
+            page = ShopSteps.LoginAgain(UserDataManager.Character.CharacterBase.Name);
+            page.Call(page.ControlId("menu") + ".OnSelectionChanged 1");
+            classView = page.ControlId("buttonUp", "LV");
+            page.WaitForScript("id=\\\"" + classView + "buttonUp\\\">");
             page.Call(classView + ".buttonUp.OnClicked");
             page.WaitForScript("\\\"ActualName\\\":\\\"強打\\\"");
             page.Call(page.ControlId("listView") + ".listView.OnSelectionChanged 0");
@@ -62,7 +72,7 @@ namespace QuestNotes.Tests.Client
             var page = ClientHost.Start();
             OpenCharacterPanel(page, "Class" + Guid.NewGuid().ToString("N").Remove(6));
 
-            var classView = LearnClassSkill(page);
+            var classView = LearnClassSkill(ref page);
 
             page.WaitForScript("Message.ClassMessage", "\\\\\\\"SkillId\\\\\\\":\\\\\\\"class-skill:Warrior\\\\\\\"");
             page.WaitForScript(classView + ".changeVisible('buttonUp','collapse')");

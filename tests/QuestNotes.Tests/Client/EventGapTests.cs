@@ -15,7 +15,7 @@ namespace QuestNotes.Tests.Client
         {
             var page = ClientHost.Start();
             CharacterPanelTests.OpenCharacterPanel(page, "G" + Guid.NewGuid().ToString("N").Remove(6));
-            CharacterPanelTests.LearnClassSkill(page);
+            CharacterPanelTests.LearnClassSkill(ref page);
             string actions;
             var goblin = TacticsTests.WalkToGoblin(page, out actions);
             var reactions = page.ControlId("buttonDetail");

@@ -37,7 +37,7 @@ namespace QuestNotes.Tests.Client
         {
             var page = ClientHost.Start();
             CharacterPanelTests.OpenCharacterPanel(page, "Skill" + Guid.NewGuid().ToString("N").Remove(6));
-            CharacterPanelTests.LearnClassSkill(page);
+            CharacterPanelTests.LearnClassSkill(ref page);
             page.Call(page.ControlId("menu") + ".OnSelectionChanged 3");
             var list = page.ControlId("thumbnailCover");
             page.WaitForScript("bind" + list, "\\\"ActualName\\\":\\\"強打\\\"");
@@ -55,7 +55,8 @@ namespace QuestNotes.Tests.Client
             page.WaitForScript(".addSystemLog('[強打]のスキルLVが2になりました。'");
             var skill = UserDataManager.Character.CharacterBase.CharacterSkill.Single(p => p.SkillId == "class-skill:Warrior");
             Assert.Single(skill.EffectListOwn);
-            Assert.Equal(17, UserDataManager.Character.CharacterBase.PlayerCharacter.CP);
+            // the level 2 that the herb quest's experience gives leaves 28 CP, less the level-up's 3
+            Assert.Equal(25, UserDataManager.Character.CharacterBase.PlayerCharacter.CP);
         }
     }
 }
