@@ -364,7 +364,7 @@ namespace GameServer
                 characterBase.CharacterItem.Add(new CharacterItem { Id = Guid.NewGuid().ToString(), OwnerId = characterBase.Id, BaseItem = itemId, Item = _state.Items[itemId] });
             }
             _state.Characters[characterBase.Id] = new Character { Id = characterBase.Id, CharacterBase = characterBase };
-            _state.AddHistory(string.Format("新しい冒険者[{0}]が登録されました。", characterBase.Name));
+            _state.AddHistory("冒険者登録", string.Format("新しい冒険者[{0}]が登録されました。", characterBase.Name));
         }
 
         private void ChangeUser(User user, UserMessage message)

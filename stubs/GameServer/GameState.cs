@@ -82,9 +82,9 @@ namespace GameServer
         public readonly List<string> Reports = new List<string>();
 
         /// <summary>
-        /// what happened on the server, newest last (Rss/history.ashx)
+        /// what happened on the server, newest last, titled by its kind (Rss/history.ashx)
         /// </summary>
-        public readonly List<KeyValuePair<DateTime, string>> History = new List<KeyValuePair<DateTime, string>>();
+        public readonly List<(DateTime Date, string Title, string Text)> History = new List<(DateTime Date, string Title, string Text)>();
 
         public GameState()
         {
@@ -122,12 +122,12 @@ namespace GameServer
             AddControls();
             AddQuests();
             AddVeterans();
-            AddHistory("サーバーを開始しました。");
+            AddHistory("サーバー開始", "サーバーを開始しました。");
         }
 
-        public void AddHistory(string text)
+        public void AddHistory(string title, string text)
         {
-            History.Add(new KeyValuePair<DateTime, string>(DateTime.Now, text));
+            History.Add((DateTime.Now, title, text));
         }
 
         /// <summary>

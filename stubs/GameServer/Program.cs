@@ -127,7 +127,7 @@ namespace GameServer
                 lock (state)
                 {
                     var items = state.History.AsEnumerable().Reverse().Select(p => new XElement("item",
-                        new XElement("title", p.Value), new XElement("description", p.Value), new XElement("pubDate", p.Key.ToUniversalTime().ToString("R"))));
+                        new XElement("title", p.Title), new XElement("description", p.Text), new XElement("pubDate", p.Date.ToUniversalTime().ToString("R"))));
                     return Results.Text(new XDocument(new XElement("rss", new XElement("channel", items))).ToString(), "application/rss+xml");
                 }
             });
@@ -208,7 +208,7 @@ namespace GameServer
                     return false;
                 }
                 state.Users[id] = new User { Id = id, Name = id, Password = password, EmailAddress = mail, IsSimple = isSimple, UserType = UserType.Free, HighestUserType = UserType.Free };
-                state.AddHistory("新しいユーザーが登録されました。");
+                state.AddHistory("ユーザー登録", "新しいユーザーが登録されました。");
                 return true;
             }
         }
