@@ -110,6 +110,7 @@ namespace QuestNotes.Tests.Client
 
                 Return(page, "buttonReturnHome");
                 WaitForBoard("board:lean--square");
+                Assert.Equal((4, 4), WalkEnd());
                 WaitForLoginCount(other, 2);
             }
             page.Call(board + ".Tip_Clicked {\"X\":9,\"Y\":4}");
@@ -215,7 +216,7 @@ namespace QuestNotes.Tests.Client
         /// <summary>
         /// the config panel's system tab: return home or to the quest point, confirmed without a review
         /// </summary>
-        private static void Return(ConsoleWebView.ConsoleWebView page, string button)
+        internal static void Return(ConsoleWebView.ConsoleWebView page, string button)
         {
             var from = page.Scripts.Count;
             page.Call(page.ControlId("menu") + ".OnSelectionChanged 6");
