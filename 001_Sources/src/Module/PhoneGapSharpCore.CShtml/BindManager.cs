@@ -249,6 +249,7 @@ namespace PhoneGapSharpCore
 
         public void Remove(HtmlControlBase control)
         {
+            lock (BindableObjestList)
             lock (_controlist)
             {
                 var bindId = control.BindingId;
