@@ -44,7 +44,7 @@ namespace PhoneGapSharpCore
             {
                 foreach (var item in _focusedControls.ToList())
                 {
-                    if (!IsAncestor(control, item))
+                    if (item != control && !IsAncestor(control, item))
                     { 
                         _focusedControls.Remove(item);
                         item.OnLostFocus();
@@ -52,7 +52,8 @@ namespace PhoneGapSharpCore
                 }
             }
 
-            _focusedControls.Add(control);
+            if (!_focusedControls.Contains(control))
+                _focusedControls.Add(control);
         }
     }
 }
