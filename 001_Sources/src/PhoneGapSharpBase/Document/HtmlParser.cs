@@ -20,7 +20,7 @@ namespace PhoneGapSharpCore.Document
         {
             var result = ReplaceGlobalId(text, control);
             result = ReplaceCss(result, control);
-            foreach (var p in control.InjectionDictionary.OrderBy(p => p.Key.Length))
+            foreach (var p in control.InjectionDictionary.OrderByDescending(p => p.Key.Length))
             {
                 result = result.Replace("@" + p.Key, p.Value);
             }
