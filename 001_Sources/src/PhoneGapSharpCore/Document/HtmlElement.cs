@@ -279,7 +279,7 @@ namespace PhoneGapSharpCore.Document
 
 		public double WidthRate
 		{
-			get { return GetPropertyValue(_widthRate, "width"); }
+			get { return _widthRate; }
 			set
 			{
 				var widthText = StyleUtility.ToPercentText(value);
