@@ -5,12 +5,13 @@ using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Json;
 using Newtonsoft.Json.Serialization;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 namespace PhoneGapSharpCore.Utility
 {
     public static class ScriptUtility
     {
-        static readonly Regex _httpRegex = new Regex("(^//.*|[^(http:|https:)]//.*)");
+        static readonly Regex _httpRegex = new Regex("(^//.*|(?<!:)//.*)");
 
         const string EvacuateMark = "___NL___";
 
@@ -84,7 +85,7 @@ namespace PhoneGapSharpCore.Utility
 
             if (value is int || value is double || value is float)
             {
-                var stringValue = value.ToString();
+                var stringValue = Convert.ToString(value, CultureInfo.InvariantCulture);
                 return String.Format("{0}", stringValue);
             }
 
