@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -351,7 +352,7 @@ namespace PhoneGapSharpCore.Document
             var style = new StringBuilder();
             if (control.Opacity != null)
             {
-                style.Append(string.Format("opacity:{0};", control.Opacity.Value));
+                style.Append(string.Format(CultureInfo.InvariantCulture, "opacity:{0};", control.Opacity.Value));
             }
             if (control.Visibility != Visibility.Visible)
             {

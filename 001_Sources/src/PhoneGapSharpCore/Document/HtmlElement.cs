@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using PhoneGapSharpCore.Utility;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -396,12 +397,12 @@ namespace PhoneGapSharpCore.Document
 
             if (_height != default(double))
             {
-                eventScripts.Add(GetScript(string.Format("height(\"{0}\")", _height)));
+                eventScripts.Add(GetScript(string.Format(CultureInfo.InvariantCulture, "height(\"{0}\")", _height)));
             }
 
             if (_width != default(double))
             {
-                eventScripts.Add(GetScript(string.Format("width(\"{0}\")", _width)));
+                eventScripts.Add(GetScript(string.Format(CultureInfo.InvariantCulture, "width(\"{0}\")", _width)));
             }
 
             if (_widthRate != default(double))

@@ -1,3 +1,4 @@
+using System.Globalization;
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Document;
 using QuestNotesCommon.Extend;
@@ -20,7 +21,7 @@ namespace QuestNotesClientHtml.View
         {
             if (Value.HasValue)
             {
-                InjectionDictionary.Add("value", Value.ToString());
+                InjectionDictionary.Add("value", Value.Value.ToString(CultureInfo.InvariantCulture));
             }
             else
             {

@@ -3,6 +3,7 @@ using Newtonsoft.Json.Serialization;
 using PhoneGapSharpCore.Document;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace PhoneGapSharpCore
 {
@@ -44,7 +45,7 @@ namespace PhoneGapSharpCore
             else if (type == typeof(double))
             {
                 double result = 0;
-                if (double.TryParse(value, out result))
+                if (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result))
                     return result;
             }
             else if (type.IsEnum)

@@ -12,6 +12,7 @@ using QuestNotesCommon.Utility;
 using TaskUtility = QuestNotesCommon.Utility.TaskUtility;
 using QuestNotesClientHtml.View.Common.Card;
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 
 namespace QuestNotesClientHtml.View.Common
@@ -229,7 +230,7 @@ namespace QuestNotesClientHtml.View.Common
             public double Rotate {get;set;}
             public string ToStyle()
             {
-                return string.Format("width: auto; height:auto;left: {0}px;top: {1}px;  z-index: {2}; transform:  rotate({4}deg);", this.X, this.Y, this.Z, this.Scale,this.Rotate);
+                return string.Format(CultureInfo.InvariantCulture, "width: auto; height:auto;left: {0}px;top: {1}px;  z-index: {2}; transform:  rotate({4}deg);", this.X, this.Y, this.Z, this.Scale,this.Rotate);
             }
         }
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using PhoneGapSharpCore.Extend;
 
 namespace PhoneGapSharpCore.Utility
@@ -7,12 +8,12 @@ namespace PhoneGapSharpCore.Utility
 
         public static string ToPixelText(this double value)
         {
-            return value.ToString() + "px";
+            return value.ToString(CultureInfo.InvariantCulture) + "px";
         }
 
         public static string ToPercentText(double value)
         {
-            return ((value * 100)).ToString() + "%";
+            return ((value * 100)).ToString(CultureInfo.InvariantCulture) + "%";
         }
 
     }
