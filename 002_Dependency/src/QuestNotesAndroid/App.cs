@@ -42,7 +42,7 @@ namespace QuestNotesAndroid
             UserDataManager.AsyncContext = new HtmlAsyncContext();
             UserDataManager.StorageManager = new StorageManager();
             UserDataManager.LocalDatabaseManager = new LocalDatabaseManager();
-            UserDataManager.SoundManager = new SoundManager(new AssetManager());
+            UserDataManager.SoundManager = new SoundManager(global::Android.App.Application.Context.Assets);
             UserDataManager.ConfigData = LoadConfigData();
             UserDataManager.ActionManager = new ActionManager();
             UserDataManager.EventManager = new EventManager();
