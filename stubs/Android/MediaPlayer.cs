@@ -49,6 +49,13 @@ namespace Android.Media
             IsPlaying = false;
         }
 
+        /// <summary>
+        /// no sound is played, so there is no position to move
+        /// </summary>
+        public void SeekTo(int msec)
+        {
+        }
+
         public void Stop()
         {
             IsPlaying = false;

@@ -52,7 +52,11 @@ namespace QuestNotesAndroid.Dependency
         {
             if (_player != null)
             {
-                _player.Stop();
+                if (_player.IsPlaying)
+                {
+                    _player.Pause();
+                }
+                _player.SeekTo(0);
             }
         }
 
