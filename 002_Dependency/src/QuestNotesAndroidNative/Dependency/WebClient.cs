@@ -51,7 +51,7 @@ namespace QuestNotesAndroid.Dependency
             StringContent content = new StringContent(value);
             try
             {
-                return _client.PostAsync(GetServerUrl(url), content).Result.Content.ReadAsStringAsync();
+                return _client.PostAsync(GetServerUrl(url), content).ContinueWith(t => t.Result.Content.ReadAsStringAsync()).Unwrap();
 
             }
             catch (System.Exception ex)
@@ -68,7 +68,7 @@ namespace QuestNotesAndroid.Dependency
             StreamContent content = new StreamContent(stream);
             try
             {
-                return _client.PostAsync(GetServerUrl(url), content).Result.Content.ReadAsStringAsync();
+                return _client.PostAsync(GetServerUrl(url), content).ContinueWith(t => t.Result.Content.ReadAsStringAsync()).Unwrap();
 
             }
             catch (System.Exception ex)
