@@ -98,6 +98,8 @@ namespace QuestNotesClientHtml.View
             if (!Controls.Contains(control)) {
                 var task = new TaskCompletionSource<bool>();
                 control.Loaded += (s, e) => {
+                    if (task.Task.IsCompleted)
+                        return;
                     Invoke("initPanel", "#" + control.Id, true);
                     OnShowed(control);
                     task.SetResult(true);
@@ -126,10 +128,13 @@ namespace QuestNotesClientHtml.View
 
             if (!Controls.Contains(control))
             { 
-                control.Loaded += (s, e) => {
+                EventHandler<EventArgs> onLoaded = null;
+                onLoaded = (s, e) => {
+                    control.Loaded -= onLoaded;
                     Invoke("initPanel", "#" + control.Id, false);
                     OnShowed(control);
                 };
+                control.Loaded += onLoaded;
                 Add(control, panelRoot);
             }
             else {
