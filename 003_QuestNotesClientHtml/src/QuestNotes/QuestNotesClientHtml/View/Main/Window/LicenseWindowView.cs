@@ -82,12 +82,12 @@ namespace QuestNotesClientHtml.View.Main.Window
                 licenseData.LicensePairs.Add(new LicensePair() { Type = QuestNotesCommon.Enums.LicenseType.Broadcast, Permission = QuestNotesCommon.Enums.LicensePermissionType.Ok });
             }
 
-            if (viewModel.FanfictionEnabled)
+            if (viewModel.FanfictionEnabled && this.checkBoxOwn.IsChecked)
             {
                 licenseData.LicensePairs.Add(new LicensePair() { Type = QuestNotesCommon.Enums.LicenseType.Fanfiction, Permission = QuestNotesCommon.Enums.LicensePermissionType.Ok });
             }
 
-            if (viewModel.ReprintEnabled)
+            if (viewModel.ReprintEnabled && this.checkBoxOwn.IsChecked)
             {
                 licenseData.LicensePairs.Add(new LicensePair() { Type = QuestNotesCommon.Enums.LicenseType.Reprint, Permission = QuestNotesCommon.Enums.LicensePermissionType.Ok });
             }
