@@ -283,7 +283,7 @@ namespace QuestNotesClientHtml.View.Common
             //value:BybindしたときはとめてViewModelのプロパティを変更する。
             if (this.DataContext == null)
             {
-                this.divText.Text = text;
+                this.divText.Text = (this.InputType == InputType.Password && !string.IsNullOrEmpty(text)) ? "********" : text;
             }
             this._text = text;
             //値を表示用フィールドに反映してイベントを呼ぶ。
