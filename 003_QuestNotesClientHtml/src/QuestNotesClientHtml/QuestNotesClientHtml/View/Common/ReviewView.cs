@@ -89,7 +89,8 @@ namespace QuestNotesClientHtml.View.Common
             }
             else
             {
-                if (rating.Value == 0 || string.IsNullOrEmpty(textArea.Value))
+                var ratingValue = rating.Value;
+                if (!ratingValue.HasValue || ratingValue == 0 || string.IsNullOrEmpty(textArea.Value))
                 {
                     return false;
                 }
