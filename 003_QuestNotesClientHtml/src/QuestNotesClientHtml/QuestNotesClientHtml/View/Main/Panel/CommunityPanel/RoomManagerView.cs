@@ -127,7 +127,7 @@ namespace QuestNotesClientHtml.View.Main.Panel.CommunityPanel
             var room = new Room()
             {
                 Name = editableLabelViewRoomName.Text,
-                Password = editableLabelViewPassowrd.Text,
+                Password = sender == editableLabelViewPassowrd ? editableLabelViewPassowrd.Text : null,
                 MaxCount = UserDataManager.Character.CharacterBase.PlayerCharacter.Room.MaxCount
             };
             room.Edit();
