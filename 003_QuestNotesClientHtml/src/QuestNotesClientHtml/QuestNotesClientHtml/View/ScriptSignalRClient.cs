@@ -31,6 +31,7 @@ namespace QuestNotesClientHtml.View
         {
             if (CurrentClientView != null) {
                 BindManager.Instance.WebView.RootControl.Remove(CurrentClientView);
+                CurrentClientView = null;
             }
 
             var taskSource = new TaskCompletionSource<bool>();

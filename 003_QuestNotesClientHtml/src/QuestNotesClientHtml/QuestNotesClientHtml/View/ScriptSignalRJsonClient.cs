@@ -32,6 +32,7 @@ namespace QuestNotesClientHtml.View
         {
             if(CurrentClientView != null) {
                 BindManager.Instance.WebView.RootControl.Remove(CurrentClientView);
+                CurrentClientView = null;
             }
 
             var taskSource = new TaskCompletionSource<bool>();
@@ -40,7 +41,9 @@ namespace QuestNotesClientHtml.View
                 OnReceiveMessage(e.Value);
             };
             view.Disconnected += (s, e) => {
-                
+                if(CurrentClientView != view) {
+                    return;
+                }
                 UserDataManager.AsyncContext.DispatcherBeginInvoke(() => {
                     DependencyUtility.Current.ShowModalNotifyTaskAsync("通信エラーが発生しました。タイトルに戻ります。")
                         .ContinueWithIfOnDispatcher(p => {
