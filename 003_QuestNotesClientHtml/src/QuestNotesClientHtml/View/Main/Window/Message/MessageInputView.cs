@@ -18,6 +18,7 @@ namespace QuestNotesClientHtml.View.Main.Window.Message
 
         public MessageInputView()
         {
+            this.IsEnabled = true;
             this.InitializeComponent();
             this.textBox.KeyUp += this.textBox_KeyUp;
             this.buttonOK.Clicked += this.buttonOK_Clicked;
