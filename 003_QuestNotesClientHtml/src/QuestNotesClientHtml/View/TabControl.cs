@@ -70,6 +70,8 @@ namespace QuestNotesClientHtml.View
 
         StringBuilder _tabItemListHtml = new StringBuilder();
 
+        private readonly List<string> _titles = new List<string>();
+
         public HtmlControlBase SelectedItem
         {
             get
@@ -126,6 +128,7 @@ namespace QuestNotesClientHtml.View
             //add <li><a pgs-index="index">title</a></li>
             _tabItemListHtml.Append(string.Format("<li><a pgs-index=\"{1}\">{0}</a></li>", title, Items.Count.ToString()));
             Items.Add(control);
+            _titles.Add(title);
 
             InjectionDictionary.Remove("items");
             InjectionDictionary.Add("items", _tabItemListHtml.ToString());
@@ -144,6 +147,16 @@ namespace QuestNotesClientHtml.View
             }
 
             Items.RemoveAt(index);
+            _titles.RemoveAt(index);
+
+            _tabItemListHtml = new StringBuilder();
+            for (int i = 0; i < _titles.Count; i++)
+            {
+                _tabItemListHtml.Append(string.Format("<li><a pgs-index=\"{1}\">{0}</a></li>", _titles[i], i.ToString()));
+            }
+
+            InjectionDictionary.Remove("items");
+            InjectionDictionary.Add("items", _tabItemListHtml.ToString());
         }
 
         public void RemoveTab(HtmlControlBase control)
