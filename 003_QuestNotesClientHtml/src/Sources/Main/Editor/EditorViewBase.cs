@@ -53,7 +53,7 @@ namespace QuestNotesClientHtml.View.Main.Editor
                 column.Commit();
             }
 
-            this.EditableData = this.EditableDataPreview.Clone();
+            this.EditableDataPreview = this.EditableData.Clone();
         }
 
         public override void SetData(object data)
