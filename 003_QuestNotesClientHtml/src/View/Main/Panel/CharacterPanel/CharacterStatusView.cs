@@ -166,8 +166,11 @@ public class CharacterStatusView : HtmlControlBase
             AddClassView(item);
         }
 
+        UserDataManager.Character.PropertyChanged -= Character_PropertyChanged1;
         UserDataManager.Character.PropertyChanged += Character_PropertyChanged1;
+        UserDataManager.Character.CharacterBase.PlayerCharacter.PropertyChanged -= Character_PropertyChanged;
         UserDataManager.Character.CharacterBase.PlayerCharacter.PropertyChanged += Character_PropertyChanged;
+        UserDataManager.Character.CharacterBase.CharacterClass.CollectionChanged -= CharacterClass_CollectionChanged;
         UserDataManager.Character.CharacterBase.CharacterClass.CollectionChanged += CharacterClass_CollectionChanged;
 
 

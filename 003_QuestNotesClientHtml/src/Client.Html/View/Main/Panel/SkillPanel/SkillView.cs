@@ -81,6 +81,7 @@ namespace QuestNotesClientHtml.View.Main.Panel.SkillPanel
 
         private void SkillView_DataContextChanged(object sender, EventArgs e)
         {
+            UserDataManager.Character.CharacterBase.PlayerCharacter.PropertyChanged -= PlayerCharacter_PropertyChanged;
             UserDataManager.Character.CharacterBase.PlayerCharacter.PropertyChanged += PlayerCharacter_PropertyChanged;
             this._viewModel.Load();
             this.RefreshCanLevelUp();
