@@ -144,6 +144,8 @@ namespace QuestNotesClientHtml.View.Main.Window.Message
 			if (text!=null)
 			{
 				_totalText+=text;
+				_showingText = text;
+				ShowText ();
 				OnChangedProcessMode(text);
 			}
 			else{
