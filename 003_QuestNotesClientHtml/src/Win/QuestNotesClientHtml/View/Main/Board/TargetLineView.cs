@@ -68,7 +68,12 @@ namespace QuestNotesClientHtml.View.Main.Board
 
         public void HideAll()
         {
-            Invoke("hideAll");
+            lock (this)
+            {
+                _showingIds.Clear();
+
+                Invoke("hideAll");
+            }
         }
 
         private void InitializeComponent()
