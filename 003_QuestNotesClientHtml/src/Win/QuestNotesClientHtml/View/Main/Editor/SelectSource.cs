@@ -17,7 +17,7 @@ namespace QuestNotesClientHtml.View.Main.Editor
 		{
 			get
 			{
-				return _source[SelectedIndex];
+				return SelectedIndex < 0 ? default(T) : _source[SelectedIndex];
 			}
 			set
 			{
