@@ -53,7 +53,7 @@ namespace QuestNotesClientHtml.View.Main.Window.Craft
 			{
 				if (item.Item != null)
 				{
-					UserDataManager.Character.CharacterBase.CharacterItem.Remove(item.Item);
+					UserDataManager.Character.CharacterBase.CharacterItem.Add(item.Item);
 				}
 				UserDataManager.Character.CharacterBase.CharacterItem.Remove(e.Value);
 				item.Item = e.Value;
