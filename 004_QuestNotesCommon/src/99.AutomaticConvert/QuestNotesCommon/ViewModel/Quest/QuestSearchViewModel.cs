@@ -103,8 +103,13 @@ namespace QuestNotesCommon.ViewModel.Quest
             var taskSource = new TaskCompletionSource<List<Scenario>>();
             _rankingScenarioPage.LoadNext().ContinueWithOnDispatcher((p) =>
             {
+                if (p.Exception != null)
+                {
+                    taskSource.SetException(p.Exception);
+                    return;
+                }
                 var scenarios = p.Result;
-                return LoadCharacterScenarios(scenarios).
+                LoadCharacterScenarios(scenarios).
                 ContinueWithOnDispatcher((p2) =>
                 {
                     foreach (var scenario in scenarios)
@@ -333,6 +338,11 @@ namespace QuestNotesCommon.ViewModel.Quest
 
             client.DownloadTaskAsync(pickupUrl.GetNoCachUriFromLastLogin().ToUrlString()).ContinueWithHandled((result) =>
             {
+                if (result.Exception != null)
+                {
+                    taskSource.SetException(result.Exception);
+                    return;
+                }
                 var scenarios = SerializeUtility.DeserializeList<Scenario>(result.Result);
                 LoadCharacterScenarios(scenarios).ContinueWithOnDispatcher((p) =>
                     {
