@@ -312,12 +312,16 @@ namespace QuestNotesCommon.ViewModel
             }
 
             _partyUpdateTaskSource = new TaskCompletionSource<bool>();
+            var inviteTaskSource = _partyUpdateTaskSource;
             InviteMessage.CreateNpcPartyInviteMessage(characterId, syncTo, isGuest).ContinueWithHandled(p =>
             {
-                if (p.Result != null)
+                if (p.IsFaulted || p.IsCanceled || p.Result == null)
                 {
-                    UserDataManager.QuestNotesClient.SendMessage(p.Result, false);
+                    inviteTaskSource.TrySetResult(false);
+                    return;
                 }
+
+                UserDataManager.QuestNotesClient.SendMessage(p.Result, false);
             });
 
             return _partyUpdateTaskSource.Task;
