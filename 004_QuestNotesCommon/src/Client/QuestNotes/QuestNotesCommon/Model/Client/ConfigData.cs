@@ -90,6 +90,7 @@ namespace QuestNotesCommon.Model.Client
         Volume = data.Volume;
         IsAutoAttemptEndScene = data.IsAutoAttemptEndScene;
         IsAllowEffectSound = data.IsAllowEffectSound;
+        EffectInterval = data.EffectInterval;
         IsDetailAutoClose = data.IsDetailAutoClose;
         IsEventSkip = data.IsEventSkip;
         IsEnableTutorial = data.IsEnableTutorial;
@@ -118,7 +119,10 @@ namespace QuestNotesCommon.Model.Client
       }
       TutorialSet = LoadConfigList<string>(Capitalize.With(nameof(TutorialSet))).ToObservableCollection();
       TutorialSet.CollectionChanged += TutorialSet_CollectionChanged;
-      LogFilters = LoadConfigList<LogFilterConfig>(Capitalize.With(nameof(LogFilters))).ToObservableCollection();
+      if (UserDataManager.StorageManager.Contains(string.Format("{0}.{1}", ConfigDataStorageKey, Capitalize.With(nameof(LogFilters)))))
+      {
+        LogFilters = LoadConfigList<LogFilterConfig>(Capitalize.With(nameof(LogFilters))).ToObservableCollection();
+      }
       LogFilters.CollectionChanged += LogFilters_CollectionChanged;
       this.PropertyChanged += ConfigDataBase_PropertyChanged;
     }
