@@ -25,7 +25,7 @@ namespace QuestNotesCommon.Utility
             var list = new System.Collections.Generic.List<string>();
             foreach (var dict in this)
             {
-                list.Add(string.Format("{0}={1}", dict.Key, dict.Value));
+                list.Add(string.Format("{0}={1}", dict.Key, Uri.EscapeDataString(dict.Value)));
             }
             return "?" + string.Join("&", list.ToArray());
         }
