@@ -42,16 +42,35 @@ namespace QuestNotesCommon.Extend
 
             //認証し直す
             ServiceAuthenticator authenticator = new ServiceAuthenticator();
-            authenticator.AuthenticateAsync(UserDataManager.UserId, UserDataManager.Password).ContinueWithHandled(result =>
+            var authTask = authenticator.AuthenticateAsync(UserDataManager.UserId, UserDataManager.Password);
+            ForwardFailure(authTask, taskSource);
+            authTask.ContinueWithHandled(result =>
                 {
+                    if (authTask.Status != TaskStatus.RanToCompletion)
+                        return;
                     IServiceClient newClient = DependencyUtility.Current.CreateService();
-                    newClient.Open().ContinueWithHandled(task2 =>
+                    var openTask = newClient.Open();
+                    ForwardFailure(openTask, taskSource);
+                    openTask.ContinueWithHandled(task2 =>
                         {
+                            if (openTask.Status != TaskStatus.RanToCompletion)
+                                return;
                             newClient.LoginAsync(UserDataManager.UserToken, characterId, () => taskSource.SetResult(newClient));
                         });
                 });
 
             return taskSource.Task;
+        }
+
+        private static void ForwardFailure<T>(Task task, TaskCompletionSource<T> source)
+        {
+            task.ContinueWith(t =>
+                {
+                    if (t.IsCanceled)
+                        source.TrySetCanceled();
+                    else
+                        source.TrySetException(t.Exception.InnerExceptions);
+                }, TaskContinuationOptions.NotOnRanToCompletion);
         }
 
         /// <summary>
