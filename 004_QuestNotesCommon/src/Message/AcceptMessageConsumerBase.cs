@@ -127,8 +127,11 @@ namespace QuestNotesCommon.Message
 
 		private void AcceptFriend(Character character)
 		{
-			UserDataManager.MainView.LogView.AddMessage(string.Format("{0}とフレンドになりました。", character.Name), null);
-			var friend = UserDataManager.Character.CharacterBase.PlayerCharacter.CharacterFriend.Where(p => p.PlayerCharacterTarget.Id == character.Id).FirstOrDefault();
+			if (character != null)
+			{
+				UserDataManager.MainView.LogView.AddMessage(string.Format("{0}とフレンドになりました。", character.Name), null);
+			}
+			var friend = UserDataManager.Character.CharacterBase.PlayerCharacter.CharacterFriend.Where(p => p.PlayerCharacterTarget.Id == this.Message.FromCharacterId).FirstOrDefault();
 			if (friend != null)
 			{
 				friend.FriendState = FriendState.None;
@@ -138,7 +141,7 @@ namespace QuestNotesCommon.Message
 		private void AcceptTrade(Character character)
 		{
 			UserDataManager.MainView.LogView.AddMessage("トレードが成立しました。", null);
-			UserDataManager.TradeManager.Get(character.Id).Commit();
+			UserDataManager.TradeManager.Get(this.Message.FromCharacterId).Commit();
 		}
 	}
 }
