@@ -6,6 +6,7 @@ namespace QuestNotesCommon.Model.Action
     [DataContract]
     public class SupportActionData
     {
+        [DataMember]
         public String CharacterSkillId
         {
             get;
