@@ -30,11 +30,12 @@ namespace QuestNotesCommon.Model.Action
             lock (this)
             {
                 var r = new TaskCompletionSource<bool>();
+                var q = _queue;
                 task.ContinueWithOnDispatcher(p =>
                 {
                     lock (this)
                     {
-                        if (_queue.Any())
+                        if (q == _queue && _queue.Any())
                         {
                             _queue.Dequeue().SetResult(p.Result);
                             if (!_queue.Any())
@@ -64,7 +65,7 @@ namespace QuestNotesCommon.Model.Action
         {
             lock (this)
             {
-                _queue.Clear();
+                _queue = new Queue<TaskCompletionSource<bool>>();
                 _allTask.TrySetResult(false);
                 _allTask = new TaskCompletionSource<bool>();
                 _allTask.SetResult(false);
