@@ -175,6 +175,7 @@ namespace QuestNotesCommon.Variable
             }
             else if (Type == CharacterVariableType.Phrase)
             {
+                if (character.CharacterBase.PlayerCharacter == null) return "";
                 var list = CreatePhraseList(character.CharacterBase.PlayerCharacter).ToList();
                 return GetCollectionOrIndexedData(list, index);
             }
@@ -273,6 +274,7 @@ namespace QuestNotesCommon.Variable
                     var r = ReflectionUtility.GetPropertyValue(character.CharacterBase, Type.ToString());
                     if (r != null) return r.ToString();
                 }
+                if (character.CharacterBase.PlayerCharacter != null)
                 {
                     var r = ReflectionUtility.GetPropertyValue(character.CharacterBase.PlayerCharacter, Type.ToString());
                     if (r != null) return r.ToString();
