@@ -516,7 +516,6 @@ namespace QuestNotesCommon.Model.Event
 		public EventInvoker GetBaseInvoker()
 		{
 			var eventInvoker = this;
-			eventInvoker.VariableContainer.SerializeCollectionData();
 
 			// syncするのは最上層のイベントからなので
 			while (eventInvoker.ParentInvoker != null)
@@ -528,6 +527,7 @@ namespace QuestNotesCommon.Model.Event
 				}
 				eventInvoker = eventInvoker.ParentInvoker;
 			}
+			eventInvoker.VariableContainer.SerializeCollectionData();
 
 			eventInvoker = this;
 			while (eventInvoker.ParentInvoker != null &&
@@ -935,7 +935,15 @@ namespace QuestNotesCommon.Model.Event
 
 			webClient.DownloadTaskAsync(EventIdOrUrl).ContinueWithHandled((p) =>
 			{
-				var temp = SerializeUtility.Deserialize<EventData>(p.Result);
+				EventData temp = null;
+				try
+				{
+					temp = SerializeUtility.Deserialize<EventData>(p.Result);
+				}
+				catch (Exception)
+				{
+					temp = null;
+				}
 
 				if (temp != null)
 				{
@@ -978,7 +986,7 @@ namespace QuestNotesCommon.Model.Event
 				{
 					return true;
 				}
-				else if (IsOwnScenarioEventInvoker() || command.CommandInvokerType == CommandInvokeType.Compact && UserDataManager.IsActiveScene == false)
+				else if ((IsOwnScenarioEventInvoker() || UserDataManager.IsActiveScene == false) && command.CommandInvokerType == CommandInvokeType.Compact)
 				{
 					return true;
 				}
