@@ -85,6 +85,7 @@ namespace QuestNotesCommon.ViewModel.Entrance
                     {
                         if (result.Exception != null)
                         {
+                            DependencyUtility.Current.CloseLoading(loadingId);
                             const string message2 = "通信に失敗しました。";
                             DependencyUtility.Current.ShowModalNotifyTaskAsync(message2, NotifyWindowButton.OK, NotifyWindowType.Info);
                             taskSource.SetException(result.Exception);
