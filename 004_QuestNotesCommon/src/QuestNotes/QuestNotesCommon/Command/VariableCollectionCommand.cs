@@ -199,15 +199,15 @@ namespace QuestNotesCommon.Command
             }
             else if(this.Command.OperationType == VariableOperationCommandBase.VariableOperationType.Max)
             {
-                return collection.Select(p => p.ParseOrDefault<int>()).Max().ToString ();
+                return collection.Select(p => p.ParseOrDefault<int>()).DefaultIfEmpty().Max().ToString ();
             }
             else if (this.Command.OperationType == VariableOperationCommandBase.VariableOperationType.Min)
             {
-                return collection.Select(p => p.ParseOrDefault<int>()).Min().ToString();
+                return collection.Select(p => p.ParseOrDefault<int>()).DefaultIfEmpty().Min().ToString();
             }
             else if (this.Command.OperationType == VariableOperationCommandBase.VariableOperationType.Average)
             {
-                return collection.Select(p => p.ParseOrDefault<int>()).Average().ToString();
+                return collection.Select(p => p.ParseOrDefault<int>()).DefaultIfEmpty().Average().ToString();
             }
             else if (this.Command.OperationType == VariableOperationCommandBase.VariableOperationType.Contains)
             {
