@@ -197,7 +197,7 @@ namespace QuestNotesCommon.Model.Scenario
         {
             foreach (var character in Characters)
             {
-                foreach (var characterSkill in character.CharacterSkill.ToList().Where(p => DataContainerManager.SkillContainer.Get(p.Skill.Id) == null))
+                foreach (var characterSkill in character.CharacterSkill.ToList().Where(p => p.Skill == null || DataContainerManager.SkillContainer.Get(p.Skill.Id) == null))
                 {
                     character.CharacterSkill.Remove(characterSkill);
                 }
