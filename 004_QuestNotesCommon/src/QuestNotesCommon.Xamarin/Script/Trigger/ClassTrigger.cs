@@ -48,7 +48,7 @@ namespace QuestNotesCommon.Trigger
                         return true;
                     }
                 }
-                else if (character.CharacterBase.CharacterClass.Any(p => p.IsEnabled && p.Class.Id == this.ClassType.ToString()))
+                else if (character.CharacterBase.CharacterClass.Any(p => p.IsEnabled && p.Class.Id == this.ClassType.GetActualValue(context.Invoker)))
                 {
                     return true;
                 }
