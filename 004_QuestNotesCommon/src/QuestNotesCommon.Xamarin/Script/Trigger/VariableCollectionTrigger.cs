@@ -100,7 +100,7 @@ namespace QuestNotesCommon.Trigger
                 return collection.Contains(actualValue);
             }
 
-            if (this.Type == VariableCollectionTriggerType.Average)
+            if (this.Type == VariableCollectionTriggerType.Average && collection.Count > 0)
             {
                 compareValue = collection.Average(p => this.ParseIntOrDefault(p)).ToString();
             }
@@ -113,11 +113,11 @@ namespace QuestNotesCommon.Trigger
                 compareValue = collection.IndexOf(actualValue).ToString();
                 return this.Operator.IsMatch(actualIndex.ToString(), compareValue);
             }
-            else if (this.Type == VariableCollectionTriggerType.Max)
+            else if (this.Type == VariableCollectionTriggerType.Max && collection.Count > 0)
             {
                 compareValue = collection.Max(p => this.ParseIntOrDefault(p)).ToString();
             }
-            else if (this.Type == VariableCollectionTriggerType.Min)
+            else if (this.Type == VariableCollectionTriggerType.Min && collection.Count > 0)
             {
                 compareValue = collection.Min(p => this.ParseIntOrDefault(p)).ToString();
             }
