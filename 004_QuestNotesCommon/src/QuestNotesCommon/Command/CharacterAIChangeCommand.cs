@@ -73,6 +73,15 @@ namespace QuestNotesCommon.Command
                 var character = DataContainerManager.CharacterContainer.Get(targetId);
                 if (character != null)
                 {
+                    var aiItems = Command.AIType == AIType.Action ? character.CharacterBase.AIItems
+                        : Command.AIType == AIType.Reaction ? character.CharacterBase.AIItemsReaction
+                        : Command.AIType == AIType.Default ? character.CharacterBase.AIItemsDefault : null;
+                    if (aiItems != null && (index < 0 || index >= aiItems.Count))
+                    {
+                        MasterUtility.AddLog("インデックスが範囲外です。", CommandLogType.Error);
+                        TaskSource.TrySetResult(true);
+                        return;
+                    }
                     var message = new CharacterDataMessage();
                     if (Command.AIItem != null)
                     {
