@@ -88,8 +88,8 @@ namespace QuestNotesCommon.Manager
         {
             lock (_locker)
             {
-                var item = _bridges.Where(p => p.CharacterId == characterId).FirstOrDefault();
-                if (item != null)
+                var items = _bridges.Where(p => p.CharacterId == characterId).ToList();
+                foreach (var item in items)
                 {
                     item.TaskCompletionSource.TrySetResult(false);
                     _bridges.Remove(item);
