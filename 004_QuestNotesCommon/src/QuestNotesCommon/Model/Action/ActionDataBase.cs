@@ -1187,7 +1187,7 @@ namespace QuestNotesCommon.Model.Action
             var task = DataContainerManager.CharacterSkillContainer.GetOrLoadAsync(EffectableDataId);
             if (task.IsCompleted)
             {
-                EffectableData = task.Result;
+                EffectableData = task.Result ?? new CharacterSkill() { Skill = new Skill() };
                 return task;
             }
             else
@@ -1211,7 +1211,7 @@ namespace QuestNotesCommon.Model.Action
             var task = DataContainerManager.CharacterItemContainer.GetOrLoadAsync(EffectableDataId);
             if (task.IsCompleted)
             {
-                EffectableData = task.Result;
+                EffectableData = task.Result ?? new CharacterItem() { Item = new Item() };
                 return task;
             }
             else
@@ -1340,6 +1340,10 @@ namespace QuestNotesCommon.Model.Action
         public void ApplyOwnEffect()
         {
             ApplyDisable();
+            if (Character == null)
+            {
+                return;
+            }
             var ownActions = Character.GetPassiveEffects().ToList();
             EffectUtility.RecurrenceChange(ownActions, effect =>
             {
