@@ -74,7 +74,16 @@ namespace QuestNotesCommon.Model.Editor
                 {
                     return;
                 }
-                value = Convert.ChangeType(value, Type);
+                var target = Nullable.GetUnderlyingType(Type) ?? Type;
+                try
+                {
+                    value = Convert.ChangeType(value, target);
+                }
+                catch (Exception)
+                {
+                    // 変換できない入力は反映しない
+                    return;
+                }
             }
             PropertyInfo.SetValue(Source, value);
         }
