@@ -37,6 +37,7 @@ namespace QuestNotesCommon.Model.Entity
                 boardObject.Id = this.CharacterItem.Id;
                 boardObject.ObjectType = ObjectType.Item;
                 boardObject.Location = new Location(this.LocationX, this.LocationY);
+                this.BoardObject = boardObject;
             }
 
         #endregion
