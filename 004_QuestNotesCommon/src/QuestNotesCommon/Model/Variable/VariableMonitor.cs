@@ -46,6 +46,10 @@ namespace QuestNotesCommon.Model.Variable
         {
             lock (_locker)
             {
+                foreach (var t in _tasks.ToList())
+                {
+                    t.TaskSource.TrySetResult(false);
+                }
                 _tasks.Clear();
                 _queues.Clear();
             }

@@ -52,6 +52,10 @@ namespace QuestNotesCommon.Model.Board
         {
             lock (_locker)
             {
+                foreach (var t in _tasks.ToList())
+                {
+                    t.TaskSource.TrySetResult(false);
+                }
                 _tasks.Clear();
                 _queues.Clear();
             }
