@@ -97,7 +97,7 @@ namespace QuestNotesCommon.Model.View.Log
                     var dice = new DicessData();
                     if (!String.IsNullOrEmpty(p.Groups["value"].Value))
                     {
-                        var values = p.Groups["value"].Value.Split(',').Select(p2 => int.Parse(p2)).ToList();
+                        var values = p.Groups["value"].Value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(p2 => int.Parse(p2)).ToList();
                         dice.HitDices = values;
                     }
                     else
@@ -106,7 +106,8 @@ namespace QuestNotesCommon.Model.View.Log
                     }
                     if (!String.IsNullOrEmpty(p.Groups["revision"].Value))
                     {
-                        var revision = int.Parse(p.Groups["revision"].Value);
+                        int revision;
+                        int.TryParse(p.Groups["revision"].Value, out revision);
                         dice.HitValue = dice.HitDices.Sum() + revision;
                     }
                     else
