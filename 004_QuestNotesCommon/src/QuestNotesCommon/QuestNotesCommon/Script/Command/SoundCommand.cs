@@ -148,6 +148,7 @@ namespace QuestNotesCommon.Command
 			if (this.Command.MediaId == "__system")
 			{
 				MasterUtility.AddLog("システムBGMは変更できません。", CommandLogType.Error);
+				TaskSource.TrySetResult(true);
 				return;
 			}
 			if (this.Command.OperationType == SoundOperation.Play)
