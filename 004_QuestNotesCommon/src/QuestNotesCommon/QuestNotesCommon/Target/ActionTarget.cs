@@ -61,7 +61,10 @@ namespace QuestNotesCommon.Target
                 targetResult.TargetCharacterIds.Clear();
 
 
-                targetResult.TargetCharacterIds.Add(action.TargetCharacterId);
+                if (!string.IsNullOrEmpty(action.TargetCharacterId))
+                {
+                    targetResult.TargetCharacterIds.Add(action.TargetCharacterId);
+                }
                 if (targetResult.TargetCharacterIds.Count == 0)
                 {
                     targetResult.TargetLocation = action.Location;
