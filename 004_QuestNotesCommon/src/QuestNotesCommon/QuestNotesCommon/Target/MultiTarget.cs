@@ -96,7 +96,7 @@ namespace QuestNotesCommon.Target
 
         private List<T> IntersectAll<T>(IEnumerable<IEnumerable<T>> lists)
         {
-            HashSet<T> hashSet = new HashSet<T>(lists.First());
+            HashSet<T> hashSet = new HashSet<T>(lists.FirstOrDefault() ?? Enumerable.Empty<T>());
             foreach (IEnumerable<T> list in lists.Skip(1))
                 hashSet.IntersectWith(list);
             return hashSet.ToList();
