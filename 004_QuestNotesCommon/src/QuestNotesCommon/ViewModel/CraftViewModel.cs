@@ -71,29 +71,33 @@ namespace QuestNotesCommon.ViewModel
         {
             if (Validate())
             {
-                var resultItem = DataContainerManager.ItemContainer.GetOrLoadAsync(RecipeData.ItemId).Result;
-
-                var characterItem = new CharacterItem()
+                var recipeData = RecipeData;
+                DataContainerManager.ItemContainer.GetOrLoadAsync(recipeData.ItemId).ContinueWithOnDispatcher(p =>
                 {
-                    Item = resultItem
-                };
+                    if (RecipeData != recipeData || !Validate()) return;
 
-                var itemSeries = MaterialItems[0].ItemSeries;
-
-                if (itemSeries != null)
-                {
-                    if (MaterialItems.All(p => p.ItemSeries != null && p.ItemSeries.Id == itemSeries.Id))
+                    var characterItem = new CharacterItem()
                     {
-                        characterItem.ItemSeries = itemSeries;
-                    }
-                }
+                        Item = p.Result
+                    };
 
-                ResultItem = characterItem;
+                    var itemSeries = MaterialItems[0].ItemSeries;
+
+                    if (itemSeries != null)
+                    {
+                        if (MaterialItems.All(p2 => p2.ItemSeries != null && p2.ItemSeries.Id == itemSeries.Id))
+                        {
+                            characterItem.ItemSeries = itemSeries;
+                        }
+                    }
+
+                    ResultItem = characterItem;
+                    RaisePropertyChanged(Capitalize.With("ResultItem"));
+                });
+                return;
             }
-            else
-            {
-                ResultItem = null;
-            }
+
+            ResultItem = null;
 
             RaisePropertyChanged(Capitalize.With("ResultItem"));
         }
@@ -161,6 +165,7 @@ namespace QuestNotesCommon.ViewModel
             }
 
             RecipeItem = null;
+            RecipeData = null;
             MaterialItems.Clear();
         }
     }
