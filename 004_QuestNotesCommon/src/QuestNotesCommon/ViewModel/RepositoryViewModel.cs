@@ -62,6 +62,17 @@ namespace QuestNotesCommon.ViewModel
                     ODataClientExtend.Load<CharacterItem>(client.For<CharacterItem>().Expand("ItemSeries", "Item").Top(MaxItemCount).Parameters(parameters)).
                         ContinueWithOnDispatcher(p =>
                         {
+                            if (p.IsFaulted)
+                            {
+                                taskSource.SetException(p.Exception);
+                                return;
+                            }
+                            if (p.IsCanceled)
+                            {
+                                taskSource.SetCanceled();
+                                return;
+                            }
+
                             CharacterItems = p.Result.OrderByDescending(p2 => p2.Item.Type).ThenBy(p2 => p2.ActualName).ToObservableCollection();
 
                             UserDataManager.User.CharacterItem = CharacterItems;

@@ -90,6 +90,12 @@ namespace QuestNotesClientHtml.View.Main.Panel.RepositoryPanel
             this._viewModel.Load()
                 .ContinueWithOnDispatcher(p =>
                 {
+                    if (p.IsFaulted)
+                    {
+                        this.loadingView.Visibility = Visibility.Hidden;
+                        UserDataManager.MainView.LogView.AddMessage("通信に失敗しました。");
+                        return;
+                    }
                     this.DataContext = this._viewModel;
                     this.loadingView.Visibility = Visibility.Hidden;
                     ShowItemPanel();
