@@ -54,7 +54,7 @@ namespace QuestNotesCommon.Command
 
         private void Kick(string replacedId)
         {
-            var character = UserDataManager.Character.GetPartyCharactersOrOwn().Where(p => p.Id == replacedId || p.CharacterBase.Id == replacedId || p.BaseCharacterId == replacedId).FirstOrDefault();
+            var character = UserDataManager.Character.GetPartyCharactersOrOwn().Where(p => p.Id == replacedId || (p.CharacterBase != null && p.CharacterBase.Id == replacedId) || p.BaseCharacterId == replacedId).FirstOrDefault();
 
             if (character == null)
             {
