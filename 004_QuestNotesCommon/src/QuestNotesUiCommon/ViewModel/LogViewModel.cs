@@ -477,7 +477,7 @@ namespace QuestNotesCommon.ViewModel
 
         public IScriptCommand GetSelectedScriptCommand()
         {
-            if (this.Target.StartsWith("/"))
+            if (!string.IsNullOrEmpty(this.Target) && this.Target.StartsWith("/"))
             {
                 string chatCommandText = this.Target.ToLower();
                 return ChatCommandList.Where(p => p.ToString() == chatCommandText).FirstOrDefault();
