@@ -133,7 +133,7 @@ namespace QuestNotesCommon.Effect
                 TargetActionData = targetAction,
                 ActionData = actionData
             };
-            if (this.Trigger.IsTriggered(context) == false)
+            if (this.Trigger == null || this.Trigger.IsTriggered(context) == false)
             {
                 return false;
             }
