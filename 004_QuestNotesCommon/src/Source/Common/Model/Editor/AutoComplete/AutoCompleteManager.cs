@@ -190,7 +190,7 @@ namespace QuestNotesCommon.Model.Editor.AutoComplete
 				{
 					if (completeType == AutoCompleteType.Event)
 					{
-						completeType = AutoCompleteType.Board;
+						currentType = AutoCompleteType.Board;
 					}
 				}
 				else
