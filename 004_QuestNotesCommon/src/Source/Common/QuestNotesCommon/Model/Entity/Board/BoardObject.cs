@@ -1005,12 +1005,12 @@ namespace QuestNotesCommon.Model.Entity
 
 
 			var character = this.DetailData as Character;
-			if(character.IsPartyMember)
+			if(character != null && character.IsPartyMember)
 			{
 				this.Follow.FollowOwner();
 			}
 
-			if (UserDataManager.Rooms != null)
+			if (UserDataManager.Rooms != null && character != null)
 			{
 				var room = UserDataManager.Rooms.Where(p => p.OwnerId == character.Id).FirstOrDefault();
 				if (room != null)
@@ -1060,7 +1060,7 @@ namespace QuestNotesCommon.Model.Entity
 				// ボス。
 
 				var character = this.DetailData as Character;
-				if (character.IsBoss)
+				if (character != null && character.IsBoss)
 				{
 					// トマト。
 					return new Model.View.Color()
@@ -1071,7 +1071,7 @@ namespace QuestNotesCommon.Model.Entity
 					};
 				}
 				// レア。
-				if (character.IsRare)
+				if (character != null && character.IsRare)
 				{
 					return new Model.View.Color()
 					{
