@@ -117,7 +117,7 @@ namespace QuestNotesCommon.Effect
             var changeEffectText = LabelAttribute.GetText(Effect.ChangeEffectData.EffectType);
             var triggerText = LabelAttribute.GetText(Effect.ChangeEffectData.Trigger.EffectType);
 
-            var effectText = $"{changeEffectText}を{triggerText}に変更した。";
+            var effectText = $"{triggerText}を{changeEffectText}に変更した。";
             UserDataManager.MainView.LogView.AddMessage(effectText);
 
             return null;
