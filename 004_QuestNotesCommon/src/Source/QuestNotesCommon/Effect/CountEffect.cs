@@ -166,7 +166,9 @@ namespace QuestNotesCommon.Effect
             {
                 if (condition.Count != null)
                 {
-                    if (condition.Count.Value >= CountData.Max)
+                    int max = CountData.Max + (CountData.SupportGrow != 0 ? EffectData.SupportValue * CountData.SupportGrow : 0);
+                    int count = EffectData.ValueInt + (CountData.SupportGrow != 0 ? 0 : EffectData.SupportValue);
+                    if (count > 0 && condition.Count.Value >= max)
                     {
                         return false;
                     }
