@@ -47,11 +47,22 @@ namespace QuestNotesCommon.ViewModel.Quest
 
             this._sessionPage.LoadNext().ContinueWithOnDispatcher(p =>
             {
+                if (p.IsFaulted || p.IsCanceled)
+                {
+                    if (p.IsCanceled) taskSrouce.SetCanceled(); else taskSrouce.SetException(p.Exception.InnerExceptions);
+                    return null;
+                }
                 var rooms = p.Result;
                 var tasks = rooms.Select(room => UserDataManager.QuestNotesClient.GetScenarioTaskAsync(room.Id)).ToList();
                 
                 UserDataManager.AsyncContext.WhenAll(tasks).ContinueWithOnDispatcher(result =>
                 {
+                    var failed = tasks.FirstOrDefault(t => t.IsFaulted || t.IsCanceled);
+                    if (failed != null)
+                    {
+                        if (failed.IsCanceled) taskSrouce.SetCanceled(); else taskSrouce.SetException(failed.Exception.InnerExceptions);
+                        return;
+                    }
                     var scenarios = tasks.Select(scenairoTasks => scenairoTasks.Result);
                     var sessions = rooms.Select(room =>
                     {
