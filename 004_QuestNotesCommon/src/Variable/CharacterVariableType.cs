@@ -440,7 +440,7 @@ namespace QuestNotesCommon.Variable
         /// <summary>
         /// Name
         /// </summary>
-        [Attribute.Variable(Attribute.VariableValueType.Number)]
+        [Attribute.Variable(Attribute.VariableValueType.String)]
         [Attribute.Label("名前")]
         [Attribute.Description("キャラクター名を指定します。")]
         Name,
@@ -722,6 +722,7 @@ namespace QuestNotesCommon.Variable
         /// <summary>
         /// 土耐性
         /// </summary>
+        [Attribute.Variable(Attribute.VariableValueType.Number)]
         [Attribute.Category("属性補正")]
         [Attribute.Label("土耐性")]
         [Attribute.Description("土属性の耐性ダメージを指定します。")]
