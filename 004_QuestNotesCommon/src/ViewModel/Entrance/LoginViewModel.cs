@@ -168,6 +168,13 @@ namespace QuestNotesCommon.ViewModel.Entrance
 				.ContinueWithOnDispatcher(task =>
 				{
 					DependencyUtility.Current.CloseLoading(id);
+					if (task.IsFaulted || task.IsCanceled)
+					{
+						const string message = "通信に失敗しました。";
+						DependencyUtility.Current.ShowModalNotifyTaskAsync(message, NotifyWindowButton.OK, NotifyWindowType.Error);
+						taskSource.SetResult(false);
+						return;
+					}
 					if (!string.IsNullOrEmpty(task.Result))
 					{
 						ShowMaintenanceError();
