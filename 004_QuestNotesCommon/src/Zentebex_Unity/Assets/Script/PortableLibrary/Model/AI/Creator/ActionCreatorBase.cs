@@ -382,6 +382,7 @@ namespace QuestNotesCommon.Model.AI.Creator
                 if (!item.IsPrior && CanUseAPWithActionPlot(reaction, actions, plot) == false) { continue; }  // APが足りなければ使用しない。
                 if (CanUseSPWithActionPlot(reaction, actions, plot) == false) { continue; }  // SPが足りなければ使用しない。
                 if (SetTarget(item, reaction).HasValue) { continue; }
+                if (item.TargetResult.TargetCharacterIds.Any() && reaction.TargetCharacterId == null) { continue; }
 
                 // ターゲットが対象範囲になければ使用しない。
                 return reaction;
