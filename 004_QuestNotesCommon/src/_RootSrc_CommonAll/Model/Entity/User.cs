@@ -75,6 +75,16 @@ namespace QuestNotesCommon.Model.Entity
 			}
 			Mail.CollectionChanged+=(s,e)=>
 			{
+				if(e.NewItems!=null)
+				{
+					foreach(var added in e.NewItems.OfType<Mail>())
+					{
+						added.PropertyChanged+=(s2,e2)=>
+						{
+							RaisePropertyChanged(Capitalize.With("UnreadMailCount"));
+						};
+					}
+				}
 				RaisePropertyChanged(Capitalize.With("UnreadMailCount"));
 			};
 		}
