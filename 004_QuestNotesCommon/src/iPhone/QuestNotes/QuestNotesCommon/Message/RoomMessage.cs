@@ -93,7 +93,7 @@ namespace QuestNotesCommon.Message
                     if (isOwnerChanged)
                     {
                         var newOwnerCharacter = DataContainer.DataContainerManager.CharacterContainer.Get(this.Message.OwnerId);
-                        UserDataManager.MainView.LogView.AddMessage(string.Format("ルームオーナーが{0}に変更されました。",newOwnerCharacter.Name),null);
+                        UserDataManager.MainView.LogView.AddMessage(newOwnerCharacter != null ? string.Format("ルームオーナーが{0}に変更されました。",newOwnerCharacter.Name) : "ルームの設定が変更されました。",null);
                     }
                     else
                     {
