@@ -53,10 +53,10 @@ namespace QuestNotes.Tests.Client
         }
 
         /// <summary>
-        /// The guide's first talk up to her check: a choice, the name typed (Enter in the box, the box's value
-        /// answered), and the check rolled (OK) with the dice that the seed given draws
+        /// The guide's first talk up to her check: a choice, the name typed (Enter in the box, or its OK button, the box's
+        /// value answered), and the check rolled (OK) with the dice that the seed given draws
         /// </summary>
-        private static void AnswerGuide(ConsoleWebView.ConsoleWebView page, string option, string branch, string name, int seed)
+        private static void AnswerGuide(ConsoleWebView.ConsoleWebView page, string option, string branch, string name, int seed, bool byButton = false)
         {
             Next(page, "ようこそ");
             Next(page, "町を案内しましょうか？");
@@ -64,7 +64,7 @@ namespace QuestNotes.Tests.Client
             page.Call(Regex.Match(choice, "'(c\\d+_)'\\);\\}\\)\\(\\);$").Groups[1].Value + ".Select \"|" + option + "\"");
             Next(page, branch);
             Next(page, "お名前を教えてください。");
-            page.Call(page.ControlId("textBox") + ".textBox.OnKeyUp 13");
+            page.Call(page.ControlId("textBox") + (byButton ? ".buttonOK.OnClicked" : ".textBox.OnKeyUp 13"));
             page.AnswerTask("textBox').val()", "|" + name);
             var check = Regex.Match(page.WaitForScript("spanStatus').text('感覚')"), "#(c\\d+_)spanStatus").Groups[1].Value;
             // read for the 2 s after which the check rolls for the characters no one plays (CheckBase.CheckStart):
@@ -118,7 +118,7 @@ namespace QuestNotes.Tests.Client
         {
             var page = ClientHost.Start();
             var guide = TalkToGuide(page);
-            AnswerGuide(page, "guide-no", "わかりました。困ったらいつでも声をかけてくださいね。", "", Seed(true));
+            AnswerGuide(page, "guide-no", "わかりました。困ったらいつでも声をかけてくださいね。", "", Seed(true), true);
 
             page.WaitForScript("addSystemLog('", "は何も入力しませんでした。");
             page.WaitForScript("_contentText\\\"> <div>判定に失敗しました");

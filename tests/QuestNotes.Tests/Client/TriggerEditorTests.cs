@@ -85,6 +85,20 @@ namespace QuestNotes.Tests.Client
                 new object[] { equip.EquipType, equip.Count, equip.Trigger.Value.Value, equip.Trigger.Operator });
         }
 
+        [Fact]
+        public void TextTypedIntoANumberColumnLeavesItsValueAndTheRestIsEdited()
+        {
+            var window = Open(new EquipTrigger());
+            _page.Call(window.Id + ".buttonOk.OnClicked");
+            Answer(Column(window, "Count").Id + "input", "two");
+            Answer(Column(window, "ItemId").Id + "input", "ポーション");
+            Answer(Column(window, "CharacterId").Id + "input", "");
+
+            Assert.True(SpinWait.SpinUntil(() => _edited.Count == 1, 5000));
+            var equip = Assert.IsType<EquipTrigger>(_edited.Single());
+            Assert.Equal(new object[] { 1, "ポーション" }, new object[] { equip.Count, equip.ItemId });
+        }
+
         /// <summary>
         /// the example's window, with the trigger type of a sample chosen from its list the way the page chooses it
         /// </summary>
