@@ -1,12 +1,14 @@
-using QuestNotesCommon.Dependency;
+using System;
 
 namespace QuestNotesCommon.Enums
 {
-	public static class LicenseTypeExtend
+	public enum LicenseType
 	{
-		public static string ToIconPath(this LicenseType type)
-		{
-			return DependencyUtility.Current.GetResourcePath(string.Format("Image/License/{0}.png", type.ToString().ToLower()));
-		}
+		[QuestNotesCommon.Attribute.Label("放送")]
+		Broadcast = 0,
+		[QuestNotesCommon.Attribute.Label("二次創作")]
+		Fanfiction,
+		[QuestNotesCommon.Attribute.Label("転載")]
+		Reprint
 	}
 }

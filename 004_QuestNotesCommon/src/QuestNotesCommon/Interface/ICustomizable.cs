@@ -1,38 +1,30 @@
-using QuestNotesCommon.Dependency;
-using QuestNotesCommon.Extend;
-using QuestNotesCommon.Manager;
-using QuestNotesCommon.Message;
-using QuestNotesCommon.View;
-using System;
+using QuestNotesCommon.Model;
 
 namespace QuestNotesCommon.Interface
 {
-	public static class ICustomizableExtend
-	{
-		/// <summary>
-		/// ユニーク化を解除します
-		/// </summary>
-		public static void ClearCustomizeData(this ICustomizable customizable)
-		{
-			var message = string.Format("[{0}]のユニーク化を解除してもよろしいですか？", customizable.Name);
+    /// <summary>
+    /// カスタマイズされたオブジェクトのインターフェース
+    /// </summary>
+    public interface ICustomizable : IDetailData, ISerializedCloneable
+    {
+        /// <summary>
+        /// 実際のオブジェクト名を取得する。
+        /// </summary>
+        string ActualName { get; }
 
-			DependencyUtility.Current.ShowModalNotifyTaskAsync(message, NotifyWindowButton.OKCancel, NotifyWindowType.Info, null).ContinueWithIfOnDispatcher(p =>
-			{
-				var customizeMessage = new CustomizeMessage();
+        /// <summary>
+        /// カスタマイズ情報を取得または設定する。
+        /// </summary>
+        string Customize { get; set; }
 
-				if (customizable is Model.Entity.CharacterItem)
-				{
-					customizeMessage.Type = CustomizeMessageType.Item;
-				}
-				else
-				{
-					customizeMessage.Type = CustomizeMessageType.Skill;
-				}
+        /// <summary>
+        /// カスタマイズデータを取得する。
+        /// </summary>
+        CustomizeData CustomizeData { get; }
 
-				customizeMessage.TargetId = customizable.Id;
-				customizeMessage.Data = null;
-				UserDataManager.QuestNotesClient.SendMessage(customizeMessage, false);
-			});
-		}
-	}
+        /// <summary>
+        /// カスタマイズデータを持っているかどうかを取得する。
+        /// </summary>
+        bool HasCustomizeData { get; }
+    }
 }

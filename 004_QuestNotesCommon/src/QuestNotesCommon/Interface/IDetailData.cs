@@ -1,53 +1,62 @@
-using System.Threading.Tasks;
-using QuestNotesCommon.DataContainer;
-using QuestNotesCommon.Extend;
-using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Manager;
-using QuestNotesCommon.Utility;
 using System;
+using QuestNotesCommon.Attribute;
 
 namespace QuestNotesCommon.Interface
 {
-	public static class DetailUtility
-	{
-		public static DetailType GetDetailType(string type)
-		{
-			var value = type.ToLower();
+    /// <summary>
+    /// 詳細を表示するデータのインターフェースを表す。
+    /// </summary>
+    public interface IDetailData : ISerializedCloneable
+    {
+        /// <summary>
+        /// 名前を取得する。
+        /// </summary>
+        string Name { get; }
 
-			if (value == DetailType.Character.ToString().ToLower())
-			{
-				return DetailType.Character;
-			}
+        /// <summary>
+        /// 説明を取得する。
+        /// </summary>
+        string Content { get; }
 
-			if (value == DetailType.Skill.ToString().ToLower())
-			{
-				return DetailType.Skill;
-			}
+        /// <summary>
+        /// 簡略説明を取得する。
+        /// </summary>
+        string Description { get; }
 
-			if (value == DetailType.Item.ToString().ToLower())
-			{
-				return DetailType.Item;
-			}
+        /// <summary>
+        /// 種別テキストを取得する。
+        /// </summary>
+        string TypeText { get; }
 
-			throw new ArgumentException();
-		}
+        /// <summary>
+        /// 画像へのURLを取得する。
+        /// </summary>
+        string ImageUrl { get; }
 
-		public static Task<IDetailData> Load(DetailType type, string id)
-		{
-			if (type == DetailType.Character)
-			{
-				return DataContainerManager.CharacterContainer.GetOrLoadAsync(id).ContinueWith(p => (IDetailData)p.Result);
-			}
-			if (type == DetailType.Skill)
-			{
-				return DataContainerManager.CharacterSkillContainer.GetOrLoadAsync(id).ContinueWith(p => (IDetailData)p.Result);
-			}
-			if (type == DetailType.Item)
-			{
-				return DataContainerManager.CharacterItemContainer.GetOrLoadAsync(id).ContinueWith(p => (IDetailData)p.Result);
-			}
+        /// <summary>
+        /// Idを取得または設定する。
+        /// </summary>
+        string Id { get; set; }
 
-			throw new ArgumentException();
-		}
-	}
+        /// <summary>
+        /// Illustrator のテキストを取得する。
+        /// </summary>
+        string IllustratorName { get; }
+
+        /// <summary>
+        /// リストの右側に表示するテキストを取得する。
+        /// </summary>
+        string TextRight { get; }
+
+        /// <summary>
+        /// サムネイルのURIを取得する。
+        /// </summary>
+        Uri ThumbnailImageUri { get; }
+
+        /// <summary>
+        /// ヘルプ用のテキストを取得する。
+        /// </summary>
+        /// <returns>ヘルプ用テキスト</returns>
+        string GetHelpText();
+    }
 }

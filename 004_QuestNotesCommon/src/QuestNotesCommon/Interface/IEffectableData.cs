@@ -1,85 +1,87 @@
-using QuestNotesCommon.Extend;
-using QuestNotesCommon.Manager;
-using QuestNotesCommon.Utility;
-using QuestNotesCommon.Model.Action;
+using System;
+using System.Collections.Generic;
 using QuestNotesCommon.Model.Effect;
+using QuestNotesCommon.Model.Action;
+using QuestNotesCommon.Model;
 
 namespace QuestNotesCommon.Interface
 {
-	public static class IEffectableDataExtend
-	{
-		/// <summary>
-		/// 必要な時間を取得します
-		/// </summary>
-		public static int GetDelay(this IEffectableData effectableData)
-		{
-			if (effectableData.OriginalAP > 0)
-			{
-				return effectableData.OriginalAP;
-			}
+    /// <summary>
+    /// 効果の格納を可能にしたデータを使用する場合の基底クラスを表す。
+    /// </summary>
+    public interface IEffectableData : IDetailData, ISerializedCloneable
+    {
+        /// <summary>
+        /// SPを取得します
+        /// </summary>
+        int SP { get; }
 
-			return 1;
-		}
+        /// <summary>
+        /// APを取得します
+        /// </summary>
+        int AP { get; }
 
-		/// <summary>
-		/// 発動すべきデータを取得します
-		/// </summary>
-		public static ActionDataBase CreateActionData(this IEffectableData effectableData, string characterId, bool isSkill = false, bool isReaction = false)
-		{
-			if (isReaction)
-			{
-				return new ReactionData
-				{
-					CharacterId = characterId,
-					EffectableData = effectableData,
-					EffectableDataId = effectableData.Id,
-					ReactionType = isSkill ? ReactionType.Skill : ReactionType.Item,
-				};
-			}
+        /// <summary>
+        /// 本来のAPを取得します
+        /// </summary>
+        int OriginalAP { get; }
+        
+        /// <summary>
+        /// 最小射程を取得します
+        /// </summary>
+        int MinRange { get; }
 
-			var data = new ActionData();
+        /// <summary>
+        /// 射程を取得します
+        /// </summary>
+        int Range { get; }
 
-			data.CharacterId = characterId;
-			data.ActionType = isSkill ? ActionType.Skill : ActionType.Item;
-			data.EffectableDataId = effectableData.Id;
-			data.EffectableData = effectableData;
+        /// <summary>
+        /// 射程を固定するかどうかを取得します
+        /// </summary>
+        bool IsRangeFixed { get; }
 
-			return data;
-		}
+        /// <summary>
+        /// 対象の特殊設定タイプを取得します
+        /// </summary>
+        TargetType TargetSpecialType { get; }
 
-		/// <summary>
-		/// 発動可能かどうかを取得します。
-		/// 発動出来ない場合はメッセージを出力します。
-		/// </summary>
-		public static bool CanInvokeEffect(this IEffectableData effectableData)
-		{
-			if (UserDataManager.EventManager.HasMainEvent)
-			{
-				UserDataManager.MainView.LogView.AddMessage("イベント中は実行できません。", null);
-				return false;
-			}
+        /// <summary>
+        /// 効果の一覧を取得します
+        /// </summary>
+        List<EffectData> EffectList { get; }
 
-			if (!UserDataManager.OperateContext.GetCharacter().IsAttendScene())
-			{
-				UserDataManager.MainView.LogView.AddMessage("現在は実行できません。", null);
-				return false;
-			}
+        /// <summary>
+        /// 効果のテキストを取得します
+        /// </summary>
+        string EffectText { get; }
 
-			if (!UserDataManager.BoardData.IsAllowActivate && !UserDataManager.IsInQuest() && !UserDataManager.BoardData.IsIsolatedByParty)
-			{
-				UserDataManager.MainView.LogView.AddMessage("クエスト外のアクティブ禁止パブリックボードでは利用できません。", null);
-				return false;
-			}
+        /// <summary>
+        /// 速度
+        /// </summary>
+        int Speed { get; }
 
-			return true;
-		}
+        /// <summary>
+        /// 反映データを取得または設定する。
+        /// </summary>
+        RevisionData RevisionData { get; set; }
 
-		/// <summary>
-		/// その行動ですべての方向を指定すべきかどうかを取得します
-		/// </summary>
-		public static bool IsAllDirectionTargetEffect(this IEffectableData effectableData)
-		{
-			return !effectableData.EffectList.RecurrenceCheck(p => !p.IsDirectionTarget);
-		}
-	}
+        /// <summary>
+        /// 反映データをRefreshする。
+        /// </summary>
+        /// <param name="character">キャラクター</param>
+        void RefreshRevision(QuestNotesCommon.Model.Entity.Character character);
+
+        /// <summary>
+        /// Idの基本部分を取得する。
+        /// </summary>
+        string GetBaseId();
+
+        /// <summary>
+        /// アクションを作成する
+        /// </summary>
+        /// <param name="characterId">アクションを行うCaracter</param>
+        /// <param name="selected">選択後タスク</param>
+        void Invoke(string characterId, Action<ActionDataBase> selected = null, ActionData targetAction = null);
+    }
 }

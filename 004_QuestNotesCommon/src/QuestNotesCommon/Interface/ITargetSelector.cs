@@ -1,35 +1,26 @@
-using QuestNotesCommon.Manager;
-using System.Linq;
+using System.Collections.Generic;
 using QuestNotesCommon.Target;
-using System;
-using QuestNotesCommon.Model;
-using QuestNotesCommon.Model.Entity;
-using QuestNotesCommon.Model.Effect;
 
 namespace QuestNotesCommon.Interface
 {
-	public static class TargetSelectorExtend
-	{
-		/// <summary>
-		/// ターゲットの結果を取得します
-		/// </summary>
-		public static TargetResult GetTargetResult(this ITargetSelector selector, TargetContext context, Func<Character, bool> predicate = null)
-		{
-			if (predicate == null)
-			{
-				predicate = character => true;
-			}
+    /// <summary>
+    /// 固定対象を選択するインターフェースを表す。
+    /// </summary>
+    public interface ITargetSelector
+    {
+        /// <summary>
+        /// 対象の一覧を取得または設定する。
+        /// </summary>
+        List<TargetBase> Targets { get; set; }
 
-			var result = new TargetResult();
-
-			result.TargetCharacterIds = UserDataManager.Scene.GetAttendCharacters(selector.IsIncludedObject, selector.IsIncludedObjectKnockouted).Where(predicate).Select(p => p.Id).ToList();
-
-			foreach (var target in selector.Targets)
-			{
-				target.SetTargetCharacter(result, context);
-			}
-
-			return result;
-		}
-	}
+        /// <summary>
+        /// 通常オブジェクトを含んでいるかどうかを取得または設定する。
+        /// </summary>
+        bool IsIncludedObject { get; set; }
+    
+        /// <summary>
+        /// ノックダウンされたオブジェクトを含んでいるかどうかを取得または設定する。
+        /// </summary>
+        bool IsIncludedObjectKnockouted { get; set; }
+    }
 }
