@@ -20,11 +20,11 @@ namespace QuestNotesClientHtml.Model
 
 		private string CreateDicedHtml(DiceFragment fragment)
 		{
-			var aret = new StringBuilder();
+			var builder = new StringBuilder();
 			foreach (var hitDice in fragment.DicesData.HitDices)
 			{
 				var img = string.Format("<img class=\"icon\" src=\"Image/Dice/d6-{0}.png\" />", hitDice);
-				aret.Append(img);
+				builder.Append(img);
 			}
 			// 表示されたダイスの値と実際の値が異なる場合、差分を加算または減算として表示する必要がある。
 			var diff = fragment.DicesData.HitValue - fragment.DicesData.HitDices.Sum();
@@ -32,14 +32,14 @@ namespace QuestNotesClientHtml.Model
 			{
 				if (diff > 0)
 				{
-					aret.Append(string.Format("<span class=\"dicesUnit\">+{0}</span>", diff));
+					builder.Append(string.Format("<span class=\"dicesUnit\">+{0}</span>", diff));
 				}
 				else if(diff < 0)
 				{
-					aret.Append(string.Format("<span class=\"dicesUnit\">{0}</span>", diff));
+					builder.Append(string.Format("<span class=\"dicesUnit\">{0}</span>", diff));
 				}
 			}
-			return aret.ToString();
+			return builder.ToString();
 		}
 
 		private string CreateShowIconHtml(ImageFragment fragment)
@@ -64,20 +64,20 @@ namespace QuestNotesClientHtml.Model
 			{
 				return "";
 			}
-			var aret = new StringBuilder(value.Length);
+			var builder = new StringBuilder(value.Length);
 			foreach (var c in value)
 			{
 				if ((c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9')
 				    || c == '.' || c == '-' || c == '_' || c == '/' || c == ':')
 				{
-					aret.Append(c);
+					builder.Append(c);
 				}
 				else
 				{
-					aret.AppendFormat("\\u{0:x4}", (int)c);
+					builder.AppendFormat("\\u{0:x4}", (int)c);
 				}
 			}
-			return aret.ToString();
+			return builder.ToString();
 		}
 
 		private string CreateShowDetailHtml(DetailFragment fragment, string viewId)
@@ -99,41 +99,41 @@ namespace QuestNotesClientHtml.Model
 
 		public string Parse(FragmentCollection fragments, string viewId)
 		{
-			var aret = new StringBuilder();
+			var builder = new StringBuilder();
 			foreach (var fragment in fragments)
 			{
 				if (fragment is DiceFragment)
 				{
 					var dices = this.CreateDicedHtml(fragment as DiceFragment);
-					aret.Append(dices);
+					builder.Append(dices);
 				}
 				else if (fragment is ImageFragment)
 				{
 					var image = this.CreateShowIconHtml(fragment as ImageFragment);
-					aret.Append(image);
+					builder.Append(image);
 				}
 				else if (fragment is DetailFragment)
 				{
 					var detailFragment = this.CreateShowDetailHtml(fragment as DetailFragment, viewId);
-					aret.Append(detailFragment);
+					builder.Append(detailFragment);
 				}
 				else if (fragment is LinkFragment)
 				{
 					var linkFragment = this.CreateLinkHtml(fragment as LinkFragment, viewId);
-					aret.Append(linkFragment);
+					builder.Append(linkFragment);
 				}
 				else if (fragment is StampFragment)
 				{
 					var stamp = this.CreateShowStampHtml(fragment as StampFragment);
-					aret.Append(stamp);
+					builder.Append(stamp);
 				}
 				else
 				{
 					var val = HtmlUtility.ReplaceNewLineEncoded(fragment.Text);
-					aret.Append(val);
+					builder.Append(val);
 				}
 			};
-			return aret.ToString();
+			return builder.ToString();
 		}
 
 		public static void OnDetailClicked(string value)

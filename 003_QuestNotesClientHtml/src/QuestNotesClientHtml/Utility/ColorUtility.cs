@@ -7,8 +7,8 @@ namespace QuestNotesClientHtml.Utility
 	{
 		public static string ToCssRgba(this Color color)
 		{
-			var aret = MathUtility.ToRoundDown(color.A/255.0, 2);
-			return string.Format(CultureInfo.InvariantCulture, "rgba({0},{1},{2},{3})", color.R, color.G, color.B, aret);
+			var alpha = MathUtility.ToRoundDown(color.A/255.0, 2);
+			return string.Format(CultureInfo.InvariantCulture, "rgba({0},{1},{2},{3})", color.R, color.G, color.B, alpha);
 		}
 	}
 }

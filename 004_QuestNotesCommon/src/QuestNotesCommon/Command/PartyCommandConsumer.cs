@@ -131,12 +131,12 @@ namespace QuestNotesCommon.Command
 
                 if (!UserDataManager.IsInQuest())
                 {
-                    var base2 = DataContainer.DataContainerManager.CharacterBaseContainer.Get(characterId);
+                    var characterBase = DataContainer.DataContainerManager.CharacterBaseContainer.Get(characterId);
 
-                    if(!base2.IsFriend)
+                    if(!characterBase.IsFriend)
                     {
                         //友達じゃない場合はフレンドに登録
-                        InviteFriend(base2);
+                        InviteFriend(characterBase);
                     }
                     else
                     {

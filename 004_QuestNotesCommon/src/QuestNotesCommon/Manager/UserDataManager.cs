@@ -472,13 +472,13 @@ namespace QuestNotesCommon.Manager
             if (!string.IsNullOrEmpty(notifierId))
             {
                 //イベント管理者が変わるか
-                var isOb = Character.Board.OperatorId != notifierId;
+                var isOperatorChanged = Character.Board.OperatorId != notifierId;
 
                 //入れ替え
                 Character.Board.OperatorId = notifierId;
 
                 //自分がイベント管理者でない場合終わり
-                if (!isOb || !IsBoardEventNotifier)
+                if (!isOperatorChanged || !IsBoardEventNotifier)
                 {
                     return;
                 }

@@ -39,10 +39,9 @@ namespace QuestNotesCommon.Target
         public override void SetTargetCharacter(TargetResult targetResult, TargetContext context)
         {
             targetResult.TargetCharacterIds.Clear();
-            var val = LocationY.GetActualValue(context.Invoker);
-            var val2 = LocationX.GetActualValue(context.Invoker);
-            var loc = new Location(val2, val);
-            targetResult.TargetLocation = loc;
+            var y = LocationY.GetActualValue(context.Invoker);
+            var x = LocationX.GetActualValue(context.Invoker);
+            targetResult.TargetLocation = new Location(x, y);
         }
 
         /// <summary>

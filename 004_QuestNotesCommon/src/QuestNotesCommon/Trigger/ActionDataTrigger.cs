@@ -62,9 +62,9 @@ namespace QuestNotesCommon.Trigger
             {
                 if (this.Value.GetActualValue(null) == 0) { return true; }
                 
-                ActionData action1 = (ActionData)action;
+                ActionData actionData = (ActionData)action;
 
-                return this.OperatorType.IsMatch((int)action1.ActionType, this.Value.GetActualValue(null));
+                return this.OperatorType.IsMatch((int)actionData.ActionType, this.Value.GetActualValue(null));
             }
             else if (this.Type == ActionDataTriggerType.ReactionType && action is ReactionData)
             {

@@ -40,13 +40,13 @@ namespace QuestNotesCommon.Command.Check
 
 		public override bool GetResult()
 		{
-			return this.CheckResultList.First<CheckResult>().IsSuccess(base.Consumer.ReplacedTargetValue);
+			return this.CheckResultList.First().IsSuccess(base.Consumer.ReplacedTargetValue);
 		}
 
 		protected override void ShowResult()
 		{
 			this.BroadcastWillUse(base.Consumer.WillCount);
-			CheckResult checkResult = this.CheckResultList.First<CheckResult>();
+			CheckResult checkResult = this.CheckResultList.First();
 			this.SetVariableResult(checkResult.HitValue);
 			this.ShowTalkPhrase(checkResult.CharacterId, this.GetResult());
 			UserDataManager.SoundManager.PlaySystemSound("Sound/dice.mp3", 1.0);
@@ -66,15 +66,13 @@ namespace QuestNotesCommon.Command.Check
 				UserDataManager.SoundManager.PlaySystemSound("Sound/fumble.mp3", 1.0);
 				base.Consumer.Content = "ファンブル！" + Environment.NewLine;
 			}
-			CheckCommandConsumerBase consumer = base.Consumer;
-			consumer.Content += this.GetResultText(isSuccess);
+			base.Consumer.Content += this.GetResultText(isSuccess);
 			UserDataManager.MainView.LogView.AddMessage(base.Consumer.Content, null);
 			string message = string.Format("目標値：{0}", base.Consumer.ReplacedTargetValue);
 			UserDataManager.MainView.LogView.AddMessage(message, null);
 			string message2 = string.Format("達成値：{0}{1}", result.HitValue, result.ToExpression());
 			UserDataManager.MainView.LogView.AddMessage(message2, null);
-			CheckCommandConsumerBase consumer2 = base.Consumer;
-			consumer2.Content = consumer2.Content + Environment.NewLine + message + Environment.NewLine + message2;
+			base.Consumer.Content += Environment.NewLine + message + Environment.NewLine + message2;
 			base.SetNotifyType(isSuccess);
 		}
 	}

@@ -55,15 +55,15 @@ namespace QuestNotesCommon.Model.AI
 		{
 			if (action.EffectableData.TargetSpecialType == TargetType.ActionOwner)//使用者、ランダム対象
 			{
-				var ret1 = new TargetResult();
-				ret1.TargetCharacterIds.Add(context.TargetActionData.CharacterId);
-				return ret1;
+				var result = new TargetResult();
+				result.TargetCharacterIds.Add(context.TargetActionData.CharacterId);
+				return result;
 			}
 			else if (action.EffectableData.TargetSpecialType == TargetType.Own)//自身
 			{
-				var ret1 = new TargetResult();
-				ret1.TargetCharacterIds.Add(action.CharacterId);
-				return ret1;
+				var result = new TargetResult();
+				result.TargetCharacterIds.Add(action.CharacterId);
+				return result;
 			}
 			return this.GetTargetResult(context, (p) => { return !p.HasCondition(ConditionType.Stealth); });
 		}

@@ -80,10 +80,10 @@ namespace QuestNotesCommon.Model.Action
                 yield return effect;
                 if (isDamageWill && !targetCharacter.IsObject())
                 {
-                    var effect02 = Utility.DefaultFactory.DefaultEffectFactory.CreateDamageWillEffect(targetCharacter.Id);
-                    if (targetCharacter.RevisionData.DenyEffects.Any(p => p.IsDeny(effect02)))
+                    var damageWillEffect = Utility.DefaultFactory.DefaultEffectFactory.CreateDamageWillEffect(targetCharacter.Id);
+                    if (targetCharacter.RevisionData.DenyEffects.Any(p => p.IsDeny(damageWillEffect)))
                         yield break;
-                    yield return effect02;
+                    yield return damageWillEffect;
                     if (targetCharacter.CurrentWill == 1)
                     {
                         var comaEffect = CreateComaCondition(targetCharacter);

@@ -228,18 +228,18 @@ namespace QuestNotesCommon.Model.Editor.AutoComplete
 		public static void Add(CommandControlMemberType type, string value, AutoCompleteType completeType)
 		{
 			var collection = IdCollections[type];
-			var existIes = collection.Where(p => p.Value == value.ToString()).FirstOrDefault();
+			var existingItem = collection.Where(p => p.Value == value.ToString()).FirstOrDefault();
 
-			if (existIes != null)
+			if (existingItem != null)
 			{
-				existIes.AddCount(completeType);
+				existingItem.AddCount(completeType);
 			}
 			else
 			{
-				var ies = new AutoCompleteItem();
-				ies.Value = value;
-				ies.AddCount(completeType);
-				collection.Add(ies);
+				var item = new AutoCompleteItem();
+				item.Value = value;
+				item.AddCount(completeType);
+				collection.Add(item);
 			}
 
 		}
