@@ -27,7 +27,7 @@ namespace QuestNotesCommon.Attribute
 		public static bool GetIsBrowsable(Type value)
 		{
 			BrowsableAttribute[] array = (BrowsableAttribute[])value.GetCustomAttributes(typeof(BrowsableAttribute), false);
-			return array.Count<BrowsableAttribute>() == 0 || array[0].IsBrowsable;
+			return array.Count() == 0 || array[0].IsBrowsable;
 		}
 
 		public static bool GetIsBrowsable(Enum value)

@@ -27,7 +27,7 @@ namespace QuestNotesCommon.Attribute
 			{
 				return CommandControlMemberType.None;
 			}
-			CommandControlMemberAttribute attribute = property.GetCustomAttributes(typeof(CommandControlMemberAttribute), true).OfType<CommandControlMemberAttribute>().FirstOrDefault<CommandControlMemberAttribute>();
+			CommandControlMemberAttribute attribute = property.GetCustomAttributes(typeof(CommandControlMemberAttribute), true).OfType<CommandControlMemberAttribute>().FirstOrDefault();
 			if (attribute == null)
 			{
 				return CommandControlMemberType.None;

@@ -36,25 +36,25 @@ namespace QuestNotesCommon.Attribute
 			{
 				// 別名のメンバー(同じ値)があるため、同じ値のフィールドすべての属性から探す
 				object[] attributes = type.GetFields(BindingFlags.Public | BindingFlags.Static)
-					.Where((FieldInfo p) => object.Equals(p.GetValue(null), value))
-					.SelectMany((FieldInfo p) => p.GetCustomAttributes(typeof(TAttr), false))
+					.Where(p => object.Equals(p.GetValue(null), value))
+					.SelectMany(p => p.GetCustomAttributes(typeof(TAttr), false))
 					.ToArray();
-				return LocalizableAttribute.FindText<TAttr>(attributes, typeIdOrProperty);
+				return FindText<TAttr>(attributes, typeIdOrProperty);
 			}
 			if (!string.IsNullOrEmpty(typeIdOrProperty))
 			{
 				PropertyInfo property = type.GetProperty(typeIdOrProperty);
 				if (property != null)
 				{
-					return LocalizableAttribute.FindText<TAttr>(property.GetCustomAttributes(typeof(TAttr), true), null);
+					return FindText<TAttr>(property.GetCustomAttributes(typeof(TAttr), true), null);
 				}
 			}
-			return LocalizableAttribute.FindText<TAttr>(type.GetCustomAttributes(typeof(TAttr), false), typeIdOrProperty);
+			return FindText<TAttr>(type.GetCustomAttributes(typeof(TAttr), false), typeIdOrProperty);
 		}
 
 		private static string FindText<TAttr>(object[] attributes, string typeId) where TAttr : LocalizableAttribute
 		{
-			TAttr attribute = attributes.OfType<TAttr>().FirstOrDefault((TAttr p) => LocalizableAttribute.IsSameType(p.Type, typeId));
+			TAttr attribute = attributes.OfType<TAttr>().FirstOrDefault(p => IsSameType(p.Type, typeId));
 			if (attribute == null)
 			{
 				return null;

@@ -64,7 +64,7 @@ namespace QuestNotesCommon.Attribute
 			{
 				return null;
 			}
-			return type.GetField(name).GetCustomAttributes(typeof(VariableAttribute), false).OfType<VariableAttribute>().FirstOrDefault<VariableAttribute>();
+			return type.GetField(name).GetCustomAttributes(typeof(VariableAttribute), false).OfType<VariableAttribute>().FirstOrDefault();
 		}
 	}
 }

@@ -25,7 +25,7 @@ namespace QuestNotesCommon.Attribute.Validation
 				return true;
 			}
 			string text = value.ToString();
-			return !this.Characters.Split(',').Any((string p) => p.Length > 0 && text.Contains(p));
+			return !this.Characters.Split(',').Any(p => p.Length > 0 && text.Contains(p));
 		}
 
 		protected override string GetDefaultMessage(string propertyName)

@@ -22,7 +22,7 @@ namespace QuestNotesCommon.Attribute.Validation
 			}
 			foreach (PropertyInfo property in value.GetType().GetProperties())
 			{
-				ValidationAttribute[] attributes = property.GetCustomAttributes(typeof(ValidationAttribute), true).OfType<ValidationAttribute>().ToArray<ValidationAttribute>();
+				ValidationAttribute[] attributes = property.GetCustomAttributes(typeof(ValidationAttribute), true).OfType<ValidationAttribute>().ToArray();
 				if (attributes.Length == 0 || property.GetIndexParameters().Length > 0)
 				{
 					continue;

@@ -75,7 +75,7 @@ namespace QuestNotesCommon.Model.Action
                 {
                     return TaskUtility.True;
                 }
-                return UserDataManager.AsyncContext.WhenAll(_tasks.Select(p => (Task)p.AsTask()).ToList());
+                return UserDataManager.AsyncContext.WhenAll(_tasks.Select(p => p.AsTask()).ToList());
             }
         }
 

@@ -34,13 +34,13 @@ namespace QuestNotesCommon.Model.Character
 		}
 		public CharacterItem GetEquipItem(EquipPositions position)
 		{
-			return this.GetEquips().Where((Tuple<EquipPositions, CharacterItem> p) => p.Item1 == position).First<Tuple<EquipPositions, CharacterItem>>().Item2;
+			return this.GetEquips().Where(p => p.Item1 == position).First().Item2;
 		}
 		public EquipPositions? UnequipByCharacterItemId(string characterItemId)
 		{
 			Tuple<EquipPositions, string> tuple = (from p in this.GetEquipIds()
 			where p.Item2 == characterItemId
-			select p).FirstOrDefault<Tuple<EquipPositions, string>>();
+			select p).FirstOrDefault();
 			if (tuple != null)
 			{
 				this.Unequip(tuple.Item1);
@@ -133,7 +133,7 @@ namespace QuestNotesCommon.Model.Character
 		{
 			if (this._character != null && this._character.TempData != null)
 			{
-				return this._character.TempData.TempEquipList.Where((TempEquip p) => p.EquipPosition == position).FirstOrDefault<TempEquip>();
+				return this._character.TempData.TempEquipList.Where(p => p.EquipPosition == position).FirstOrDefault();
 			}
 			return null;
 		}
@@ -150,7 +150,7 @@ namespace QuestNotesCommon.Model.Character
 		{
 			return (from p in this.GetEquipIds()
 			where p.Item1 == position
-			select p.Item2).FirstOrDefault<string>();
+			select p.Item2).FirstOrDefault();
 		}
 		public IEnumerable<Tuple<EquipPositions, string>> GetEquipIds()
 		{

@@ -45,7 +45,7 @@ namespace QuestNotesCommon.Model.Character
 				TempSkill tempSkill = tempDataItem as TempSkill;
 				TempSkill tempSkill2 = (from p in this.TempSkillList
 				where p.SkillId == tempSkill.SkillId
-				select p).FirstOrDefault<TempSkill>();
+				select p).FirstOrDefault();
 				if (tempSkill2 != null)
 				{
 					this.TempSkillList.Remove(tempSkill2);
@@ -67,7 +67,7 @@ namespace QuestNotesCommon.Model.Character
 			TempEquip tempEquip = tempDataItem as TempEquip;
 			TempEquip tempEquip2 = (from p in this.TempEquipList
 			where p.EquipPosition == tempEquip.EquipPosition
-			select p).FirstOrDefault<TempEquip>();
+			select p).FirstOrDefault();
 			if (tempEquip2 != null)
 			{
 				this.TempEquipList.Remove(tempEquip2);
