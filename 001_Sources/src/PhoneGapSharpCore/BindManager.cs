@@ -351,8 +351,7 @@ namespace PhoneGapSharpCore
         private string GetBindId(string propertyPath)
         {
             var index = propertyPath.IndexOf(".");
-            var bindId = propertyPath.Remove(index);
-            return bindId;
+            return propertyPath.Remove(index);
         }
     }
 }

@@ -105,14 +105,12 @@ namespace QuestNotesClientHtml.View.Common
             {
                 //通知
                 var reason = selectType.SelectedIndex.ToEnum<ReportReason>();
-                var task = _viewModel.Send(reason, textAreaReport.Value);
-                return task;
+                return _viewModel.Send(reason, textAreaReport.Value);
             }
             else
             {
                 //レビュー
-                var task = _viewModel.Send((int)(rating.Value.Value * 2), textArea.Value);
-                return task;
+                return _viewModel.Send((int)(rating.Value.Value * 2), textArea.Value);
             }
         }
 

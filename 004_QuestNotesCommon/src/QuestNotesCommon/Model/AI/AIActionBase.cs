@@ -13,11 +13,10 @@ namespace QuestNotesCommon.Model.AI
 	{
 		public virtual ActionData CreateActionData(string characterId)
 		{
-			var ret = new ActionData()
+			return new ActionData()
 			{
 				CharacterId = characterId
 			};
-			return ret;
 		}
 
 		public virtual Task Prepare()

@@ -12,11 +12,10 @@ namespace QuestNotesCommon.Model.AI
 	{
 		public virtual ReactionData CreateActionData(string characterId)
 		{
-			var ret = new ReactionData()
+			return new ReactionData()
 			{
 				CharacterId = characterId
 			};
-			return ret;
 		}
 
 		public virtual Task Prepare()

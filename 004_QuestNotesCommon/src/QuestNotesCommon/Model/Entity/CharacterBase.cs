@@ -793,8 +793,7 @@ namespace QuestNotesCommon.Model.Entity {
         }
 
         public CharacterClass GetMainClass() {
-            var cc = CharacterClass.Where(p => p.IsEnabled && p.IsMainClass).FirstOrDefault();
-            return cc;
+            return CharacterClass.Where(p => p.IsEnabled && p.IsMainClass).FirstOrDefault();
         }
 
         public string GetCharacterClassText() {

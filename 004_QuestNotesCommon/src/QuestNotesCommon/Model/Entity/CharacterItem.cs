@@ -616,9 +616,7 @@ namespace QuestNotesCommon.Model.Entity
 
         public string GetHelpText()
         {
-            var text = Item.GetContent( EffectListUseTotal, EffectListEquipTotal );
-
-            return text;
+            return Item.GetContent( EffectListUseTotal, EffectListEquipTotal );
         }
 
         #region IEffectableData メンバ

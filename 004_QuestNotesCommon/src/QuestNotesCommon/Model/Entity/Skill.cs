@@ -373,9 +373,7 @@ namespace QuestNotesCommon.Model.Entity {
         }
 
         public string GetHelpText() {
-            var text = this.GetContent(this.EffectList);
-
-            return text;
+            return this.GetContent(this.EffectList);
         }
 
         public bool CanMaster(Character character) {

@@ -47,7 +47,7 @@ namespace QuestNotesCommon.Utility.DefaultFactory
 
 		private static EffectData CreateGetConditionEffect(string targetCharacterId)
 		{
-			var effectData = new EffectData
+			return new EffectData
 			{
 				ClientEffectType = EffectType.GetCondition,
 				ActualType = EffectType.GetCondition,
@@ -55,12 +55,11 @@ namespace QuestNotesCommon.Utility.DefaultFactory
 				TargetCharacterId = targetCharacterId,
 				ActualValue = 1
 			};
-			return effectData;
 		}
 
 		public static EffectData CreateDamageWillEffect(string targetCharacterId)
 		{
-			var effectData = new EffectData
+			return new EffectData
 			{
 				ClientEffectType = EffectType.DamageWill,
 				ActualType = EffectType.DamageWill,
@@ -68,7 +67,6 @@ namespace QuestNotesCommon.Utility.DefaultFactory
 				ActualValue = 1,
 				IsVisibleEffectText = false
 			};
-			return effectData;
 		}
 	}
 }
