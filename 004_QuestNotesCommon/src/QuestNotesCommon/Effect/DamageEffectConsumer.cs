@@ -63,7 +63,7 @@ namespace QuestNotesCommon.Effect
                 var elementType = Effect.ElementType;
                 if (character != null)
                 {
-                    if (Effect.ElementType == 0)
+                    if (Effect.ElementType == ElementType.Inherit)
                     {
                         elementType = character.RevisionData.ElementType;
                     }
@@ -80,7 +80,7 @@ namespace QuestNotesCommon.Effect
         {
             var soundPath = "Sound/hit.mp3";
 
-            if (elementType != ElementType.None && elementType != 0)
+            if (elementType != ElementType.None && elementType != ElementType.Inherit)
             {
                 switch (elementType)
                 {

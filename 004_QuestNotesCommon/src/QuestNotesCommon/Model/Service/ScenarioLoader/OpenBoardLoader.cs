@@ -5,7 +5,6 @@ using QuestNotesCommon.Model.Entity;
 using QuestNotesCommon.Model.Scenario;
 using QuestNotesCommon.Utility;
 using System.Threading.Tasks;
-using WC = System.Net;
 
 namespace QuestNotesCommon.Model.Service.ScenarioLoader
 {
