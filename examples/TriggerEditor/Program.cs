@@ -1,4 +1,4 @@
-// An example of the trigger editor (issue 22): the program starts on the console web view, the way the README's
+// An example of the trigger editor: the program starts on the console web view, the way the README's
 // run does; once the page has loaded its assets, the trigger editor opens for one timing, and the trigger that it
 // hands back through Edited is printed. Cancel prints nothing.
 using System;

@@ -1,4 +1,4 @@
-// Part of the game-server stand-in (see Program.cs): the data it ships for the community's jobs: three users, logged in
+// Part of the game-server stand-in (see Program.cs): the data it ships for the community: three users, logged in
 // with their ids and passwords, whose characters own a few items, shared with an AI for others' parties: two of level 5
 // (the level from which a character may give items and money: mail attachments, trades), the first with a second
 // character (to take into its party), and a novice of level 1.

@@ -10,7 +10,7 @@ using Xunit;
 namespace QuestNotes.Tests.Client
 {
     /// <summary>
-    /// Mail, community and trade (issue 20) between two players: the program started here and a second client, each
+    /// Mail, community and trade between two players: the program started here and a second client, each
     /// logged in as one of the server's characters (GameState.Veterans: two of level 5, a novice of level 1).
     /// </summary>
     public class CommunityTests

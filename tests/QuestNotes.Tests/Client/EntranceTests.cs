@@ -9,7 +9,7 @@ using Page = ConsoleWebView.ConsoleWebView;
 namespace QuestNotes.Tests.Client
 {
     /// <summary>
-    /// The entrance (issue 15), run as a player runs it: log in, register, news, slots, character select, character creation
+    /// The entrance, run as a player runs it: log in, register, news, slots, character select, character creation
     /// </summary>
     public class EntranceTests
     {
@@ -169,8 +169,7 @@ namespace QuestNotes.Tests.Client
             page.Call(Dialog(page, "キャラクター[Lena]をホームポイントに戻しますか？") + ".buttonOK.OnClicked");
             page.WaitForScript("'LoginBy'", "player6@0");
             page.WaitForScript("NavigateSpecialMessage");
-            // the select view's true result: the login view leaves for the main screen (LayoutRootView, whose template is
-            // not on this branch)
+            // the select view's true result: the login view leaves for the main screen (LayoutRootView)
             page.WaitForScript("Binder.unbind('bind" + login + "')");
             Assert.Equal("player6@0", UserDataManager.Character.Id);
 

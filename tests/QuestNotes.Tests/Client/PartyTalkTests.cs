@@ -7,7 +7,7 @@ using Xunit;
 namespace QuestNotes.Tests.Client
 {
     /// <summary>
-    /// Issue 18's party jobs: talk in the party and level sync, with the server's players (GameState.Veterans)
+    /// The party: talk in the party and level sync, with the server's players (GameState.Veterans)
     /// </summary>
     public class PartyTalkTests
     {

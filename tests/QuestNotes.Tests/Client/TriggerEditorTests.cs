@@ -17,7 +17,7 @@ using LabelAttribute = QuestNotesCommon.Attribute.LabelAttribute;
 namespace QuestNotes.Tests.Client
 {
     /// <summary>
-    /// The trigger editor (issue 22) as examples/TriggerEditor joins it: a window for the timing Target on the started
+    /// The trigger editor as examples/TriggerEditor joins it: a window for the timing Target on the started
     /// program, driven by the page's calls made the way the console makes them.
     /// </summary>
     public class TriggerEditorTests : IDisposable

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace QuestNotes.Tests.Client
 {
-    public class EventGapTests
+    public class BoardEventTests
     {
         [Fact]
         public void ASkillChosenInTheSkillPanelIsPlottedOnATargetAndWantingSpAsksFirst()

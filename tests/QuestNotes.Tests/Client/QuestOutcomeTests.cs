@@ -8,10 +8,10 @@ using Xunit;
 namespace QuestNotes.Tests.Client
 {
     /// <summary>
-    /// What the quests' tests left: the goblin's scene lost in its own rounds, the search's session rooms, and the
+    /// The quests' other outcomes: the goblin's scene lost in its own rounds, the search's session rooms, and the
     /// quest point after a completed quest.
     /// </summary>
-    public class QuestGapTests
+    public class QuestOutcomeTests
     {
         [Fact]
         public void TheGoblinsAttacksKnockingThePartyOutAreGameOverAndReturnToTheQuestPoint()
