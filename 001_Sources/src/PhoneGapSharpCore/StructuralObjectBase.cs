@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
@@ -20,9 +21,9 @@ namespace PhoneGapSharpCore
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// バインドしている子オブジェクトの購読解除(プロパティ名ごと)
+        /// バインドしている子オブジェクトの購読解除(プロパティ名ごと)。ページからの呼び出しとディスパッチャーの処理が別スレッドで同時にバインドすることがある
         /// </summary>
-        private Dictionary<string, Action> _childBindings;
+        private ConcurrentDictionary<string, Action> _childBindings;
 
         protected bool HasPropertyChangedEvent()
         {
@@ -71,7 +72,7 @@ namespace PhoneGapSharpCore
             objects.Add(this);
             if (_childBindings == null)
             {
-                _childBindings = new Dictionary<string, Action>();
+                _childBindings = new ConcurrentDictionary<string, Action>();
             }
             foreach (var property in GetType().GetProperties().Where(p => p.CanRead && p.GetIndexParameters().Length == 0 && IsBindableType(p.PropertyType)))
             {
@@ -87,10 +88,9 @@ namespace PhoneGapSharpCore
         private void BindChild(string propertyName, object value, HashSet<object> objects)
         {
             Action unbind;
-            if (_childBindings.TryGetValue(propertyName, out unbind))
+            if (_childBindings.TryRemove(propertyName, out unbind))
             {
                 unbind();
-                _childBindings.Remove(propertyName);
             }
             if (value == null || objects.Contains(value))
             {
