@@ -256,7 +256,11 @@ namespace PhoneGapSharpCore.Document
         {
             control.Parent = this;
             control._containerElement = container;
-            Controls.Add(control);
+            // ページからの呼び出しとディスパッチャーの処理が別スレッドで同時に追加・削除することがある
+            lock (Controls)
+            {
+                Controls.Add(control);
+            }
             if (control.CascadeDataContextEnabled && control.DataContext == null && DataContext != null)
             {
                 control.DataContext = DataContext;
@@ -274,11 +278,14 @@ namespace PhoneGapSharpCore.Document
 
         public void Remove(HtmlControlBase control)
         {
-            if (!Controls.Contains(control))
+            lock (Controls)
             {
-                return;
+                if (!Controls.Contains(control))
+                {
+                    return;
+                }
+                Controls.Remove(control);
             }
-            Controls.Remove(control);
             foreach (var item in _namedControls.Where(p => p.Value == control).ToList())
             {
                 _namedControls.Remove(item.Key);
