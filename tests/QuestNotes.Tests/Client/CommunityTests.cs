@@ -229,6 +229,8 @@ namespace QuestNotes.Tests.Client
                 page.AnswerTask(sender + "textAreaContent", "|薬をどうぞ");
                 page.CloseDialog("送信しますか？", "buttonOK");
                 page.WaitForScript("_contentText').html('メールを送信しました。");
+                // the inbox lists the mails the client has when it opens: open it once the mail has arrived
+                other.WaitForScript("addSystemLog('古参アランからメールを受け取りました。'");
 
                 OpenPanel(other, 5);
                 var inbox = other.ControlId("buttonPreserve");
