@@ -968,6 +968,11 @@ namespace QuestNotesCommon.Model.Entity
 								this.OnMovingCompleted();
 							});
 						}
+						else if (UserDataManager.Character == null || UserDataManager.Character.Board == null)
+						{
+							// 盤面を離れた後(移動先の読み込み中)に一歩が終わった: 歩みはここで終える
+							this.OnFinish();
+						}
 						else
 						{
 							// エンター
