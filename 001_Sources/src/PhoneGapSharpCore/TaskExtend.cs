@@ -23,6 +23,21 @@ namespace PhoneGapSharpCore
             {
                 var separateTask = onNext();
 
+                separateTask.ContinueWith(p =>
+                {
+                    lock (_dictionaryLocker)
+                    {
+                        if (_serialTaskDictionary[task].Any() == false)
+                        {
+                            _serialTaskDictionary.Remove(task);
+                            return;
+                        }
+                    }
+                    OnNext(task);
+                });
+            }
+            catch (Exception)
+            {
                 lock (_dictionaryLocker)
                 {
                     if (_serialTaskDictionary[task].Any() == false)
@@ -30,16 +45,6 @@ namespace PhoneGapSharpCore
                         _serialTaskDictionary.Remove(task);
                         return;
                     }
-                }
-
-                separateTask.ContinueWith(p => OnNext(task));
-            }
-            catch (Exception)
-            {
-                if (_serialTaskDictionary[task].Any() == false)
-                {
-                    _serialTaskDictionary.Remove(task);
-                    return;
                 }
                 OnNext(task);
             }
@@ -86,7 +91,10 @@ namespace PhoneGapSharpCore
                         }
                         else
                         {
-                            _serialTaskDictionary.Remove(task);
+                            lock (_dictionaryLocker)
+                            {
+                                _serialTaskDictionary.Remove(task);
+                            }
                         }
                     });
                 }

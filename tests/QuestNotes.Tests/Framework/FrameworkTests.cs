@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
 using PhoneGapSharpCore;
 using PhoneGapSharpCore.Document;
 using PhoneGapSharpCore.Json;
@@ -117,23 +119,48 @@ namespace QuestNotes.Tests.Framework
                 var html = _webView.Last("id=\\\"" + view.Id + "ok\\\"");
                 Assert.StartsWith("(function(){return PhoneGapSharp.addElement('container',", html);
                 Assert.Contains("id=\\\"" + view.Id + "name\\\"", html);
+                // a colour is no id: only the template's own ids get the view's
+                Assert.Contains("color:#abc", html);
+                Assert.Contains("#" + view.Id + "ok", html);
                 Assert.True(view.IsLoaded);
             }
         }
 
         [Fact]
-        public void PageClickReachesTheElementsClickedHandler()
+        public void PageClickAndCheckBoxChangeReachTheElementsHandlers()
         {
             var view = AddView();
             var clicked = 0;
+            var changed = 0;
             view.FindElement("ok").Clicked += (s, e) => clicked++;
+            view.FindElement<PhoneGapSharpCore.Document.Elements.CheckBoxCollection>("name").SelectedValuesChanged += (s, e) => changed++;
             _webView.RootControl.Remove(view);
             _webView.RootControl.Add(view);
 
-            Assert.Contains(view.Id + ".on(\\\"ok\\\",\\\"click\\\",\\\"OnClicked\\\");", _webView.Last("id=\\\"" + view.Id + "ok\\\""));
+            var html = _webView.Last("id=\\\"" + view.Id + "ok\\\"");
+            Assert.Contains(view.Id + ".on(\\\"ok\\\",\\\"click\\\",\\\"OnClicked\\\");", html);
+            Assert.Contains(view.Id + ".on(\\\"name\\\",\\\"change\\\",\\\"OnSelectedValueChanged\\\");", html);
             Call(view.Id + ".ok.OnClicked");
+            Call(view.Id + ".name.OnSelectedValueChanged");
 
             Assert.Equal(1, clicked);
+            Assert.Equal(1, changed);
+        }
+
+        [Fact]
+        public void SerialContinueWithRunsTheNextFunctionOnlyOnceTheTaskOfTheOneBeforeHasEnded()
+        {
+            var task = Task.Run(() => { });
+            var first = new TaskCompletionSource<bool>();
+            var started = new List<string>();
+            task.SerialContinueWith(() => { lock (started) started.Add("first"); return first.Task; });
+            Assert.True(SpinWait.SpinUntil(() => { lock (started) return started.Count == 1; }, 5000));
+
+            task.SerialContinueWith(() => { lock (started) started.Add("second"); });
+
+            Assert.False(SpinWait.SpinUntil(() => { lock (started) return started.Count == 2; }, 500));
+            first.SetResult(true);
+            Assert.True(SpinWait.SpinUntil(() => { lock (started) return started.Count == 2; }, 5000));
         }
 
         [Fact]

@@ -399,7 +399,8 @@ namespace PhoneGapSharpCore.Document
 
         private string ReplaceGlobalId(string html, HtmlControlBase control)
         {
-            return html.Replace("#", "#" + control.Id);
+            var ids = Regex.Matches(html, "id=\"([^\"]+)\"").Cast<Match>().Select(p => p.Groups[1].Value).ToList();
+            return Regex.Replace(html, @"#([\w-]+)", p => ids.Contains(p.Groups[1].Value) ? "#" + control.Id + p.Groups[1].Value : p.Value);
         }
 
         private static void ReplaceGlobalId(HtmlControlBase control, XDocument document)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
 namespace PhoneGapSharpCore.Document.Elements
@@ -25,6 +26,18 @@ namespace PhoneGapSharpCore.Document.Elements
             {
                 TaskContext.RunOnContext(() => SelectedValuesChanged(this, new PhoneGapSharpCore.Document.HtmlElementEventArgs()));
             }
+        }
+
+        public override IEnumerable<EventStript> GetEventHandlerScript()
+        {
+            var result = new List<EventStript>();
+            var baseScripts = base.GetEventHandlerScript();
+            result.AddRange(baseScripts);
+            if (SelectedValuesChanged != null)
+            {
+                result.Add(GetEventScript(this.Parent.Id, "change", "OnSelectedValueChanged"));
+            }
+            return result;
         }
     }
 }
