@@ -32,6 +32,15 @@ namespace QuestNotes.Tests.Client
             page.CloseDialog("チュートリアルを表示しますか？", "buttonOK");
             var text = Regex.Match(EventTests.WaitAfter(page, from, "_contentText').html('"), "html\\('(.*)'\\)").Groups[1].Value;
             Assert.Contains(text, Enum.GetValues<TutorialType>().Select(p => DescriptionAttribute.GetText(p)));
+            // Cancel: no tutorials from then on, and the one asked for is over
+            UserDataManager.ConfigData.IsEnableTutorial = null;
+            from = page.Scripts.Count;
+            System.Threading.Tasks.Task asked = null;
+            TaskContext.RunOnContext(() => asked = QuestNotesCommon.Utility.TutorialUtility.ShowTutorial(TutorialType.ChatCommand));
+            EventTests.WaitAfter(page, from, "_contentText').html('チュートリアルを表示しますか？");
+            page.Call(page.ControlId("contentText") + ".buttonCancel.OnClicked");
+            Assert.True(SpinWait.SpinUntil(() => asked != null && asked.IsCompleted, 10000));
+            Assert.False(UserDataManager.ConfigData.IsEnableTutorial);
             UserDataManager.ConfigData.IsEnableTutorial = null;
             WaitForBoard("board:lean--square");
             Assert.Empty(page.Errors);

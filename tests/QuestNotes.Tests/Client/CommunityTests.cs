@@ -431,6 +431,14 @@ namespace QuestNotes.Tests.Client
                     friends = one.ControlId("buttonAccept");
                     one.WaitForScript("bind" + friends, Bell, "FriendStateMessage\\\":\\\"(オンライン)");
                     other.WaitForScript("bind" + otherFriends + ".Items.0.PlayerCharacterTarget.FriendStateMessage','(オンライン)'");
+                    // talk to friends only: a friend is still talked to by name from the board's log
+                    one.SetBound(OpenConfig(one, 1, "selectEnableDirectChat"), "IsEnabledDirectChatFromAnyone", "false");
+                    OpenPanel(one, 0);
+                    var log = one.ControlId("imgSend");
+                    one.SetBound(log, "Target", "|" + Bell);
+                    one.SetBound(log, "CurrentText", "|フレンドへの話");
+                    one.Call(log + ".imgSend.OnClicked");
+                    other.WaitForScript("(From&nbsp;" + Alan + "&nbsp;:&nbsp;フレンドへの話)");
                 }
                 one.WaitForScript("bind" + friends + ".Items.0.PlayerCharacterTarget.FriendStateMessage','(0分前)'");
 

@@ -1,11 +1,15 @@
 using System.Collections.Generic;
+using QuestNotesCommon.Effect;
 using QuestNotesCommon.Enums;
 using QuestNotesCommon.Interface;
 using QuestNotesCommon.Model.AI;
 using QuestNotesCommon.Model.Board;
+using QuestNotesCommon.Model.Effect;
+using QuestNotesCommon.Model.Event;
 using QuestNotesCommon.Model.Target;
 using QuestNotesCommon.Target;
 using QuestNotesCommon.Trigger;
+using QuestNotesCommon.Utility;
 using QuestNotesCommon.Utility.DefaultFactory;
 using Xunit;
 using Character = QuestNotesCommon.Model.Entity.Character;
@@ -54,6 +58,23 @@ namespace QuestNotes.Tests.Common
             Assert.True(ComparisonOperator.Equal.IsMatch("True", "1"));
             Assert.True(ComparisonOperator.Less.IsMatch("", "1"));
             Assert.False(ComparisonOperator.Less.IsMatch("abc", "1"));
+        }
+
+        [Fact]
+        public void ABridgedItemOrSkillTriggerKeepsTheConditionIdItChecks()
+        {
+            // 他のプレイヤーへブリッジする前に参照値を直しても、状態IDはそのまま
+            var clear = (ClearConditionEffect)EffectUtility.GetEffect(new EffectData { ClientEffectType = EffectType.ClearCondition });
+            clear.ConditionId = "毒";
+            clear.DataReflect();
+            var item = new ItemTrigger { EffectTrigger = new EffectTrigger { EffectType = EffectType.ClearCondition, Value = "毒" } };
+            var skill = new SkillTrigger { EffectTrigger = new EffectTrigger { EffectType = EffectType.ClearCondition, Value = "毒" } };
+
+            item.FixReferenceValue(new EventInvoker());
+            skill.FixReferenceValue(new EventInvoker());
+
+            Assert.True(item.EffectTrigger.IsMatch(clear.EffectData, null));
+            Assert.Equal("毒", skill.EffectTrigger.Value);
         }
 
         [Fact]

@@ -40,7 +40,7 @@ namespace QuestNotesCommon.Trigger
 		public void FixReferenceValue(EventInvoker invoker)
 		{
 			if (EffectTrigger != null) {
-				EffectTrigger.Value = TextUtility.ReplaceAllSpecialTextAsInt(EffectTrigger.Value, 0, invoker).ToString();
+				EffectTrigger.Value = TextUtility.ReplaceAllSpecialText(EffectTrigger.Value, invoker);
 			}
 			Reference.CharacterItemId = Reference.CharacterItemId.GetActualValue(invoker);
 			Value = Value.GetActualValue(invoker);

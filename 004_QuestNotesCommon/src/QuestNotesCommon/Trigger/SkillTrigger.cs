@@ -52,7 +52,7 @@ namespace QuestNotesCommon.Trigger
         {
             if (this.EffectTrigger != null)
             {
-                this.EffectTrigger.Value = this.EffectTrigger.Value.ReplaceAllSpecialTextAsInt(invoker: invoker).ToString();
+                this.EffectTrigger.Value = TextUtility.ReplaceAllSpecialText(this.EffectTrigger.Value, invoker);
             }
 
             this.Reference.CharacterSkillId = this.Reference.CharacterSkillId.GetActualValue(invoker);

@@ -67,8 +67,8 @@ namespace QuestNotesCommon.Utility
                     {
 
                         ShowTutorial(type);
-                        taskSource.TrySetResult(true);
                     }
+                    taskSource.TrySetResult(true);
                 });
 
                 return taskSource.Task;

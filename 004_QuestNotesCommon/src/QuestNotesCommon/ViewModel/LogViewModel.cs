@@ -397,7 +397,7 @@ namespace QuestNotesCommon.ViewModel
                     }
 
                     if (!UserDataManager.ConfigData.IsEnabledDirectChatFromAnyone &&
-                        UserDataManager.Character.CharacterBase.PlayerCharacter.GetFriendCharacter(this.DefaultTargetCharacterId) == null)
+                        UserDataManager.Character.CharacterBase.PlayerCharacter.GetFriendCharacterFromName(this.Target) == null)
                     {
 
                         var message = "フレンド以外とはトークをしない設定になっています。(Configから変更できます。)";
