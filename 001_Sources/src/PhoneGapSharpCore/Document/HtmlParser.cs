@@ -399,7 +399,7 @@ namespace PhoneGapSharpCore.Document
 
         private string ReplaceGlobalId(string html, HtmlControlBase control)
         {
-            var ids = Regex.Matches(html, "id=\"([^\"]+)\"").Cast<Match>().Select(p => p.Groups[1].Value).ToList();
+            var ids = Regex.Matches(html, "id=\"([^\"]+)\"").Select(p => p.Groups[1].Value).ToList();
             return Regex.Replace(html, @"#([\w-]+)", p => ids.Contains(p.Groups[1].Value) ? "#" + control.Id + p.Groups[1].Value : p.Value);
         }
 
